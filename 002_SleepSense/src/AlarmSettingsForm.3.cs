@@ -1,0 +1,1249 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Drawing;
+using System.IO;
+using EvreRex.TransparentControls;
+using mirabyte.Mobile.TouchControls;
+using mirabyte.Mobile.TouchControls.TouchListBox;
+
+using Microsoft.WindowsMobile.PocketOutlook;
+using SleepSense;
+
+public sealed partial class AlarmSettingsForm : TForm
+{
+	#region Private views
+
+	private void BuildMainMenu()
+	{
+		CalculateVisibleItems();
+		ListSelectedIndex = -1;
+		DetailSelectedIndex = -1;
+		RowFieldIds.Initialize();
+
+		int listHeight;
+		int rowIndex = 0;
+
+		SuspendLayout();
+
+		ContentPanel.Visible = false;
+		PrimaryList.Visible = false;
+
+		int visibleItems;
+
+		visibleItems = MaxVisibleItems;
+
+		if (visibleItems <= 3)
+			visibleItems = 3;
+
+		// There are at least 3 visible items, plus one extra row of height. For example,
+		// MaxVisibleItems 2 with itemHeight 40 gives (3+1)*40 = 160.
+		listHeight = (visibleItems + 1) * itemHeight;
+
+		ContentPanel.Size = new Size(ContentPanel.Size.Width, listHeight + ListPadding);
+
+		SecondaryList.Height = listHeight;
+		SecondaryList.Location = new Point(PrimaryList.Location.X, PrimaryList.Location.Y);
+		SecondaryList.Size = new Size(PrimaryList.Size.Width, listHeight);
+		SecondaryList.Visible = true;
+
+		SecondaryList.Items.Clear();
+
+		SecondaryList.HorizontalAlignment = StringAlignment.Center;
+		SecondaryList.ShowSubText = true;
+		SecondaryList.SpaceLeft = 0;
+		// A row is seven items tall, which is taller than the list, so the rows scroll.
+		SecondaryList.ItemHeight = 7 * itemHeight;
+
+		RowFieldIds.Initialize();
+
+		RowFieldIds[rowIndex++] = -1;
+
+		TouchListItem item = new TouchListItem();
+
+		item.Text = AppState.Language().iTitle1;
+		item.SubText = AppState.Language().iPage1;
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
+
+		SecondaryList.Items.Add(item);
+
+		RowFieldIds[rowIndex++] = -1;
+
+		item = new TouchListItem();
+		item.Text = AppState.Language().iTitle2;
+		item.SubText = AppState.Language().iPage2;
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931587), ref item);
+		SecondaryList.Items.Add(item);
+
+		RowFieldIds[rowIndex++] = -1;
+
+		item = new TouchListItem();
+		item.Text = AppState.Language().iTitle3;
+		item.SubText = AppState.Language().iPage3;
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
+		SecondaryList.Items.Add(item);
+
+		RowFieldIds[rowIndex++] = -1;
+
+		item = new TouchListItem();
+		item.Text = AppState.Language().iTitle4;
+		item.SubText = AppState.Language().iPage4;
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931027), ref item);
+		SecondaryList.Items.Add(item);
+
+		RowFieldIds[rowIndex++] = -1;
+
+		item = new TouchListItem();
+		item.Text = AppState.Language().iTitle5;
+		item.SubText = AppState.Language().iPage5;
+
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746930876), ref item);
+
+		SecondaryList.Items.Add(item);
+
+		RowFieldIds[rowIndex++] = -1;
+
+		item = new TouchListItem();
+		item.Text = AppState.Language().iTitle6;
+		item.SubText = AppState.Language().iPage6;
+
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931698), ref item);
+
+		SecondaryList.Items.Add(item);
+
+		SecondaryList.UpdateList();
+
+		ContentPanel.Visible = true;
+
+		RefreshContentPanel();
+
+		Logger.LogWarning(StringTable.Get(746930857));
+
+		SecondaryList.Visible = true;
+
+		ResumeLayout(false);
+
+		Logger.LogWarning(StringTable.Get(746930850));
+	}
+
+	private void ReloadLayout()
+	{
+		SuspendLayout();
+		ClearContent();
+		Logger.LogWarning(StringTable.Get(746930839));
+		ResumeLayout(false);
+	}
+
+	private void HandleEmptyState(bool refresh)
+	{
+	}
+
+	private void OnReloadClicked(object sender, System.EventArgs e)
+	{
+		ReloadLayout();
+		LoadMainScreen(false);
+	}
+
+	private void DimensionScaler(object sender, System.EventArgs e)
+	{
+	}
+
+	private void OnMenuClicked(object sender, System.EventArgs e)
+	{
+		ShowPage(3);
+	}
+	#endregion
+	#region Statistics views
+	private void LoadAlarmDates()
+	{
+		alarmDates.Clear();
+		currentDateIndex = -1;
+		renderedDateIndex = -1;
+		deviceMode = 2;
+		alarmStatus = 1;
+		chartDetail = AppState.ChartDetail.Normal;
+		chartKind = AppState.ChartKind.WakeUp;
+
+		SuspendLayout();
+
+		string iconFile;
+		int listHeight;
+
+		IList<System.DateTime> dates = new List<System.DateTime>();
+		string[] files;
+
+		try
+		{
+			if (!Directory.Exists(AppState.DataDirectory()))
+				Directory.CreateDirectory(AppState.DataDirectory());
+
+			files = Directory.GetFiles(AppState.DataDirectory());
+
+			System.DateTime alarmDate;
+			string fileName;
+
+			foreach (string t in files)
+			{
+				if (t.ToUpper().EndsWith(StringTable.Get(746934584)))
+				{
+					alarmDate = System.DateTime.MinValue;
+
+					fileName = t.Substring(t.LastIndexOf(StringTable.Get(746930943)) + 1);
+
+					try
+					{
+						// Digits 0–1, 2–3 and 4–5 of the file name become year, month and day, and
+						// the hour comes from DefaultAlarmInHours. For "240315", with a default of
+						// 7, the date is year 24, month 3, day 15, 07:00. The year is used exactly
+						// as its two digits read. A name that is too short or not numeric throws
+						// here; the error is shown and only that file is skipped.
+						alarmDate = new System.DateTime(
+									int.Parse(fileName.Substring(0, 2)),
+									int.Parse(fileName.Substring(2, 2)),
+									int.Parse(fileName.Substring(4, 2)),
+									AppState.Settings().DefaultAlarmInHours,
+									0,
+									0);
+
+						dates.Add(alarmDate);
+					}
+					catch (Exception ex)
+					{
+						Logger.ShowErrorDialog(ex.Message.ToString());
+					}
+				}
+			}
+
+		}
+		catch (Exception ex)
+		{
+			Logger.ShowErrorDialog(string.Format(StringTable.Get(746934551), ex.Message.ToString()));
+		}
+
+		files = null;
+
+		alarmDates.Clear();
+
+		// With no valid files, currentDateIndex stays -1. Every handler that checks for -1 then
+		// returns without doing anything.
+		if (dates.Count > 0)
+		{
+			// Dates are sorted oldest first, so the newest night sits at the last index and is the
+			// one shown first.
+			alarmDates = dates.OrderBy(d => d).ToList();
+
+			currentDateIndex = alarmDates.Count - 1;
+
+			dates.Clear();
+			dates = null;
+		}
+
+		RowFieldIds.Initialize();
+		{
+			int rowIndex = 0;
+
+			SuspendLayout();
+
+			ContentPanel.Visible = false;
+			PrimaryList.Visible = false;
+
+			// The statistics page is one list row as tall as the whole list, and it holds only the
+			// chart image.
+			listHeight = DpiScaler.Scale(390);
+
+			SuspendLayout();
+
+			ContentPanel.Size = new Size(ContentPanel.Size.Width, listHeight + ListPadding);
+
+			SecondaryList.Height = listHeight;
+			SecondaryList.Location = new Point(PrimaryList.Location.X, PrimaryList.Location.Y);
+			SecondaryList.Size = new Size(PrimaryList.Size.Width, listHeight);
+
+			SecondaryList.Items.Clear();
+
+			SecondaryList.HorizontalAlignment = StringAlignment.Center;
+			SecondaryList.ShowSubText = true;
+			SecondaryList.SpaceLeft = 0;
+			SecondaryList.ItemHeight = listHeight;
+
+			RowFieldIds.Initialize();
+
+			RowFieldIds[rowIndex++] = -1;
+
+			TouchListItem item = new TouchListItem();
+
+			// A themed placeholder image stands in as the icon until RenderSensorChart swaps in
+			// the chart PNG.
+			iconFile = string.Empty;
+
+			ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930935), ref iconFile, false);
+
+			item.ItemIcon = iconFile;
+			item.ShowItemIcon = true;
+			SecondaryList.Items.Add(item);
+
+			SecondaryList.UpdateList();
+
+			ContentPanel.Visible = true;
+			RefreshContentPanel();
+
+			SecondaryList.Visible = true;
+
+			RefreshCurrentPage(false);
+			editFirstItem.Text = AppState.Language().Previous;
+			editFirstItem.Enabled = true;
+
+			alarmMenu.Enabled = true;
+			repeatMenu.Enabled = true;
+			editTimeMenu.Enabled = true;
+
+			// Without recorded nights, every chart, remove and send menu is disabled, so their
+			// handlers cannot reach an empty alarmDates.
+			if (alarmDates.Count == 0)
+			{
+				editFirstItem.Enabled = false;
+
+				alarmMenu.Enabled = false;
+				repeatMenu.Enabled = false;
+				editTimeMenu.Enabled = false;
+			}
+
+			editSecondItem.Text = AppState.Language().BtnHome;
+			editMenu.Text = AppState.Language().Menu;
+			editExitItem.Text = AppState.Language().BtnHome;
+
+			alarmMenu.Text = AppState.Language().Chart;
+			alarmOnItem.Text = AppState.Language().WakeUp;
+			alarmOffItem.Text = AppState.Language().Sleep;
+			alarmSnoozeItem.Text = AppState.Language().Sensor;
+			alarmSoundItem.Text = AppState.Language().Detailed;
+			alarmVibrateItem.Text = AppState.Language().Colors;
+
+			alarmLabelItem.Text = AppState.Language().Simulate;
+			alarmDeleteItem.Text = AppState.Language().Zoom;
+
+			alarmSoundItem.Checked = false;
+			alarmVibrateItem.Checked = false;
+
+			// DefaultChart is treated as a list of tokens. One token turns on detailed mode and
+			// another turns on colors when the page opens.
+			if (StringExtensions.ContainsListItem(AppState.Settings().DefaultChart, StringTable.Get(746937010) + AppState.ChartDetail.Detailed.ToString()))
+			{
+				chartDetail = AppState.ChartDetail.Detailed;
+				alarmSoundItem.Checked = true;
+			}
+
+			if (StringExtensions.ContainsListItem(AppState.Settings().DefaultChart, StringTable.Get(746937002)))
+				alarmVibrateItem.Checked = true;
+
+			repeatMenu.Text = AppState.Language().Remove;
+			repeatDailyItem.Text = AppState.Language().Average;
+			repeatWeeklyItem.Text = AppState.Language().DataAndChart;
+
+			editTimeMenu.Text = AppState.Language().Send;
+			editTimeItem.Text = AppState.Language().ByEmail;
+
+			editSecondItem.Text = AppState.Language().Zoom;
+
+			Text = AppState.Language().Statistics;
+
+			Menu = editMainMenu;
+
+			// This call renders the chart for currentDateIndex and sets the soft keys for its
+			// position.
+			UpdateNavigation(false);
+
+			iconFile = string.Empty;
+
+			ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930919), ref iconFile, true);
+
+			IconButton.ImageFileIcon = iconFile;
+
+			IconButton.Visible = true;
+			IconButton.Enabled = true;
+
+			ResumeLayout(false);
+
+			AppState.Cleanup();
+		}
+	}
+
+	private void ResetAlarmView()
+	{
+		Logger.LogWarning(StringTable.Get(746930901));
+
+		IconButton.Visible = false;
+
+		editFirstItem.Enabled = true;
+		alarmMenu.Enabled = true;
+
+		repeatMenu.Enabled = true;
+		editTimeMenu.Enabled = true;
+
+		alarmDates.Clear();
+
+		SuspendLayout();
+
+		ClearContent();
+
+		AppState.Cleanup();
+	}
+
+	private void RenderSensorChart(bool regenerate, bool force)
+	{
+		if (currentDateIndex == -1)
+			return;
+
+		string iconFile = string.Empty;
+
+		// Rendering only happens when the shown index differs from the rendered one. Callers set
+		// renderedDateIndex to -1 to force a redraw of the same night.
+		if (renderedDateIndex != currentDateIndex && currentDateIndex != -1)
+		{
+			iconFile = string.Empty;
+
+			ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930935), ref iconFile, false);
+			// The placeholder goes in first, so a stale chart from another night is never left on
+			// screen while the new one loads.
+			SecondaryList.Items[0].ItemIcon = iconFile;
+
+			SecondaryList.UpdateList(true);
+
+			SecondaryList.Refresh();
+
+			// The index is marked as rendered before loading. If loading fails, the same night is
+			// not tried again until renderedDateIndex is reset.
+			renderedDateIndex = currentDateIndex;
+
+			sleepData = new SensorItems(alarmDates[currentDateIndex]);
+
+			Logger.LogWarning(string.Format(StringTable.Get(746930883), alarmDates[currentDateIndex]).ToString());
+
+			try
+			{
+				// Without an XML file for the night, nothing is drawn and the placeholder stays.
+				if (File.Exists(sleepData.FileNameXML))
+				{
+					// An existing PNG is reused unless a redraw is forced. The chart kind and the
+					// detail and color switches only take effect when it is regenerated.
+					if (!File.Exists(sleepData.FileNamePNG) || regenerate || force)
+					{
+						sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+						if (sleepData == null)
+						{
+							return;
+						}
+
+						// When regenerating, the XML is saved again before the chart is drawn from
+						// it.
+						if (regenerate)
+							sleepData.SaveAsXML(true);
+
+						if (alarmSoundItem.Checked)
+							chartDetail = AppState.ChartDetail.Detailed;
+						else
+							chartDetail = AppState.ChartDetail.Normal;
+
+						// Only the wake-up chart draws from smoothed data. The sleep and sensor
+						// charts use the raw values.
+						if (chartKind == AppState.ChartKind.WakeUp)
+						{
+							SleepChartPainter.SaveSleepChart(sleepData.Smooth(), (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+						}
+
+						if (chartKind == AppState.ChartKind.Sleep)
+						{
+							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+						}
+
+						if ((int)chartKind == 0)
+						{
+							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+						}
+					}
+
+					SecondaryList.Items[0].ItemIcon = sleepData.FileNamePNG;
+
+					SecondaryList.UpdateList(true);
+					SecondaryList.Refresh();
+
+					AppState.Cleanup();
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.LogExceptionAndShowFormatted(ex, StringTable.Get(746930735), ex.Message.ToString(), iconFile);
+				AppState.HandleError(iconFile);
+			}
+		}
+	}
+
+	private void OnWakeUpChartClick(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		// Memory is collected before loading a night and drawing a chart, since both allocate
+		// large objects on the device.
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		chartKind = AppState.ChartKind.WakeUp;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930705), chartKind.ToString(), chartDetail.ToString(), alarmDates[currentDateIndex]).ToString());
+
+		// The index is reset so the next render redraws the same night with the new chart kind.
+		renderedDateIndex = -1;
+
+		RenderSensorChart(true, false);
+	}
+
+	private void OnSleepChartClick(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		chartKind = AppState.ChartKind.Sleep;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930705), chartKind.ToString(), chartDetail.ToString(), alarmDates[currentDateIndex]).ToString());
+
+		renderedDateIndex = -1;
+
+		RenderSensorChart(true, false);
+	}
+
+	private void OnSensorChartClick(object sender, System.EventArgs e)
+	{
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		chartKind = AppState.ChartKind.Sensor;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930705), chartKind.ToString(), chartDetail.ToString(), alarmDates[currentDateIndex]).ToString());
+
+		renderedDateIndex = -1;
+
+		RenderSensorChart(true, false);
+	}
+
+	private void OnDetailedToggled(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		// This only flips the menu check and the detail level. The chart keeps its old look until
+		// it is regenerated.
+		alarmSoundItem.Checked = !alarmSoundItem.Checked;
+
+		if (alarmSoundItem.Checked)
+			chartDetail = AppState.ChartDetail.Detailed;
+		else
+			chartDetail = AppState.ChartDetail.Normal;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930808), chartDetail.ToString()));
+	}
+
+	private void OnColorsToggled(object sender, System.EventArgs e)
+	{
+		alarmVibrateItem.Checked = !alarmVibrateItem.Checked;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930785), alarmVibrateItem.Checked.ToString()));
+	}
+
+	private void OnLoadDataClicked(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+		if (sleepData == null)
+		{
+			return;
+		}
+
+		ResetAlarmView();
+		dataLoaded = true;
+		loadedMode = 1;
+
+		LoadMainScreen(false);
+	}
+
+	private void OnShowImageClicked(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+
+		RefreshContentPanel();
+
+		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+		if (sleepData == null)
+		{
+			return;
+		}
+
+		AppState.ImagePath = sleepData.FileNamePNG;
+		AppState.ShowImage = true;
+
+		Logger.LogWarning(string.Format(StringTable.Get(746930771), AppState.ImagePath));
+
+		BackgroundPickerForm picker = new BackgroundPickerForm();
+		picker.ShowDialog();
+		picker.Dispose();
+
+		// After the full-screen dialog closes, this form's window is brought back to the front.
+		AlarmSelector.Activate(nativeHandle);
+
+		Text = AppState.Language().Statistics;
+
+	}
+
+	/// <summary>
+	/// Remove action
+	/// </summary>
+	private void OnRemoveAverageClicked(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		Logger.LogWarning(string.Format(StringTable.Get(746933689), alarmDates[currentDateIndex]).ToString());
+
+		// Each dialog stamps a shared tick value before it opens. If another dialog stamps a newer
+		// value while this one waits, the stamps no longer match and the action is dropped.
+		AppState.DialogTicks = System.DateTime.Now.Ticks;
+
+		long ticks = AppState.DialogTicks;
+
+		DialogResult answer = MessageBox.Show(AppState.Language().qRemoveAverage, AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+
+		if (answer == DialogResult.No)
+			return;
+
+		// This check only runs after Yes, so a stale confirmation never changes the data.
+		if (ticks != AppState.DialogTicks) return;
+
+		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+		if (sleepData == null)
+		{
+			return;
+		}
+
+		// Only the average fields are cleared, and they are saved back to the same XML file.
+		sleepData.AverageTime = string.Empty;
+		sleepData.AveragePer = 0;
+		sleepData.SaveAsXML(false);
+
+		renderedDateIndex = -1;
+
+		// force = true makes the PNG get redrawn without the average, even though it already
+		// exists.
+		RenderSensorChart(false, true);
+	}
+
+
+	/// <summary>
+	/// Remove action
+	/// </summary>
+	private void OnRemoveFilesClicked(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		Logger.LogWarning(string.Format(StringTable.Get(746933667), alarmDates[currentDateIndex]).ToString());
+
+		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+		if (sleepData == null)
+		{
+			return;
+		}
+
+		AppState.DialogTicks = System.DateTime.Now.Ticks;
+
+		long ticks = AppState.DialogTicks;
+
+		DialogResult answer = MessageBox.Show(AppState.Language().qRemoveFiles, AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+
+		if (answer == DialogResult.No)
+			return;
+
+		if (ticks != AppState.DialogTicks) return;
+
+		string iconFile = string.Empty;
+
+		ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930935), ref iconFile, false);
+
+		SecondaryList.Items[0].ItemIcon = iconFile;
+		SecondaryList.UpdateList(true);
+		SecondaryList.Refresh();
+
+		Logger.LogWarning(string.Format(StringTable.Get(746933634), sleepData.FileNamePNG));
+
+		// The PNG is only queued for deletion here, because it may still be shown or held open. It
+		// is removed later.
+		AppState.FilesToDelete.Add(sleepData.FileNamePNG);
+
+		if (sleepData.DeleteExistingFileNameXML())
+		{
+			// The date leaves the list only once the XML has been deleted. If deleting fails, the
+			// night stays listed.
+			alarmDates.RemoveAt(currentDateIndex);
+
+			// Removing the last entry moves the index back one. If the list is now empty, the
+			// index becomes -1.
+			if (currentDateIndex > alarmDates.Count - 1)
+				currentDateIndex--;
+
+			if (alarmDates.Count == 0)
+			{
+				editFirstItem.Enabled = false;
+
+				alarmMenu.Enabled = false;
+				repeatMenu.Enabled = false;
+				editTimeMenu.Enabled = false;
+			}
+
+			renderedDateIndex = -1;
+
+			UpdateNavigation(false);
+		}
+	}
+
+	/// <summary>
+	/// Send action
+	/// </summary>
+	private void OnEmailClicked(object sender, System.EventArgs e)
+	{
+		if (currentDateIndex == -1)
+		{
+			return;
+		}
+
+		System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+
+		System.GC.Collect();
+		System.GC.WaitForPendingFinalizers();
+
+		Logger.LogWarning(string.Format(StringTable.Get(746933729), alarmDates[currentDateIndex]).ToString());
+
+		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
+
+		if (sleepData == null)
+		{
+			return;
+		}
+
+		string recipientAddress = string.Empty;
+
+		if (!string.IsNullOrEmpty(AppState.Language().EmailTo))
+			recipientAddress = AppState.Language().EmailTo.ToString();
+
+		string subject = string.Format(AppState.Language().EmailSubject, sleepData.StartTime, sleepData.EndTime);
+		string body = string.Format(AppState.Language().EmailBody, sleepData.StartTime, sleepData.EndTime);
+
+		string[] attachments = new string[1];
+
+		attachments[0] = sleepData.FileNamePNG;
+
+		try
+		{
+			EmailMessage message = new EmailMessage();
+
+			if (recipientAddress.Length > 0)
+			{
+				Recipient recipient = new Recipient(AppState.Language().Title, recipientAddress);
+				message.To.Add(recipient);
+			}
+
+			message.Subject = subject;
+			message.BodyText = body;
+			Attachment attachment = new Attachment(attachments[0]);
+			message.Attachments.Add(attachment);
+
+			OutlookSession session = new OutlookSession();
+
+			try
+			{
+				EmailAccount account = null;
+
+				// With exactly one account, it is used without asking. Otherwise the user is asked
+				// about each account in turn, and the first Yes is used.
+				if (session.EmailAccounts.Count == 1)
+				{
+					account = session.EmailAccounts[0];
+				}
+				else
+				{
+					for (int index = 0; index < session.EmailAccounts.Count; index++)
+					{
+						AppState.DialogTicks = System.DateTime.Now.Ticks;
+
+						long ticks = AppState.DialogTicks;
+
+						DialogResult answer = MessageBox.Show(string.Format(AppState.Language().qUseEmailAccount, ((Microsoft.WindowsMobile.PocketOutlook.Account)session.EmailAccounts[index]).Name), AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+
+						if (answer == DialogResult.Yes)
+						{
+							account = session.EmailAccounts[index];
+							break;
+						}
+
+						// If another dialog has opened in the meantime, the account search stops
+						// without composing a message.
+						if (ticks != AppState.DialogTicks) return;
+					}
+				}
+
+				// If every account is declined, or none exists, no compose form is shown.
+				if (account != null)
+					MessagingApplication.DisplayComposeForm(account, message);
+			}
+			finally
+			{
+				if (session != null)
+					((IDisposable)session).Dispose();
+			}
+		}
+		catch
+		{
+			// Any failure while building the message or reaching Outlook falls back to the plain
+			// compose form, with no account chosen and the same recipient, text and attachment.
+			MessagingApplication.DisplayComposeForm(string.Empty, recipientAddress, subject, body, attachments);
+		}
+
+		System.Windows.Forms.Cursor.Current = Cursors.Default;
+	}
+
+	private void UpdateNavigation(bool refresh)
+	{
+		if (alarmDates.Count == 0)
+		{
+			SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+			return;
+		}
+
+		// The newest night has no Next key. The second key returns home instead, and with only one
+		// night, Previous is disabled as well.
+		if (currentDateIndex == alarmDates.Count - 1)
+		{
+			SuspendLayout();
+
+			RenderSensorChart(false, false);
+
+			if (alarmDates.Count >= 1)
+			{
+				editFirstItem.Text = AppState.Language().Previous;
+				editSecondItem.Text = AppState.Language().BtnHome;
+
+				editFirstItem.Enabled = true;
+
+				alarmMenu.Enabled = true;
+				repeatMenu.Enabled = true;
+				editTimeMenu.Enabled = true;
+
+				if (alarmDates.Count == 1)
+				{
+					editFirstItem.Enabled = false;
+					SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+				}
+				else
+				{
+					SetSoftKeyLabels(true, 1, AppState.Language().Previous, 2, AppState.Language().BtnHome);
+				}
+			}
+			else
+			{
+				editFirstItem.Text = AppState.Language().Previous;
+				editFirstItem.Enabled = false;
+
+				alarmMenu.Enabled = false;
+				repeatMenu.Enabled = false;
+				editTimeMenu.Enabled = false;
+
+				editSecondItem.Text = AppState.Language().BtnHome;
+				SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+			}
+
+			ResumeLayout(false);
+
+			return;
+		}
+
+		// On the oldest night, the first key changes from Previous to Home.
+		if (currentDateIndex == 0)
+		{
+			RenderSensorChart(false, false);
+
+			editFirstItem.Text = AppState.Language().BtnHome;
+			editSecondItem.Text = AppState.Language().Next;
+
+			SetSoftKeyLabels(refresh, 1, AppState.Language().BtnHome, 2, AppState.Language().Next);
+
+			return;
+		}
+
+		RenderSensorChart(false, false);
+
+		editFirstItem.Text = AppState.Language().Previous;
+		editSecondItem.Text = AppState.Language().Next;
+
+		SetSoftKeyLabels(refresh, 1, AppState.Language().Previous, 2, AppState.Language().Next);
+	}
+
+	private void ResetPendingState(bool refresh)
+	{
+	}
+
+	private void OnPreviousClicked(object sender, System.EventArgs e)
+	{
+		if (alarmStatus == 1)
+		{
+			// At index 0, or with no nights, Previous leaves the statistics page.
+			if (currentDateIndex <= 0)
+			{
+				ResetAlarmView();
+				LoadMainScreen(false);
+			}
+			else if (currentDateIndex > 0)
+			{
+				currentDateIndex--;
+				UpdateNavigation(false);
+			}
+		}
+
+		// alarmStatus 2 is the date list page. Either soft key returns to the single chart view.
+		if (alarmStatus == 2)
+		{
+			ShowSingleEntry();
+		}
+	}
+
+	private void OnNextClicked(object sender, System.EventArgs e)
+	{
+		if (alarmStatus == 1)
+		{
+			if (alarmDates.Count == 0)
+			{
+				ResetAlarmView();
+				LoadMainScreen(false);
+			}
+			else if (currentDateIndex == alarmDates.Count - 1)
+			{
+				ResetAlarmView();
+				LoadMainScreen(false);
+			}
+			else
+			{
+				currentDateIndex++;
+				UpdateNavigation(false);
+			}
+		}
+
+		if (alarmStatus == 2)
+		{
+			ShowSingleEntry();
+		}
+	}
+
+	private void ShowSingleEntry()
+	{
+		SecondaryList.Items.Clear();
+		// A single row fills the whole list height to hold the chart image.
+		SecondaryList.ItemHeight = SecondaryList.Height;
+
+		RowFieldIds.Initialize();
+
+		renderedDateIndex = -1;
+
+		RowFieldIds[0] = -1;
+
+		TouchListItem item = new TouchListItem();
+
+		string iconFile = string.Empty;
+
+		ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930935), ref iconFile, false);
+
+		item.ItemIcon = iconFile;
+		item.ShowItemIcon = true;
+		SecondaryList.Items.Add(item);
+
+		Logger.LogWarning(StringTable.Get(746933704));
+
+		IconButton.Visible = true;
+		IconButton.Enabled = true;
+
+		SecondaryList.UpdateList();
+
+		// The mode is set back to 1 before UpdateNavigation, so the soft keys are set for chart
+		// navigation.
+		alarmStatus = 1;
+
+		UpdateNavigation(false);
+
+		Text = AppState.Language().Statistics;
+
+		Menu = editMainMenu;
+	}
+
+	private void ShowAlarmList()
+	{
+		Logger.LogWarning(StringTable.Get(746933549));
+
+		alarmStatus = 2;
+
+		RefreshCurrentPage(false);
+
+		SuspendLayout();
+
+		SecondaryList.Visible = false;
+		SecondaryList.Items.Clear();
+
+		SecondaryList.HorizontalAlignment = StringAlignment.Center;
+		SecondaryList.ShowSubText = true;
+		SecondaryList.SpaceLeft = 0;
+		SecondaryList.ItemHeight = itemHeight;
+
+		for (int index = 0; index < alarmDates.Count; index++)
+		{
+			TouchListItem item = new TouchListItem();
+
+			item.Text = string.Format(AppState.Language().ListAlarmDate, alarmDates[index]);
+			ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931587), ref item);
+
+			SecondaryList.Items.Add(item);
+		}
+
+		SecondaryList.UpdateList();
+
+		IconButton.Visible = false;
+		SecondaryList.Visible = true;
+
+		SetSoftKeyLabels(true, 1, AppState.Language().BtnBack, -1, string.Empty);
+
+		backItem.Text = AppState.Language().BtnBack;
+
+		Menu = backMainMenu;
+
+		Text = AppState.Language().SelectView;
+
+		// The list highlights the night that is currently shown.
+		if (currentDateIndex >= 0)
+			SecondaryList.SelectedIndex = currentDateIndex;
+
+		ResumeLayout(false);
+	}
+
+	private void OnBackClicked(object sender, System.EventArgs e)
+	{
+		ShowPage(1);
+	}
+	#endregion
+	#region Test view
+	private void ShowTestScreen()
+	{
+		// ErrorCount goes up when the test page opens and down in ExitTestScreen. The two calls
+		// must stay paired.
+		Logger.ErrorCount++;
+		isRecording = false;
+		CalculateVisibleItems();
+
+		deviceMode = 2;
+		alarmStatus = 1;
+
+		SuspendLayout();
+
+		BuildTestMenu();
+
+		Logger.LogWarning(StringTable.Get(746933531));
+
+		RefreshCurrentPage(false);
+
+		Logger.LogWarning(StringTable.Get(746933517));
+
+		homeItem.Text = AppState.Language().BtnHome;
+		testItem.Text = AppState.Language().BtnTest;
+		StringResources.Text = AppState.Language().Menu;
+
+		Text = AppState.Language().Test;
+
+		Menu = settingsMainMenu;
+
+		RefreshMenuLabels(false);
+
+		Logger.LogWarning(StringTable.Get(746933511));
+
+		ResumeLayout(false);
+
+		Logger.LogWarning(StringTable.Get(746933625));
+	}
+
+	private void BuildTestMenu()
+	{
+		CalculateVisibleItems();
+
+		RowFieldIds.Initialize();
+
+		int listHeight;
+		int rowIndex = 0;
+
+		SuspendLayout();
+
+		ContentPanel.Visible = false;
+		PrimaryList.Visible = false;
+
+		int visibleItems;
+
+		visibleItems = MaxVisibleItems;
+
+		if (visibleItems <= 3)
+			visibleItems = 3;
+
+		// This list has no extra row: for example, 3 items * 40 = 120.
+		listHeight = visibleItems * itemHeight;
+
+		ContentPanel.Size = new Size(ContentPanel.Size.Width, listHeight + ListPadding);
+
+		Logger.LogWarning(StringTable.Get(746933619));
+
+		SecondaryList.Height = listHeight;
+		SecondaryList.Location = new Point(PrimaryList.Location.X, PrimaryList.Location.Y);
+		SecondaryList.Size = new Size(PrimaryList.Size.Width, listHeight);
+		SecondaryList.Visible = true;
+
+		Logger.LogWarning(StringTable.Get(746933605));
+
+		SecondaryList.Items.Clear();
+
+		SecondaryList.HorizontalAlignment = StringAlignment.Center;
+		SecondaryList.ShowSubText = true;
+		SecondaryList.SpaceLeft = 0;
+
+		Logger.LogWarning(StringTable.Get(746933599));
+
+		SecondaryList.ItemHeight = 6 * itemHeight;
+
+		// The single test row is kept at least as tall as the list, so it fills the page.
+		if (SecondaryList.ItemHeight < SecondaryList.Height)
+			SecondaryList.ItemHeight = SecondaryList.Height;
+
+		Logger.LogWarning(StringTable.Get(746933585));
+
+		RowFieldIds.Initialize();
+
+		Logger.LogWarning(StringTable.Get(746933579));
+
+		RowFieldIds[rowIndex++] = -1;
+
+		TouchListItem item = new TouchListItem();
+
+		item.Text = AppState.Language().tTitle1;
+		// The test row's subtext shows the face-down placement setting through FileSizeFormatter.
+		item.SubText = string.Format(AppState.Language().tPage1, FileSizeFormatter.Format(AppState.Settings().PhonePlacementFaceDown));
+
+		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
+
+		SecondaryList.Items.Add(item);
+
+		Logger.LogWarning(StringTable.Get(746933437));
+
+		SecondaryList.UpdateList();
+
+		Logger.LogWarning(StringTable.Get(746933431));
+
+		ContentPanel.Visible = true;
+
+		RefreshContentPanel();
+
+		Logger.LogWarning(StringTable.Get(746933417));
+
+		SecondaryList.Visible = true;
+
+		Logger.LogWarning(StringTable.Get(746933411));
+
+		ResumeLayout(false);
+
+		Logger.LogWarning(StringTable.Get(746933397));
+	}
+
+	private void ResetTextColors()
+	{
+		SetDefaultTextColor();
+	}
+
+	private void HighlightTextColors()
+	{
+		SetSelectedTextColor();
+	}
+
+	private void WarnTextColors()
+	{
+		SetWarningTextColor();
+	}
+	#endregion
+
+	#region Helper
+	private void SetDefaultTextColor()
+	{
+		LeftButton.ForeColor = defaultTextColor;
+		RightButton.ForeColor = defaultTextColor;
+	}
+
+	private void SetSelectedTextColor()
+	{
+		LeftButton.ForeColor = selectedTextColor;
+		RightButton.ForeColor = selectedTextColor;
+	}
+
+	private void SetWarningTextColor()
+	{
+		LeftButton.ForeColor = warningTextColor;
+		RightButton.ForeColor = warningTextColor;
+	}
+	#endregion
+
+	private void ApplyDisplayMode(Acceleration acceleration)
+	{
+	}
+
+	private void ExitTestScreen()
+	{
+		Logger.ErrorCount--;
+
+		Logger.LogWarning(StringTable.Get(746933390));
+
+		SuspendLayout();
+
+		WarnTextColors();
+
+		ClearContent();
+	}
+}

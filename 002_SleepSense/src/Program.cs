@@ -1,0 +1,67 @@
+using System;
+using System.Windows.Forms;
+
+internal static class Program
+{
+	[MTAThreadAttribute]
+	static void Main(string[] args)
+	{
+		string text = string.Empty;
+		if (args != null && args.Length > 0)
+		{
+			text = string.Join(StringTable.a(746935796), args);
+		}
+		// The counter is raised around startup logging and initialisation and lowered before the
+		// main run.
+		Logger.ErrorCount++;
+		Logger.LogInfo(string.Format(StringTable.a(746927978), text, DateTime.Now));
+		Cursor.Current = Cursors.WaitCursor;
+		AlarmSelector.d();
+		Logger.ErrorCount--;
+		Run(args);
+	}
+
+	static void Run(string[] args)
+	{
+		// Handler is attached before the single-instance check so failures there are logged too.
+		AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.OnUnhandledException);
+		using (SingleInstanceGuard dataAccess = new SingleInstanceGuard(AppState.jw))
+		{
+			// The settings form only opens when this guard allows it and the state check passes.
+			if (dataAccess.a())
+			{
+				Cursor.Current = Cursors.WaitCursor;
+				if (AppState.ri())
+				{
+					Application.Run(new AlarmSettingsForm(args));
+					AppState.qw();
+					Logger.LogInfoWithNewLine(StringTable.a(746927951), false);
+				}
+			}
+		}
+	}
+
+	static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+	{
+		string text = ((Exception)e.ExceptionObject).Message;
+		// An empty message falls back to the inner exception's message.
+		if (text.Length == 0 && ((Exception)e.ExceptionObject).InnerException != null)
+		{
+			text = ((Exception)e.ExceptionObject).InnerException.Message;
+		}
+		// Messages containing a certain text are logged in one line without the stack trace.
+		if (text.Contains(StringTable.a(746927942)))
+		{
+			Logger.LogInfo(string.Format(StringTable.a(746927786), text));
+			return;
+		}
+		Logger.LogInfo(string.Format(StringTable.a(746927762), text));
+		Logger.LogInfo(string.Format(StringTable.a(746927871), ((Exception)e.ExceptionObject).StackTrace));
+		Logger.LogInfo(string.Format(StringTable.a(746927845), ((Exception)e.ExceptionObject).GetBaseException()));
+		if (((Exception)e.ExceptionObject).InnerException != null)
+		{
+			Logger.LogInfo(string.Format(StringTable.a(746927817), ((Exception)e.ExceptionObject).InnerException.Message));
+			Logger.LogInfo(string.Format(StringTable.a(746927871), ((Exception)e.ExceptionObject).InnerException.StackTrace));
+		}
+	}
+}
