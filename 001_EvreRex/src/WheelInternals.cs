@@ -24,4 +24,4 @@ internal struct NativeRect
 	public int Bottom;
 }
 
-internal delegate void CylindersDataChangedHandler(object sender, EvreRex.CylindersChangedEventArgs e);
+internal delegate void CylindersChangedHandler(object sender, EvreRex.CylindersChangedEventArgs e);

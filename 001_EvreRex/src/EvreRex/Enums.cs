@@ -5,7 +5,7 @@ namespace EvreRex
 	/// </summary>
 	public enum BackColorFillType
 	{
-		SolidFill = 0,
+		PlainFill = 0,
 		GradientFill = 1,
 		Transparent = 2
 	}
