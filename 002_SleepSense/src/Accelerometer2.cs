@@ -38,8 +38,9 @@ internal sealed class Accelerometer2 : PollingSensorBase
 	{
 	}
 
-	protected override void TyghOb(bool disposing)
+	protected override void Dispose(bool disposing)
 	{
+		base.Dispose(disposing);
 	}
 
 	public static Accelerometer2 Create()
@@ -47,7 +48,7 @@ internal sealed class Accelerometer2 : PollingSensorBase
 		return new Accelerometer2();
 	}
 
-	public override string Status()
+	public override string Name()
 	{
 		SensorReading reading = default(SensorReading);
 		SensorHelper.a(ref reading);

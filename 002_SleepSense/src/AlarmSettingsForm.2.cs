@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using EvreRex.iWheel.CF35;
 using EvreRex.TransparentControls;
 using Ionic.Zip;
 using mirabyte.Mobile.TouchControls;

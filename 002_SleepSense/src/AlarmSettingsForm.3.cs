@@ -6,7 +6,7 @@ using System.Drawing;
 using System.IO;
 using EvreRex.TransparentControls;
 using mirabyte.Mobile.TouchControls;
-using mirabyte.Mobile.TouchControls.TouchListBox;
+using static mirabyte.Mobile.TouchControls.TouchListBox;
 
 using Microsoft.WindowsMobile.PocketOutlook;
 using SleepSense;

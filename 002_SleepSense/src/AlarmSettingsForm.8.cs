@@ -222,7 +222,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         this.PrimaryList.TextColorSelected = System.Drawing.Color.White;
         this.PrimaryList.VerticalAlignment = System.Drawing.StringAlignment.Center;
         this.PrimaryList.Visible = false;
-        this.PrimaryList.ItemClick += new mirabyte.Mobile.TouchControls.TouchListBox.OnItemClick(this.HandlePrimaryItemClick);
+        this.PrimaryList.ItemClick += new mirabyte.Mobile.TouchControls.TouchListBox.OnItemClick(this.OnMainListItemSelected);
         this.SecondaryList.BackColor = System.Drawing.Color.SlateGray;
         this.SecondaryList.DrawMode = mirabyte.Mobile.TouchControls.TouchListBox.DrawModes.FullHD;
         this.SecondaryList.FlipBack = true;
@@ -388,8 +388,8 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         base.Name = "SleepSenseCF";
         base.Tag = "";
         this.Text = "SleepSenseCF";
-        base.Deactivate += new System.EventHandler(this.HandleDeactivated);
-        base.Activated += new System.EventHandler(this.HandleActivated);
+        base.Deactivate += new System.EventHandler(this.OnAppDeactivated);
+        base.Activated += new System.EventHandler(this.OnAppActivated);
         this.TimePanel.ResumeLayout(false);
         this.ContentPanel.ResumeLayout(false);
         base.ResumeLayout(false);

@@ -9,7 +9,7 @@ public sealed class BufferedPainter
 	internal SpanRenderer canvas;
 	private int sampleCount = 1;
 	private AffineMatrix clipRegion;
-	public BufferedPainter(int width, int height) : this(new Surface(width, height))
+	public BufferedPainter(int width, int height) : this(new AlphaImage(width, height))
 	{
 	}
 	public BufferedPainter(ISurface surface)
@@ -56,7 +56,7 @@ public sealed class BufferedPainter
 	}
 	public void SetFillValue(int value)
 	{
-		this.GetTarget().QyghOa(value);
+		this.GetTarget().Fill(value);
 	}
 	public void PaintRectangle(int x, int y, int width, int height)
 	{
@@ -103,7 +103,7 @@ public sealed class BufferedPainter
 	/// </summary>
 	public void PaintPath(GeometryPath path)
 	{
-		this.GetTarget().QyghOa(true);
+		this.GetTarget().IsDirty = true;
 		// Stroked paths always use 2 samples and the pen's colour, ignoring the sample count and
 		// source set here.
 		this.canvas.a(path.Stroke(this.lineStyle), this.clipRegion, this.lineStyle.c, 2);
@@ -139,13 +139,13 @@ public sealed class BufferedPainter
 	}
 	public void PaintPathFilled(GeometryPath path)
 	{
-		this.GetTarget().QyghOa(true);
+		this.GetTarget().IsDirty = true;
 		// Filling needs a source set; it uses the configured sample count.
 		this.canvas.a(path, this.clipRegion, this.source, this.sampleCount);
 	}
 	public void PaintSolid(int color)
 	{
-		this.GetTarget().QyghOa(true);
+		this.GetTarget().IsDirty = true;
 		this.canvas.a(color);
 	}
 }

@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// Point whose coordinates are 16.16 fixed-point values, so 65536 stands for 1.0. It is mutable:
-/// Set, Add, Subtract and Transform change this instance and return it for chaining.
+/// Set, FayghOa (set from a point, or transform), FayghOb (add), Subtract and Transform change this
+/// instance and return it for chaining.
 /// </summary>
 public sealed class FixedPoint {
     /// X coordinate.
@@ -38,7 +39,7 @@ public sealed class FixedPoint {
     }
     /// Assigns the point an exact copy of the other passed point.
     /// Returns the base, assigned point.
-    public FixedPoint Set(FixedPoint point) {
+    public FixedPoint FayghOa(FixedPoint point) {
         X = point.X;
         this.Y = point.Y;
         return this;
@@ -61,6 +62,9 @@ public sealed class FixedPoint {
         X = newX;
         this.Y = newY;
         return this;
+    }
+    public FixedPoint FayghOa(AffineMatrix matrix) {
+        return Transform(matrix);
     }
     public static int Distance(FixedPoint a, FixedPoint b) {
         return FixedPoint.Hypot(a.X - b.X, a.Y - b.Y);
@@ -92,7 +96,7 @@ public sealed class FixedPoint {
     }
     /// Adds to each coordinate the specified x and y values in the point passed.
     /// The freshly added point.
-    public FixedPoint Add(FixedPoint point) {
+    public FixedPoint FayghOb(FixedPoint point) {
         Set((X + point.X), (this.Y + point.Y));
         return this;
     }

@@ -41,7 +41,7 @@ public class GradientBrush : BrushBase {
     /// Builds the ramp on first use. Changes made afterwards to Blend, Transform or the other
     /// transform methods do not reach a ramp that is already built.
     /// </summary>
-    public RasterSource Brush() {
+    public RasterSource AsBaseSampler() {
         if (ramp == null) {
             FixedRect campPointsDec = GeometryConverter.a(bounds);
             ramp = new ColorRamp(campPointsDec.gbyghOc(), campPointsDec.gbyghOb(), campPointsDec.gbyghOd(), campPointsDec.gbyghOa(), FixedMath.ToRadians(FixedNumber.a(angle)), GetSubdivisions());

@@ -50,7 +50,7 @@ public sealed class Logger
 		Logger.CheckLogSize = false;
 		Logger.StartTime = DateTime.Now;
 		Logger.AppName = Assembly.GetExecutingAssembly().GetName().Name.ToString();
-		Logger.AppDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+		Logger.AppDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		Logger.Caption = Logger.AppName;
 		Logger.DetailedHeader = false;
 	}
@@ -172,7 +172,7 @@ public sealed class Logger
 		MessageBox.Show(message, Logger.Caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 	}
 
-	private static string GetLogFilePath()
+	internal static string GetLogFilePath()
 	{
 		string text = string.Empty;
 		// With DetailedHeader on, the path includes StartTime, so each run gets its own file.

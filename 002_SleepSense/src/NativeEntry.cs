@@ -9,40 +9,30 @@ sealed internal class NativeEntry {
     /// <summary>
     /// Stores a native handle. This class never opens or releases it.
     /// </summary>
-    public nint Handle() {
-        return handle;
+    public nint Handle {
+        get { return handle; }
+        set { handle = value; }
     }
-    public void Handle(nint value) {
-        handle = value;
+    public string Name {
+        get { return name; }
+        set { name = value; }
     }
-    public string Name() {
-        return name;
+    public uint Id {
+        get { return this.id; }
+        set { this.id = value; }
     }
-    public void Name(string value) {
-        name = value;
+    public string Description {
+        get { return this.description; }
+        set { this.description = value; }
     }
-    public uint Id() {
-        return this.id;
-    }
-    public void Id(uint value) {
-        this.id = value;
-    }
-    public string Description() {
-        return this.description;
-    }
-    public void Description(string value) {
-        this.description = value;
-    }
-    public bool Enabled() {
-        return this.enabled;
-    }
-    public void Enabled(bool value) {
-        this.enabled = value;
+    public bool Enabled {
+        get { return this.enabled; }
+        set { this.enabled = value; }
     }
     /// <summary>
     /// Shows the name, which may be null if it was never set.
     /// </summary>
     public override string ToString() {
-        return Name();
+        return Name;
     }
 }

@@ -38,17 +38,17 @@ public class PathSmoother : IPathVisitor
     /// <summary>
     /// Сбрасывает признак начатого пути
     /// </summary>
-    public virtual void ryghOa()
+    public virtual void Begin()
     {
         this.started = false;
     }
-    public virtual void ryghOb()
+    public virtual void End()
     {
     }
     /// <summary>
     /// Начинает путь в точке
     /// </summary>
-    public virtual void ryghOa(FixedPoint point)
+    public virtual void MoveTo(FixedPoint point)
     {
         // started is set but never cleared here; points are overwritten on every call, so a new
         // move always replaces the start.
@@ -64,14 +64,14 @@ public class PathSmoother : IPathVisitor
     /// <summary>
     /// Продолжает путь до точки
     /// </summary>
-    public virtual void ryghOb(FixedPoint point)
+    public virtual void LineTo(FixedPoint point)
     {
         this.currentPoint.FayghOa(point);
     }
     /// <summary>
     /// Создание сплайна второго порядка с управляющей точкой control до точки end, из 24 отрезков
     /// </summary>
-    public virtual void ryghOa(FixedPoint control, FixedPoint end)
+    public virtual void QuadTo(FixedPoint control, FixedPoint end)
     {
         FixedPoint point = new FixedPoint(this.currentPoint);
         // With 24 steps, h is 1/24 and h squared is 1/576; this is the quadratic's second
@@ -86,14 +86,14 @@ public class PathSmoother : IPathVisitor
         {
             point.FayghOb(delta);
             delta.FayghOb(delta2);
-            this.ryghOb(point);
+            this.LineTo(point);
         }
-        this.ryghOb(end);
+        this.LineTo(end);
     }
     /// <summary>
     /// Создание сплайна третьего порядка с управляющими точками control1, control2 до точки end, из 24 отрезков
     /// </summary>
-    public virtual void ryghOa(FixedPoint control1, FixedPoint control2, FixedPoint end)
+    public virtual void CubicTo(FixedPoint control1, FixedPoint control2, FixedPoint end)
     {
         // second and third are the cubic's t squared and t cubed coefficients scaled, divided
         // below by 576 = 24 squared and 13824 = 24 cubed.
@@ -110,17 +110,17 @@ public class PathSmoother : IPathVisitor
             point.FayghOb(delta);
             delta.FayghOb(delta2);
             delta2.FayghOb(delta3);
-            this.ryghOb(point);
+            this.LineTo(point);
         }
-        this.ryghOb(end);
+        this.LineTo(end);
     }
     /// <summary>
     /// Замыкает путь, возвращаясь в начальную точку
     /// </summary>
-    public virtual void ryghOc()
+    public virtual void ClosePath()
     {
         // Closing draws a line back to the start point and then clears started.
-        this.ryghOb(this.pathPoints);
+        this.LineTo(this.pathPoints);
         this.started = false;
     }
 }

@@ -10,11 +10,11 @@ public abstract class RasterSource
 	protected RasterSource()
 	{
 	}
-	public AffineMatrix GetStart()
+	public AffineMatrix GetTransform()
 	{
 		return this.startRegion;
 	}
-	public void SetStart(AffineMatrix matrix)
+	public void SetTransform(AffineMatrix matrix)
 	{
 		this.startRegion = new AffineMatrix(matrix);
         // Stored matrices are copies, then adjusted by nl, so the caller's matrix is untouched.

@@ -191,7 +191,7 @@ public static partial class ScheduledNotifier
 
 	public static void RegisterDefaultNotification(DateTime time)
 	{
-		string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
+		string codeBase = Assembly.GetExecutingAssembly().Location;
 		string directory = Path.GetDirectoryName(codeBase);
 		string helperPath = Path.Combine(directory, StringTable.a(746944327));
 		// When the helper file is absent nothing is scheduled and nothing is logged.

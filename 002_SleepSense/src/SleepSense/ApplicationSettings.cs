@@ -19,6 +19,7 @@ namespace SleepSense
         private static bool _ReadSettings = true;
         private static int _i = 0;
         private static string _ParentKey = string.Empty;
+        private static int _Entry = 0;
 
         private static readonly string _File = "SleepSenseSettings.xml";
 
@@ -645,6 +646,45 @@ namespace SleepSense
             {
                 Logger.LogExceptionAndShow(e, e.Message.ToString(), ApplicationDataFile);
             }
+        }
+
+        /// <summary>
+        /// Walks the file's nodes in order and counts them in _i, so the root and the Version
+        /// element with its text come before 0; from there each element that holds only a value
+        /// is one entry "Parent.Name=Value". Reading adds the entries to AdvancedSettings, writing
+        /// puts each entry's value back into its element.
+        /// </summary>
+        private static void RecurseXmlDocument(XmlNode node)
+        {
+            bool isValue = node.NodeType == XmlNodeType.Element && (node.ChildNodes.Count == 0 || (node.ChildNodes.Count == 1 && node.FirstChild.NodeType == XmlNodeType.Text));
+            if (_i == -3)
+            {
+                _Entry = 0;
+            }
+            if (_i >= 0 && isValue)
+            {
+                if (_ReadSettings)
+                {
+                    AppState.AdvancedSettings.Add(_ParentKey + node.Name + "=" + node.InnerText);
+                }
+                else if (_Entry < AppState.AdvancedSettings.Count)
+                {
+                    string entry = AppState.AdvancedSettings[_Entry];
+                    node.InnerText = entry.Substring(entry.IndexOf('=') + 1);
+                }
+                _Entry++;
+            }
+            _i++;
+            string parentKey = _ParentKey;
+            if (!isValue && node.ParentNode != node.OwnerDocument)
+            {
+                _ParentKey = node.Name + ".";
+            }
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                RecurseXmlDocument(child);
+            }
+            _ParentKey = parentKey;
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ namespace SleepSense
     using System.Security.Cryptography;
     using EvreRex.TransparentControls;
     using mirabyte.Mobile.TouchControls;
-    using EvreRex.iWheel;
 
     /// <summary>
     /// Every public string field is one user-visible text, serialized by XmlSerializer under its
@@ -320,16 +319,16 @@ namespace SleepSense
                     Logger.LogInfo(string.Format(StringTable.Get(746942179), id, iContact));
                     // The culture name, for example "en-US", forms part of the file name, so each
                     // culture can ship its own file in the application folder.
-                    _File = string.Format(StringTable.Get(746942147), AppState.ApplicationPath, iContact);
+                    _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), iContact);
                     
                     if (File.Exists(_File) == false)
                     {
                         // 2. check if a text file exists with the name:
-                        _File = string.Format(StringTable.Get(746942147), AppState.ApplicationPath, iContact);
+                        _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), iContact);
                         if (File.Exists(_File) == false)
                         {
                             // 3. check if the default file exists.
-                            _File = string.Format(StringTable.Get(746941988), AppState.ApplicationPath);
+                            _File = string.Format(StringTable.Get(746941988), AppState.GetApplicationPath());
                         }
                     }
                     Logger.LogInfo(string.Format(StringTable.Get(746941965), _File));
@@ -441,7 +440,7 @@ namespace SleepSense
                     // them out.
                     _SaveValues = true;
                     Logger.LogInfo(string.Format(StringTable.Get(746945701), message));
-                    Logger.LogInfo(string.Format(StringTable.Get(746945225), AppState.ApplicationPath));
+                    Logger.LogInfo(string.Format(StringTable.Get(746945225), AppState.GetApplicationPath()));
                 }
 
                 // The reader is null when its constructor threw, so the close is guarded.

@@ -381,7 +381,7 @@ namespace SleepSense {
             tlb.ItemBackgroundColor = Color.SlateGray;
 
             tControl = new ThemeControl();
-            tControl.Type = StringTable.Get(746945950);
+            tControl.Type = StringTable.Get(746931560) + StringTable.Get(746934490);
             tControl.Font = FontToString(tlb.Font);
             tControl.ForeColor = ColorToStringHTML(tlb.ForeColor);
             tControl.BackColor = ColorToStringHTML(tlb.BackColor);
@@ -393,7 +393,7 @@ namespace SleepSense {
             tlb.ItemBackgroundColor2 = Color.LightSlateGray;
 
             tControl = new ThemeControl();
-            tControl.Type = StringTable.Get(746946042);
+            tControl.Type = StringTable.Get(746931560) + StringTable.Get(746934482);
             tControl.Font = FontToString(tlb.SubTextFont);
             tControl.ForeColor = ColorToStringHTML(tlb.SubTextColor);
             tControl.BackColor = ColorToStringHTML(tlb.ItemBackgroundColor2);
@@ -407,7 +407,7 @@ namespace SleepSense {
             // This entry reuses SubTextFont, SubTextColor and ItemBackgroundColor2, so the
             // selected-item colours just set are not written to the theme.
             tControl = new ThemeControl();
-            tControl.Type = StringTable.Get(746946006);
+            tControl.Type = StringTable.Get(746931560) + StringTable.Get(746944940);
             tControl.Font = FontToString(tlb.SubTextFont);
             tControl.ForeColor = ColorToStringHTML(tlb.SubTextColor);
             tControl.BackColor = ColorToStringHTML(tlb.ItemBackgroundColor2);

@@ -178,12 +178,12 @@ namespace SleepSense
 
         public string FileNameXML
         {
-            get { return string.Format("{0}SensorDailyItemsXML_{1}.{2}.xml", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
+            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
         }
 
         public string FileNamePNG
         {
-            get { return string.Format("{0}SensorDailyItemsXML_{1}.{2}.png", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
+            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.png", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
         }
 
         /// <summary>
@@ -334,10 +334,8 @@ namespace SleepSense
                     else if (iLastDays < -31)
                         break;
 
-                    // This must build the same text as FileNameXML for the earlier alarm time, so
-                    // the file names of different nights only match when they are formatted under
-                    // the same culture.
-                    string sFileName = string.Format("{0}SensorDailyItemsXML_{1}.{2}.xml", AppState.BackupFolder(), dtNewAlarm, AppState.AppNameWithBits);
+                    // This must build the same text as FileNameXML for the earlier alarm time.
+                    string sFileName = string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.BackupFolder(), dtNewAlarm, AppState.AppNameWithBits);
                     try
                     {
                         if (System.IO.File.Exists(sFileName))
@@ -650,7 +648,7 @@ namespace SleepSense
             }
             iFellSleep = siSmooth.GetItmFellASleep();
             iPeak = siSmooth.GetItmLastPeak();
-            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.PhaseMinutes[AppState.ActiveSetIdx].PhaseMinutes);
+            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.Alarms[AppState.ActiveSetIdx].PhaseMinutes);
             for (int j = 0; j < siSmooth.Entries.Count; j++)
             {
                 if (siSmooth.Entries[j].Event != null)
@@ -715,7 +713,7 @@ namespace SleepSense
             int iPeak = -1;
             int iEnd = -1;
             int iFellSleep = this.GetItmFellASleep();
-            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.PhaseMinutes[AppState.ActiveSetIdx].PhaseMinutes);
+            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.Alarms[AppState.ActiveSetIdx].PhaseMinutes);
             if (this.Entries.Count > 0)
             {
                 for (int i = this.Entries.Count - 1; i >= 0; i--)
@@ -886,7 +884,7 @@ namespace SleepSense
                         // this answer is out of date and is dropped.
                         long lTicks = DateTime.Now.Ticks;
                         AppState.Ticks = lTicks;
-                        DialogResult dialog = MessageBox.Show(string.Format(AppState.Language.qDeleteXML, this.FileNameXML), AppState.Language.Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                        DialogResult dialog = MessageBox.Show(string.Format(AppState.Language().qDeleteXML, this.FileNameXML), AppState.Language().Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
                         if (lTicks != AppState.Ticks)
                             return null;
                         if (dialog == DialogResult.No)

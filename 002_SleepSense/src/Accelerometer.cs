@@ -1,0 +1,24 @@
+using System;
+
+/// <summary>
+/// An accelerometer the program can read: AccelerometerSensor (Axcon) and Accelerometer2 (Samsung
+/// Mobile SDK), handed out by SensorRegistry.
+/// </summary>
+public interface Accelerometer : IDisposable
+{
+    /// <summary>
+    /// The current reading in m/s².
+    /// </summary>
+    Acceleration GetAcceleration();
+}
+
+/// <summary>
+/// The form reads its sensor as dyghOa(); it is GetAcceleration().
+/// </summary>
+public static class AccelerometerExtensions
+{
+    public static Acceleration dyghOa(this Accelerometer sensor)
+    {
+        return sensor.GetAcceleration();
+    }
+}

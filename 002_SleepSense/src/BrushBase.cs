@@ -1,0 +1,7 @@
+/// <summary>
+/// A brush that hands the renderer its raster source.
+/// </summary>
+public interface BrushBase
+{
+    RasterSource AsBaseSampler();
+}

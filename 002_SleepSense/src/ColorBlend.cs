@@ -1,0 +1,34 @@
+using System.Drawing;
+
+/// <summary>
+/// Gradient stops: colours and their positions from 0 to 1, paired by index.
+/// </summary>
+public sealed class ColorBlend
+{
+    private float[] positions = new float[0];
+    private Color[] colors = new Color[0];
+
+    public ColorBlend()
+    {
+    }
+
+    public float[] pu()
+    {
+        return this.positions;
+    }
+
+    public void a(float[] value)
+    {
+        this.positions = value;
+    }
+
+    public Color[] a()
+    {
+        return this.colors;
+    }
+
+    public void a(Color[] value)
+    {
+        this.colors = value;
+    }
+}

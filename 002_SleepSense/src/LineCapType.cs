@@ -1,0 +1,10 @@
+/// <summary>
+/// Pen end caps.
+/// </summary>
+public enum LineCapType
+{
+    Flat,
+    Square,
+    Round,
+    Triangle
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Pen corner joins.
+/// </summary>
+public enum LineJoinType
+{
+    Miter,
+    Bevel,
+    Round
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Modes of HTC's navigation wheel (HTCNavSetMode).
+/// </summary>
+public enum NavMode
+{
+    Rotation = 4
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of fill a pen draws with.
+/// </summary>
+public enum PenType
+{
+    SolidColor,
+    LinearGradient
+}

@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// One output of the HTC sensor SDK (HTCSensorGetDataOutput): three raw values.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+public struct SensorData
+{
+    public short a;
+    public short b;
+    public short c;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a new transform step runs before (Prepend) or after (Append) the steps already held.
+/// </summary>
+public enum TransformOrder
+{
+    Prepend,
+    Append
+}

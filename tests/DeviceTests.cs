@@ -1,0 +1,169 @@
+// Tests of the device layer on the phone libraries' stand-ins (stubs/native): the accelerometers
+// reading SLEEPSENSE_SENSOR_FILE, the scheduled start of the next alarm, the single-instance guard
+// and the power and battery calls. They need the native stand-ins and SleepSense.exe.config (the
+// dllmap) beside the test assembly.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using SleepSense;
+using Xunit;
+
+public class DeviceTests
+{
+    private static string SensorFile(params string[] lines)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "sensor-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllLines(path, lines);
+        Environment.SetEnvironmentVariable("SLEEPSENSE_SENSOR_FILE", path);
+        return path;
+    }
+
+    [Fact]
+    public void Automatic_sensor_reads_the_file_line_by_line_and_repeats_the_last()
+    {
+        SensorFile("0 0 9.8", "0.5 -0.3 -9.8", "0 16.2 1.5");
+        using (Accelerometer sensor = SensorRegistry.a(0))
+        {
+            Assert.IsType<AccelerometerSensor>(sensor);
+            Acceleration up = sensor.dyghOa(), down = sensor.dyghOa(), tilted = sensor.dyghOa(), after = sensor.dyghOa();
+            Assert.Equal(9.8, up.c(), 2);
+            Assert.Equal(SensorStatus.FaceUp, up.ToStatus());
+            Assert.Equal(-9.8, down.c(), 2);
+            Assert.Equal(0.5, down.a(), 2);
+            Assert.Equal(SensorStatus.FaceDown, down.ToStatus());
+            Assert.Equal(16.2, tilted.b(), 2);
+            Assert.Equal(tilted.ToString(), after.ToString());
+        }
+    }
+
+    [Fact]
+    public void Named_ids_open_their_sensor_classes_and_minus_one_none()
+    {
+        SensorFile("1 2 9.80665", "0 0 -9.80665");
+        using (Accelerometer axcon = SensorRegistry.a(1))
+        {
+            Assert.IsType<AccelerometerSensor>(axcon);
+            Assert.Equal(2.0, axcon.dyghOa().b(), 2);
+        }
+        // The Samsung SDK reports g; Accelerometer2 scales it by 10. Its constructor takes the
+        // first reading.
+        using (Accelerometer samsung = SensorRegistry.a(2))
+        {
+            Assert.IsType<Accelerometer2>(samsung);
+            Assert.Equal(-10.0, samsung.dyghOa().c(), 3);
+        }
+        Assert.Null(SensorRegistry.a(-1));
+        Environment.SetEnvironmentVariable("SLEEPSENSE_SENSOR_FILE", null);
+        using (Accelerometer still = SensorRegistry.a(0))
+        {
+            Assert.Equal(SensorStatus.FaceUp, still.dyghOa().ToStatus());
+        }
+    }
+
+    /// <summary>
+    /// The scheduled starts the coredll stand-in keeps: program, arguments and start time, read
+    /// through ScheduledNotifier's own imports and structs.
+    /// </summary>
+    private static List<Tuple<string, string, DateTime>> ScheduledStarts()
+    {
+        BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public | BindingFlags.Instance;
+        Type notifier = typeof(ScheduledNotifier);
+        object[] handles = { new IntPtr[100], 100, 0 };
+        notifier.GetMethod("CeGetUserNotificationHandles", flags).Invoke(null, handles);
+        List<Tuple<string, string, DateTime>> starts = new List<Tuple<string, string, DateTime>>();
+        for (int i = 0; i < (int)handles[2]; i++)
+        {
+            IntPtr handle = ((IntPtr[])handles[0])[i];
+            object[] query = { handle, 0, 0, IntPtr.Zero };
+            notifier.GetMethod("CeGetUserNotification", flags).Invoke(null, query);
+            IntPtr buffer = Marshal.AllocHGlobal((int)query[2]);
+            notifier.GetMethod("CeGetUserNotification", flags).Invoke(null, new object[] { handle, query[2], 0, buffer });
+            Type infoType = notifier.GetNestedType("NotificationHandleInfo", flags);
+            Type settingsType = notifier.GetNestedType("NotificationSettings", flags);
+            object info = Marshal.PtrToStructure(buffer, infoType);
+            object settings = Marshal.PtrToStructure((IntPtr)infoType.GetField("DataPointer").GetValue(info), settingsType);
+            object time = settingsType.GetField("StartTime").GetValue(settings);
+            Func<string, int> part = name => (ushort)time.GetType().GetField(name).GetValue(time);
+            starts.Add(Tuple.Create(
+                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Name").GetValue(settings)),
+                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Path").GetValue(settings)),
+                new DateTime(part("Year"), part("Month"), part("Day"), part("Hour"), part("Minute"), part("Second"))));
+            Marshal.FreeHGlobal(buffer);
+        }
+        return starts;
+    }
+
+    [Fact]
+    public void Choosing_the_next_alarm_keeps_exactly_one_scheduled_start_at_its_wake_up()
+    {
+        ApplicationSettings settings = new ApplicationSettings();
+        ApplicationSettings.AlarmControl alarm = ApplicationSettings.InitializeAlarmControl(8);
+        DateTime now = DateTime.Now;
+        alarm.AlarmTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddHours(2);
+        alarm.PhaseMinutes = 30;
+        alarm.Status = 1;
+        settings.Alarms.Add(alarm);
+        typeof(AppState).GetField("settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, settings);
+        string program = typeof(AlarmSelector).Assembly.Location;
+
+        settings.GetGlobalAlarm();
+        List<Tuple<string, string, DateTime>> starts = ScheduledStarts();
+        Assert.Single(starts);
+        Assert.Equal(program, starts[0].Item1);
+        Assert.Equal("0", starts[0].Item2);
+        Assert.Equal(alarm.AlarmTime.AddMinutes(-30), starts[0].Item3);
+
+        alarm.AlarmTime = alarm.AlarmTime.AddHours(1);
+        settings.GetGlobalAlarm();
+        starts = ScheduledStarts();
+        Assert.Single(starts);
+        Assert.Equal(alarm.AlarmTime.AddMinutes(-30), starts[0].Item3);
+
+        // An alarm switched off leaves no start behind.
+        alarm.Status = 0;
+        settings.GetGlobalAlarm();
+        Assert.Empty(ScheduledStarts());
+    }
+
+    [Fact]
+    public void A_second_guard_of_the_same_name_says_no_until_the_first_is_gone()
+    {
+        string name = "SleepSenseGuard" + Guid.NewGuid().ToString("N");
+        using (SingleInstanceGuard first = new SingleInstanceGuard(name))
+        {
+            Assert.True(first.a());
+            using (SingleInstanceGuard second = new SingleInstanceGuard(name))
+            {
+                Assert.False(second.a());
+            }
+        }
+        using (SingleInstanceGuard again = new SingleInstanceGuard(name))
+        {
+            Assert.True(again.a());
+        }
+    }
+
+    [Fact]
+    public void Power_and_battery_answer_from_the_stand_in()
+    {
+        Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", null);
+        Assert.True(AlarmSelector.IsExternalPower());
+        Assert.Equal(100, AlarmSelector.GetBatteryLevel());
+        Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", "15");
+        try
+        {
+            Assert.False(AlarmSelector.ro());
+            Assert.Equal(15, AlarmSelector.rr());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", null);
+        }
+        IntPtr requirement = AlarmSelector.SetPowerRequirement("BKL1:", AlarmSelector.ay.D0, 4097u, null, 0ul);
+        Assert.NotEqual(IntPtr.Zero, requirement);
+        Assert.Equal(0u, AlarmSelector.ReleasePowerRequirement(requirement));
+        Assert.Equal(0x00010000u, AlarmSelector.rn() & 0x00010000u);
+    }
+}
