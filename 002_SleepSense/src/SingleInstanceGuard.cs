@@ -1,17 +1,23 @@
 using System;
-using System.Threading;
+using System.Runtime.InteropServices;
 
 /// <summary>
-/// Holds a named mutex while the program runs, so a second start with the same name can tell that
-/// one is already running.
+/// Holds the phone's named mutex while the program runs, so a second start with the same name
+/// can tell that one is already running.
 /// </summary>
 internal sealed class SingleInstanceGuard : IDisposable
 {
-    private Mutex mutex;
+    private const int ErrorAlreadyExists = 183;
+    [DllImport("coredll.dll", EntryPoint = "CreateMutexW", CharSet = CharSet.Unicode, SetLastError = true)]
+    private static extern IntPtr CreateMutex(IntPtr attributes, bool initialOwner, string name);
+    [DllImport("coredll.dll")]
+    private static extern bool CloseHandle(IntPtr handle);
+    private IntPtr mutex;
     private bool first;
     public SingleInstanceGuard(string name)
     {
-        this.mutex = new Mutex(true, name, out this.first);
+        this.mutex = CreateMutex(IntPtr.Zero, true, name);
+        this.first = this.mutex != IntPtr.Zero && Marshal.GetLastWin32Error() != ErrorAlreadyExists;
     }
     /// <summary>
     /// True for the only instance of this name.
@@ -22,14 +28,10 @@ internal sealed class SingleInstanceGuard : IDisposable
     }
     public void Dispose()
     {
-        if (this.mutex != null)
+        if (this.mutex != IntPtr.Zero)
         {
-            if (this.first)
-            {
-                this.mutex.ReleaseMutex();
-            }
-            this.mutex.Close();
-            this.mutex = null;
+            CloseHandle(this.mutex);
+            this.mutex = IntPtr.Zero;
         }
     }
 }

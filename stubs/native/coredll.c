@@ -2,8 +2,14 @@
  * through DllImport. Power, idle-timer, window, key and LED calls answer as a phone that accepted
  * them. The battery is full and on the power line unless SLEEPSENSE_BATTERY gives a percentage
  * (then it runs on battery). The user notifications (the program's scheduled start) are kept in
- * this process's memory: set, listed, read back and cleared as the phone does. */
+ * this process's memory: set, listed, read back and cleared as the phone does. A named mutex is
+ * a lock on a file in the temporary folder, so it is seen by every process. */
+#include <errno.h>
+#include <fcntl.h>
 #include <stdint.h>
+#include <stdio.h>
+#include <sys/file.h>
+#include <unistd.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -338,4 +344,32 @@ BOOL CeClearUserNotification(void *handle)
     memmove(&entries[i], &entries[i + 1], (entry_count - i - 1) * sizeof(Entry));
     entry_count--;
     return 1;
+}
+
+/* ---- named mutex ---- */
+
+#define ERROR_ALREADY_EXISTS 183
+#define MUTEX_HANDLE_BASE 0x400000
+
+/* The mutex is owned by whoever holds the lock on /tmp/<name>.mutex; a later creator gets a
+ * handle and ERROR_ALREADY_EXISTS. */
+void *CreateMutexW(void *attributes, BOOL initialOwner, const WCHAR *name)
+{
+    char path[300];
+    size_t n = (size_t)snprintf(path, sizeof path, "/tmp/");
+    for (; name != NULL && *name != 0 && n < sizeof path - 8; name++)
+        path[n++] = (*name < 128 && *name != '/') ? (char)*name : '_';
+    strcpy(path + n, ".mutex");
+    int fd = open(path, O_CREAT | O_RDWR, 0666);
+    if (fd < 0)
+        return NULL;
+    int taken = flock(fd, LOCK_EX | LOCK_NB) != 0;
+    errno = taken ? ERROR_ALREADY_EXISTS : 0;
+    return (void *)(intptr_t)(MUTEX_HANDLE_BASE + fd);
+}
+
+BOOL CloseHandle(void *handle)
+{
+    intptr_t fd = (intptr_t)handle - MUTEX_HANDLE_BASE;
+    return fd >= 0 && close((int)fd) == 0;
 }
