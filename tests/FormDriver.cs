@@ -18,8 +18,7 @@ internal static class FormDriver
 	{
 		Answer(DialogResult.OK, () => Assert(AppState.ri()));
 		AlarmSettingsForm form = null;
-		Answer(DialogResult.OK, () => { form = new AlarmSettingsForm(new string[0]); form.Show(); });
-		Application.DoEvents();
+		Answer(DialogResult.OK, () => { form = new AlarmSettingsForm(new string[0]); form.Show(); Settle(form); });
 		return form;
 	}
 
@@ -86,11 +85,24 @@ internal static class FormDriver
 			if (candidate.Name == method && candidate.GetParameters().Length == args.Length)
 			{
 				object result = candidate.Invoke(target, args);
-				Application.DoEvents();
+				Settle(target as AlarmSettingsForm);
 				return result;
 			}
 		}
 		throw new MissingMethodException(target.GetType().Name, method);
+	}
+
+	/// <summary>
+	/// Lets the form's action timer open the page a list row or a menu item asked for.
+	/// </summary>
+	public static void Settle(AlarmSettingsForm form)
+	{
+		Application.DoEvents();
+		for (int wait = 0; form != null && wait < 200 && Get<Timer>(form, "actionTimer").Enabled; wait++)
+		{
+			System.Threading.Thread.Sleep(10);
+			Application.DoEvents();
+		}
 	}
 
 	public static T Get<T>(object target, string field)
@@ -110,7 +122,6 @@ internal static class FormDriver
 	public static void Choose(AlarmSettingsForm form, string list, int index)
 	{
 		Call(form, list == "PrimaryList" ? "OnMainListItemSelected" : "OnSubListItemSelected", form, index);
-		Call(form, "OnActionButtonClick", form, EventArgs.Empty);
 	}
 
 	/// <summary>

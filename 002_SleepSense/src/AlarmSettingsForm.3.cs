@@ -1242,7 +1242,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		SuspendLayout();
 
-		WarnTextColors();
+		ResetTextColors();
 
 		ClearContent();
 	}

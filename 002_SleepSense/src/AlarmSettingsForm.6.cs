@@ -727,25 +727,25 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 }
                 break;
 
-            case 2:
+            case 3:
                 // time
                 if (DetailSelectedIndex == 0)
                 {
-                    DateTime wDateTime = DateTime.Now;
+                    DateTime wDateTime = EditedAlarm.AlarmTime;
                     // Time and date rows are picked with index 0, unlike the list settings. The
-                    // time keeps today's date and the date keeps the current hour and minute, each
-                    // with seconds set to 0.
-                    PickerDate = new DateTime(wDateTime.Year, DateTime.Now.Month, DateTime.Now.Day, alarmHour, alarmMinute, 0);
+                    // time keeps the alarm's date and the date keeps the alarm's hour and minute,
+                    // each with seconds set to 0.
+                    PickerDate = new DateTime(wDateTime.Year, wDateTime.Month, wDateTime.Day, alarmHour, alarmMinute, 0);
 
                     formTimeSaveResponse();
                 }
                 break;
 
-            case 3:
+            case 2:
                 // date
                 if (DetailSelectedIndex == 0)
                 {
-                    PickerDate = new DateTime(pickedYear, pickedMonth, pickedDay, DateTime.Now.Hour, DateTime.Now.Minute, 0);
+                    PickerDate = new DateTime(pickedYear, pickedMonth, pickedDay, EditedAlarm.AlarmTime.Hour, EditedAlarm.AlarmTime.Minute, 0);
 
                     formDateSaveResponse();
                 }

@@ -44,7 +44,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 settings.Alarms[alarmIndex].Description = descriptionBox.TextBoxText;
                 break;
 
-            case 2: //Alarm time
+            case 2: //Alarm date
                 settings.Alarms[alarmIndex].AlarmTime = PickerDate;
                 break;
 
@@ -98,7 +98,10 @@ public sealed partial class AlarmSettingsForm : TForm
                 settings.Alarms[alarmIndex].WakeUpVibrate = EditedAlarm.WakeUpVibrate;
                 break;
 
-            // Id 13 has no case, so it falls to the default branch and writes nothing.
+            case 13: //Theme
+                settings.Alarms[alarmIndex].ThemeFolder = EditedAlarm.ThemeFolder;
+                break;
+
             case 14: //SnoozeTime
                 settings.Alarms[alarmIndex].SnoozeMinutes = EditedAlarm.SnoozeMinutes;
                 break;

@@ -163,8 +163,8 @@ public sealed partial class AlarmSettingsForm : TForm
 	}
 
 	/// <summary>
-	/// Opens the page with this id: the night's monitor (101) directly, every other page as if
-	/// its home list row had been chosen.
+	/// Opens the page with this id: the night's monitor (101) at once, every other page from the
+	/// action timer, as if its home list row had been chosen.
 	/// </summary>
 	private void ShowPage(int pageId)
 	{
@@ -176,7 +176,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			return;
 		}
 		this.deviceMode = 1;
-		this.OnActionButtonClick(this, EventArgs.Empty);
+		this.actionTimer.Enabled = true;
 	}
 
 	private void EnableTimers(bool enabled)
@@ -268,10 +268,21 @@ public sealed partial class AlarmSettingsForm : TForm
 	}
 
 	/// <summary>
-	/// Leaves a page for the home list, saving what it changed.
+	/// Leaves a page for the home list, saving what it changed. OK in a row's editor keeps the
+	/// choice and goes back to the page's list; Save on the advanced settings writes their
+	/// entries first.
 	/// </summary>
 	private void OnDoneClicked(object sender, EventArgs e)
 	{
+		if (this.deviceMode == 3)
+		{
+			this.CloseEditor(true);
+			return;
+		}
+		if (this.pageIds[this.currentPage] == 102)
+		{
+			this.ApplyAdvancedSettings();
+		}
 		if (this.pageIds[this.currentPage] == 3)
 		{
 			this.ResetAlarmView();

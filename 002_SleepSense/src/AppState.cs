@@ -191,6 +191,16 @@ internal static class AppState
 		return settings;
 	}
 
+	/// <summary>
+	/// Reads the settings file again, after something other than the settings object wrote it
+	/// (the advanced settings page).
+	/// </summary>
+	public static void ReloadSettings()
+	{
+		settings = ApplicationSettings.Load();
+		Logger.FileLogLevel = settings.DebugLevel;
+	}
+
 	public static ApplicationSettings qy() { return GetApplicationSettings(); }
 
 	public static ApplicationSettings GetSettings() { return GetApplicationSettings(); }

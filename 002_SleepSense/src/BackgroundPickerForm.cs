@@ -13,7 +13,9 @@ public sealed class BackgroundPickerForm : Form
 		string file = AppState.ShowImage ? AppState.ImagePath : AppState.SelectedAlarmFullPathFile;
 		AppState.ShowImage = false;
 		this.Text = AppState.GetLanguage().Title;
-		this.WindowState = FormWindowState.Maximized;
+		this.FormBorderStyle = FormBorderStyle.None;
+		this.StartPosition = FormStartPosition.Manual;
+		this.Bounds = Screen.PrimaryScreen.Bounds;
 		this.BackColor = Color.Black;
 		PictureBox picture = new PictureBox();
 		picture.Dock = DockStyle.Fill;
