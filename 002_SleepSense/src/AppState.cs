@@ -300,11 +300,12 @@ internal static class AppState
 	public static string GetSignatureLocation() { return SubFolder("Sounds"); }
 
 	/// <summary>
-	/// Names of the sensors GSensorID 1 to 4 opens (see SensorRegistry).
+	/// Names of the sensors GSensorID 1 to 4 opens (see SensorRegistry: 3 and 4 open the same
+	/// sensors as 1 and 2).
 	/// </summary>
 	public static string[] GetSensorNames()
 	{
-		return new string[] { "Axcon", "Samsung", "Axcon (10 Hz)", "Samsung (polled)" };
+		return new string[] { "Axcon", "Samsung", "Axcon", "Samsung" };
 	}
 
 	/// <summary>
