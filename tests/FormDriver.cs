@@ -12,13 +12,14 @@ internal static class FormDriver
 	private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 	/// <summary>
-	/// Loads settings, texts and theme (answering the first start's notices) and shows the form.
+	/// Loads settings, texts and theme (answering the first start's notices) and shows the form
+	/// started with these arguments.
 	/// </summary>
-	public static AlarmSettingsForm Start()
+	public static AlarmSettingsForm Start(params string[] args)
 	{
 		Answer(DialogResult.OK, () => Assert(AppState.ri()));
 		AlarmSettingsForm form = null;
-		Answer(DialogResult.OK, () => { form = new AlarmSettingsForm(new string[0]); form.Show(); Settle(form); });
+		Answer(DialogResult.OK, () => { form = new AlarmSettingsForm(args); form.Show(); Settle(form); });
 		return form;
 	}
 

@@ -260,6 +260,28 @@ public class NightTests
 	}
 
 	[Fact]
+	public void StartedWithTheAlarmsIndexTheNightIsRecordedAndTheAlarmRingsRising()
+	{
+		// As the scheduled start runs the program: the alarm's index as its argument.
+		Sensor(Repeat(3, Still));
+		FormDriver.Answer(DialogResult.OK, () => AppState.ri());
+		int index = AppState.GetSettings().GetGlobalAlarm();
+		AppState.GetSettings().Alarms[index].Status = 1;
+		AppState.GetSettings().Alarms[index].AlarmTime = ThisMinute.AddMinutes(-1);
+		AppState.GetSettings().GSensorID = 0;
+		AppState.GetSettings().Save();
+		AlarmSettingsForm form = FormDriver.Start(index.ToString());
+		FormDriver.Get<Timer>(form, "sampleTimer").Enabled = false;
+		FormDriver.Call(form, "EnableTimers", false);
+		Assert.Equal(100, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.True(FormDriver.Get<bool>(form, "isRunning"));
+		Tick(form, 2);
+		Assert.Equal(2, FormDriver.Get<int>(form, "alarmPhase"));
+		Assert.True(Player(form).settings.volume > 0);
+		End(form);
+	}
+
+	[Fact]
 	public void TurningTheRingingPhoneFaceDownAndBackSnoozesIt()
 	{
 		Sensor(Repeat(20, Still).Concat(Repeat(15, FaceDown)).Concat(Repeat(2, Still)).ToArray());
@@ -286,6 +308,12 @@ public class NightTests
 			Tick(form);
 			Assert.False(FormDriver.Get<bool>(form, "isRunning"));
 			Assert.False(FormDriver.Get<bool>(form, "isRecording"));
+			// Without the sensor the update tick rings the alarm on time and raises its sound.
+			AppState.y = ThisMinute;
+			FormDriver.Call(form, "OnUpdateTimerTick", form, EventArgs.Empty);
+			FormDriver.Call(form, "OnUpdateTimerTick", form, EventArgs.Empty);
+			Assert.True(AppState.A);
+			Assert.True(Player(form).settings.volume > 0);
 			End(form);
 
 			AlarmSettingsForm next = FormDriver.Start();

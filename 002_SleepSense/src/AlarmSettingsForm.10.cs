@@ -582,7 +582,8 @@ public sealed partial class AlarmSettingsForm : TForm
 	}
 
 	/// <summary>
-	/// Moves the running alarm and its ring target by the minutes and writes the alarm.
+	/// Moves the running alarm and its ring target by the minutes, writes the alarm and schedules
+	/// the program's start at its new wake-up.
 	/// </summary>
 	private void MoveRunningAlarm(int minutes)
 	{
@@ -593,6 +594,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			AppState.y = AppState.y.Value.AddMinutes(minutes);
 		}
 		AppState.GetSettings().Save();
+		AppState.GetSettings().GetGlobalAlarm();
 		this.RefreshAlarmDisplay(true);
 	}
 

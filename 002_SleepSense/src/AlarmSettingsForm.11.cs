@@ -70,6 +70,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		else
 		{
+			// Without the sample tick, this tick raises the ringing sound.
+			this.RaiseSoundLevel(true);
 			this.ProcessAlarmTime();
 		}
 		this.countdownMinute = minute;
@@ -132,9 +134,9 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	/// <summary>
 	/// Rings for the current alarmPhase (1 the wake-up, 2 the alarm) with that phase's sound,
-	/// vibration and volume: the sound starts silent and the sample tick raises it each second by
-	/// levelTarget / rampSteps, reaching the phase's volume (-1: full) after its
-	/// ...ToMaximumSoundLevelInSeconds.
+	/// vibration and volume: the sound starts silent and the sample tick (without the sensor the
+	/// update tick) raises it each second by levelTarget / rampSteps, reaching the phase's volume
+	/// (-1: full) after its ...ToMaximumSoundLevelInSeconds.
 	/// </summary>
 	private void TriggerWakeUp()
 	{

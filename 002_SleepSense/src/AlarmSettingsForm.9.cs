@@ -160,6 +160,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		AppState.LaunchedFromStartMenu = args == null || args.Length == 0;
 		this.alarmsDirty = true;
 		this.LoadMainScreen(true);
+		// Started at its scheduled start (with the alarm's index), the program opens the night's
+		// screen from the action timer, as the Start key does.
+		if (!AppState.LaunchedFromStartMenu)
+		{
+			this.currentPage = Array.IndexOf(this.pageIds, 101);
+			this.actionTimer.Enabled = true;
+		}
 	}
 
 	/// <summary>

@@ -834,28 +834,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 }
             }
         }
-        // In mode 100, the level rises by levelTarget divided by rampSteps once per second, capped
-        // at the target. For example, a target of 100 over 20 steps adds 5 each second.
-        if (this.deviceMode == 100 && this.levelCurrent < this.levelTarget)
-        {
-            if (secondChanged && this.levelTarget != 0.0)
-            {
-                if (this.rampSteps > 0)
-                {
-                    this.levelCurrent += this.levelTarget / (double)this.rampSteps;
-                }
-                else
-                {
-                    this.levelCurrent = this.levelTarget;
-                }
-                Logger.LogDebug(string.Format(StringTable.a(746936349), this.levelCurrent, this.levelTarget));
-                if (this.levelCurrent > this.levelTarget)
-                {
-                    this.levelCurrent = this.levelTarget;
-                }
-                this.logger.a((int)(this.levelCurrent * 1.0));
-            }
-        }
+        this.RaiseSoundLevel(secondChanged);
         if (this.deviceMode == 100)
         {
             if (pickedUp)
@@ -1037,6 +1016,35 @@ public sealed partial class AlarmSettingsForm : TForm
             this.isRecording = false;
             this.SetPendingMessage(string.Format(AppState.qx().nBatteryLow, AppState.qy().LowBatteryLevel, DateTime.Now));
             this.batteryState = 2;
+        }
+    }
+
+    /// <summary>
+    /// Raises the ringing sound's level by one step in a new second.
+    /// </summary>
+    private void RaiseSoundLevel(bool secondChanged)
+    {
+        // In mode 100, the level rises by levelTarget divided by rampSteps once per second, capped
+        // at the target. For example, a target of 100 over 20 steps adds 5 each second.
+        if (this.deviceMode == 100 && this.levelCurrent < this.levelTarget)
+        {
+            if (secondChanged && this.levelTarget != 0.0)
+            {
+                if (this.rampSteps > 0)
+                {
+                    this.levelCurrent += this.levelTarget / (double)this.rampSteps;
+                }
+                else
+                {
+                    this.levelCurrent = this.levelTarget;
+                }
+                Logger.LogDebug(string.Format(StringTable.a(746936349), this.levelCurrent, this.levelTarget));
+                if (this.levelCurrent > this.levelTarget)
+                {
+                    this.levelCurrent = this.levelTarget;
+                }
+                this.logger.a((int)(this.levelCurrent * 1.0));
+            }
         }
     }
 
