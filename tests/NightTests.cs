@@ -244,6 +244,15 @@ public class NightTests
 		Tick(form);
 		Assert.True(AppState.A);
 
+		// The night before, with its running average over two nights: tonight makes it three.
+		AppState.GetSettings().MinimalSleepTimeForAverageInHours = 0;
+		DateTime yesterday = FormDriver.Get<SensorItems>(form, "sleepData").AlarmTime.AddDays(-1);
+		SensorItems earlier = new SensorItems(yesterday);
+		earlier.StartTime = yesterday.AddHours(-6);
+		earlier.AverageTime = "6 h: 0 min";
+		earlier.AveragePer = 2;
+		earlier.SaveAsXML(false, yesterday);
+
 		// A minute recorded before this one.
 		SensorItems.SensorItem before = new SensorItems.SensorItem();
 		before.Period = ThisMinute.AddMinutes(-1);
@@ -255,6 +264,8 @@ public class NightTests
 		string saved = File.ReadAllText(xml);
 		Assert.Contains("<Phase>450</Phase>", saved);
 		Assert.Contains(AppState.SleepEvent.Awake.ToString(), saved);
+		Assert.Contains("<AverageTime>4 h: 0 min</AverageTime>", saved);
+		Assert.Contains("<AveragePer>3</AveragePer>", saved);
 		Assert.True(File.Exists(png));
 		End(form);
 	}

@@ -53,7 +53,7 @@ public class StatisticsTests
 	}
 
 	[Fact]
-	public void PreviousAndNextStepThroughTheNightsAndStopAtTheEnds()
+	public void TheNightListAndPreviousAndNextStepThroughTheNightsAndStopAtTheEnds()
 	{
 		List<SensorItems> nights = new List<SensorItems>();
 		AlarmSettingsForm form = OpenStatistics(nights);
@@ -61,7 +61,10 @@ public class StatisticsTests
 		Assert.Equal(nights[2].FileNamePNG, chart.Items[0].ItemIcon);
 		Assert.True(File.Exists(nights[2].FileNamePNG));
 
-		FormDriver.Press(form, "LeftButton");
+		// The night list (the icon button) lists the nights in their order: its middle row shows
+		// the middle night.
+		FormDriver.Call(form, "OnIconButtonClick", form, EventArgs.Empty);
+		FormDriver.Choose(form, "SecondaryList", 1);
 		Assert.Equal(nights[1].FileNamePNG, chart.Items[0].ItemIcon);
 		FormDriver.Press(form, "LeftButton");
 		Assert.Equal(nights[0].FileNamePNG, chart.Items[0].ItemIcon);

@@ -89,7 +89,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private int[] RowFieldIds = new int[32];
 	private int ListSelectedIndex = -1, DetailSelectedIndex = -1;
-	private int selectedMainItem, selectedDetailItem, selectedEntry;
+	private int selectedMainItem, selectedDetailItem;
 	private int alarmIndex;
 	private int defaultIndex = -1, automaticIndex = -1;
 	private string TitleText = string.Empty, TitleSuffix = string.Empty;
@@ -112,6 +112,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private SensorItems sleepData;
 	private List<DateTime> alarmDates = new List<DateTime>();
 	private int currentDateIndex = -1, renderedDateIndex = -1;
+	private int selectedEntry { get { return currentDateIndex; } set { currentDateIndex = value; } }
 	private List<NativeEntry> applicationItems;
 	private AppState.ChartKind chartKind;
 	private AppState.ChartDetail chartDetail;

@@ -360,12 +360,13 @@ namespace SleepSense
                                     if (sValue.Length >= 5)
                                     {
                                         // The text before the first colon is read as hours and the
-                                        // text after it as minutes, so "7:30" becomes 7 * 60 + 30
-                                        // = 450 minutes. A value it cannot parse throws and ends
-                                        // in the catch below.
+                                        // text after it as minutes, without their units, so
+                                        // "7 h: 30 min" (as written below) and the old "07:30"
+                                        // become 7 * 60 + 30 = 450 minutes. A value it cannot
+                                        // parse throws and ends in the catch below.
                                         int iPos = sValue.IndexOf(":");
-                                        dAverageFromFile = int.Parse(sValue.Substring(0, iPos)) * 60;       // hours
-                                        dAverageFromFile += int.Parse(sValue.Substring(iPos + 1));             // minutes
+                                        dAverageFromFile = int.Parse(sValue.Substring(0, iPos).Replace("h", string.Empty)) * 60;       // hours
+                                        dAverageFromFile += int.Parse(sValue.Substring(iPos + 1).Replace("min", string.Empty));             // minutes
                                         if (dAverageFromFile >= 0)
                                             iValidate++;
                                     }
