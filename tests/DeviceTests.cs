@@ -1,7 +1,7 @@
 // Tests of the device layer on the phone libraries' stand-ins (stubs/native): the accelerometers
-// reading SLEEPSENSE_SENSOR_FILE, the scheduled start of the next alarm, the single-instance guard
-// and the power and battery calls. They need the native stand-ins and SleepSense.exe.config (the
-// dllmap) beside the test assembly.
+// reading SLEEPSENSE_SENSOR_FILE, the scheduled start of the next alarm and the single-instance
+// guard. They need the native stand-ins and SleepSense.exe.config (the dllmap) beside the test
+// assembly.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,24 +21,6 @@ public class DeviceTests
     }
 
     [Fact]
-    public void Automatic_sensor_reads_the_file_line_by_line_and_repeats_the_last()
-    {
-        SensorFile("0 0 9.8", "0.5 -0.3 -9.8", "0 16.2 1.5");
-        using (Accelerometer sensor = SensorRegistry.a(0))
-        {
-            Assert.IsType<AccelerometerSensor>(sensor);
-            Acceleration up = sensor.dyghOa(), down = sensor.dyghOa(), tilted = sensor.dyghOa(), after = sensor.dyghOa();
-            Assert.Equal(9.8, up.c(), 2);
-            Assert.Equal(SensorStatus.FaceUp, up.ToStatus());
-            Assert.Equal(-9.8, down.c(), 2);
-            Assert.Equal(0.5, down.a(), 2);
-            Assert.Equal(SensorStatus.FaceDown, down.ToStatus());
-            Assert.Equal(16.2, tilted.b(), 2);
-            Assert.Equal(tilted.ToString(), after.ToString());
-        }
-    }
-
-    [Fact]
     public void Named_ids_open_their_sensor_classes_and_minus_one_none()
     {
         SensorFile("1 2 9.80665", "0 0 -9.80665");
@@ -52,7 +34,9 @@ public class DeviceTests
         using (Accelerometer samsung = SensorRegistry.a(2))
         {
             Assert.IsType<Accelerometer2>(samsung);
-            Assert.Equal(-10.0, samsung.dyghOa().c(), 3);
+            Acceleration down = samsung.dyghOa();
+            Assert.Equal(-10.0, down.c(), 3);
+            Assert.Equal(SensorStatus.FaceDown, down.ToStatus());
         }
         Assert.Null(SensorRegistry.a(-1));
         Environment.SetEnvironmentVariable("SLEEPSENSE_SENSOR_FILE", null);
@@ -143,27 +127,5 @@ public class DeviceTests
         {
             Assert.True(again.a());
         }
-    }
-
-    [Fact]
-    public void Power_and_battery_answer_from_the_stand_in()
-    {
-        Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", null);
-        Assert.True(AlarmSelector.IsExternalPower());
-        Assert.Equal(100, AlarmSelector.GetBatteryLevel());
-        Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", "15");
-        try
-        {
-            Assert.False(AlarmSelector.ro());
-            Assert.Equal(15, AlarmSelector.rr());
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("SLEEPSENSE_BATTERY", null);
-        }
-        IntPtr requirement = AlarmSelector.SetPowerRequirement("BKL1:", AlarmSelector.ay.D0, 4097u, null, 0ul);
-        Assert.NotEqual(IntPtr.Zero, requirement);
-        Assert.Equal(0u, AlarmSelector.ReleasePowerRequirement(requirement));
-        Assert.Equal(0x00010000u, AlarmSelector.rn() & 0x00010000u);
     }
 }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 
+// Windows Forms under Mono does not bear forms made on several threads at once.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Drives the program's main form as its user does: starts it like Program does, raises the
 /// handlers of its controls and menus, reads its fields, and answers its message boxes.
