@@ -78,6 +78,31 @@ public class StatisticsTests
 	}
 
 	[Fact]
+	public void ByEmailPutsTheShownNightsChartIntoTheOutbox()
+	{
+		List<SensorItems> nights = new List<SensorItems>();
+		AlarmSettingsForm form = OpenStatistics(nights);
+		MenuItem byEmail = FormDriver.Get<MenuItem>(form, "editTimeItem");
+		string outbox = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outbox");
+		if (Directory.Exists(outbox))
+		{
+			Directory.Delete(outbox, true);
+		}
+
+		// With no night shown, nothing is sent.
+		FormDriver.Set(form, "currentDateIndex", -1);
+		byEmail.PerformClick();
+		Assert.False(Directory.Exists(outbox));
+
+		FormDriver.Set(form, "currentDateIndex", 2);
+		byEmail.PerformClick();
+		string mail = File.ReadAllText(Assert.Single(Directory.GetFiles(outbox)));
+		int start = mail.IndexOf("\r\n\r\n", mail.IndexOf("filename=")) + 4;
+		Assert.Equal(File.ReadAllBytes(nights[2].FileNamePNG), Convert.FromBase64String(mail.Substring(start, mail.IndexOf("--", start) - start)));
+		form.Dispose();
+	}
+
+	[Fact]
 	public void RemoveDeletesTheNightsFilesAfterTheQuestion()
 	{
 		List<SensorItems> nights = new List<SensorItems>();
