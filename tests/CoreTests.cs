@@ -34,7 +34,7 @@ public class CoreTests
 		File.Delete(ApplicationTheme.ThemeFile);
 		FormDriver.Answer(DialogResult.OK, () => AppState.ri());
 		AlarmSettingsForm form = null;
-		List<string> errors = FormDriver.Answer(DialogResult.OK, () => form = new AlarmSettingsForm(new string[0]));
+		List<string> errors = FormDriver.Answer(DialogResult.OK, () => form = FormDriver.Create());
 		Assert.Empty(errors);
 		Assert.NotEqual(0, FormDriver.Get<int>(form, "itemHeight"));
 		form.Dispose();

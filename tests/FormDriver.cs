@@ -1,10 +1,14 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
 // Windows Forms under Mono does not bear forms made on several threads at once.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+// Each test begins as a new process of the program would.
+[assembly: FormDriver.FreshStart]
 
 /// <summary>
 /// Drives the program's main form as its user does: starts it like Program does, raises the
@@ -15,15 +19,99 @@ internal static class FormDriver
 	private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 	/// <summary>
-	/// Loads settings, texts and theme (answering the first start's notices) and shows the form
-	/// started with these arguments.
+	/// Starts the program anew: ends the forms started before, loads settings, texts and theme
+	/// (answering the first start's notices) and shows the form started with these arguments.
 	/// </summary>
 	public static AlarmSettingsForm Start(params string[] args)
 	{
+		Restart();
 		Answer(DialogResult.OK, () => Assert(AppState.ri()));
 		AlarmSettingsForm form = null;
-		Answer(DialogResult.OK, () => { form = new AlarmSettingsForm(args); form.Show(); Settle(form); });
+		Answer(DialogResult.OK, () => { form = Create(args); form.Show(); Settle(form); });
 		return form;
+	}
+
+	/// <summary>
+	/// The forms made since the program last "started", which may still tick.
+	/// </summary>
+	private static readonly List<AlarmSettingsForm> forms = new List<AlarmSettingsForm>();
+
+	/// <summary>
+	/// The environment the test process began with.
+	/// </summary>
+	private static IDictionary environment;
+
+	/// <summary>
+	/// Makes the main form, as Program does after AppState.ri().
+	/// </summary>
+	public static AlarmSettingsForm Create(params string[] args)
+	{
+		AlarmSettingsForm form = new AlarmSettingsForm(args);
+		forms.Add(form);
+		return form;
+	}
+
+	/// <summary>
+	/// Ends the earlier forms, as the end of their process would: their timers stop and they are
+	/// disposed. AppState then holds what a new process has.
+	/// </summary>
+	private static void Restart()
+	{
+		foreach (AlarmSettingsForm form in forms)
+		{
+			foreach (FieldInfo field in typeof(AlarmSettingsForm).GetFields(Members))
+			{
+				Timer timer = typeof(Timer).IsAssignableFrom(field.FieldType) ? (Timer)field.GetValue(form) : null;
+				if (timer != null)
+				{
+					timer.Enabled = false;
+				}
+			}
+			form.Dispose();
+		}
+		forms.Clear();
+		foreach (FieldInfo field in typeof(AppState).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (!field.IsLiteral)
+			{
+				field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			}
+		}
+		typeof(AppState).TypeInitializer.Invoke(null, null);
+	}
+
+	/// <summary>
+	/// Before each test: no form of an earlier test, AppState and the environment variables as a
+	/// new process has them, and no settings file (the defaults). After it: no form left ringing.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public sealed class FreshStartAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+	{
+		public override void Before(MethodInfo test)
+		{
+			Restart();
+			if (environment == null)
+			{
+				environment = Environment.GetEnvironmentVariables();
+			}
+			foreach (DictionaryEntry variable in Environment.GetEnvironmentVariables())
+			{
+				if (!environment.Contains(variable.Key))
+				{
+					Environment.SetEnvironmentVariable((string)variable.Key, null);
+				}
+			}
+			foreach (DictionaryEntry variable in environment)
+			{
+				Environment.SetEnvironmentVariable((string)variable.Key, (string)variable.Value);
+			}
+			File.Delete(SleepSense.ApplicationSettings.ApplicationDataFile);
+		}
+
+		public override void After(MethodInfo test)
+		{
+			Restart();
+		}
 	}
 
 	private static void Assert(bool started)
