@@ -227,7 +227,10 @@ public class NightTests
 		string xml = FormDriver.Get<SensorItems>(form, "sleepData").FileNameXML;
 		string png = FormDriver.Get<SensorItems>(form, "sleepData").FileNamePNG;
 		File.Delete(png);
-		Tick(form, 3);
+		// The alarm's background is missing: the error shows and the background shown stays.
+		AppState.GetSettings().Alarms[AppState.B].AlarmBackgroundFile = "missing.png";
+		Assert.Single(FormDriver.Answer(DialogResult.OK, () => Tick(form, 3)));
+		Assert.True(form.BackgroundImage.Width > 0);
 		Assert.True(AppState.A);
 		Assert.Equal(2, FormDriver.Get<int>(form, "alarmPhase"));
 		Assert.Equal(8, Player(form).settings.volume);
@@ -297,11 +300,14 @@ public class NightTests
 	{
 		Sensor(Repeat(20, Still).Concat(Repeat(15, FaceDown)).Concat(Repeat(2, Still)).ToArray());
 		AlarmSettingsForm form = StartNight(ThisMinute.AddMinutes(-1));
+		// A snooze as long as the add-to-timer step is still one snooze.
+		AppState.GetSettings().Alarms[AppState.B].SnoozeMinutes = AppState.GetSettings().AddToTimerInMinutes;
 		Tick(form, 35);
 		Assert.True(AppState.A);
+		DateTime snoozed = ThisMinute;
 		Tick(form);
 		Assert.False(AppState.A);
-		Assert.True(AppState.y > DateTime.Now);
+		Assert.InRange(AppState.y.Value, snoozed.AddMinutes(AppState.GetSettings().AddToTimerInMinutes), ThisMinute.AddMinutes(AppState.GetSettings().AddToTimerInMinutes));
 		Assert.True(FormDriver.Get<bool>(form, "isRunning"));
 		End(form);
 	}

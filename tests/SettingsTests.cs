@@ -42,6 +42,27 @@ public class SettingsTests
 	}
 
 	[Fact]
+	public void TheLowBatteryListMarksAndStoresTheAlwaysOnRowAsLevelZero()
+	{
+		AlarmSettingsForm form = PageDriver.StartFresh();
+		AppState.GetSettings().Interface = 1;
+		AppState.GetSettings().LowBatteryLevel = 0;
+		AppState.GetSettings().LowBatteryArray = StringTable.Get(746931048) + ", 5, 10";
+		PageDriver.Open(form, 4);
+		FormDriver.Choose(form, "PrimaryList", Array.IndexOf(FormDriver.Get<int[]>(form, "RowFieldIds"), 1));
+		// Back to front: the heading, 10, 5, then always on, which level 0 marks.
+		TouchListBox list = FormDriver.Get<TouchListBox>(form, "PrimaryList");
+		Assert.Equal(4, list.Items.Count);
+		Assert.Equal(3, FormDriver.Get<int>(form, "DetailSelectedIndex"));
+		Assert.True(list.Items[3].ShowCategoryIcon);
+		FormDriver.Choose(form, "PrimaryList", 2);
+		Assert.Equal(5, AppState.GetSettings().LowBatteryLevel);
+		FormDriver.Choose(form, "PrimaryList", 3);
+		Assert.Equal(0, AppState.GetSettings().LowBatteryLevel);
+		PageDriver.Close(form);
+	}
+
+	[Fact]
 	public void TheStartPageSettingOpensTheWheelsOfTheAlarmsTimeFirst()
 	{
 		PageDriver.Close(PageDriver.StartFresh());

@@ -94,6 +94,16 @@ public class StatisticsTests
 		byEmail.PerformClick();
 		Assert.False(Directory.Exists(outbox));
 
+		// A night whose data is gone is neither sent nor shown, and the wait cursor goes.
+		File.Delete(nights[1].FileNameXML);
+		FormDriver.Set(form, "currentDateIndex", 1);
+		foreach (MenuItem item in new[] { byEmail, FormDriver.Get<MenuItem>(form, "alarmDeleteItem") })
+		{
+			item.PerformClick();
+			Assert.Equal(Cursors.Default, Cursor.Current);
+		}
+		Assert.False(Directory.Exists(outbox));
+
 		FormDriver.Set(form, "currentDateIndex", 2);
 		byEmail.PerformClick();
 		string mail = File.ReadAllText(Assert.Single(Directory.GetFiles(outbox)));

@@ -683,7 +683,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			}
 			else if (token.Equals(StringTable.Get(746931048)) && (field == 1 || field >= 10 || field == 5))
 			{
-				v = field == 1 ? -1 : 0;
+				v = 0;
 			}
 			else if (tokensOnly)
 			{

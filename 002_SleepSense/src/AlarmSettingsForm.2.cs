@@ -68,6 +68,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			global::Logger.LogWarning(global::StringTable.Get(746937079));
 			this.ShowAlarmScreen();
+			base.ResumeLayout(false);
 			return;
 		}
 		if (startWithAlarm)
@@ -77,6 +78,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.ShowPage(100);
 			Cursor.Current = Cursors.Default;
 			this.EnableTimers(true);
+			base.ResumeLayout(false);
 			return;
 		}
 		refreshCount = 0;
@@ -288,6 +290,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		if (this.cradleState != null)
 		{
 			this.cradleState.Changed -= new ChangeEventHandler(this.OnSystemStateChanged);
+			this.cradleState.Dispose();
 			this.cradleState = null;
 		}
 		if (updateTimer != null)
@@ -471,11 +474,10 @@ public sealed partial class AlarmSettingsForm : TForm
 				this.PrimaryList.Visible = true;
 			}
 			this.PrimaryList.UpdateList();
-			// The selection is restored by page id, so it is only right when ids match row
-			// indexes, that is when all sensor rows are present.
-			if (currentPage >= 0 && pageIds[currentPage] < this.PrimaryList.Items.Count - 1)
+			// The selection is restored to the row of the current page.
+			if (currentPage >= 0 && currentPage < this.PrimaryList.Items.Count)
 			{
-				this.PrimaryList.SelectedIndex = pageIds[currentPage];
+				this.PrimaryList.SelectedIndex = currentPage;
 			}
 		}
 		else
@@ -649,8 +651,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			// raise the error dialog on every refresh.
 			if (backgroundFile != global::AppState.FailedBackgroundFile && backgroundFile.Length != 0)
 			{
-				global::DisposeExtensions.DisposeIfNeeded(base.BackgroundImage);
 				System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(backgroundFile);
+				global::DisposeExtensions.DisposeIfNeeded(base.BackgroundImage);
 				base.BackgroundImage = bitmap;
 			}
 		}
@@ -701,6 +703,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			global::DisposeExtensions.DisposeIfNeeded(this.SecondaryList.Font);
 			global::DisposeExtensions.DisposeIfNeeded(this.SecondaryList.SubTextFont);
 			this.PrimaryList.Font = new Font(global::StringTable.Get(746931341), 7f, FontStyle.Bold);
+			this.descriptionBox.Font = this.PrimaryList.Font;
 			this.PrimaryList.SubTextFont = new Font(global::StringTable.Get(746931328), 6f, FontStyle.Regular);
 			this.SecondaryList.Font = new Font(global::StringTable.Get(746931341), 7f, FontStyle.Bold);
 			this.SecondaryList.SubTextFont = new Font(global::StringTable.Get(746931328), 6f, FontStyle.Regular);

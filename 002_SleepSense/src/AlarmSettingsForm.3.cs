@@ -195,11 +195,11 @@ public sealed partial class AlarmSettingsForm : TForm
 					{
 						// Digits 0–1, 2–3 and 4–5 of the file name become year, month and day, and
 						// the hour comes from DefaultAlarmInHours. For "240315", with a default of
-						// 7, the date is year 24, month 3, day 15, 07:00. The year is used exactly
-						// as its two digits read. A name that is too short or not numeric throws
-						// here; the error is shown and only that file is skipped.
+						// 7, the date is 15 March 2024, 07:00: the two digits of the year are years
+						// after 2000. A name that is too short or not numeric throws here; the
+						// error is shown and only that file is skipped.
 						alarmDate = new System.DateTime(
-									int.Parse(fileName.Substring(0, 2)),
+									2000 + int.Parse(fileName.Substring(0, 2)),
 									int.Parse(fileName.Substring(2, 2)),
 									int.Parse(fileName.Substring(4, 2)),
 									AppState.Settings().DefaultAlarmInHours,
@@ -267,6 +267,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			SecondaryList.SpaceLeft = 0;
 			SecondaryList.ItemHeight = listHeight;
 
+			ResumeLayout(false);
+
 			RowFieldIds.Initialize();
 
 			RowFieldIds[rowIndex++] = -1;
@@ -289,6 +291,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			RefreshContentPanel();
 
 			SecondaryList.Visible = true;
+
+			ResumeLayout(false);
 
 			RefreshCurrentPage(false);
 			editFirstItem.Text = AppState.Language().Previous;
@@ -386,6 +390,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		SuspendLayout();
 
 		ClearContent();
+
+		ResumeLayout(false);
 
 		AppState.Cleanup();
 	}
@@ -595,6 +601,8 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
 
+		System.Windows.Forms.Cursor.Current = Cursors.Default;
+
 		if (sleepData == null)
 		{
 			return;
@@ -759,6 +767,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		if (sleepData == null)
 		{
+			System.Windows.Forms.Cursor.Current = Cursors.Default;
 			return;
 		}
 
@@ -1245,5 +1254,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		ResetTextColors();
 
 		ClearContent();
+
+		ResumeLayout(false);
 	}
 }

@@ -507,7 +507,8 @@ public sealed partial class AlarmSettingsForm : TForm
             case 1: //LowBatteryLevel
                 // Lists are stored as comma-separated text; the looked-up token is stripped before
                 // splitting. The loop runs from the last entry to the first, so stored "5,10,15"
-                // shows as 15, 10, 5. The special token maps to -1 and marks the default row.
+                // shows as 15, 10, 5. The special token maps to 0, the level the main list shows as
+                // always on, and marks the default row.
                 array = settings.LowBatteryArray.Replace(StringTable.Get(746935796), string.Empty).Split(',');
                 for (int index = array.Length - 1; index >= 0; index--)
                 {
@@ -515,7 +516,7 @@ public sealed partial class AlarmSettingsForm : TForm
                     if (array[index].Equals(StringTable.Get(746931048)))
                     {
                         item.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SensorAlwaysOn);
-                        v = -1;
+                        v = 0;
                         defaultIndex = row;
                     }
                     else

@@ -140,10 +140,11 @@ public sealed partial class AlarmSettingsForm : TForm
             return;
         }
         // Gesture and ApplySnooze callers have no menu text, so the preset snoozeMinutes is used
-        // as the amount.
+        // as the amount, and it takes the place of the total instead of adding to itself.
         if (menuItem == null)
         {
             num = this.snoozeMinutes;
+            this.snoozeMinutes = 0;
         }
         if (this.snoozeMinutes < 0)
         {
@@ -493,6 +494,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(text, AlarmSelector.ay.D0, 4097u, null, 0ul);
             Logger.LogWarning(string.Format(StringTable.a(746938030), this.powerRequirementHandle.ToString(), text));
+            registryKey.Close();
         }
         else
         {
@@ -524,6 +526,7 @@ public sealed partial class AlarmSettingsForm : TForm
                     this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(text2, AlarmSelector.ay.D0, 4097u, null, 0ul);
                     Logger.LogWarning(string.Format(StringTable.a(746936745), this.thirdPowerRequirementHandle.ToString(), text2));
                 }
+                registryKey.Close();
             }
             else
             {
