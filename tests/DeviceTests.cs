@@ -1,7 +1,7 @@
 // Tests of the device layer on the phone libraries' stand-ins (stubs/native): the accelerometers
-// reading SLEEPSENSE_SENSOR_FILE, the scheduled start of the next alarm and the single-instance
-// guard. They need the native stand-ins and SleepSense.exe.config (the dllmap) beside the test
-// assembly.
+// reading SLEEPSENSE_SENSOR_FILE, the scheduled start of the next alarm, the log's suppression
+// and size check, and the single-instance guard. They need the native stand-ins and
+// SleepSense.exe.config (the dllmap) beside the test assembly.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,6 +109,41 @@ public class DeviceTests
         alarm.Status = 0;
         settings.GetGlobalAlarm();
         Assert.Empty(ScheduledStarts());
+    }
+
+    [Fact]
+    public void The_log_drops_only_true_repeats_and_warns_of_a_file_over_its_byte_limit()
+    {
+        FormDriver.Start();
+        string log = Logger.GetLogFilePath();
+        try
+        {
+            // Two messages with the same first letter in one second are both written; a true
+            // repeat is not.
+            Logger.SuppressSameSecondRepeats = true;
+            while (DateTime.Now.Millisecond > 700)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Logger.LogInfo("Sensor opened");
+            int lines = File.ReadAllLines(log).Length;
+            Logger.LogInfo("Sensor closed");
+            Logger.LogInfo("Sensor closed");
+            Assert.Equal(lines + 1, File.ReadAllLines(log).Length);
+
+            // The default limit is 20000 bytes: a longer log is reported (and removed on Yes).
+            File.AppendAllText(log, new string('.', 20000));
+            Logger.CheckLogSize = true;
+            Logger.LogSizeChecked = false;
+            Assert.Single(FormDriver.Answer(System.Windows.Forms.DialogResult.Yes, () => Logger.LogInfo("Night started")));
+            Assert.Single(File.ReadAllLines(log));
+        }
+        finally
+        {
+            Logger.SuppressSameSecondRepeats = false;
+            Logger.CheckLogSize = false;
+            Logger.LogSizeChecked = true;
+        }
     }
 
     [Fact]

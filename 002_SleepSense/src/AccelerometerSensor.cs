@@ -23,8 +23,7 @@ public sealed class AccelerometerSensor : Accelerometer, IDisposable
     }
     private SensorChangedHandler accelerationChanged;
     /// <summary>
-    /// Static, so every instance shares this buffer and the registration handle. Concurrent reads
-    /// overwrite each other.
+    /// Static, so every instance shares this buffer. Concurrent reads overwrite each other.
     /// </summary>
     private static AccelerometerSensor.AccelerationReading lastReading;
     [DllImport("CoreDll.dll", SetLastError = true)]
@@ -40,7 +39,7 @@ public sealed class AccelerometerSensor : Accelerometer, IDisposable
     private AccelerometerSensor()
     {
     }
-    private static uint registrationHandle = 0u;
+    private uint registrationHandle = 0u;
     [MethodImpl(MethodImplOptions.Synchronized)]
     public void AddAccelerationChanged(SensorChangedHandler handler)
     {
@@ -54,10 +53,15 @@ public sealed class AccelerometerSensor : Accelerometer, IDisposable
     public static AccelerometerSensor Open()
     {
         IntPtr moduleHandle = AccelerometerSensor.GetModuleHandle(IntPtr.Zero);
-        // The return code is ignored. A failed registration still produces an instance, and later
-        // reads use the stale handle.
-        AccelerometerSensor.TSRegisterAcceleration(moduleHandle, 100u, out registrationHandle);
-        return new AccelerometerSensor();
+        AccelerometerSensor sensor = new AccelerometerSensor();
+        // A failed registration throws, as a failed read of Accelerometer2 does, so SensorRegistry
+        // hands out no instance that reads through an invalid handle.
+        int result = AccelerometerSensor.TSRegisterAcceleration(moduleHandle, 100u, out sensor.registrationHandle);
+        if (result != 0)
+        {
+            throw new InvalidOperationException(string.Format(StringTable.a(746934901), result.ToString()));
+        }
+        return sensor;
     }
     public Acceleration GetAcceleration()
     {

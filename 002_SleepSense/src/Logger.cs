@@ -200,10 +200,9 @@ public sealed class Logger
 		if (Logger.FileLogLevel >= level || Logger.ErrorCount >= level)
 		{
 			int second = DateTime.Now.Second;
-			// This only compares the first character of the two messages, so any entry in the same
-			// clock second starting with the same character as the last one is dropped, not just
-			// exact repeats.
-			if (Logger.SuppressSameSecondRepeats && Logger.lastSecond == second && !string.IsNullOrEmpty(Logger.lastMessage) && !string.IsNullOrEmpty(message) && Logger.lastMessage[0].Equals(message[0]))
+			// An exact repeat of the last entry within the same clock second is dropped; a different
+			// message in that second is still written.
+			if (Logger.SuppressSameSecondRepeats && Logger.lastSecond == second && !string.IsNullOrEmpty(Logger.lastMessage) && !string.IsNullOrEmpty(message) && Logger.lastMessage.Equals(message))
 			{
 				return;
 			}
@@ -236,10 +235,9 @@ public sealed class Logger
 						Logger.LogSizeChecked = true;
 						if (AppState.qy().LogFileSizeCheckInBytes != 0L)
 						{
-							// The length is converted to kilobytes before it is compared with the
-							// limit, e.g. 3,145,728 bytes becomes 3072.
-							long sizeInKilobytes = new FileInfo(text).Length / 1024L;
-							if (sizeInKilobytes > AppState.qy().LogFileSizeCheckInBytes)
+							// The length in bytes is compared with the limit, which is in bytes too.
+							long sizeInBytes = new FileInfo(text).Length;
+							if (sizeInBytes > AppState.qy().LogFileSizeCheckInBytes)
 							{
 								DialogResult dialogResult = MessageBox.Show(string.Format(AppState.qx().qLogFileisLarge, text, FileSizeFormatter.a(text)), AppState.qx().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 								if (dialogResult == DialogResult.Yes)

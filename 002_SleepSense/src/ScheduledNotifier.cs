@@ -204,13 +204,17 @@ public static partial class ScheduledNotifier
 
 	/// <summary>
 	/// FindNotification is re-run after each clear because clearing changes the handle list; the
-	/// loop ends when no match remains.
+	/// loop ends when no match remains, or when a clear fails, since the same match would be
+	/// found again.
 	/// </summary>
 	public static void ClearNotifications(string application)
 	{
 		for (IntPtr handle = ScheduledNotifier.FindNotification(application); handle != IntPtr.Zero; handle = ScheduledNotifier.FindNotification(application))
 		{
-			CeClearUserNotification(handle);
+			if (!CeClearUserNotification(handle))
+			{
+				break;
+			}
 		}
 	}
 
