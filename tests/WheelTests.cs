@@ -124,6 +124,58 @@ public class WheelTests
     }
 
     [Fact]
+    public void BeginSpinningDuringASpinOrFromItsEndStartsTheNextSpin()
+    {
+        using (var form = new Form())
+        {
+            var wheel = ShowWheel(form);
+            int completed = 0;
+            // The end of the second spin starts a third from the handler.
+            wheel.SpinningComplete += (s, e) => { if (++completed == 2) wheel.BeginSpinning(new List<SpinInfo> { new SpinInfo(0, 4, 3, 100) }); };
+            // A UI thread still waiting after ten seconds is interrupted, failing the test.
+            var ui = System.Threading.Thread.CurrentThread;
+            using (new System.Threading.Timer(_ => ui.Interrupt(), null, 10000, System.Threading.Timeout.Infinite))
+            {
+                wheel.BeginSpinning(new List<SpinInfo> { new SpinInfo(1, 4, 3, 20000) });
+                WaitFor(() => false, 100);
+                wheel.BeginSpinning(new List<SpinInfo> { new SpinInfo(1, 2, 3, 100) });
+                Assert.True(WaitFor(() => completed == 3, 5000));
+            }
+            Assert.Equal(new[] { 4, 2 }, new[] { wheel.Cylinders[0].SelectedIndex, wheel.Cylinders[1].SelectedIndex });
+        }
+    }
+
+    [Fact]
+    public void ClosingTheFormDuringASpinEndsTheSpinsThread()
+    {
+        var form = new Form();
+        var wheel = ShowWheel(form);
+        wheel.BeginSpinning(new List<SpinInfo> { new SpinInfo(1, 4, 3, 20000) });
+        WaitFor(() => false, 100);
+        var spin = (System.Threading.Thread)typeof(iWheel).GetField("SpinningDaemon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wheel);
+        form.Close();
+        Assert.True(wheel.IsDisposed);
+        Assert.False(spin.IsAlive);
+    }
+
+    [Fact]
+    public void MovingTheMouseOverAWheelWithoutDrumsReachesNoDrum()
+    {
+        using (var form = new Form())
+        {
+            var wheel = ShowWheel(form);
+            wheel.Cylinders.Clear();
+            Mouse(wheel, "OnMouseMove", 50, 50);
+            // A drum pressed and released, then removed.
+            wheel.Cylinders.Add(new TextCylinder(new[] { "00", "01" }) { Width = 90 });
+            Mouse(wheel, "OnMouseDown", 50, 85);
+            Mouse(wheel, "OnMouseUp", 50, 55);
+            wheel.Cylinders.Clear();
+            Mouse(wheel, "OnMouseMove", 50, 50);
+        }
+    }
+
+    [Fact]
     public void MoreSpinEntriesThanDrumsThrows()
     {
         using (var form = new Form())

@@ -136,6 +136,7 @@ namespace EvreRex
 			// here.
 			aGraphics.DrawString(temp, Font, BrushFactory.CreateBrush(ForeColor),
 				aRectF, sf);
+			sf.Dispose();
 		}
 		#endregion
 

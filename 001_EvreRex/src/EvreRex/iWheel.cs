@@ -47,7 +47,7 @@ namespace EvreRex
 		#region Methods and Delegates
 
 		/// <summary>
-		/// Raised on the UI thread through Invoke once a spin run ends or is cancelled.
+		/// Raised on the UI thread through BeginInvoke once a spin run ends or is cancelled.
 		/// </summary>
 		private EventHandler spinningComplete;
 
@@ -63,7 +63,10 @@ namespace EvreRex
 
 		private BackColorFillType backColorFill = BackColorFillType.GradientFill;
 
-		private int currentCylinder;
+		/// <summary>
+		/// The drum held since the last press, or -1 while none is.
+		/// </summary>
+		private int currentCylinder = -1;
 
 		private bool cancelThread;
 
@@ -187,9 +190,13 @@ namespace EvreRex
 			if( SpinningDaemon != null )
 			{
 				// Stops the previous spin and waits for its thread to end, so two threads never
-				// drive the drums at once.
+				// drive the drums at once. The thread may be waiting in Invoke for this thread, so
+				// messages are handled while waiting.
 				cancelThread = true;
-				SpinningDaemon.Join();
+				while( !SpinningDaemon.Join( 10 ) )
+				{
+					Application.DoEvents();
+				}
 			}
 			cancelThread = false;
 			SpinningDaemon = new Thread( spinCylinders );
@@ -231,6 +238,21 @@ namespace EvreRex
 				}
 				disposedValue = true;
 			}
+		}
+
+		protected override void OnHandleDestroyed( EventArgs e )
+		{
+			// A running spin is stopped while the window still exists, so its thread never
+			// invokes onto a destroyed control; a new handle keeps the spin going.
+			if( SpinningDaemon != null && !RecreatingHandle )
+			{
+				cancelThread = true;
+				while( !SpinningDaemon.Join( 10 ) )
+				{
+					Application.DoEvents();
+				}
+			}
+			base.OnHandleDestroyed( e );
 		}
 
 		/// <summary>
@@ -307,6 +329,8 @@ namespace EvreRex
 			{
 				cylinders[currentCylinder].OnMouseUp( e.X, e.Y );
 			}
+			// Moves after the release reach no drum, so drums removed meanwhile are not indexed.
+			currentCylinder = -1;
 		}
 
 
@@ -337,6 +361,7 @@ namespace EvreRex
 				gxOff.DrawString( s2, fnt, BrushFactory.GetSolidBrush( this.ForeColor ), clientRect, sf );
 			}
 			fnt.Dispose();
+			sf.Dispose();
 		}
 
 		private void showMessage( Graphics gxOff, String s )
@@ -350,6 +375,7 @@ namespace EvreRex
 			{
 				gxOff.DrawString( s, fnt, BrushFactory.GetSolidBrush( this.ForeColor ), clientRect, sf );
 			}
+			sf.Dispose();
 		}
 
 		protected override void OnResize( System.EventArgs e )
@@ -453,6 +479,7 @@ namespace EvreRex
 				this.margins.PropertyChanged -= new PropertyChangedEventHandler( margins_PropertyChanged );
 				this.margins = value;
 				this.margins.PropertyChanged += new PropertyChangedEventHandler( margins_PropertyChanged );
+				this.invalidateWheel( MaskRecreation.RecreateAllMasks );
 			}
 		}
 
@@ -537,8 +564,9 @@ namespace EvreRex
 					Thread.Sleep( 0 );
 				}
 			}
-			// Runs after the lock is released, whether the spin finished or was cancelled.
-			Invoke( new SpinCompleteHandler( OnSpinningComplete ), new object[]{ EventArgs.Empty } );
+			// Runs after the lock is released, whether the spin finished or was cancelled. Posted
+			// without waiting, so a handler that starts the next spin does not wait on this thread.
+			BeginInvoke( new SpinCompleteHandler( OnSpinningComplete ), new object[]{ EventArgs.Empty } );
 		}
 
 		private void invalidateWheel( object sender, EventArgs e )
@@ -548,7 +576,7 @@ namespace EvreRex
 
 		private void invalidateWheel( bool showDesigner )
 		{
-			if( cylinders[currentCylinder] is TextCylinder )
+			if( currentCylinder > -1 && cylinders[currentCylinder] is TextCylinder )
 			{
 				TextCylinder tempTC = (TextCylinder)cylinders[currentCylinder];
 			}
@@ -714,6 +742,7 @@ namespace EvreRex
 			// through the window in the mask.
 			imgAttr.SetColorKey( colorBackColorKey, colorBackColorKey );
 			gxOff.DrawImage( overallMask, temp, temp.X, temp.Y, temp.Width, temp.Height, GraphicsUnit.Pixel, imgAttr );
+			imgAttr.Dispose();
 		}
 
 		private void drawDataSections( Graphics gxOff, CylinderLayout currLayout )
@@ -1049,10 +1078,10 @@ namespace EvreRex
 			bounds.Y = TopMarginPixels();
 			bounds.Height = this.Height - TopMarginPixels() - BottomMarginPixels();
 			bounds.Width = cylinders[cylinderIndex].Width;
-			// Sums only drum widths, leaving out the gaps between drums.
+			// Sums the widths of the drums to the left, each with the gap after it.
 			for( int i = 1; i <= cylinderIndex; i++ )
 			{
-				bounds.X += cylinders[i - 1].Width;
+				bounds.X += cylinders[i - 1].Width + getSpaceBetweenCylinders();
 			}
 			return bounds;
 		}
