@@ -34,13 +34,14 @@ public class WheelTests
         return bmp;
     }
 
-    // Counts dark (text) pixels in a rectangle of the picture.
+    // Counts dark (text) pixels in a rectangle of the picture; text under the cursor band is
+    // dimmed to about 0.31.
     static int Dark(Bitmap bmp, Rectangle r)
     {
         int n = 0;
         for (int x = r.Left; x < r.Right; x++)
             for (int y = r.Top; y < r.Bottom; y++)
-                if (bmp.GetPixel(x, y).GetBrightness() < 0.3f) n++;
+                if (bmp.GetPixel(x, y).GetBrightness() < 0.35f) n++;
         return n;
     }
 
@@ -172,6 +173,23 @@ public class WheelTests
             Mouse(wheel, "OnMouseUp", 50, 55);
             wheel.Cylinders.Clear();
             Mouse(wheel, "OnMouseMove", 50, 50);
+        }
+    }
+
+    [Fact]
+    public void TheDefaultCursorOpacityDrawsAsTheSameOpacitySetAgain()
+    {
+        using (var form = new Form())
+        {
+            var wheel = ShowWheel(form);
+            int opacity = wheel.CursorOpacity;
+            using (var fresh = Render(wheel))
+            {
+                wheel.CursorOpacity = 0;
+                wheel.CursorOpacity = opacity;
+                using (var set = Render(wheel))
+                    Assert.Equal(fresh.GetPixel(15, 85).ToArgb(), set.GetPixel(15, 85).ToArgb());
+            }
         }
     }
 

@@ -147,7 +147,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         this.TimePanel.Size = new System.Drawing.Size(10, 10);
         this.TimePanel.Visible = false;
         this.RightWheel.BackColor = System.Drawing.Color.Black;
-        this.RightWheel.CursorOpacity = 0x99;
+        this.RightWheel.CursorOpacity = 60;
         this.RightWheel.ForeColor = System.Drawing.Color.Black;
         this.RightWheel.Location = new System.Drawing.Point(0x16b, 0x236);
         distance.Quantity = 10;
@@ -168,7 +168,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         this.RightWheel.TabIndex = 9;
         this.RightWheel.Visible = false;
         this.DateWheel.BackColor = System.Drawing.Color.Black;
-        this.DateWheel.CursorOpacity = 0x99;
+        this.DateWheel.CursorOpacity = 60;
         this.DateWheel.ForeColor = System.Drawing.Color.Black;
         this.DateWheel.Location = new System.Drawing.Point(3, 0x233);
         distance5.Quantity = 10;

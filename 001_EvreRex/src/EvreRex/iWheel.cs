@@ -81,10 +81,10 @@ namespace EvreRex
 		private Thread SpinningDaemon;
 
 		/// <summary>
-		/// The setter clamps to 0..100, so this starting value of 153 is only kept until
-		/// CursorOpacity is first set.
+		/// The cursor band's opacity in percent, within the setter's 0..100: 60 draws it at an
+		/// alpha of 153.
 		/// </summary>
-		private int cursorOpacity = 153;
+		private int cursorOpacity = 60;
 
 		private Margins margins = new Margins();
 
@@ -111,7 +111,7 @@ namespace EvreRex
 			// Divides by 96 so the drums get a scale factor, for example 1.5 at 144 DPI and 1.0 at
 			// 96 DPI.
 			Cylinder.screenDPI = new SizeF( factor.Width/96, this.CurrentAutoScaleDimensions.Height / 96 );
-			cursorOpacity = 153;
+			cursorOpacity = 60;
 		}
 		/// <summary>
 		/// Get the pixels that serves as space between two cylinders
@@ -522,7 +522,7 @@ namespace EvreRex
 
 		protected virtual bool ShouldSerializeCursorOpacity()
 		{
-			return !this.CursorOpacity.Equals( 153 );
+			return !this.CursorOpacity.Equals( 60 );
 		}
 
 		private void spinCylinders()
