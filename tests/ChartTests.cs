@@ -128,6 +128,73 @@ public class ChartTests
         Assert.True(partly > 8);
     }
 
+    [Fact]
+    public void ArcCosGivesTheAngle()
+    {
+        // 16.16 in and out: arccos of 0, 0.5 and -1 is pi/2, pi/3 and pi.
+        Assert.InRange(FixedMath.ArcCos(0), 102900, 102990);
+        Assert.InRange(FixedMath.ArcCos(32768), 68580, 68680);
+        Assert.InRange(FixedMath.ArcCos(-65536), 205840, 205930);
+    }
+
+    private static string Outline(GeometryPath path)
+    {
+        string text = string.Empty;
+        for (int index = 0; index < path.verbCount; index++)
+        {
+            text += path.verbs[index] + ",";
+        }
+        text += ":";
+        for (int index = 0; index < path.pointCount; index++)
+        {
+            text += " " + path.points[index].X + " " + path.points[index].Y;
+        }
+        return text;
+    }
+
+    [Fact]
+    public void PiesAndClosedCurvesAreTheFiguresAsked()
+    {
+        // A pie from float coordinates is the same sector as from int ones, begun at the centre.
+        PathBuilder floatPie = new PathBuilder();
+        floatPie.AddPie(new RectangleF(0, 0, 20, 20), 0, 90);
+        PathBuilder intPie = new PathBuilder();
+        intPie.AddPie(0, 0, 20, 20, 0, 90);
+        Assert.Equal(Outline(intPie.path), Outline(floatPie.path));
+        Assert.Equal(new FixedPoint(10 << 16, 10 << 16), floatPie.path.points[0]);
+        // A closed curve through four points: four cubics back to the first point.
+        PathBuilder curve = new PathBuilder();
+        curve.AddClosedCurve(new[] { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(0, 10) });
+        Assert.StartsWith("1,4,4,4,4,6,: 0 0", Outline(curve.path));
+        Assert.EndsWith(" 0 0", Outline(curve.path));
+        // Closed over points 1 to 3 of five, it ends on point 1.
+        FixedPoint[] points = new FixedPoint[5];
+        for (int index = 0; index < 5; index++)
+        {
+            points[index] = new FixedPoint(index << 20, (index % 2) << 20);
+        }
+        GeometryPath part = GeometryPath.CreateSmoothCurve(points, 1, 2, 65536, true);
+        Assert.Equal(points[1], part.points[part.pointCount - 1]);
+    }
+
+    [Fact]
+    public void SolidPenIsSolidColour()
+    {
+        Assert.Equal(PenType.SolidColor, new ChartPen(Color.White).GetPenType());
+        Assert.Equal(PenType.LinearGradient, new ChartPen(new GradientBrush(new Rectangle(0, 0, 10, 10), Color.White, Color.Black)).GetPenType());
+    }
+
+    [Fact]
+    public void SimplifyingAClosedSquareKeepsItsCorners()
+    {
+        var square = new System.Collections.Generic.List<PathSimplifier.PathPoint>();
+        foreach (Point corner in new[] { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(0, 10), new Point(0, 0) })
+        {
+            square.Add(new PathSimplifier.PathPoint(corner.X, corner.Y, square.Count));
+        }
+        Assert.Equal(square, PathSimplifier.Simplify(square, 1));
+    }
+
     /// <summary>
     /// 22:30 to 02:30, one entry a minute: awake, deep sleep, dreaming, deep sleep, dreaming,
     /// awake; woken at 02:05, the alarm at 02:15.

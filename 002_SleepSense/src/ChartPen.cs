@@ -134,8 +134,7 @@ public sealed class ChartPen
     }
     public PenType GetPenType()
     {
-        // GetBrush always returns null, so this always returns LinearGradient.
-        if (this.GetBrush() is TextureBrush)
+        if (settings.Fill is SolidColorBrush)
         {
             return PenType.SolidColor;
         }

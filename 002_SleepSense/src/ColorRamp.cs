@@ -62,7 +62,7 @@ public sealed class ColorRamp : RasterSource
 		}
 		// A stop at an existing position only replaces its colour; positions stay sorted and
 		// unique.
-		if (index <= 0 || offset != this.stopPositions[index])
+		if (index <= 0 || offset != this.stopPositions[index - 1])
 		{
 			if (index < this.stopCount)
 			{

@@ -50,6 +50,9 @@ public sealed class FixedMath
     public static int Sqrt(int x)
     {
         int estimate;
+        // Below 128.0 the guesses are too far off for three steps: the root of x*256 is taken and
+        // divided by 16.
+        if (x > 0 && x < 0x800000) return Sqrt(x << 8) >> 4;
         // The starting guess is scaled by magnitude so three Newton steps converge; a result of
         // zero returns early to keep Divide from dividing by zero.
         if (x < 0x3E80000) estimate = x / 20;
@@ -131,7 +134,8 @@ public sealed class FixedMath
     }
     public static int ArcCos(int x)
     {
-        return 102943 - ArcCosHelper(x); /* returns 102943.7388... = pi/2*65536;*/
+        // ArcCosHelper holds for 0..1; a negative x gives pi (205887) less the arccos of -x.
+        return x < 0 ? 205887 - ArcCosHelper(-x) : ArcCosHelper(x);
     }
     public static int ArcCosHelper(int x)
     {

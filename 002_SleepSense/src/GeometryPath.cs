@@ -165,7 +165,7 @@ public sealed class GeometryPath
         }
         if (closed)
         {
-            path.AddCubicTo(outgoing[length - 1], incoming[0], source[0]);
+            path.AddCubicTo(outgoing[start + count], incoming[start], source[start]);
             path.AddClose();
         }
         return path;

@@ -93,12 +93,8 @@ sealed public class PathBuilder {
     public void AddPie(System.Drawing.RectangleF rect, float startAngle, float sweepAngle) {
         this.AddPie(rect.X, rect.Y, rect.Width, rect.Height, startAngle, sweepAngle);
     }
-    /// <summary>
-    /// This float overload builds its shape through CreateRoundedRect with the angles passed as
-    /// plain fixed-point numbers, while the int overload goes through AddSector.
-    /// </summary>
     public void AddPie(float x, float y, float width, float height, float startAngle, float sweepAngle) {
-        path.AppendPath(GeometryPath.CreateRoundedRect(FixedNumber.a(x), FixedNumber.a(y), FixedNumber.a(x + width), FixedNumber.a(y + height), FixedNumber.a(startAngle), FixedNumber.a(sweepAngle)));
+        this.AddSector(x, y, width, height, startAngle, sweepAngle);
     }
     public void AddRectangle(float x, float y, float width, float height) {
         path.AppendPath(GeometryPath.CreateClosedSegment(FixedNumber.a(x), FixedNumber.a(y), FixedNumber.a(x + width), FixedNumber.a(y + height)));
@@ -213,28 +209,28 @@ sealed public class PathBuilder {
     }
     public void AddClosedCurve(System.Drawing.Point[] points) {
         // 65536 is a tension of 1.0 in 16.16 fixed point.
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, 65536, true), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, 65536, true), false);
     }
     public void AddClosedCurve(FloatPoint[] points) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, 65536, true), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, 65536, true), false);
     }
     public void AddCurve(System.Drawing.Point[] points, float tension) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, FixedNumber.a(tension), true), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, FixedNumber.a(tension), true), false);
     }
     public void AddCurve(FloatPoint[] points, float tension) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, FixedNumber.a(tension), true), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, FixedNumber.a(tension), true), false);
     }
     public void AddCurveOpen(System.Drawing.Point[] points) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, 65536, false), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, 65536, false), false);
     }
     public void AddCurveOpen(FloatPoint[] points) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, 65536, false), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, 65536, false), false);
     }
     public void AddCurveOpen(System.Drawing.Point[] points, float tension) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, FixedNumber.a(tension), false), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, FixedNumber.a(tension), false), false);
     }
     public void AddCurveOpen(FloatPoint[] points, float tension) {
-        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length, FixedNumber.a(tension), false), false);
+        this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), 0, points.Length - 1, FixedNumber.a(tension), false), false);
     }
     public void AddCurveSegment(System.Drawing.Point[] points, int offset, int count, float tension) {
         this.AppendPath(GeometryPath.CreateSmoothCurve(GeometryConverter.a(points), offset, count, FixedNumber.a(tension), false), false);

@@ -86,10 +86,14 @@ public sealed class PathSimplifier
         keptIndices.Add(first);
         keptIndices.Add(last);
         // When the path ends where it starts the chord would have zero length, so trailing copies
-        // of the first point are dropped from the range.
+        // of the first point are dropped from the range, and its new end is kept.
         while (last > first && source[first].Equals(source[last]))
         {
             last--;
+        }
+        if (!keptIndices.Contains(last))
+        {
+            keptIndices.Add(last);
         }
         PathSimplifier.SimplifySection(source, first, last, tolerance, ref keptIndices);
         List<PathSimplifier.PathPoint> result = new List<PathSimplifier.PathPoint>();

@@ -150,9 +150,16 @@ public sealed class SleepChartPainter
 				};
 				SleepChartPainter.DrawSleepChart(graphics, rectangle, sensorItems);
 			}
-			bitmap.Save(sensorItems.FileNamePNG, ImageFormat.Png);
-			Logger.LogWarning(string.Format(StringTable.Get(746939532), sensorItems.FileNamePNG));
-			DisposeExtensions.DisposeIfNeeded(bitmap);
+			try
+			{
+				bitmap.Save(sensorItems.FileNamePNG, ImageFormat.Png);
+				Logger.LogWarning(string.Format(StringTable.Get(746939532), sensorItems.FileNamePNG));
+			}
+			finally
+			{
+				DisposeExtensions.DisposeIfNeeded(bitmap);
+				Cursor.Current = Cursors.Default;
+			}
 		}
 		Cursor.Current = Cursors.Default;
 	}
@@ -596,6 +603,7 @@ public sealed class SleepChartPainter
 								graphics.DrawLine(markerLine, pointX, rectangle.Top + SleepChartPainter.plotHeight - SleepChartPainter.timeBarHeight, pointX, rectangle.Top + SleepChartPainter.plotHeight - 3);
 							}
 						}
+						markerLine.Dispose();
 					}
 				}
 			}
@@ -607,6 +615,7 @@ public sealed class SleepChartPainter
 				markerLine = (Pen) SleepChartPainter.markerPen.Clone();
 				markerLine.DashStyle = DashStyle.Dash;
 				graphics.DrawLine(markerLine, sleepStartX, pointY, wakeStartX, pointY);
+				markerLine.Dispose();
 			}
 		}
 		catch (Exception exception)
