@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using mirabyte.Mobile.TouchControls;
 using SleepSense;
 using Xunit;
 
@@ -55,6 +57,8 @@ public class CoreTests
 			entry.Event = minute == 0 ? AppState.SleepEvent.Start.ToString() : null;
 			night.Entries.Add(entry);
 		}
+		// A minute with two events, as the night's monitor appends them.
+		night.Entries[60].Event = AppState.SleepEvent.Alarm.ToString().AppendListItem(AppState.SleepEvent.WakeUp.ToString());
 		night.SaveAsXML(false, alarm);
 
 		SensorItems loaded = new SensorItems(alarm).LoadXML(false);
@@ -64,5 +68,34 @@ public class CoreTests
 		Assert.Equal("Start", loaded.Entries[0].Event);
 		Assert.Equal(night.TotalTime, loaded.TotalTime);
 		Assert.StartsWith("260315", Path.GetFileName(loaded.FileNameXML));
+
+		// Its chart drawn with the markers: the wake-up is taken off that minute and the alarm
+		// stays, as the only event.
+		SleepChartPainter.SaveSleepChart(loaded, (int)AppState.ChartKind.Sleep, (int)AppState.ChartDetail.Normal, true);
+		Assert.Equal(AppState.SleepEvent.Alarm.ToString(), loaded.Entries[60].Event);
+	}
+
+	[Fact]
+	public void AListBackgroundTheThemeNoLongerFindsLeavesTheListPaintable()
+	{
+		AlarmSettingsForm form = FormDriver.Start();
+		TouchListBox list = FormDriver.Get<TouchListBox>(form, "PrimaryList");
+		Assert.NotNull(list.ItemBackgroundImage);
+
+		// The alarm's theme changes and names a missing picture for the list: it is applied on
+		// the way home.
+		int errors = Logger.ErrorCount;
+		AppState.GetTheme().Controls[ApplicationTheme.SearchForObject(StringTable.Get(746931560) + StringTable.Get(746934490))].ImageFile1 = "Missing.png";
+		AppState.GetSettings().Alarms[AppState.ActiveAlarm].ThemeFolder += "2";
+		FormDriver.Call(form, "ChangeCurrentSettingsPanel");
+		Assert.Single(FormDriver.Answer(DialogResult.OK, () => FormDriver.Call(form, "LoadMainScreen", false)));
+		// Its error box counts among the process's errors: the next test starts without it.
+		Logger.ErrorCount = errors;
+		Assert.NotEmpty(list.Items);
+		using (Bitmap shown = new Bitmap(list.Width, list.Height))
+		{
+			list.DrawToBitmap(shown, new Rectangle(Point.Empty, list.Size));
+		}
+		form.Dispose();
 	}
 }

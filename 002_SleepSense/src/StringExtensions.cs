@@ -11,7 +11,7 @@ public static class StringExtensions
         string[] parts = Regex.Split(text, StringTable.a(746939955));
         for (int i = 0; i < parts.Length; i++)
         {
-            if (parts[i].StartsWith(StringTable.a(746934997)) && parts[i].EndsWith(StringTable.a(746934997)))
+            if (parts[i].Length > 1 && parts[i].StartsWith(StringTable.a(746934997)) && parts[i].EndsWith(StringTable.a(746934997)))
             {
                 parts[i] = parts[i].Substring(1, parts[i].Length - 2);
             }
@@ -74,9 +74,14 @@ public static class StringExtensions
 					item,
 					StringTable.a(746935706)
 				}), StringTable.a(746935706));
-            if (result.IndexOf(StringTable.a(746935706)) == 0 && result.Trim().Length == 1)
+            // The added separators come off again.
+            if (result.IndexOf(StringTable.a(746935706)) == 0)
             {
-                result = result.Substring(1);
+                result = result.Substring(StringTable.a(746935706).Length);
+            }
+            if (result.EndsWith(StringTable.a(746935706)))
+            {
+                result = result.Substring(0, result.Length - StringTable.a(746935706).Length);
             }
             result = result.Replace(StringTable.a(746939912), StringTable.a(746935706));
         }

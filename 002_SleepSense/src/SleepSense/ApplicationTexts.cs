@@ -324,7 +324,7 @@ namespace SleepSense
                     if (File.Exists(_File) == false)
                     {
                         // 2. check if a text file exists with the name:
-                        _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), iContact);
+                        _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), id);
                         if (File.Exists(_File) == false)
                         {
                             // 3. check if the default file exists.

@@ -682,10 +682,11 @@ namespace SleepSense {
         /// </summary>
         public static string FontToString(Font fn)
         {
-            // Only used for the comparison and not disposed.
+            // Only used for the comparison, then disposed.
             Font currFont = new Font(StringTable.Get(746931341), 9, FontStyle.Regular);
             string sFn = string.Format(StringTable.Get(746936365), fn.Name, fn.Size, fn.Style);
             string sCurrFont = string.Format(StringTable.Get(746936365), currFont.Name, currFont.Size, currFont.Style);
+            DisposeExtensions.DisposeIfNeeded(currFont);
             if (sFn.Equals(sCurrFont))
             {
                 return string.Empty;
@@ -1187,8 +1188,8 @@ namespace SleepSense {
                     // The old background image is disposed before being replaced, so a bitmap
                     // shared with another list through CopyColorsThemeTouchListBox is disposed for
                     // that list too.
-                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImage);
                     Bitmap newBitmap = new Bitmap(FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746930943) + AppState.GetTheme().Controls[c].ImageFile1));
+                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImage);
                     rObject.ItemBackgroundImage = newBitmap;
                 }
 
@@ -1222,8 +1223,8 @@ namespace SleepSense {
                 sThisStep = StringTable.Get(746946287);
                 if (AppState.GetTheme().Controls[c].ImageFile1 != null && AppState.GetTheme().Controls[c].ImageFile1.Length != 0)
                 {
-                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImage2);
                     Bitmap newBitmap = new Bitmap(FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746930943) + AppState.GetTheme().Controls[c].ImageFile1));
+                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImage2);
                     rObject.ItemBackgroundImage2 = newBitmap;
                 }
 
@@ -1258,8 +1259,8 @@ namespace SleepSense {
                 sThisStep = StringTable.Get(746946287);
                 if (AppState.GetTheme().Controls[c].ImageFile1 != null && AppState.GetTheme().Controls[c].ImageFile1.Length != 0)
                 {
-                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImageSelected);
                     Bitmap newBitmap = new Bitmap(FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746930943) + AppState.GetTheme().Controls[c].ImageFile1));
+                    DisposeExtensions.DisposeIfNeeded(rObject.ItemBackgroundImageSelected);
                     rObject.ItemBackgroundImageSelected = newBitmap;
                 }
             }

@@ -439,10 +439,10 @@ namespace SleepSense
                     }
                     catch (Exception ex)
                     {
-                        Logger.LogExceptionAndShowFormatted(ex, "SensorItems.CalcAverageTimeSpan() failed trying to read file: '{0}' of '{1}'.", ex.Message.ToString(), FileNameXML);
+                        Logger.LogExceptionAndShowFormatted(ex, "SensorItems.CalcAverageTimeSpan() failed trying to read file: '{0}' of '{1}'.", ex.Message.ToString(), sFileName);
                         // Any read or parse error ends the search, and the error is reported
-                        // against this night's own file name.
-                        AppState.HandleCorruptedXmlFile(this.FileNameXML);
+                        // against the earlier night's file that failed.
+                        AppState.HandleCorruptedXmlFile(sFileName);
                         bFinished = true;
                     }
                     iLastDays--;
@@ -987,12 +987,12 @@ namespace SleepSense
                     return null;
                 }
             }
-            // reader is null only when opening the file failed. In that case ad is still null and
-            // null is returned.
+            // reader is null only when opening the file failed, and ad is null when reading it
+            // failed. In both cases null is returned.
             if (reader != null)
             {
                 reader.Close();  // must close only once
-                if (AppendToFile)
+                if (AppendToFile && ad != null)
                 {
                     // The alarm time entered now replaces the stored one. The file name is derived
                     // from the alarm time, so both must fall on the same target minute.
