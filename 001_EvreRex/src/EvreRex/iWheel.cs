@@ -349,7 +349,7 @@ namespace EvreRex
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
-			Font fnt = new Font( "FONT_FAMILY_SYSTEM", 9F, FontStyle.Regular );
+			Font fnt = new Font( FontFamily.GenericSansSerif, 9F, FontStyle.Regular );
 			string s = "Placeholder: this text controler will be displayed in WYSIWYG Designer";
 			string s2 = "This control has no data feed.";
 			if( this.Site != null && this.Site.DesignMode )
@@ -371,7 +371,7 @@ namespace EvreRex
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
-			using( Font fnt = new Font( "FONT_FAMILY_SYSTEM", 9F, FontStyle.Regular ) )
+			using( Font fnt = new Font( FontFamily.GenericSansSerif, 9F, FontStyle.Regular ) )
 			{
 				gxOff.DrawString( s, fnt, BrushFactory.GetSolidBrush( this.ForeColor ), clientRect, sf );
 			}
