@@ -1,6 +1,5 @@
 /// <summary>
-/// A change of a drum's selected index, as WheelControlI.OnIndexChanged receives it; nothing in
-/// the tree creates one.
+/// A change of a drum's selected index, as WheelControlI.OnIndexChanged receives it.
 /// </summary>
 internal class IndexChange
 {

@@ -23,11 +23,6 @@ namespace EvreRex
 			return brush;
 		}
 
-		public static Brush CreateBrush( Color color )
-		{
-			return GetSolidBrush( color );
-		}
-
 		public static Pen GetPen( Color color, float width )
 		{
 			KeyValuePair<Color, float> key = new KeyValuePair<Color, float>( color, width );

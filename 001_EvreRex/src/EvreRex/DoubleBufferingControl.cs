@@ -108,7 +108,7 @@ namespace EvreRex
 					{
 						if( gxOff != null )
 						{
-							( (IDisposable)gxOff ).Dispose();
+							gxOff.Dispose();
 						}
 					}
 				}

@@ -134,7 +134,7 @@ namespace EvreRex
 			sf.Alignment = m_HorzTextAlign;
 			// A brush is requested from BrushFactory on every item draw and is never disposed
 			// here.
-			aGraphics.DrawString(temp, Font, BrushFactory.CreateBrush(ForeColor),
+			aGraphics.DrawString(temp, Font, BrushFactory.GetSolidBrush(ForeColor),
 				aRectF, sf);
 			sf.Dispose();
 		}

@@ -22,17 +22,4 @@ namespace EvreRex
 		public int IndexOfLastCylinderPartlyDrawn;
 		public int WidthOfLastCylinderPartlyDrawn;
 	}
-
-	/// <summary>
-	/// The count of drums taking part in one spin run; iWheel creates one as a spin starts.
-	/// </summary>
-	internal class SpinComplete
-	{
-		private int cylinderCount;
-
-		public SpinComplete( int cylinderCount )
-		{
-			this.cylinderCount = cylinderCount;
-		}
-	}
 }

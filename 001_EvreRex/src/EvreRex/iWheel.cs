@@ -167,7 +167,7 @@ namespace EvreRex
 				Cylinder curr;
 				for( ; i < this.cylinders.Count; i++ )
 				{
-					curr = this.cylinders[i] as Cylinder;
+					curr = this.cylinders[i];
 					if( p.X >= tmpWidth && tmpWidth + curr.Width > p.X )
 					{
 						return i;
@@ -345,7 +345,7 @@ namespace EvreRex
 		protected virtual void DrawWelcomeScreen( Graphics gxOff )
 		{
 			gxOff.Clear( this.BackColor );
-			RectangleF clientRect = new RectangleF( 0.0F, 0.0F, (float)this.Width, (float)this.Height );
+			RectangleF clientRect = new RectangleF( 0.0F, 0.0F, this.Width, this.Height );
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
@@ -367,7 +367,7 @@ namespace EvreRex
 		private void showMessage( Graphics gxOff, String s )
 		{
 			gxOff.Clear( BackColor );
-			RectangleF clientRect = new RectangleF( 0.0F, 0.0F, (float)this.Width, (float)this.Height );
+			RectangleF clientRect = new RectangleF( 0.0F, 0.0F, this.Width, this.Height );
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
@@ -536,7 +536,6 @@ namespace EvreRex
 				spinOrder.Sort( comp );
 				bool spinningComplete = false;
 				int start = Environment.TickCount;
-				new SpinComplete( spinOrder.Count );
 				while( cancelThread == false && spinningComplete == false )
 				{
 					spinningComplete = true;
@@ -751,14 +750,14 @@ namespace EvreRex
 			allCylindersBounds = new Rectangle();
 			allCylindersBounds.X = LeftMarginPixels();
 			allCylindersBounds.Y = TopMarginPixels();
-			allCylindersBounds.Height = getHeightOfIWheel();
+			allCylindersBounds.Height = ContentHeight();
 			Cylinder curr;
 
 			// Only drums up to the last visible one are drawn; that last one is clipped to the
 			// width left for it.
 			for( int i = 0; i <= currLayout.IndexOfLastCylinderPartlyDrawn; i++ )
 			{
-				curr = cylinders[i] as Cylinder;
+				curr = cylinders[i];
 				if( i < currLayout.IndexOfLastCylinderPartlyDrawn )
 				{
 					allCylindersBounds.Width = curr.Width;
@@ -780,10 +779,10 @@ namespace EvreRex
 			allCylindersBounds.Y = TopMarginPixels();
 			allCylindersBounds.Height = ContentHeight();
 			Cylinder curr;
-			Pen borderPen = new Pen( gradientOpaqueColor1, (float)getSpaceBetweenCylinders() );
+			Pen borderPen = new Pen( gradientOpaqueColor1, getSpaceBetweenCylinders() );
 			for( int i = 0; i <= currLayout.IndexOfLastCylinderPartlyDrawn; i++ )
 			{
-				curr = cylinders[i] as Cylinder;
+				curr = cylinders[i];
 				if( i < currLayout.IndexOfLastCylinderPartlyDrawn )
 				{
 					allCylindersBounds.Width = curr.Width;
@@ -811,8 +810,8 @@ namespace EvreRex
 			rectCursor.Y = TopMarginPixels() + hgt / 2 - rectCursor.Height / 2;
 			// Spans all drum widths plus their gaps; each gap is the scaled one-pixel spacing.
 			rectCursor.Width = currLayout.WidthOfWheel + ( this.cylinders.Count - 1 ) * getSpaceBetweenCylinders() + 1;
-			Size increaseInWidth = new Size( rectCursor.Width, rectCursor.Height );
-			drawCursorBitmap( increaseInWidth );
+			Size cursorSize = new Size( rectCursor.Width, rectCursor.Height );
+			drawCursorBitmap( cursorSize );
 			if( cursorBmp != null )
 			{
 				// Draw the cursor
@@ -898,7 +897,7 @@ namespace EvreRex
 					visibleFullyOpaqueBorder.Height = wholeColumns.Height;
 					// With a pink plain background the window is filled with a slightly bluer
 					// pink, so the colour key does not also drop the background.
-					if( this.backColorFill == BackColorFillType.PlainFill && this.BackColor == Color.Pink )
+					if( this.backColorFill == BackColorFillType.PlainFill && this.BackColor == colorBackColorKey )
 					{
 						Color temp = colorBackColorKey;
 						// Adding 10 to blue is within range only because this colour key's blue
@@ -908,7 +907,7 @@ namespace EvreRex
 					}
 					else
 					{
-						ImageDrawing.FillTransparentRectangle( gxBit, BrushFactory.GetPen( Color.Pink, 1.0F ), Color.Pink, visibleFullyOpaqueBorder, bmpSize );
+						ImageDrawing.FillTransparentRectangle( gxBit, BrushFactory.GetPen( colorBackColorKey, 1.0F ), colorBackColorKey, visibleFullyOpaqueBorder, bmpSize );
 					}
 				}
 			}
@@ -1084,11 +1083,6 @@ namespace EvreRex
 				bounds.X += cylinders[i - 1].Width + getSpaceBetweenCylinders();
 			}
 			return bounds;
-		}
-
-		private int getHeightOfIWheel()
-		{
-			return ContentHeight();
 		}
 
 		private delegate void CylinderRedrawHandler( MaskRecreation recreateMask );
