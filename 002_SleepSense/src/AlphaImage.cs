@@ -23,14 +23,14 @@ public sealed class AlphaImage : ISurface
         this.buffer = buffer;
         // One alpha byte per pixel, row-major, so index x + y * Width matches the indexer and
         // Fill.
-        this.alpha = new byte[this.buffer.qp() * this.buffer.b()];
+        this.alpha = new byte[this.buffer.GetWidth() * this.buffer.GetHeight()];
     }
 
     public int Width
     {
         get
         {
-            return this.buffer.qp();
+            return this.buffer.GetWidth();
         }
     }
 
@@ -38,7 +38,7 @@ public sealed class AlphaImage : ISurface
     {
         get
         {
-            return this.buffer.b();
+            return this.buffer.GetHeight();
         }
     }
 
@@ -49,7 +49,7 @@ public sealed class AlphaImage : ISurface
             int color = this.alpha[x + y * this.Width];
             // The buffer holds only the low 24 colour bits; the stored alpha byte is shifted into
             // the top 8 to rebuild ARGB.
-            color = color << 24 | this.buffer.qs(x, y) & 16777215;
+            color = color << 24 | this.buffer.GetPixel(x, y) & 16777215;
             return color;
         }
         set
@@ -57,7 +57,7 @@ public sealed class AlphaImage : ISurface
             // The top byte of value goes to the alpha array and only the low 24 bits reach the
             // buffer.
             this.alpha[x + y * this.Width] = (byte)(value >> 24 & 255);
-            this.buffer.a(x, y, value & 16777215);
+            this.buffer.SetPixel(x, y, value & 16777215);
         }
     }
 
@@ -86,7 +86,7 @@ public sealed class AlphaImage : ISurface
             {
                 // The full colour is passed here, unlike the indexer setter, which masks off the
                 // alpha byte.
-                this.buffer.a(x, y, color);
+                this.buffer.SetPixel(x, y, color);
             }
         }
     }
@@ -97,7 +97,7 @@ public sealed class AlphaImage : ISurface
         // the flag, so callers must set IsDirty themselves.
         if (this.bitmap == null || this.dirty)
         {
-            this.bitmap = this.buffer.qr();
+            this.bitmap = this.buffer.ToBitmap();
             this.dirty = false;
         }
         return this.bitmap;

@@ -3,5 +3,5 @@
 /// </summary>
 public interface BrushBase
 {
-    RasterSource AsBaseSampler();
+    RasterSource AsRasterSource();
 }

@@ -6,19 +6,19 @@ public sealed class BufferedPainter
 {
 	private PenSettings lineStyle;
 	private RasterSource source;
-	internal SpanRenderer canvas;
+	internal SpanRenderer renderer;
 	private int sampleCount = 1;
-	private AffineMatrix clipRegion;
+	private AffineMatrix transform;
 	public BufferedPainter(int width, int height) : this(new AlphaImage(width, height))
 	{
 	}
 	public BufferedPainter(ISurface surface)
 	{
-		this.canvas = new SpanRenderer(surface);
+		this.renderer = new SpanRenderer(surface);
 	}
 	public ISurface GetTarget()
 	{
-		return this.canvas.a();
+		return this.renderer.GetSurface();
 	}
 	public RasterSource GetSource()
 	{
@@ -44,59 +44,59 @@ public sealed class BufferedPainter
 	{
 		this.sampleCount = value;
 	}
-	public AffineMatrix GetClipRegion()
+	public AffineMatrix GetTransform()
 	{
-		return this.clipRegion;
+		return this.transform;
 	}
-	public void SetClipRegion(AffineMatrix value)
+	public void SetTransform(AffineMatrix value)
 	{
-		// The clip matrix is copied so later changes to the caller's matrix do not affect
+		// The matrix is copied so later changes to the caller's matrix do not affect
 		// painting.
-		this.clipRegion = ((value == null) ? null : new AffineMatrix(value));
+		this.transform = ((value == null) ? null : new AffineMatrix(value));
 	}
-	public void SetFillValue(int value)
+	public void Fill(int color)
 	{
-		this.GetTarget().Fill(value);
+		this.GetTarget().Fill(color);
 	}
-	public void PaintRectangle(int x, int y, int width, int height)
+	public void PaintLine(int x1, int y1, int x2, int y2)
 	{
-		this.PaintPath(GeometryPath.CreateSegment(x, y, width, height));
+		this.PaintPath(GeometryPath.CreateSegment(x1, y1, x2, y2));
 	}
-	public void PaintPolygon(FixedPoint[] points)
+	public void PaintLines(FixedPoint[] points)
 	{
 		this.PaintPath(GeometryPath.CreatePolyline(points));
 	}
-	public void PaintPolyline(FixedPoint[] points)
+	public void PaintPolygon(FixedPoint[] points)
 	{
 		this.PaintPath(GeometryPath.CreateClosedPolyline(points));
 	}
-	public void PaintSpan(FixedPoint[] points, int offset, int count, int tension)
+	public void PaintCurve(FixedPoint[] points, int offset, int count, int tension)
 	{
 		this.PaintPath(GeometryPath.CreateSmoothCurve(points, offset, count, tension, false));
 	}
-	public void PaintSpanInverted(FixedPoint[] points, int offset, int count, int tension)
+	public void PaintClosedCurve(FixedPoint[] points, int offset, int count, int tension)
 	{
 		this.PaintPath(GeometryPath.CreateSmoothCurve(points, offset, count, tension, true));
 	}
-	public void PaintBezier(int x, int y, int width, int height, int radiusX, int radiusY)
+	public void PaintRoundedRect(int left, int top, int right, int bottom, int radiusX, int radiusY)
 	{
-		this.PaintPath(GeometryPath.CreateRoundedRect(x, y, width, height, radiusX, radiusY));
+		this.PaintPath(GeometryPath.CreateRoundedRect(left, top, right, bottom, radiusX, radiusY));
 	}
-	public void PaintEllipse(int x, int y, int width, int height)
+	public void PaintRectangle(int left, int top, int right, int bottom)
 	{
-		this.PaintPath(GeometryPath.CreateRectangle(x, y, width, height));
+		this.PaintPath(GeometryPath.CreateRectangle(left, top, right, bottom));
 	}
-	public void PaintArc(int x, int y, int width, int height)
+	public void PaintEllipse(int left, int top, int right, int bottom)
 	{
-		this.PaintPath(GeometryPath.CreateClosedSegment(x, y, width, height));
+		this.PaintPath(GeometryPath.CreateEllipse(left, top, right, bottom));
 	}
-	public void PaintCurve(int x, int y, int width, int height, int startAngle, int sweepAngle)
+	public void PaintArc(int left, int top, int right, int bottom, int startAngle, int sweepAngle)
 	{
-		this.PaintPath(GeometryPath.CreateArc(x, y, width, height, startAngle, sweepAngle, false));
+		this.PaintPath(GeometryPath.CreateArc(left, top, right, bottom, startAngle, sweepAngle, false));
 	}
-	public void PaintCurveClosed(int x, int y, int width, int height, int startAngle, int sweepAngle)
+	public void PaintPie(int left, int top, int right, int bottom, int startAngle, int sweepAngle)
 	{
-		this.PaintPath(GeometryPath.CreateArc(x, y, width, height, startAngle, sweepAngle, true));
+		this.PaintPath(GeometryPath.CreateArc(left, top, right, bottom, startAngle, sweepAngle, true));
 	}
 	/// <summary>
 	/// Needs a line style set first; the stroke reads it directly.
@@ -106,46 +106,46 @@ public sealed class BufferedPainter
 		this.GetTarget().IsDirty = true;
 		// Stroked paths always use 2 samples and the pen's colour, ignoring the sample count and
 		// source set here.
-		this.canvas.a(path.Stroke(this.lineStyle), this.clipRegion, this.lineStyle.c, 2);
+		this.renderer.FillPath(path.Stroke(this.lineStyle), this.transform, this.lineStyle.Fill, 2);
 	}
-	public void PaintSpanFilled(FixedPoint[] points, int offset, int count, int tension)
+	public void PaintClosedCurveFilled(FixedPoint[] points, int offset, int count, int tension)
 	{
 		this.PaintPathFilled(GeometryPath.CreateSmoothCurve(points, offset, count, tension, true));
 	}
-	public void PaintPointsFilled(FixedPoint[] points)
+	public void PaintPolygonFilled(FixedPoint[] points)
 	{
 		this.PaintPathFilled(GeometryPath.CreateClosedPolyline(points));
 	}
-	public void PaintPolyBezier(int x, int y, int width, int height, int radiusX, int radiusY)
+	public void PaintRoundedRectFilled(int left, int top, int right, int bottom, int radiusX, int radiusY)
 	{
-		this.PaintPathFilled(GeometryPath.CreateRoundedRect(x, y, width, height, radiusX, radiusY));
+		this.PaintPathFilled(GeometryPath.CreateRoundedRect(left, top, right, bottom, radiusX, radiusY));
 	}
-	public void PaintRectangleFilled(int x, int y, int width, int height)
+	public void PaintRectangleFilled(int left, int top, int right, int bottom)
 	{
 		// The path is closed before filling so the last edge joins the first.
-		GeometryPath path = GeometryPath.CreateRectangle(x, y, width, height);
+		GeometryPath path = GeometryPath.CreateRectangle(left, top, right, bottom);
 		path.AddClose();
 		this.PaintPathFilled(path);
 	}
-	public void PaintEllipseFilled(int x, int y, int width, int height)
+	public void PaintEllipseFilled(int left, int top, int right, int bottom)
 	{
-		GeometryPath path = GeometryPath.CreateClosedSegment(x, y, width, height);
+		GeometryPath path = GeometryPath.CreateEllipse(left, top, right, bottom);
 		path.AddClose();
 		this.PaintPathFilled(path);
 	}
-	public void PaintCurveFilled(int x, int y, int width, int height, int startAngle, int sweepAngle)
+	public void PaintPieFilled(int left, int top, int right, int bottom, int startAngle, int sweepAngle)
 	{
-		this.PaintPathFilled(GeometryPath.CreateArc(x, y, width, height, startAngle, sweepAngle, true));
+		this.PaintPathFilled(GeometryPath.CreateArc(left, top, right, bottom, startAngle, sweepAngle, true));
 	}
 	public void PaintPathFilled(GeometryPath path)
 	{
 		this.GetTarget().IsDirty = true;
 		// Filling needs a source set; it uses the configured sample count.
-		this.canvas.a(path, this.clipRegion, this.source, this.sampleCount);
+		this.renderer.FillPath(path, this.transform, this.source, this.sampleCount);
 	}
 	public void PaintSolid(int color)
 	{
 		this.GetTarget().IsDirty = true;
-		this.canvas.a(color);
+		this.renderer.Fill(color);
 	}
 }

@@ -24,13 +24,13 @@ public sealed class ChartCanvas
     public void DrawLines(ChartPen pen, Point[] points)
     {
         this.painter.SetLineStyle(ChartPen.ToSettings(pen));
-        this.painter.PaintPolygon(GeometryConverter.a(points));
+        this.painter.PaintLines(GeometryConverter.ToFixedPoints(points));
     }
 
     public void DrawLine(ChartPen pen, int x1, int y1, int x2, int y2)
     {
         this.painter.SetLineStyle(ChartPen.ToSettings(pen));
-        this.painter.PaintRectangle(x1 << 16, y1 << 16, x2 << 16, y2 << 16);
+        this.painter.PaintLine(x1 << 16, y1 << 16, x2 << 16, y2 << 16);
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ public sealed class ChartCanvas
     public void DrawEllipse(ChartPen pen, float x, float y, float width, float height)
     {
         this.painter.SetLineStyle(ChartPen.ToSettings(pen));
-        this.painter.PaintArc(FixedNumber.FromFloat(x), FixedNumber.FromFloat(y), FixedNumber.FromFloat(x + width), FixedNumber.FromFloat(y + height));
+        this.painter.PaintEllipse(FixedNumber.FromFloat(x), FixedNumber.FromFloat(y), FixedNumber.FromFloat(x + width), FixedNumber.FromFloat(y + height));
     }
 
     public void DrawTo(Graphics graphics, int x, int y)

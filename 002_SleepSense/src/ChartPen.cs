@@ -16,7 +16,7 @@ public sealed class ChartPen
     {
         // Starts with both caps 1 (flat). The cap and join fields of this class still hold their
         // default values until the setters run.
-        settings = new PenSettings(brush.AsBaseSampler(), FixedNumber.FromFloat(width), 1, 1);
+        settings = new PenSettings(brush.AsRasterSource(), FixedNumber.FromFloat(width), 1, 1);
     }
     public ChartPen(Color color, float width)
     {
@@ -40,7 +40,7 @@ public sealed class ChartPen
     }
     public void SetBrush(BrushBase brush)
     {
-        settings.Fill = brush.AsBaseSampler();
+        settings.Fill = brush.AsRasterSource();
     }
     public Color GetColor()
     {
@@ -140,11 +140,11 @@ public sealed class ChartPen
         }
         return PenType.LinearGradient;
     }
-    public AffineMatrix GetPattern()
+    public AffineMatrix GetTransform()
     {
         return settings.Fill.GetTransform();
     }
-    public void SetPattern(AffineMatrix matrix)
+    public void SetTransform(AffineMatrix matrix)
     {
         settings.Fill.SetTransform(matrix);
     }

@@ -12,22 +12,22 @@ public sealed class ColorBlend
     {
     }
 
-    public float[] pu()
+    public float[] GetPositions()
     {
         return this.positions;
     }
 
-    public void a(float[] value)
+    public void SetPositions(float[] value)
     {
         this.positions = value;
     }
 
-    public Color[] a()
+    public Color[] GetColors()
     {
         return this.colors;
     }
 
-    public void a(Color[] value)
+    public void SetColors(Color[] value)
     {
         this.colors = value;
     }

@@ -16,18 +16,18 @@ public sealed class ColorRamp : RasterSource
 	private int gradientMode = 1;
 	private int[] colorTable = new int[1024];
 	private int[] stopPositions = new int[64];
-	protected FixedRect gradientBuilder = new FixedRect();
+	protected FixedRect bounds = new FixedRect();
 	public ColorRamp(int x1, int y1, int x2, int y2, int angle, int mode)
 	{
 		// Equal coordinates are widened by one so later divisions by width or height never see
 		// zero.
-		this.gradientBuilder.gbyghOa(x1, y1, (x2 == x1) ? (x1 + 1) : x2, (y2 == y1) ? (y1 + 1) : y2);
-		this.startRegion = new AffineMatrix();
-		this.startRegion.b(-(x1 + x2) / 2, -(y1 + y2) / 2);
-		this.startRegion.bo(-angle);
+		this.bounds.Set(x1, y1, (x2 == x1) ? (x1 + 1) : x2, (y2 == y1) ? (y1 + 1) : y2);
+		this.paintTransform = new AffineMatrix();
+		this.paintTransform.Translate(-(x1 + x2) / 2, -(y1 + y2) / 2);
+		this.paintTransform.Rotate(-angle);
 		this.gradientMode = mode;
-		int halfAngle = FixedMath.ArcSin(FixedMath.Divide(this.gradientBuilder.gbyghOf(), (int)((this.gradientBuilder.gbyghOe() == 0) ? 1 : this.gradientBuilder.gbyghOe())));
-		int diagonal = FixedPoint.Hypot(this.gradientBuilder.gbyghOf(), (int)this.gradientBuilder.gbyghOe());
+		int halfAngle = FixedMath.ArcSin(FixedMath.Divide(this.bounds.GetHeight(), (int)((this.bounds.GetWidth() == 0) ? 1 : this.bounds.GetWidth())));
+		int diagonal = FixedPoint.Hypot(this.bounds.GetHeight(), (int)this.bounds.GetWidth());
 		// The length is the diagonal projected on the gradient angle, so the ramp spans the whole
 		// box at any rotation.
 		this.gradientLength = FixedMath.Multiply(diagonal, FixedMath.Max(FixedMath.Abs(FixedMath.Cos(angle - halfAngle)), FixedMath.Abs(FixedMath.Cos(angle + halfAngle))));
@@ -76,7 +76,7 @@ public sealed class ColorRamp : RasterSource
 	/// Must run after all stops are set: it fills below the first stop, blends between stops and
 	/// fills past the last one.
 	/// </summary>
-	public void GetStart()
+	public void BuildColorTable()
 	{
 		if (this.stopCount == 0)
 		{
@@ -123,16 +123,16 @@ public sealed class ColorRamp : RasterSource
 		{
 			end = new FixedPoint(start.X + 65536 * count, start.Y);
 		}
-		if (this.deltaRegion != null)
+		if (this.deviceToPaint != null)
 		{
-			start.FayghOa(this.deltaRegion);
+			start.Transform(this.deviceToPaint);
 			if (count > 1)
 			{
-				end.FayghOa(this.deltaRegion);
+				end.Transform(this.deviceToPaint);
 			}
 		}
-		this.gradientBuilder.gbyghOe();
-		this.gradientBuilder.gbyghOf();
+		this.bounds.GetWidth();
+		this.bounds.GetHeight();
 		if (this.gradientMode == 1)
 		{
 			int offset = start.X + this.gradientLength / 2;

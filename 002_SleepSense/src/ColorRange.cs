@@ -4,7 +4,7 @@
 public sealed class ColorRange
 {
     /// <summary>Lowest RGB value of the key.</summary>
-    public int nh;
+    public int Low;
     /// <summary>Highest RGB value of the key.</summary>
-    public int b;
+    public int High;
 }

@@ -27,21 +27,21 @@ public sealed class CurveSamples
             }
         }
     }
-    public static void ValidateCurve(Point first, Point second, Point third, Point fourth)
+    public static void ValidateIntersection(Point start1, Point end1, Point start2, Point end2)
     {
-        Point[] pointArray = GeometryUtil.SegmentIntersection(first, second, third, fourth);
+        Point[] pointArray = GeometryUtil.SegmentIntersection(start1, end1, start2, end2);
         CurveSamples.ValidatePoints(pointArray);
     }
     public static void RunSamples()
     {
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(100, 100), new Point(100, 0), new Point(0, 100));
-        CurveSamples.ValidateCurve(new Point(5, 0x11), new Point(100, 100), new Point(100, 0x1d), new Point(8, 100));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(0x19, 0x19), new Point(0x19, 0x19), new Point(100, 0x4b));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(0, 100), new Point(100, 0), new Point(100, 100));
-        CurveSamples.ValidateCurve(new Point(50, 50), new Point(100, 100), new Point(0, 0x19), new Point(0x19, 0));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(0x19, 0x19), new Point(0x4b, 0x4b), new Point(100, 100));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(0x19, 0x19), new Point(0x19, 0x19), new Point(100, 100));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(0x4b, 0x4b), new Point(0x19, 0x19), new Point(100, 100));
-        CurveSamples.ValidateCurve(new Point(0, 0), new Point(100, 100), new Point(0, 0), new Point(100, 100));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(100, 100), new Point(100, 0), new Point(0, 100));
+        CurveSamples.ValidateIntersection(new Point(5, 0x11), new Point(100, 100), new Point(100, 0x1d), new Point(8, 100));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(0x19, 0x19), new Point(0x19, 0x19), new Point(100, 0x4b));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(0, 100), new Point(100, 0), new Point(100, 100));
+        CurveSamples.ValidateIntersection(new Point(50, 50), new Point(100, 100), new Point(0, 0x19), new Point(0x19, 0));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(0x19, 0x19), new Point(0x4b, 0x4b), new Point(100, 100));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(0x19, 0x19), new Point(0x19, 0x19), new Point(100, 100));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(0x4b, 0x4b), new Point(0x19, 0x19), new Point(100, 100));
+        CurveSamples.ValidateIntersection(new Point(0, 0), new Point(100, 100), new Point(0, 0), new Point(100, 100));
     }
 }

@@ -18,11 +18,6 @@ public sealed class FixedNumber
         return (int)System.Math.Round(value * 65536.0);
     }
 
-    public static int a(float value)
-    {
-        return FixedNumber.FromFloat(value);
-    }
-
     public static float ToFloat(int value)
     {
         return value / 65536f;

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Point whose coordinates are 16.16 fixed-point values, so 65536 stands for 1.0. It is mutable:
-/// Set, FayghOa (set from a point, or transform), FayghOb (add), Subtract and Transform change this
+/// Set (from two values or a point), Add, Subtract and Transform change this
 /// instance and return it for chaining.
 /// </summary>
 public sealed class FixedPoint {
@@ -39,7 +39,7 @@ public sealed class FixedPoint {
     }
     /// Assigns the point an exact copy of the other passed point.
     /// Returns the base, assigned point.
-    public FixedPoint FayghOa(FixedPoint point) {
+    public FixedPoint Set(FixedPoint point) {
         X = point.X;
         this.Y = point.Y;
         return this;
@@ -55,16 +55,13 @@ public sealed class FixedPoint {
         // Products are widened to long before the shift so that two 16.16 values can multiply
         // without overflow. Shifting right by 16 brings the result back to 16.16 before the
         // integer offset e is added.
-        int newX = (int)(((long)X * (long)matrix.bl) + ((long)this.Y * (long)matrix.d) >> 16) + matrix.e;
-        int newY = (int)(((long)this.Y * (long)matrix.bm) + ((long)X * (long)matrix.bn) >> 16) + matrix.f;
+        int newX = (int)(((long)X * (long)matrix.ScaleX) + ((long)this.Y * (long)matrix.ShearX) >> 16) + matrix.OffsetX;
+        int newY = (int)(((long)this.Y * (long)matrix.ScaleY) + ((long)X * (long)matrix.ShearY) >> 16) + matrix.OffsetY;
         // Both results are computed before either field is written, because newY still needs the
         // old X.
         X = newX;
         this.Y = newY;
         return this;
-    }
-    public FixedPoint FayghOa(AffineMatrix matrix) {
-        return Transform(matrix);
     }
     public static int Distance(FixedPoint a, FixedPoint b) {
         return FixedPoint.Hypot(a.X - b.X, a.Y - b.Y);
@@ -96,7 +93,7 @@ public sealed class FixedPoint {
     }
     /// Adds to each coordinate the specified x and y values in the point passed.
     /// The freshly added point.
-    public FixedPoint FayghOb(FixedPoint point) {
+    public FixedPoint Add(FixedPoint point) {
         Set((X + point.X), (this.Y + point.Y));
         return this;
     }

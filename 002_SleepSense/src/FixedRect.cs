@@ -15,7 +15,7 @@ public sealed class FixedRect
     /// <summary>
     /// Sets the corners: left, top, right, bottom.
     /// </summary>
-    public void gbyghOa(int left, int top, int right, int bottom)
+    public void Set(int left, int top, int right, int bottom)
     {
         this.left = left;
         this.top = top;
@@ -24,37 +24,37 @@ public sealed class FixedRect
     }
 
     /// <summary>Left.</summary>
-    public int gbyghOc()
+    public int GetLeft()
     {
         return this.left;
     }
 
     /// <summary>Top.</summary>
-    public int gbyghOb()
+    public int GetTop()
     {
         return this.top;
     }
 
     /// <summary>Right.</summary>
-    public int gbyghOd()
+    public int GetRight()
     {
         return this.right;
     }
 
     /// <summary>Bottom.</summary>
-    public int gbyghOa()
+    public int GetBottom()
     {
         return this.bottom;
     }
 
     /// <summary>Width.</summary>
-    public int gbyghOe()
+    public int GetWidth()
     {
         return this.right - this.left;
     }
 
     /// <summary>Height.</summary>
-    public int gbyghOf()
+    public int GetHeight()
     {
         return this.bottom - this.top;
     }

@@ -71,7 +71,7 @@ public sealed class GeometryPath
         path.AddLineTo(new FixedPoint(x2, y2));
         return path;
     }
-    public static GeometryPath CreateClosedSegment(int left, int top, int right, int bottom)
+    public static GeometryPath CreateEllipse(int left, int top, int right, int bottom)
     {
         // 411774 is 2π in 16.16, so this is a full ellipse closed into a single shape.
         GeometryPath path = GeometryPath.CreateArc(left, top, right, bottom, 0, 411774, false);
@@ -121,7 +121,7 @@ public sealed class GeometryPath
         path.AddClose();
         return path;
     }
-    public static FixedPoint ComputeBisector(FixedPoint previous, FixedPoint current, FixedPoint next, int tension)
+    public static FixedPoint ComputeControlPoint(FixedPoint previous, FixedPoint current, FixedPoint next, int tension)
     {
         // Extends the incoming direction past the current point, scaled by tension, then averages
         // it with the next point to get a control point.
@@ -148,15 +148,15 @@ public sealed class GeometryPath
         }
         else
         {
-            outgoing[0] = GeometryPath.ComputeBisector(source[length - 1], source[0], source[1], tension);
-            incoming[0] = GeometryPath.ComputeBisector(source[1], source[0], source[length - 1], tension);
-            outgoing[length - 1] = GeometryPath.ComputeBisector(source[length - 2], source[length - 1], source[0], tension);
-            incoming[length - 1] = GeometryPath.ComputeBisector(source[0], source[length - 1], source[length - 2], tension);
+            outgoing[0] = GeometryPath.ComputeControlPoint(source[length - 1], source[0], source[1], tension);
+            incoming[0] = GeometryPath.ComputeControlPoint(source[1], source[0], source[length - 1], tension);
+            outgoing[length - 1] = GeometryPath.ComputeControlPoint(source[length - 2], source[length - 1], source[0], tension);
+            incoming[length - 1] = GeometryPath.ComputeControlPoint(source[0], source[length - 1], source[length - 2], tension);
         }
         for (int i = 1; i < length - 1; i++)
         {
-            outgoing[i] = GeometryPath.ComputeBisector(source[i - 1], source[i], source[i + 1], tension);
-            incoming[i] = GeometryPath.ComputeBisector(source[i + 1], source[i], source[i - 1], tension);
+            outgoing[i] = GeometryPath.ComputeControlPoint(source[i - 1], source[i], source[i + 1], tension);
+            incoming[i] = GeometryPath.ComputeControlPoint(source[i + 1], source[i], source[i - 1], tension);
         }
         path.AddMoveTo(source[start]);
         for (int i = 0; i < count; i++)

@@ -21,10 +21,10 @@ public class GradientBrush : BrushBase {
     /// from the direction between the points, so every result lies between 0 and 90 degrees. For
     /// example, (0,0) to (10,10) gives 45 degrees.
     /// </summary>
-    public GradientBrush(FloatPoint startFixedPoint, FloatPoint endFixedPoint, System.Drawing.Color color, System.Drawing.Color endColor) {
-        float w = (float)System.Math.Abs(endFixedPoint.GetX() - startFixedPoint.GetX());
-        float h = (float)System.Math.Abs(endFixedPoint.GetY() - startFixedPoint.GetY());
-        this.Configure(new System.Drawing.RectangleF(System.Math.Min(startFixedPoint.GetX(), endFixedPoint.GetX()), System.Math.Min(startFixedPoint.GetY(), endFixedPoint.GetY()), w, h), color, endColor, (float)(180.0 * System.Math.Atan2(h, w) / System.Math.PI));
+    public GradientBrush(FloatPoint startPoint, FloatPoint endPoint, System.Drawing.Color color, System.Drawing.Color endColor) {
+        float w = (float)System.Math.Abs(endPoint.GetX() - startPoint.GetX());
+        float h = (float)System.Math.Abs(endPoint.GetY() - startPoint.GetY());
+        this.Configure(new System.Drawing.RectangleF(System.Math.Min(startPoint.GetX(), endPoint.GetX()), System.Math.Min(startPoint.GetY(), endPoint.GetY()), w, h), color, endColor, (float)(180.0 * System.Math.Atan2(h, w) / System.Math.PI));
     }
     public GradientBrush(System.Drawing.Rectangle rect, System.Drawing.Color color, System.Drawing.Color endColor) : this(rect, color, endColor, 0.0f) { }
     public GradientBrush(System.Drawing.Rectangle rect, System.Drawing.Color color, System.Drawing.Color endColor, float angle) {
@@ -34,28 +34,28 @@ public class GradientBrush : BrushBase {
     public GradientBrush(System.Drawing.RectangleF rect, System.Drawing.Color color, System.Drawing.Color endColor, float angle) {
         this.Configure(rect, color, endColor, angle);
     }
-    protected virtual int GetSubdivisions() {
+    protected virtual int GetGradientMode() {
         return 1;
     }
     /// <summary>
     /// Builds the ramp on first use. Changes made afterwards to Blend, Transform or the other
     /// transform methods do not reach a ramp that is already built.
     /// </summary>
-    public RasterSource AsBaseSampler() {
+    public RasterSource AsRasterSource() {
         if (ramp == null) {
-            FixedRect campPointsDec = GeometryConverter.a(bounds);
-            ramp = new ColorRamp(campPointsDec.gbyghOc(), campPointsDec.gbyghOb(), campPointsDec.gbyghOd(), campPointsDec.gbyghOa(), FixedMath.ToRadians(FixedNumber.a(angle)), GetSubdivisions());
-            float[] positions = Blend().pu();
-            System.Drawing.Color[] scolors = Blend().a();
+            FixedRect fixedBounds = GeometryConverter.ToFixedRect(bounds);
+            ramp = new ColorRamp(fixedBounds.GetLeft(), fixedBounds.GetTop(), fixedBounds.GetRight(), fixedBounds.GetBottom(), FixedMath.ToRadians(FixedNumber.FromFloat(angle)), GetGradientMode());
+            float[] positions = Blend().GetPositions();
+            System.Drawing.Color[] scolors = Blend().GetColors();
             // positions and colors are paired by index, so the position array must be at least as
             // long as the color array.
             for (int i = 0; i < scolors.Length; i++) {
-                ramp.SetStop(FixedNumber.a(positions[i]), scolors[i].ToArgb());
+                ramp.SetStop(FixedNumber.FromFloat(positions[i]), scolors[i].ToArgb());
             }
-            ramp.GetStart();
+            ramp.BuildColorTable();
             // Any transform is applied only when the ramp is built.
             if (transform != null) {
-                ramp.AddRegion(transform.ml);
+                ramp.AddTransform(transform.Matrix);
             }
         }
         return ramp;
@@ -66,8 +66,8 @@ public class GradientBrush : BrushBase {
     /// </summary>
     public void Configure(System.Drawing.RectangleF rect, System.Drawing.Color color, System.Drawing.Color endColor, float angle) {
         bounds = rect;
-        Blend().a(new float[] { 0.0f, 1.0f });
-        Blend().a(new System.Drawing.Color[] { color, endColor });
+        Blend().SetPositions(new float[] { 0.0f, 1.0f });
+        Blend().SetColors(new System.Drawing.Color[] { color, endColor });
         this.angle = angle;
         ramp = null;
     }
@@ -126,25 +126,25 @@ public class GradientBrush : BrushBase {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.a(matrix, order);
+        this.transform.Multiply(matrix, order);
     }
     public void ResetTransform() {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.st();
+        this.transform.Reset();
     }
     public void RotateTransform(float angle) {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.a(angle, TransformOrder.Prepend);
+        this.transform.Rotate(angle, TransformOrder.Prepend);
     }
     public void RotateTransform(float angle, TransformOrder order) {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.a(angle, order);
+        this.transform.Rotate(angle, order);
     }
     public void ScaleTransform(float sx, float sy) {
         this.ScaleTransform(sx, sy, TransformOrder.Prepend);
@@ -153,7 +153,7 @@ public class GradientBrush : BrushBase {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.a(sx, sy, order);
+        this.transform.Scale(sx, sy, order);
     }
     /// <summary>
     /// Passes 1 as the y argument, not 0.
@@ -175,7 +175,7 @@ public class GradientBrush : BrushBase {
         if (this.transform == null) {
             this.transform = new TransformState();
         }
-        this.transform.c(dx, dy, order);
+        this.transform.Translate(dx, dy, order);
     }
 }
 #endregion

@@ -33,7 +33,7 @@ public sealed class LineSegment
     /// from Start + normal·distance to Start − normal·distance. A zero-length segment gives a
     /// zero-length cross-section.
     /// </summary>
-    public LineSegment Offset(int distance)
+    public LineSegment CrossSection(int distance)
     {
         int dx = this.End.X - this.Start.X;
         int dy = this.End.Y - this.Start.Y;

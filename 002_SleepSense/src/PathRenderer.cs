@@ -107,7 +107,7 @@ internal sealed class PathRenderer : PathSmoother
     private void ComputeSection(FixedPoint from, FixedPoint to, LineSegment startSection, LineSegment endSection)
     {
         LineSegment segment = new LineSegment(from, to);
-        startSection.Set(segment.Offset(halfWidth));
+        startSection.Set(segment.CrossSection(halfWidth));
         int dx = to.X - from.X;
         int dy = to.Y - from.Y;
         endSection.Set(startSection.Start.X + dx, startSection.Start.Y + dy, startSection.End.X + dx, startSection.End.Y + dy);
@@ -243,7 +243,7 @@ internal sealed class PathRenderer : PathSmoother
             this.DrawJoin(pathStart.Equals(currentPoint) ? previousPoint : currentPoint, pathStart, pathStartNext);
         }
         // Adds the closing segment back to the start.
-        LineTo(pathPoints);
+        LineTo(startPoint);
         started = false;
     }
     public override void LineTo(FixedPoint point)

@@ -10,7 +10,7 @@ public class PathSmoother : IPathVisitor
     /// <summary>
     /// Начальная точка пути
     /// </summary>
-    protected FixedPoint pathPoints = new FixedPoint();
+    protected FixedPoint startPoint = new FixedPoint();
     /// <summary>
     /// Текущая точка пути
     /// </summary>
@@ -31,9 +31,9 @@ public class PathSmoother : IPathVisitor
     /// <summary>
     /// Возвращает начальную точку
     /// </summary>
-    public virtual FixedPoint GetPathPoints()
+    public virtual FixedPoint GetStartPoint()
     {
-        return this.pathPoints;
+        return this.startPoint;
     }
     /// <summary>
     /// Сбрасывает признак начатого пути
@@ -58,15 +58,15 @@ public class PathSmoother : IPathVisitor
         }
         // Both the start and the current point are copied from the argument, so later changes to
         // it do not affect the path.
-        this.pathPoints.FayghOa(point);
-        this.currentPoint.FayghOa(point);
+        this.startPoint.Set(point);
+        this.currentPoint.Set(point);
     }
     /// <summary>
     /// Продолжает путь до точки
     /// </summary>
     public virtual void LineTo(FixedPoint point)
     {
-        this.currentPoint.FayghOa(point);
+        this.currentPoint.Set(point);
     }
     /// <summary>
     /// Создание сплайна второго порядка с управляющей точкой control до точки end, из 24 отрезков
@@ -84,8 +84,8 @@ public class PathSmoother : IPathVisitor
         // in fixed-point steps never leaves the curve short of its endpoint.
         for (int i = 0; i < 23; i++)
         {
-            point.FayghOb(delta);
-            delta.FayghOb(delta2);
+            point.Add(delta);
+            delta.Add(delta2);
             this.LineTo(point);
         }
         this.LineTo(end);
@@ -107,9 +107,9 @@ public class PathSmoother : IPathVisitor
         FixedPoint delta3 = new FixedPoint(third.X * 6 / 13824, third.Y * 6 / 13824);
         for (int i = 0; i < 23; i++)
         {
-            point.FayghOb(delta);
-            delta.FayghOb(delta2);
-            delta2.FayghOb(delta3);
+            point.Add(delta);
+            delta.Add(delta2);
+            delta2.Add(delta3);
             this.LineTo(point);
         }
         this.LineTo(end);
@@ -120,7 +120,7 @@ public class PathSmoother : IPathVisitor
     public virtual void ClosePath()
     {
         // Closing draws a line back to the start point and then clears started.
-        this.LineTo(this.pathPoints);
+        this.LineTo(this.startPoint);
         this.started = false;
     }
 }

@@ -21,9 +21,4 @@ public sealed class PenSettings
     public PenSettings(int argb, int width, int startCap, int endCap) : this(new SolidColorBrush(argb), width, startCap, endCap)
     {
     }
-
-    public RasterSource c
-    {
-        get { return this.Fill; }
-    }
 }

@@ -20,35 +20,35 @@ public sealed class PixelBuffer
     }
 
     /// <summary>Width.</summary>
-    public int qp()
+    public int GetWidth()
     {
         return this.width;
     }
 
     /// <summary>Height.</summary>
-    public int b()
+    public int GetHeight()
     {
         return this.height;
     }
 
     /// <summary>The stored value at (x, y).</summary>
-    public int qs(int x, int y)
+    public int GetPixel(int x, int y)
     {
         return this.pixels[x + y * this.width];
     }
 
-    public void a(int x, int y, int color)
+    public void SetPixel(int x, int y, int color)
     {
         this.pixels[x + y * this.width] = color;
     }
 
-    public Color a(int x, int y)
+    public Color GetColor(int x, int y)
     {
         return Color.FromArgb(this.pixels[x + y * this.width]);
     }
 
     /// <summary>A new bitmap of the colours.</summary>
-    public Bitmap qr()
+    public Bitmap ToBitmap()
     {
         Bitmap bitmap = new Bitmap(this.width, this.height, PixelFormat.Format32bppArgb);
         int[] opaque = new int[this.pixels.Length];
@@ -66,14 +66,14 @@ public sealed class PixelBuffer
     }
 
     /// <summary>A copy resized to width × height, nearest pixel.</summary>
-    public static PixelBuffer a(PixelBuffer source, int width, int height)
+    public static PixelBuffer Resize(PixelBuffer source, int width, int height)
     {
         PixelBuffer result = new PixelBuffer(width, height);
         for (int y = 0; y < height; y++)
         {
             for (int x = 0; x < width; x++)
             {
-                result.a(x, y, source.qs(x * source.width / width, y * source.height / height));
+                result.SetPixel(x, y, source.GetPixel(x * source.width / width, y * source.height / height));
             }
         }
         return result;

@@ -2,9 +2,9 @@ using System.Runtime.CompilerServices;
 
 public abstract class RasterSource
 {
-    protected AffineMatrix startRegion;
-    protected AffineMatrix endRegion;
-	protected AffineMatrix deltaRegion;
+    protected AffineMatrix paintTransform;
+    protected AffineMatrix deviceTransform;
+	protected AffineMatrix deviceToPaint;
 	public abstract bool IsOpaque();
 	public abstract void FillScanline(int x, int y, int[] colors, int count);
 	protected RasterSource()
@@ -12,40 +12,40 @@ public abstract class RasterSource
 	}
 	public AffineMatrix GetTransform()
 	{
-		return this.startRegion;
+		return this.paintTransform;
 	}
 	public void SetTransform(AffineMatrix matrix)
 	{
-		this.startRegion = new AffineMatrix(matrix);
-        // Stored matrices are copies, then adjusted by nl, so the caller's matrix is untouched.
-        this.startRegion.nl();
+		this.paintTransform = new AffineMatrix(matrix);
+        // Stored matrices are copies, then adjusted by Invert, so the caller's matrix is untouched.
+        this.paintTransform.Invert();
 	}
-	public AffineMatrix GetEnd()
+	public AffineMatrix GetDeviceTransform()
 	{
-		return this.endRegion;
+		return this.deviceTransform;
 	}
-	public void SetEnd(AffineMatrix matrix)
+	public void SetDeviceTransform(AffineMatrix matrix)
 	{
-		this.endRegion = new AffineMatrix(matrix);
-		this.endRegion.nl();
+		this.deviceTransform = new AffineMatrix(matrix);
+		this.deviceTransform.Invert();
 		// The delta matrix combines end with start and is recomputed only here, so set start
 		// before end.
-		this.deltaRegion = new AffineMatrix(this.endRegion);
-		if (this.startRegion != null)
+		this.deviceToPaint = new AffineMatrix(this.deviceTransform);
+		if (this.paintTransform != null)
 		{
-            this.deltaRegion.bo(this.startRegion);
+            this.deviceToPaint.Concatenate(this.paintTransform);
 		}
 	}
-	public void AddRegion(AffineMatrix matrix)
+	public void AddTransform(AffineMatrix matrix)
 	{
 		AffineMatrix copy = new AffineMatrix(matrix);
-		copy.nl();
+		copy.Invert();
 		// The first added matrix becomes the start; later ones are combined into it.
-		if (this.startRegion == null)
+		if (this.paintTransform == null)
 		{
-			this.startRegion = copy;
+			this.paintTransform = copy;
 			return;
 		}
-        this.startRegion.bo(copy);
+        this.paintTransform.Concatenate(copy);
 	}
 }

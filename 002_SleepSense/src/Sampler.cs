@@ -31,15 +31,15 @@ public class Sampler : RasterSource, BrushBase
 		this.offsetY = bounds.Top;
 		// The source is reused as is when it already matches the bounds size; otherwise a resized
 		// buffer of bounds size is made.
-		if (source.qp() == bounds.Width && source.b() == bounds.Height)
+		if (source.GetWidth() == bounds.Width && source.GetHeight() == bounds.Height)
 		{
 			this.pixels = source;
 			return;
 		}
-		this.pixels = PixelBuffer.a(source, bounds.Width, bounds.Height);
+		this.pixels = PixelBuffer.Resize(source, bounds.Width, bounds.Height);
 	}
 
-	public RasterSource AsBaseSampler()
+	public RasterSource AsRasterSource()
 	{
 		return this;
 	}
@@ -53,17 +53,17 @@ public class Sampler : RasterSource, BrushBase
 	{
 		// Coordinates are 16.16 fixed point: pixel 3 becomes 3 << 16 = 196608.
 		FixedPoint start = new FixedPoint(x << 16, y << 16);
-		int width = this.pixels.qp();
-		int height = this.pixels.b();
+		int width = this.pixels.GetWidth();
+		int height = this.pixels.GetHeight();
 		if (count > 1)
 		{
 			// The end point lies count pixels to the right; after any transform through
-			// deltaRegion, dividing by count gives the per-pixel step.
+			// deviceToPaint, dividing by count gives the per-pixel step.
 			FixedPoint end = new FixedPoint(start.X + 65536 * count, start.Y);
-			if (deltaRegion != null)
+			if (deviceToPaint != null)
 			{
-				start.FayghOa(deltaRegion);
-				end.FayghOa(deltaRegion);
+				start.Transform(deviceToPaint);
+				end.Transform(deviceToPaint);
 			}
 			this.stepX = (end.X - start.X) / count;
 			this.stepY = (end.Y - start.Y) / count;
@@ -77,11 +77,11 @@ public class Sampler : RasterSource, BrushBase
 				// skipped.
 				column = ((column < 0) ? 0 : ((column >= width) ? (width - 1) : column));
 				row = ((row < 0) ? 0 : ((row >= height) ? (height - 1) : row));
-				Color color = this.pixels.a(column, row);
+				Color color = this.pixels.GetColor(column, row);
 				// Alpha is masked off so the colour key compares RGB only; matching pixels become
 				// fully transparent (0), others get alpha 0xFF.
 				int rgb = color.ToArgb() & 16777215;
-				if (this.colorKeyRange != null && this.colorKeyRange.nh <= rgb && this.colorKeyRange.b >= rgb)
+				if (this.colorKeyRange != null && this.colorKeyRange.Low <= rgb && this.colorKeyRange.High >= rgb)
 				{
 					buffer[i] = 0;
 				}
@@ -96,9 +96,9 @@ public class Sampler : RasterSource, BrushBase
 		}
 		// With a count of 0 or 1 only buffer[0] is filled, so the buffer must hold at least one
 		// element.
-		if (deltaRegion != null)
+		if (deviceToPaint != null)
 		{
-			start.FayghOa(deltaRegion);
+			start.Transform(deviceToPaint);
 		}
 		this.currentX = start.X;
 		this.currentY = start.Y;
@@ -106,8 +106,8 @@ public class Sampler : RasterSource, BrushBase
 		int singleRow = (this.currentY >> 16) - this.offsetY;
 		singleColumn = ((singleColumn < 0) ? 0 : ((singleColumn >= width) ? (width - 1) : singleColumn));
 		singleRow = ((singleRow < 0) ? 0 : ((singleRow >= height) ? (height - 1) : singleRow));
-		int singleRgb = this.pixels.a(singleColumn, singleRow).ToArgb() & 16777215;
-		if (this.colorKeyRange != null && this.colorKeyRange.nh <= singleRgb && this.colorKeyRange.b >= singleRgb)
+		int singleRgb = this.pixels.GetColor(singleColumn, singleRow).ToArgb() & 16777215;
+		if (this.colorKeyRange != null && this.colorKeyRange.Low <= singleRgb && this.colorKeyRange.High >= singleRgb)
 		{
 			buffer[0] = 0;
 		}

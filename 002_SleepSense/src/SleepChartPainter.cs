@@ -112,16 +112,16 @@ public sealed class SleepChartPainter
 	{
 	}
 
-	public static void SaveSleepChart(SleepSense.SensorItems sensorItems, int selectedSensorTab, int sensorDetailMode, bool trackWheelAvailable)
+	public static void SaveSleepChart(SleepSense.SensorItems sensorItems, int kind, int detail, bool withMarkers)
 	{
 		SleepChartPainter.rawPoints = new List<Point>();
 		SleepChartPainter.simplifiedPoints = new List<Point>();
 		SleepChartPainter.splinePoints = new List<Point>();
 		SleepChartPainter.curveOverlay = false;
-		SleepChartPainter.chartKind = (AppState.ChartKind) selectedSensorTab;
-		SleepChartPainter.chartDetail = (AppState.ChartDetail) sensorDetailMode;
-		SleepChartPainter.showMarkers = trackWheelAvailable;
-		AppState.CurrentChartKind = (AppState.ChartKind) selectedSensorTab;
+		SleepChartPainter.chartKind = (AppState.ChartKind) kind;
+		SleepChartPainter.chartDetail = (AppState.ChartDetail) detail;
+		SleepChartPainter.showMarkers = withMarkers;
+		AppState.CurrentChartKind = (AppState.ChartKind) kind;
 		Cursor.Current = Cursors.WaitCursor;
 		string imageFile = string.Empty;
 		if (sensorItems != null)

@@ -18,17 +18,17 @@ public sealed class SpanRenderer
         this.surface = surface;
     }
 
-    public ISurface a()
+    public ISurface GetSurface()
     {
         return this.surface;
     }
 
-    public void a(int color)
+    public void Fill(int color)
     {
         this.surface.Fill(color);
     }
 
-    public void a(GeometryPath path, AffineMatrix matrix, RasterSource source, int samples)
+    public void FillPath(GeometryPath path, AffineMatrix matrix, RasterSource source, int samples)
     {
         if (samples < 1)
         {
@@ -301,7 +301,7 @@ public sealed class SpanRenderer
             {
                 return;
             }
-            this.AddEdge(this.currentPoint, this.pathPoints);
+            this.AddEdge(this.currentPoint, this.startPoint);
             if (this.edges.Count > 0)
             {
                 this.Figures.Add(new Figure(this.edges));

@@ -1,51 +1,51 @@
 /// <summary>
-/// Float-facing transform over a fixed-point AffineMatrix (ml); angles are in degrees.
+/// Float-facing transform over a fixed-point AffineMatrix (Matrix); angles are in degrees.
 /// </summary>
 public sealed class TransformState
 {
-    public AffineMatrix ml = new AffineMatrix();
+    public AffineMatrix Matrix = new AffineMatrix();
 
     public TransformState()
     {
     }
 
-    public void a(TransformState matrix)
+    public void Multiply(TransformState matrix)
     {
-        this.a(matrix, TransformOrder.Prepend);
+        this.Multiply(matrix, TransformOrder.Prepend);
     }
 
-    public void a(TransformState matrix, TransformOrder order)
+    public void Multiply(TransformState matrix, TransformOrder order)
     {
-        this.Combine(new AffineMatrix(matrix.ml), order);
+        this.Combine(new AffineMatrix(matrix.Matrix), order);
     }
 
     /// <summary>
     /// Back to identity.
     /// </summary>
-    public void st()
+    public void Reset()
     {
-        this.ml = new AffineMatrix();
+        this.Matrix = new AffineMatrix();
     }
 
     /// <summary>
     /// Rotates by angle degrees.
     /// </summary>
-    public void a(float angle, TransformOrder order)
+    public void Rotate(float angle, TransformOrder order)
     {
         AffineMatrix rotation = new AffineMatrix();
-        rotation.bo(FixedMath.ToRadians(FixedNumber.a(angle)));
+        rotation.Rotate(FixedMath.ToRadians(FixedNumber.FromFloat(angle)));
         this.Combine(rotation, order);
     }
 
-    public void a(float sx, float sy, TransformOrder order)
+    public void Scale(float sx, float sy, TransformOrder order)
     {
-        this.Combine(new AffineMatrix(FixedNumber.a(sx), FixedNumber.a(sy), 0, 0, 0, 0), order);
+        this.Combine(new AffineMatrix(FixedNumber.FromFloat(sx), FixedNumber.FromFloat(sy), 0, 0, 0, 0), order);
     }
 
-    public void c(float dx, float dy, TransformOrder order)
+    public void Translate(float dx, float dy, TransformOrder order)
     {
         AffineMatrix translation = new AffineMatrix();
-        translation.b(FixedNumber.a(dx), FixedNumber.a(dy));
+        translation.Translate(FixedNumber.FromFloat(dx), FixedNumber.FromFloat(dy));
         this.Combine(translation, order);
     }
 
@@ -53,10 +53,10 @@ public sealed class TransformState
     {
         if (order == TransformOrder.Append)
         {
-            this.ml.bo(step);
+            this.Matrix.Concatenate(step);
             return;
         }
-        step.bo(this.ml);
-        this.ml = step;
+        step.Concatenate(this.Matrix);
+        this.Matrix = step;
     }
 }
