@@ -24,25 +24,25 @@ public class DeviceTests
     public void Named_ids_open_their_sensor_classes_and_minus_one_none()
     {
         SensorFile("1 2 9.80665", "0 0 -9.80665");
-        using (Accelerometer axcon = SensorRegistry.a(1))
+        using (Accelerometer axcon = SensorRegistry.Open(1))
         {
             Assert.IsType<AccelerometerSensor>(axcon);
-            Assert.Equal(2.0, axcon.dyghOa().b(), 2);
+            Assert.Equal(2.0, axcon.GetAcceleration().GetY(), 2);
         }
         // The Samsung SDK reports g; Accelerometer2 scales it by 10. Its constructor takes the
         // first reading.
-        using (Accelerometer samsung = SensorRegistry.a(2))
+        using (Accelerometer samsung = SensorRegistry.Open(2))
         {
             Assert.IsType<Accelerometer2>(samsung);
-            Acceleration down = samsung.dyghOa();
-            Assert.Equal(-10.0, down.c(), 3);
+            Acceleration down = samsung.GetAcceleration();
+            Assert.Equal(-10.0, down.GetZ(), 3);
             Assert.Equal(SensorStatus.FaceDown, down.ToStatus());
         }
-        Assert.Null(SensorRegistry.a(-1));
+        Assert.Null(SensorRegistry.Open(-1));
         Environment.SetEnvironmentVariable("SLEEPSENSE_SENSOR_FILE", null);
-        using (Accelerometer still = SensorRegistry.a(0))
+        using (Accelerometer still = SensorRegistry.Open(0))
         {
-            Assert.Equal(SensorStatus.FaceUp, still.dyghOa().ToStatus());
+            Assert.Equal(SensorStatus.FaceUp, still.GetAcceleration().ToStatus());
         }
     }
 
@@ -67,12 +67,12 @@ public class DeviceTests
             Type infoType = notifier.GetNestedType("NotificationHandleInfo", flags);
             Type settingsType = notifier.GetNestedType("NotificationSettings", flags);
             object info = Marshal.PtrToStructure(buffer, infoType);
-            object settings = Marshal.PtrToStructure((IntPtr)infoType.GetField("DataPointer").GetValue(info), settingsType);
+            object settings = Marshal.PtrToStructure((IntPtr)infoType.GetField("TriggerPointer").GetValue(info), settingsType);
             object time = settingsType.GetField("StartTime").GetValue(settings);
             Func<string, int> part = name => (ushort)time.GetType().GetField(name).GetValue(time);
             starts.Add(Tuple.Create(
-                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Name").GetValue(settings)),
-                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Path").GetValue(settings)),
+                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Application").GetValue(settings)),
+                Marshal.PtrToStringUni((IntPtr)settingsType.GetField("Arguments").GetValue(settings)),
                 new DateTime(part("Year"), part("Month"), part("Day"), part("Hour"), part("Minute"), part("Second"))));
             Marshal.FreeHGlobal(buffer);
         }
@@ -152,15 +152,15 @@ public class DeviceTests
         string name = "SleepSenseGuard" + Guid.NewGuid().ToString("N");
         using (SingleInstanceGuard first = new SingleInstanceGuard(name))
         {
-            Assert.True(first.a());
+            Assert.True(first.IsFirstInstance());
             using (SingleInstanceGuard second = new SingleInstanceGuard(name))
             {
-                Assert.False(second.a());
+                Assert.False(second.IsFirstInstance());
             }
         }
         using (SingleInstanceGuard again = new SingleInstanceGuard(name))
         {
-            Assert.True(again.a());
+            Assert.True(again.IsFirstInstance());
         }
     }
 }

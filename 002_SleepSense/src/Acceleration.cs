@@ -18,40 +18,40 @@ public struct Acceleration
     /// <summary>
     /// x in m/s².
     /// </summary>
-    public double a()
+    public double GetX()
     {
         return this.x;
     }
-    public void a(double value)
+    public void SetX(double value)
     {
         this.x = value;
     }
     /// <summary>
     /// y in m/s².
     /// </summary>
-    public double b()
+    public double GetY()
     {
         return this.y;
     }
-    public void b(double value)
+    public void SetY(double value)
     {
         this.y = value;
     }
     /// <summary>
     /// z in m/s².
     /// </summary>
-    public double c()
+    public double GetZ()
     {
         return this.z;
     }
-    public void c(double value)
+    public void SetZ(double value)
     {
         this.z = value;
     }
     /// <summary>
     /// The reading with every axis multiplied by the factor.
     /// </summary>
-    public Acceleration tp(double factor)
+    public Acceleration Scale(double factor)
     {
         return new Acceleration(this.x * factor, this.y * factor, this.z * factor);
     }

@@ -11,14 +11,3 @@ public interface Accelerometer : IDisposable
     /// </summary>
     Acceleration GetAcceleration();
 }
-
-/// <summary>
-/// The form reads its sensor as dyghOa(); it is GetAcceleration().
-/// </summary>
-public static class AccelerometerExtensions
-{
-    public static Acceleration dyghOa(this Accelerometer sensor)
-    {
-        return sensor.GetAcceleration();
-    }
-}

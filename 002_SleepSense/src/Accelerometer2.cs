@@ -51,12 +51,12 @@ internal sealed class Accelerometer2 : PollingSensorBase
 	public override string Name()
 	{
 		SensorReading reading = default(SensorReading);
-		SensorHelper.a(ref reading);
+		SensorHelper.ReadVector(ref reading);
 		string text = string.Format(StringTable.a(746942663), new object[]
 		{
-			reading.a,
-			reading.b,
-			reading.c
+			reading.X,
+			reading.Y,
+			reading.Z
 		});
 		return StringTable.a(746942513) + text;
 	}
@@ -67,9 +67,9 @@ internal sealed class Accelerometer2 : PollingSensorBase
 		// The vector is read into a reused field; its values are copied into the result before the
 		// status is checked.
 		SmiResult smiResult = Accelerometer2.SmiAccelerometerGetVector(ref this.vector);
-		result.a((double)this.vector.X);
-		result.b((double)this.vector.Y);
-		result.c((double)this.vector.Z);
+		result.SetX((double)this.vector.X);
+		result.SetY((double)this.vector.Y);
+		result.SetZ((double)this.vector.Z);
 		double scale = 10.0;
 		// Any non-zero SDK result is treated as a failure and thrown, discarding the values just
 		// read.
@@ -77,7 +77,7 @@ internal sealed class Accelerometer2 : PollingSensorBase
 		{
 			throw new InvalidOperationException(string.Format(StringTable.a(746934901), smiResult.ToString()));
 		}
-		// The result is passed through tp with a factor of 10 before being returned.
-		return result.tp(scale);
+		// The result is passed through Scale with a factor of 10 before being returned.
+		return result.Scale(scale);
 	}
 }

@@ -80,28 +80,28 @@ public static class AlarmSelector
     /// <summary>
     /// Resets the system's idle timer, so the phone does not suspend.
     /// </summary>
-    public static void d()
+    public static void ResetIdleTimer()
     {
         AlarmSelector.SystemIdleTimerReset();
     }
     /// <summary>
     /// Resets the shell's idle timer, so the screen does not go to the lock or home screen.
     /// </summary>
-    public static void c()
+    public static void ResetShellIdleTimer()
     {
         AlarmSelector.SHIdleTimerReset();
     }
     /// <summary>
     /// A short beep.
     /// </summary>
-    public static void a()
+    public static void Beep()
     {
         AlarmSelector.MessageBeep(0u);
     }
     /// <summary>
     /// The flags of the system power state the phone is in now (POWER_STATE_ON, …).
     /// </summary>
-    public static uint rn()
+    public static uint GetPowerStateFlags()
     {
         uint flags;
         System.Text.StringBuilder name = new System.Text.StringBuilder(32);
@@ -111,13 +111,9 @@ public static class AlarmSelector
     /// <summary>
     /// Puts the phone into the full-on power state, display included.
     /// </summary>
-    public static void b()
+    public static void ForcePowerOn()
     {
         AlarmSelector.SetSystemPowerState(null, POWER_STATE_ON, POWER_FORCE);
-    }
-    public static int rr()
-    {
-        return AlarmSelector.GetBatteryLevel();
     }
     /// <summary>
     /// The main battery's charge in percent (255 when unknown).
@@ -128,10 +124,6 @@ public static class AlarmSelector
         AlarmSelector.GetSystemPowerStatusEx(ref status, true);
         return status.BatteryLifePercent;
     }
-    public static bool ro()
-    {
-        return AlarmSelector.IsExternalPower();
-    }
     /// <summary>
     /// Whether the phone runs on the power line (AC line status online).
     /// </summary>
@@ -140,14 +132,6 @@ public static class AlarmSelector
         AlarmSelector.PowerStatus status = default(AlarmSelector.PowerStatus);
         AlarmSelector.GetSystemPowerStatusEx(ref status, true);
         return status.ACLineStatus == 1;
-    }
-    public static void b(bool visible)
-    {
-        AlarmSelector.SetShellVisible(visible);
-    }
-    public static void c(bool visible)
-    {
-        AlarmSelector.SetTaskBarVisible(visible);
     }
     /// <summary>
     /// Shows or hides the shell's start icon and input-panel button on the foreground window.
@@ -181,14 +165,10 @@ public static class AlarmSelector
     {
         AlarmSelector.SetForegroundWindow(hWnd);
     }
-    public static void ReleaseBitmap(IntPtr hWnd)
-    {
-        AlarmSelector.Activate(hWnd);
-    }
     /// <summary>
     /// Reads a string value; value is left as it is when the key or the value is missing.
     /// </summary>
-    public static bool a(RegistryKey root, string subKey, string name, ref string value)
+    public static bool ReadRegistryString(RegistryKey root, string subKey, string name, ref string value)
     {
         using (RegistryKey key = root.OpenSubKey(subKey))
         {
@@ -208,7 +188,7 @@ public static class AlarmSelector
     /// <summary>
     /// Writes a string value, creating the key when it is missing.
     /// </summary>
-    public static bool b(RegistryKey root, string subKey, string name, ref string value)
+    public static bool WriteRegistryString(RegistryKey root, string subKey, string name, ref string value)
     {
         using (RegistryKey key = root.CreateSubKey(subKey))
         {

@@ -135,8 +135,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.PrimaryList.UpdateList();
 			this.descriptionBox.TextBoxText = entry.Substring(entry.IndexOf('=') + 1);
 			this.IsEditing = true;
-			AlarmSelector.b(this.IsEditing);
-			AlarmSelector.c(this.IsEditing);
+			AlarmSelector.SetShellVisible(this.IsEditing);
+			AlarmSelector.SetTaskBarVisible(this.IsEditing);
 			this.descriptionBox.Visible = true;
 			this.descriptionBox.Focus();
 			break;
@@ -184,12 +184,12 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void CloseEditor(bool keep)
 	{
 		int page = this.pageIds[this.currentPage];
-		this.logger.e();
+		this.logger.StopMedia();
 		if (this.IsEditing)
 		{
 			this.IsEditing = false;
-			AlarmSelector.b(this.IsEditing);
-			AlarmSelector.c(this.IsEditing);
+			AlarmSelector.SetShellVisible(this.IsEditing);
+			AlarmSelector.SetTaskBarVisible(this.IsEditing);
 		}
 		this.descriptionBox.Visible = false;
 		this.TimePanel.Visible = false;

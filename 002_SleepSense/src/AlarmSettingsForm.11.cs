@@ -34,8 +34,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.InputModeController = false;
 			if (this.deviceMode == 100)
 			{
-				AlarmSelector.d();
-				AlarmSelector.c();
+				AlarmSelector.ResetIdleTimer();
+				AlarmSelector.ResetShellIdleTimer();
 			}
 		}
 		this.UpdateStatusIcons(true);
@@ -163,10 +163,10 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.alarmStatus = 2;
 		this.levelTarget = level < 0 ? 100.0 : (double)level;
 		this.levelCurrent = 0.0;
-		this.logger.a(0);
-		this.logger.a(sound);
-		this.logger.c();
-		AlarmSelector.b();
+		this.logger.SetVolume(0);
+		this.logger.OpenFileMedia(sound);
+		this.logger.StartMedia();
+		AlarmSelector.ForcePowerOn();
 		if (vibrate)
 		{
 			Vibrator.TryToVibrate();
@@ -233,7 +233,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.levelTarget = 0.0;
 		this.levelCurrent = 0.0;
 		this.rampSteps = 0;
-		this.logger.e();
+		this.logger.StopMedia();
 	}
 
 	/// <summary>

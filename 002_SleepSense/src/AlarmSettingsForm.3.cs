@@ -250,7 +250,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 			// The statistics page is one list row as tall as the whole list, and it holds only the
 			// chart image.
-			listHeight = DpiScaler.Scale(390);
+			listHeight = DpiScaler.ScaleY(390);
 
 			SuspendLayout();
 

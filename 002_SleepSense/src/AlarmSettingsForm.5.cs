@@ -383,8 +383,8 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			// IsEditing is set before it is passed to AlarmSelector, so both calls see the editing
 			// state.
 			this.IsEditing = true;
-			AlarmSelector.b(this.IsEditing);
-			AlarmSelector.c(this.IsEditing);
+			AlarmSelector.SetShellVisible(this.IsEditing);
+			AlarmSelector.SetTaskBarVisible(this.IsEditing);
 			this.descriptionBox.Visible = true;
 			// The text box is made visible before Focus, because a hidden control cannot take
 			// focus.

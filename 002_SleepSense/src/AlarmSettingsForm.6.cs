@@ -827,7 +827,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     form = new BackgroundPickerForm();
                     form.ShowDialog();
                     form.Dispose();
-                    AlarmSelector.ReleaseBitmap(nativeHandle);
+                    AlarmSelector.Activate(nativeHandle);
                     this.Text = ApplicationSettings.GetAlarmDescription(alarmIndex, false);
                 }
 
@@ -853,7 +853,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.Items[DetailSelectedIndex].ShowCategoryIcon = true;
                     PrimaryList.UpdateList(true);
 
-                    logger.SetVolumeRange(EditedAlarm.AlarmVolumeLevel);
+                    logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
                     // Starts the sound preview straight away at the alarm's saved volume, even
                     // when the "random" row (empty name) is picked.
                     logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), wFileName));
@@ -873,7 +873,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         EditedAlarm.AlarmVolumeLevel = -1;
 
-                        logger.SetVolumeRange(EditedAlarm.AlarmVolumeLevel);
+                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
                         logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
                         logger.StartMedia();
                     }
@@ -881,7 +881,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         EditedAlarm.AlarmVolumeLevel = 0;
 
-                        logger.SetVolumeRange(EditedAlarm.AlarmVolumeLevel);
+                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
                         if (logger.MediaIsPlaying() == false)
                         {
                             logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
@@ -898,7 +898,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                         wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetLanguage().cPercentage));
                         EditedAlarm.AlarmVolumeLevel = int.Parse(wNameCharacter);
 
-                        logger.SetVolumeRange(EditedAlarm.AlarmVolumeLevel);
+                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
                         if (logger.MediaIsPlaying() == false)
                         {
                             logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
@@ -963,7 +963,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     form = new BackgroundPickerForm();
                     form.ShowDialog();
                     form.Dispose();
-                    AlarmSelector.ReleaseBitmap(nativeHandle);
+                    AlarmSelector.Activate(nativeHandle);
                     this.Text = ApplicationSettings.GetAlarmDescription(alarmIndex, false);
                 }
 
@@ -989,7 +989,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.Items[DetailSelectedIndex].ShowCategoryIcon = true;
                     PrimaryList.UpdateList(true);
 
-                    logger.SetVolumeRange(EditedAlarm.WakeUpVolumeLevel);
+                    logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
                     logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), wFileName));
                     logger.StartMedia();
                 }
@@ -1004,7 +1004,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         EditedAlarm.WakeUpVolumeLevel = -1;
 
-                        logger.SetVolumeRange(EditedAlarm.WakeUpVolumeLevel);
+                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
                         logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
                         logger.StartMedia();
                     }
@@ -1012,7 +1012,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         EditedAlarm.WakeUpVolumeLevel = 0;
 
-                        logger.SetVolumeRange(EditedAlarm.WakeUpVolumeLevel);
+                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
                         if (logger.MediaIsPlaying() == false)
                         {
                             logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
@@ -1026,7 +1026,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                         wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetLanguage().cPercentage));
                         EditedAlarm.WakeUpVolumeLevel = int.Parse(wNameCharacter);
 
-                        logger.SetVolumeRange(EditedAlarm.WakeUpVolumeLevel);
+                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
                         if (logger.MediaIsPlaying() == false)
                         {
                             logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));

@@ -235,7 +235,7 @@ public sealed partial class AlarmSettingsForm : TForm
             if (this.applicationItems == null || this.applicationItems.Count == 0)
             {
                 this.ClearApplicationsMenu(true);
-                this.applicationItems = AppManager.a().ph();
+                this.applicationItems = AppManager.GetInstance().GetRunningApplications();
                 for (int i = 0; i < this.applicationItems.Count; i++)
                 {
                     if (i < 10)
@@ -318,7 +318,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 return;
             }
             Logger.LogWarning(string.Format(StringTable.a(746937580), AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut));
-            this.applicationItems = AppManager.a().ph();
+            this.applicationItems = AppManager.GetInstance().GetRunningApplications();
             if (this.applicationItems == null || this.applicationItems.Count == 0)
             {
                 return;
@@ -334,7 +334,7 @@ public sealed partial class AlarmSettingsForm : TForm
                     Logger.LogWarning(string.Format(StringTable.a(746937538), this.applicationItems[i].Name, this.applicationItems[i].Description));
                     lock (this)
                     {
-                        AppManager.a().a(this.applicationItems[i].Handle);
+                        AppManager.GetInstance().CloseApplication(this.applicationItems[i].Handle);
                     }
                 }
             }
@@ -388,7 +388,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         if (this.batteryState != 0)
         {
-            Logger.LogInfo(string.Format(StringTable.a(746937436), AlarmSelector.rr()));
+            Logger.LogInfo(string.Format(StringTable.a(746937436), AlarmSelector.GetBatteryLevel()));
             return;
         }
         this.tickCount = 0;
@@ -418,20 +418,20 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         if (this.deviceMode != 100)
         {
-            this.powerState = AlarmSelector.rn();
-            AlarmSelector.b();
+            this.powerState = AlarmSelector.GetPowerStateFlags();
+            AlarmSelector.ForcePowerOn();
         }
         Logger.LogWarning(StringTable.a(746938289));
-        this.sensor = SensorRegistry.a(AppState.qy().GSensorID);
+        this.sensor = SensorRegistry.Open(AppState.qy().GSensorID);
         // When the sensor cannot be opened, the error is logged, and outside mode 100 the user is
         // offered a choice to disable the sensor ID. The code then carries on without a sensor,
         // and each tick reads all zeros.
         if (this.sensor == null)
         {
             Logger.ErrorCount++;
-            AlarmSelector.a();
-            AlarmSelector.a();
-            AlarmSelector.a();
+            AlarmSelector.Beep();
+            AlarmSelector.Beep();
+            AlarmSelector.Beep();
             Logger.LogInfo(StringTable.a(746938275));
             if (this.deviceMode != 100)
             {
@@ -464,7 +464,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         else
         {
-            Logger.LogInfo(string.Format(StringTable.a(746938244), this.sensor.dyghOa().ToString()));
+            Logger.LogInfo(string.Format(StringTable.a(746938244), this.sensor.GetAcceleration().ToString()));
         }
         DisposeExtensions.DisposeIfNeeded(this.sampleTimer);
         this.sampleTimer = new Timer();
@@ -541,9 +541,9 @@ public sealed partial class AlarmSettingsForm : TForm
         this.longFilter = new SmoothingFilter(9);
         if (this.deviceMode != 100)
         {
-            this.logger.a(0);
-            this.logger.a(string.Concat(AppState.jv, StringTable.a(746936812)));
-            this.logger.c();
+            this.logger.SetVolume(0);
+            this.logger.OpenFileMedia(string.Concat(AppState.jv, StringTable.a(746936812)));
+            this.logger.StartMedia();
         }
         this.isRunning = true;
         this.isTiltedRight = false;
@@ -552,13 +552,13 @@ public sealed partial class AlarmSettingsForm : TForm
         Logger.LogWarning(StringTable.a(746936780));
         // The balloon is shown once at start, only while recording in mode 100 with interface 0
         // and the warning enabled. It appears when the alarm is at least
-        // PowerWarningWhenAlarmInHours away and AlarmSelector.ro() returns false.
+        // PowerWarningWhenAlarmInHours away and AlarmSelector.IsExternalPower() returns false.
         if (AppState.qy().Interface == 0 && this.deviceMode == 100 && !AppState.A && this.isRecording && AppState.qy().PowerWarningWhenAlarmInHours > 0 && AppState.qy().LowBatteryLevel != 0)
         {
             // Hours uses only the hours component of the TimeSpan. A span of 1 day and 2 hours
             // gives 2, not 26.
             TimeSpan value = AppState.y.Value - DateTime.Now;
-            if (value.Hours >= AppState.qy().PowerWarningWhenAlarmInHours && !AlarmSelector.ro())
+            if (value.Hours >= AppState.qy().PowerWarningWhenAlarmInHours && !AlarmSelector.IsExternalPower())
             {
                 this.ShowBalloon(string.Format(AppState.qx().nNoPowerLine, AppState.qy().LowBatteryLevel, value.Hours), 180);
             }
@@ -604,7 +604,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private void SetPendingMessage(string message)
     {
-        AlarmSelector.b(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref message);
+        AlarmSelector.WriteRegistryString(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref message);
     }
 
     /// <summary>
@@ -614,7 +614,7 @@ public sealed partial class AlarmSettingsForm : TForm
     private void LoadPendingMessage()
     {
         this.registryValue = string.Empty;
-        AlarmSelector.a(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref this.registryValue);
+        AlarmSelector.ReadRegistryString(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref this.registryValue);
         if (this.registryValue.Length > 0)
         {
             this.SetPendingMessage(string.Empty);
@@ -668,34 +668,34 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             if (secondChanged)
             {
-                AlarmSelector.d();
-                AlarmSelector.c();
+                AlarmSelector.ResetIdleTimer();
+                AlarmSelector.ResetShellIdleTimer();
             }
         }
         Acceleration reading;
         if (this.sensor != null)
         {
-            reading = this.sensor.dyghOa();
+            reading = this.sensor.GetAcceleration();
         }
         else
         {
             reading = new Acceleration(0d, 0d, 0d);
         }
         // The input to the filters is the sum of the x and y readings, each offset by 11.
-        float magnitude = (float)reading.a() + 11f + (float)reading.b() + 11f;
+        float magnitude = (float)reading.GetX() + 11f + (float)reading.GetY() + 11f;
         // When GSensorAdjustment is 1, the sensor is read two more times. If the first magnitude
         // exceeds both later ones, the drift is logged and the tick is skipped. isAdjusted is set
         // afterwards, so this test runs at most once until it is reset.
         if (!this.isAdjusted && this.sensor != null && AppState.qy().GSensorAdjustment == 1)
         {
-            Acceleration secondReading = this.sensor.dyghOa();
-            float secondMagnitude = (float)secondReading.a() + 11f + (float)secondReading.b() + 11f;
+            Acceleration secondReading = this.sensor.GetAcceleration();
+            float secondMagnitude = (float)secondReading.GetX() + 11f + (float)secondReading.GetY() + 11f;
             float drift = 0f;
             if (magnitude > secondMagnitude)
             {
                 drift = drift + magnitude - secondMagnitude;
-                Acceleration thirdReading = this.sensor.dyghOa();
-                float thirdMagnitude = (float)thirdReading.a() + 11f + (float)thirdReading.b() + 11f;
+                Acceleration thirdReading = this.sensor.GetAcceleration();
+                float thirdMagnitude = (float)thirdReading.GetX() + 11f + (float)thirdReading.GetY() + 11f;
                 if (magnitude > thirdMagnitude)
                 {
                     drift = drift + magnitude - thirdMagnitude;
@@ -707,7 +707,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         if (this.shortFilter != null && this.longFilter != null)
         {
-            this.shortFilter.a(magnitude);
+            this.shortFilter.AddValue(magnitude);
         }
         SensorItems.SensorItem sensorItem = null;
         if (this.isRecording || this.deviceMode != 100)
@@ -718,11 +718,11 @@ public sealed partial class AlarmSettingsForm : TForm
         this.isRolling = false;
         // Readings between -3 and 3 on z keep the previous facing state, which stops the state
         // from flickering near the horizontal.
-        if (reading.c() > 3d)
+        if (reading.GetZ() > 3d)
         {
             this.isFacingDown = false;
         }
-        if (reading.c() < -3d)
+        if (reading.GetZ() < -3d)
         {
             this.isFacingDown = true;
         }
@@ -758,7 +758,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 this.lastTilt = this.isFacingDown;
             }
         }
-        if (!this.isFacingDown && reading.a() > 5d)
+        if (!this.isFacingDown && reading.GetX() > 5d)
         {
             this.isRolling = true;
         }
@@ -768,15 +768,15 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         // A reading above 15 on x or y in either direction counts as a tilt gesture. The tick
         // returns only if the snooze stopped monitoring.
-        if (Math.Abs(reading.a()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936545)))
+        if (Math.Abs(reading.GetX()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936545)))
         {
             return;
         }
-        if (Math.Abs(reading.b()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936528)))
+        if (Math.Abs(reading.GetY()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936528)))
         {
             return;
         }
-        if (!this.isFacingDown && reading.b() > 5d)
+        if (!this.isFacingDown && reading.GetY() > 5d)
         {
             pickedUp = true;
             this.isTiltedRight = true;
@@ -796,7 +796,7 @@ public sealed partial class AlarmSettingsForm : TForm
             this.isTiltedRight = false;
         }
         this.UpdateStatusIcons(false);
-        float difference = Math.Abs(this.shortFilter.a() - this.longFilter.a()) * 100f;
+        float difference = Math.Abs(this.shortFilter.Avg() - this.longFilter.Avg()) * 100f;
         this.motionLevel = (int)difference;
         int excess = this.motionLevel - AppState.qy().GSensorSensitivityLevel;
         bool isMoving = excess > 0;
@@ -815,7 +815,7 @@ public sealed partial class AlarmSettingsForm : TForm
             if (isMoving || pickedUp)
             {
                 this.LeftButton.Text = string.Format(StringTable.a(746936365), this.motionLevel, AppState.qx().cGreatherThen, AppState.qy().GSensorSensitivityLevel);
-                this.logger.a(-1);
+                this.logger.SetVolume(-1);
                 this.ResetTextColors();
                 // motionScore is capped at 10. Each movement adds 5 and each still tick takes away
                 // 1, so the display returns to the idle state after up to 10 still ticks.
@@ -831,7 +831,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 if (this.motionScore <= 0)
                 {
                     this.LeftButton.Text = AppState.qx().BtnHome;
-                    this.logger.a(0);
+                    this.logger.SetVolume(0);
                     this.HighlightTextColors();
                     this.motionScore = 0;
                 }
@@ -901,13 +901,13 @@ public sealed partial class AlarmSettingsForm : TForm
             if (isMoving && sensorItem.Phase < AppState.qy().AwakeInMs)
             {
                 sensorItem.Phase += AppState.qy().SensorReadInMs;
-                this.longFilter.a(magnitude);
+                this.longFilter.AddValue(magnitude);
             }
             if (sensorItem.Phase > AppState.qy().AwakeInMs)
             {
                 sensorItem.Phase = AppState.qy().AwakeInMs - 10;
             }
-            this.longFilter.a(magnitude);
+            this.longFilter.AddValue(magnitude);
             if (this.sleepData.Entries.Count > 2 && this.phaseStage == 1)
             {
                 this.lastPeriod = this.sleepData.Entries[0].Period;
@@ -953,9 +953,9 @@ public sealed partial class AlarmSettingsForm : TForm
                             }
                             else
                             {
-                                AlarmSelector.a();
-                                AlarmSelector.a();
-                                AlarmSelector.a();
+                                AlarmSelector.Beep();
+                                AlarmSelector.Beep();
+                                AlarmSelector.Beep();
                             }
                         }
                         if (this.sleepData.Entries[lastIndex].Period.CompareTo(phaseStart) == 0)
@@ -994,9 +994,9 @@ public sealed partial class AlarmSettingsForm : TForm
             string text = string.Format(StringTable.a(746937297), new object[]
             {
                 this.tickCount.ToString(StringTable.a(746937122)),
-                reading.a().ToString(StringTable.a(746936651)),
-                reading.b().ToString(StringTable.a(746936651)),
-                reading.c().ToString(StringTable.a(746936651)),
+                reading.GetX().ToString(StringTable.a(746936651)),
+                reading.GetY().ToString(StringTable.a(746936651)),
+                reading.GetZ().ToString(StringTable.a(746936651)),
                 this.motionLevel.ToString(),
                 sensorItem.Phase.ToString(),
                 (sensorItem.Event == null) ? string.Empty : sensorItem.Event.ToString()
@@ -1046,7 +1046,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     this.levelCurrent = this.levelTarget;
                 }
-                this.logger.a((int)(this.levelCurrent * 1.0));
+                this.logger.SetVolume((int)(this.levelCurrent * 1.0));
             }
         }
     }
@@ -1096,7 +1096,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         if (this.deviceMode != 100)
         {
-            this.logger.e();
+            this.logger.StopMedia();
         }
         if (this.sensor != null)
         {

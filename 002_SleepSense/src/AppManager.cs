@@ -11,7 +11,7 @@ internal sealed class AppManager
     private AppManager()
     {
     }
-    public static AppManager a()
+    public static AppManager GetInstance()
     {
         if (instance == null)
         {
@@ -23,7 +23,7 @@ internal sealed class AppManager
     /// One entry per running program other than this one: its name, window title as description,
     /// and its process id as Id and Handle.
     /// </summary>
-    public List<NativeEntry> ph()
+    public List<NativeEntry> GetRunningApplications()
     {
         List<NativeEntry> entries = new List<NativeEntry>();
         int self = Process.GetCurrentProcess().Id;
@@ -46,7 +46,7 @@ internal sealed class AppManager
     /// Closes the program with this handle: its main window is asked to close, and a program
     /// without one is ended.
     /// </summary>
-    public void a(IntPtr handle)
+    public void CloseApplication(IntPtr handle)
     {
         using (Process process = Process.GetProcessById((int)handle))
         {

@@ -6,5 +6,5 @@ using System;
 /// </summary>
 public interface DeviceInfo : IDisposable
 {
-    double wayghOa();
+    double GetValue();
 }

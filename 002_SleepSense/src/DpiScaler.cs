@@ -43,9 +43,4 @@ internal static class DpiScaler
 	{
 		return (int)(value * Factor().Height);
 	}
-
-	public static int Scale(int value)
-	{
-		return ScaleY(value);
-	}
 }

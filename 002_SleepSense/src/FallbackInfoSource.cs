@@ -12,7 +12,7 @@ internal sealed class FallbackInfoSource : DeviceInfo
     {
         return new FallbackInfoSource();
     }
-    public double wayghOa()
+    public double GetValue()
     {
         return 0.0;
     }

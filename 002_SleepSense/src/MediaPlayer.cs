@@ -11,17 +11,13 @@ public sealed class MediaPlayer : IDisposable
     /// <summary>
     /// Sets the volume: a level of 0 to 100 percent, or -1 for the full (system) level.
     /// </summary>
-    public void SetVolumeRange(int level)
+    public void SetVolume(int level)
     {
         if (level < 0)
         {
             level = 100;
         }
         this.player.settings.volume = Math.Min(level, 100);
-    }
-    public void a(int level)
-    {
-        this.SetVolumeRange(level);
     }
     /// <summary>
     /// Opens a sound file to play.
@@ -30,22 +26,14 @@ public sealed class MediaPlayer : IDisposable
     {
         this.player.URL = fileName;
     }
-    public void a(string fileName)
-    {
-        this.OpenFileMedia(fileName);
-    }
     public void StartMedia()
     {
         this.player.controls.play();
     }
-    public void c()
-    {
-        this.StartMedia();
-    }
     /// <summary>
     /// Stops playing.
     /// </summary>
-    public void e()
+    public void StopMedia()
     {
         this.player.controls.stop();
     }

@@ -16,7 +16,7 @@ internal abstract class MessageHostBase : IDisposable
     {
         hostWindow = new MessageHostBase.HostWindow(this);
     }
-    protected void PostWakeMessage()
+    protected void SendWakeMessage()
     {
         // SendMessage blocks until the window has handled the message, so the poller waits for the
         // listeners to finish.
@@ -81,7 +81,7 @@ internal abstract class MessageHostBase : IDisposable
         protected override void WndProc(ref Message message)
         {
             // 50000 is this class's private wake message. The same value is used in
-            // PostWakeMessage.
+            // SendWakeMessage.
             if (message.Msg == 50000)
             {
                 this.Owner.OnWakeMessage();

@@ -36,7 +36,7 @@ internal abstract partial class PollingSensorBase : MessageHostBase, Acceleromet
                 {
                     currentStatus = (lastStatus = status);
                     stableCount = 0;
-                    base.PostWakeMessage();
+                    base.SendWakeMessage();
                 }
             }
             catch (Exception)

@@ -16,7 +16,7 @@ internal static class Program
 		Logger.ErrorCount++;
 		Logger.LogInfo(string.Format(StringTable.a(746927978), text, DateTime.Now));
 		Cursor.Current = Cursors.WaitCursor;
-		AlarmSelector.d();
+		AlarmSelector.ResetIdleTimer();
 		Logger.ErrorCount--;
 		Run(args);
 	}
@@ -25,10 +25,10 @@ internal static class Program
 	{
 		// Handler is attached before the single-instance check so failures there are logged too.
 		AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.OnUnhandledException);
-		using (SingleInstanceGuard dataAccess = new SingleInstanceGuard(AppState.jw))
+		using (SingleInstanceGuard guard = new SingleInstanceGuard(AppState.jw))
 		{
 			// The settings form only opens when this guard allows it and the state check passes.
-			if (dataAccess.a())
+			if (guard.IsFirstInstance())
 			{
 				Cursor.Current = Cursors.WaitCursor;
 				if (AppState.ri())

@@ -15,17 +15,17 @@ public static partial class ScheduledNotifier
 		public DateTime StartTime;
 		public DateTime EndTime;
 		public ulong IntervalMinutes;
-		public string Name;
-		public string Target;
-		public string Arguments;
-		public bool Enabled;
+		public string ApplicationName;
+		public string CommandLine;
+		public string Token;
+		public bool Piggyback;
 		public byte[] ToBytes()
 		{
-			// Arguments must fit the last string slot; the Name and Target slots are not
-			// length-checked, and a longer string there makes CopyTo throw.
-			if (this.Arguments.Length > 31) throw new ArgumentException(StringTable.a(746944468));
-			// The buffer holds a 16-byte Guid, three 8-byte values, three 520-byte Unicode string
-			// slots and one flag byte, so 16 + 24 + 1560 + 1 = 1145.
+			// Token must fit the last string slot; the ApplicationName and CommandLine slots are
+			// not length-checked, and a longer string there makes CopyTo throw.
+			if (this.Token.Length > 31) throw new ArgumentException(StringTable.a(746944468));
+			// The buffer holds a 16-byte Guid, three 8-byte values, two 520-byte and one 64-byte
+			// Unicode string slots and one flag byte, so 16 + 24 + 1040 + 64 + 1 = 1145.
 			byte[] array = new byte[1145];
 			Id.ToByteArray().CopyTo(array, 0);
 			BitConverter.GetBytes(this.StartTime.ToFileTime()).CopyTo(array, 16);
@@ -35,10 +35,10 @@ public static partial class ScheduledNotifier
 			ulong interval = this.IntervalMinutes * 60UL * 10000000UL;
 			BitConverter.GetBytes(interval).CopyTo(array, 32);
 			// Each string is copied without a terminator, relying on the zeroed buffer after it.
-			System.Text.Encoding.Unicode.GetBytes(this.Name).CopyTo(array, 40);
-			System.Text.Encoding.Unicode.GetBytes(this.Target).CopyTo(array, 560);
-			System.Text.Encoding.Unicode.GetBytes(this.Arguments).CopyTo(array, 1080);
-			BitConverter.GetBytes(this.Enabled).CopyTo(array, 1144);
+			System.Text.Encoding.Unicode.GetBytes(this.ApplicationName).CopyTo(array, 40);
+			System.Text.Encoding.Unicode.GetBytes(this.CommandLine).CopyTo(array, 560);
+			System.Text.Encoding.Unicode.GetBytes(this.Token).CopyTo(array, 1080);
+			BitConverter.GetBytes(this.Piggyback).CopyTo(array, 1144);
 			return array;
 		}
 	}
@@ -97,29 +97,29 @@ public static partial class ScheduledNotifier
 	{
 		public int Size;
 		public ScheduledNotifier.NotificationType Type;
-		public int Flags;
-		public IntPtr Name;
-		public IntPtr Path;
+		public int Event;
+		public IntPtr Application;
+		public IntPtr Arguments;
 		public ScheduledNotifier.SystemTimeValue StartTime;
 		public ScheduledNotifier.SystemTimeValue EndTime;
 	}
 	[StructLayout(LayoutKind.Sequential)]
 	struct MainForm
 	{
-		public ScheduledNotifier.NotificationTrigger Trigger;
-		public IntPtr Options;
-		public IntPtr Title;
-		public IntPtr Message;
-		public int Sound;
+		public ScheduledNotifier.NotificationTrigger ActionFlags;
+		public IntPtr DialogTitle;
+		public IntPtr DialogText;
+		public IntPtr SoundFile;
+		public int MaxSound;
 		public int Reserved;
 	}
 	[StructLayout(LayoutKind.Sequential)]
 	struct NotificationHandleInfo
 	{
 		public IntPtr Handle;
-		public int Size;
-		public IntPtr DataPointer;
-		public IntPtr ExtraPointer;
+		public int Status;
+		public IntPtr TriggerPointer;
+		public IntPtr NotificationPointer;
 	}
 	[DllImport("Coredll")]
 	static extern IntPtr CeSetUserNotificationEx(IntPtr handle, ref ScheduledNotifier.NotificationSettings trigger, ref ScheduledNotifier.MainForm notification);
@@ -155,8 +155,8 @@ public static partial class ScheduledNotifier
 		// after it, before the handle is checked.
 		IntPtr applicationPointer = Marshal.StringToBSTR(application);
 		IntPtr argumentsPointer = Marshal.StringToBSTR(arguments);
-		settings.Name = applicationPointer;
-		settings.Path = argumentsPointer;
+		settings.Application = applicationPointer;
+		settings.Arguments = argumentsPointer;
 		settings.StartTime = ScheduledNotifier.SystemTimeValue.FromDateTime(time);
 		// Passing no notification block registers a plain timed launch of the application rather
 		// than a user-visible alert.
@@ -176,7 +176,7 @@ public static partial class ScheduledNotifier
 		DateTime reminderTime = start.AddSeconds(-20.0);
 		if (reminderTime.Ticks > DateTime.Now.Ticks)
 		{
-			ScheduledNotifier.RegisterDefaultNotification(reminderTime);
+			ScheduledNotifier.ScheduleHelperLaunch(reminderTime);
 		}
 		// The launch is never scheduled less than 20 seconds from now; an earlier or past start is
 		// moved forward to that point.
@@ -189,7 +189,7 @@ public static partial class ScheduledNotifier
 		Logger.LogWarning(string.Format(StringTable.a(746944370), new object[] { application, commandLine, start }));
 	}
 
-	public static void RegisterDefaultNotification(DateTime time)
+	public static void ScheduleHelperLaunch(DateTime time)
 	{
 		string codeBase = Assembly.GetExecutingAssembly().Location;
 		string directory = Path.GetDirectoryName(codeBase);
@@ -288,15 +288,15 @@ public static partial class ScheduledNotifier
 			ScheduledNotifier.MainForm notification = default(ScheduledNotifier.MainForm);
 			ScheduledNotifier.NotificationSettings settings = default(ScheduledNotifier.NotificationSettings);
 			info = (ScheduledNotifier.NotificationHandleInfo)Marshal.PtrToStructure(buffer, typeof(ScheduledNotifier.NotificationHandleInfo));
-			settings = (ScheduledNotifier.NotificationSettings)Marshal.PtrToStructure(info.DataPointer, typeof(ScheduledNotifier.NotificationSettings));
-			string title = null;
-			if (info.ExtraPointer != IntPtr.Zero)
+			settings = (ScheduledNotifier.NotificationSettings)Marshal.PtrToStructure(info.TriggerPointer, typeof(ScheduledNotifier.NotificationSettings));
+			string dialogText = null;
+			if (info.NotificationPointer != IntPtr.Zero)
 			{
-				notification = (ScheduledNotifier.MainForm)Marshal.PtrToStructure(info.ExtraPointer, typeof(ScheduledNotifier.MainForm));
-				title = Marshal.PtrToStringUni(notification.Title);
+				notification = (ScheduledNotifier.MainForm)Marshal.PtrToStructure(info.NotificationPointer, typeof(ScheduledNotifier.MainForm));
+				dialogText = Marshal.PtrToStringUni(notification.DialogText);
 			}
-			string applicationName = Marshal.PtrToStringUni(settings.Name);
-			string arguments = Marshal.PtrToStringUni(settings.Path);
+			string applicationName = Marshal.PtrToStringUni(settings.Application);
+			string arguments = Marshal.PtrToStringUni(settings.Arguments);
 			// The buffer is freed before comparing, so the strings must already be copied out of
 			// it.
 			Marshal.FreeHGlobal(buffer);
@@ -319,7 +319,7 @@ public static partial class ScheduledNotifier
 					}
 				}
 			}
-			else if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.a(746944082)) != -1 && title != null && title.IndexOf(AppState.qx().Title) != -1)
+			else if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.a(746944082)) != -1 && dialogText != null && dialogText.IndexOf(AppState.qx().Title) != -1)
 			{
 				return handle;
 			}

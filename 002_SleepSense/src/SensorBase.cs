@@ -1,22 +1,21 @@
 using System;
 
 /// <summary>
-/// Base of the HTC sensor classes: the value they report and the dispose pattern they override
-/// (TyghOb is the Dispose(bool) of this family).
+/// Base of the HTC sensor classes: the value they report and the dispose pattern they override.
 /// </summary>
 internal abstract class SensorBase : DeviceInfo
 {
-    public abstract double wayghOa();
+    public abstract double GetValue();
     public void Dispose()
     {
-        this.TyghOb(true);
+        this.Dispose(true);
         GC.SuppressFinalize(this);
     }
-    protected virtual void TyghOb(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
     }
     ~SensorBase()
     {
-        this.TyghOb(false);
+        this.Dispose(false);
     }
 }

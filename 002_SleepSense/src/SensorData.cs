@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential)]
 public struct SensorData
 {
-    public short a;
-    public short b;
-    public short c;
+    public short X;
+    public short Y;
+    public short Z;
 }

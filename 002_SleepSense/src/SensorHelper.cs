@@ -5,9 +5,9 @@ using System;
 /// </summary>
 public struct SensorReading
 {
-    public float a;
-    public float b;
-    public float c;
+    public float X;
+    public float Y;
+    public float Z;
 }
 
 /// <summary>
@@ -15,13 +15,13 @@ public struct SensorReading
 /// </summary>
 internal static class SensorHelper
 {
-    public static SmiResult a(ref SensorReading reading)
+    public static SmiResult ReadVector(ref SensorReading reading)
     {
         Accelerometer2.AccelerometerVector vector = default(Accelerometer2.AccelerometerVector);
         SmiResult result = Accelerometer2.SmiAccelerometerGetVector(ref vector);
-        reading.a = vector.X;
-        reading.b = vector.Y;
-        reading.c = vector.Z;
+        reading.X = vector.X;
+        reading.Y = vector.Y;
+        reading.Z = vector.Z;
         return result;
     }
 }

@@ -7,7 +7,7 @@ using System;
 /// </summary>
 public static class SensorRegistry
 {
-    public static Accelerometer a(int gsensorId)
+    public static Accelerometer Open(int gsensorId)
     {
         if (gsensorId == 0 || gsensorId == 1 || gsensorId == 3)
         {

@@ -22,7 +22,7 @@ internal sealed class SingleInstanceGuard : IDisposable
     /// <summary>
     /// True for the only instance of this name.
     /// </summary>
-    public bool a()
+    public bool IsFirstInstance()
     {
         return this.first;
     }

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Moving average over the last n values. The form calls it by its short names a(value) and
-/// a(), the sensor items by AddValue and Avg.
+/// Moving average over the last n values.
 /// </summary>
 public sealed class SmoothingFilter
 {
@@ -32,8 +31,4 @@ public sealed class SmoothingFilter
 	{
 		return this.values.Count == 0 ? 0f : this.sum / this.values.Count;
 	}
-
-	public void a(float value) { this.AddValue(value); }
-
-	public float a() { return this.Avg(); }
 }

@@ -31,20 +31,20 @@ internal sealed class SpeedSensor : SensorBase
         HTCSensorGetDataOutput(this.handle, out result);
         return result;
     }
-    public override double wayghOa()
+    public override double GetValue()
     {
         // Scales the reading's b field by a fixed factor; the sign and range follow the raw sensor
         // value.
-        return this.ReadData().b * 3.6298076923076925;
+        return this.ReadData().Y * 3.6298076923076925;
     }
     /// <summary>
     /// Освобождение ресурса управления датчиком
     /// </summary>
-    protected override void TyghOb(bool disposing)
+    protected override void Dispose(bool disposing)
     {
         // Base cleanup runs first; the handle is then closed once and zeroed so a repeated call
         // does nothing.
-        base.TyghOb(disposing);
+        base.Dispose(disposing);
         if (this.handle != IntPtr.Zero)
         {
             HtcNative.HTCSensorClose(this.handle);
