@@ -70,7 +70,7 @@ public class AlarmPageTests
 		Assert.Equal(1, AppState.GetSettings().Alarms[0].Status);
 		Assert.Equal(16, list.Items.Count);
 		Assert.NotEqual(offIcon, list.Items[0].CategoryIcon);
-		Assert.Equal(AppState.GetSettings().Alarms[0].AlarmTime, AppState.TimeUntilAlarm);
+		Assert.Equal(AppState.GetSettings().Alarms[0].AlarmTime, AppState.RingTime);
 		PageDriver.Close(form);
 	}
 
@@ -123,17 +123,17 @@ public class AlarmPageTests
 		AlarmSettingsForm form = FormDriver.Start();
 		string folder = AppState.AlarmSoundPath();
 		File.WriteAllText(folder + "bell.wav", string.Empty);
-		string bracket = AppState.GetLanguage().wSBracket;
+		string bracket = AppState.GetStrings().wSBracket;
 		try
 		{
 			Assert.Equal(folder + "bell.wav", FormDriver.Call(form, "AddAlarmFullFileName", folder, string.Empty));
 			Assert.Equal(folder + "gong.mp3", FormDriver.Call(form, "AddAlarmFullFileName", folder, "gong.mp3"));
-			AppState.GetLanguage().wSBracket = "[{0}]";
-			Assert.Equal(AppState.GetSignatureLocation() + "gong.mp3", FormDriver.Call(form, "AddAlarmFullFileName", folder, "[gong.mp3]"));
+			AppState.GetStrings().wSBracket = "[{0}]";
+			Assert.Equal(AppState.SoundsPath() + "gong.mp3", FormDriver.Call(form, "AddAlarmFullFileName", folder, "[gong.mp3]"));
 		}
 		finally
 		{
-			AppState.GetLanguage().wSBracket = bracket;
+			AppState.GetStrings().wSBracket = bracket;
 			File.Delete(folder + "bell.wav");
 			PageDriver.Close(form);
 		}

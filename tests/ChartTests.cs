@@ -256,7 +256,7 @@ public class ChartTests
     [InlineData((int)AppState.ChartKind.Sleep, (int)AppState.ChartDetail.Detailed)]
     public void SaveSleepChartDrawsTheNight(int kind, int detail)
     {
-        FormDriver.Answer(System.Windows.Forms.DialogResult.OK, () => AppState.ri());
+        FormDriver.Answer(System.Windows.Forms.DialogResult.OK, () => AppState.Startup());
         SensorItems night = Night();
         SleepChartPainter.SaveSleepChart(night, kind, detail, false);
         using (Bitmap chart = new Bitmap(night.FileNamePNG))

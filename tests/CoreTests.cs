@@ -16,7 +16,7 @@ public class CoreTests
 		File.Delete(ApplicationTexts.TextsFile);
 		File.Delete(ApplicationTheme.ThemeFile);
 		bool started = false;
-		List<string> notices = FormDriver.Answer(DialogResult.OK, () => started = AppState.ri());
+		List<string> notices = FormDriver.Answer(DialogResult.OK, () => started = AppState.Startup());
 		Assert.True(started);
 		Assert.Equal(3, notices.Count);
 		Assert.Single(AppState.GetSettings().Alarms);
@@ -25,8 +25,8 @@ public class CoreTests
 		Assert.True(File.Exists(ApplicationTheme.ThemeFile));
 
 		AppState.GetSettings().LowBatteryLevel = 17;
-		AppState.qw();
-		Assert.Empty(FormDriver.Answer(DialogResult.OK, () => AppState.ri()));
+		AppState.Shutdown();
+		Assert.Empty(FormDriver.Answer(DialogResult.OK, () => AppState.Startup()));
 		Assert.Equal(17, AppState.GetSettings().LowBatteryLevel);
 	}
 
@@ -34,7 +34,7 @@ public class CoreTests
 	public void TheDefaultThemeAppliesToTheFormWithoutAFatalError()
 	{
 		File.Delete(ApplicationTheme.ThemeFile);
-		FormDriver.Answer(DialogResult.OK, () => AppState.ri());
+		FormDriver.Answer(DialogResult.OK, () => AppState.Startup());
 		AlarmSettingsForm form = null;
 		List<string> errors = FormDriver.Answer(DialogResult.OK, () => form = FormDriver.Create());
 		Assert.Empty(errors);
@@ -45,7 +45,7 @@ public class CoreTests
 	[Fact]
 	public void ANightSavedAsXmlLoadsBackWithItsEntriesAndTotals()
 	{
-		FormDriver.Answer(DialogResult.OK, () => AppState.ri());
+		FormDriver.Answer(DialogResult.OK, () => AppState.Startup());
 		DateTime alarm = new DateTime(2026, 3, 15, 7, 0, 0);
 		SensorItems night = new SensorItems(alarm);
 		night.StartTime = alarm.AddHours(-2);
@@ -86,7 +86,7 @@ public class CoreTests
 		// the way home.
 		int errors = Logger.ErrorCount;
 		AppState.GetTheme().Controls[ApplicationTheme.SearchForObject(StringTable.Get(746931560) + StringTable.Get(746934490))].ImageFile1 = "Missing.png";
-		AppState.GetSettings().Alarms[AppState.ActiveAlarm].ThemeFolder += "2";
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ThemeFolder += "2";
 		FormDriver.Call(form, "ChangeCurrentSettingsPanel");
 		Assert.Single(FormDriver.Answer(DialogResult.OK, () => FormDriver.Call(form, "LoadMainScreen", false)));
 		// Its error box counts among the process's errors: the next test starts without it.

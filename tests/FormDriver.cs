@@ -25,7 +25,7 @@ internal static class FormDriver
 	public static AlarmSettingsForm Start(params string[] args)
 	{
 		Restart();
-		Answer(DialogResult.OK, () => Assert(AppState.ri()));
+		Answer(DialogResult.OK, () => Assert(AppState.Startup()));
 		AlarmSettingsForm form = null;
 		Answer(DialogResult.OK, () => { form = Create(args); form.Show(); Settle(form); });
 		return form;
@@ -42,7 +42,7 @@ internal static class FormDriver
 	private static IDictionary environment;
 
 	/// <summary>
-	/// Makes the main form, as Program does after AppState.ri().
+	/// Makes the main form, as Program does after AppState.Startup().
 	/// </summary>
 	public static AlarmSettingsForm Create(params string[] args)
 	{
@@ -118,7 +118,7 @@ internal static class FormDriver
 	{
 		if (!started)
 		{
-			throw new InvalidOperationException("AppState.ri() stopped the start");
+			throw new InvalidOperationException("AppState.Startup() stopped the start");
 		}
 	}
 

@@ -28,7 +28,7 @@ public class NavigationTests
 		FormDriver.Get<MenuItem>(form, "exitMenuItem").PerformClick();
 		Application.DoEvents();
 		Assert.True(form.IsDisposed);
-		AppState.qw();
+		AppState.Shutdown();
 		Assert.True(File.Exists(SleepSense.ApplicationSettings.ApplicationDataFile));
 	}
 }

@@ -49,8 +49,8 @@ public class NightTests
 		}
 		AlarmSettingsForm form = FormDriver.Start();
 		AppState.GetSettings().GSensorID = 0;
-		AppState.GetSettings().Alarms[AppState.B].AlarmTime = alarm;
-		AppState.GetSettings().Alarms[AppState.B].PhaseMinutes = 30;
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime = alarm;
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes = 30;
 		FormDriver.Answer(DialogResult.No, () => FormDriver.Press(form, "RightButton"));
 		FormDriver.Get<Timer>(form, "sampleTimer").Enabled = false;
 		FormDriver.Call(form, "EnableTimers", false);
@@ -88,7 +88,7 @@ public class NightTests
 
 	private static void End(AlarmSettingsForm form)
 	{
-		AppState.A = false;
+		AppState.AlarmTriggered = false;
 		form.Dispose();
 		Environment.SetEnvironmentVariable("SLEEPSENSE_SENSOR_FILE", null);
 	}
@@ -112,7 +112,7 @@ public class NightTests
 		Assert.Equal(100, Player(form).settings.volume);
 		Assert.NotEqual(AppState.GetStrings().BtnHome, FormDriver.Get<Control>(form, "LeftButton").Text);
 		Tick(form, 2);
-		Assert.Equal(FileSizeFormatter.Format(true), FormDriver.Get<Control>(form, "UpperPicture").Text);
+		Assert.Equal(FileSizeFormatter.PlacementText(true), FormDriver.Get<Control>(form, "UpperPicture").Text);
 
 		// Home: the sound stops and the keys are back in their own colour.
 		FormDriver.Press(form, "LeftButton");
@@ -180,7 +180,7 @@ public class NightTests
 		Sensor(Repeat(5, Still));
 		DateTime alarm = ThisMinute.AddMinutes(10);
 		AlarmSettingsForm form = StartNight(alarm);
-		AppState.GetSettings().Alarms[AppState.B].WakeUpVolumeLevel = 60;
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].WakeUpVolumeLevel = 60;
 		AppState.GetSettings().WakeUpToMaximumSoundLevelInSeconds = 3;
 		Tick(form);
 		// 100 minutes up to now: awake at the start, a peak of movement an hour ago, the window
@@ -199,13 +199,13 @@ public class NightTests
 		// The last full minute moved less than the smoothed peak: no wake-up.
 		night.Entries[98].Phase = 900;
 		Tick(form);
-		Assert.False(AppState.A);
+		Assert.False(AppState.AlarmTriggered);
 		Assert.Equal(0, FormDriver.Get<int>(form, "alarmPhase"));
 
 		night.Entries[98].Phase = 2000;
 		FormDriver.Set(form, "lastPeriod", DateTime.MinValue);
 		Tick(form);
-		Assert.True(AppState.A);
+		Assert.True(AppState.AlarmTriggered);
 		Assert.Equal(1, FormDriver.Get<int>(form, "alarmPhase"));
 		Assert.Contains(AppState.SleepEvent.WakeUp.ToString(), night.Entries[98].Event);
 		List<int> volumes = new List<int>();
@@ -228,24 +228,24 @@ public class NightTests
 		string png = FormDriver.Get<SensorItems>(form, "sleepData").FileNamePNG;
 		File.Delete(png);
 		// The alarm's background is missing: the error shows and the background shown stays.
-		AppState.GetSettings().Alarms[AppState.B].AlarmBackgroundFile = "missing.png";
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmBackgroundFile = "missing.png";
 		Assert.Single(FormDriver.Answer(DialogResult.OK, () => Tick(form, 3)));
 		Assert.True(form.BackgroundImage.Width > 0);
-		Assert.True(AppState.A);
+		Assert.True(AppState.AlarmTriggered);
 		Assert.Equal(2, FormDriver.Get<int>(form, "alarmPhase"));
 		Assert.Equal(8, Player(form).settings.volume);
 
 		// The snooze menu's first item: the alarm's snooze minutes from now.
 		FormDriver.Call(form, "OnSnoozeClicked", FormDriver.Get<MenuItem>(form, "toolsSnoozeItemOne"), EventArgs.Empty);
-		Assert.False(AppState.A);
-		Assert.Equal(ThisMinute.AddMinutes(AppState.GetSettings().Alarms[AppState.B].SnoozeMinutes), AppState.y);
+		Assert.False(AppState.AlarmTriggered);
+		Assert.Equal(ThisMinute.AddMinutes(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].SnoozeMinutes), AppState.RingTime);
 		Assert.False(Player(form).playState == WMPPlayState.wmppsPlaying);
 		Tick(form);
-		Assert.False(AppState.A);
+		Assert.False(AppState.AlarmTriggered);
 
-		AppState.y = ThisMinute;
+		AppState.RingTime = ThisMinute;
 		Tick(form);
-		Assert.True(AppState.A);
+		Assert.True(AppState.AlarmTriggered);
 
 		// The night before, with its running average over two nights: tonight makes it three.
 		AppState.GetSettings().MinimalSleepTimeForAverageInHours = 0;
@@ -262,7 +262,7 @@ public class NightTests
 		before.Phase = 450;
 		FormDriver.Get<SensorItems>(form, "sleepData").Entries.Insert(0, before);
 		FormDriver.Press(form, "RightButton");
-		Assert.False(AppState.A);
+		Assert.False(AppState.AlarmTriggered);
 		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
 		string saved = File.ReadAllText(xml);
 		Assert.Contains("<Phase>450</Phase>", saved);
@@ -278,7 +278,7 @@ public class NightTests
 	{
 		// As the scheduled start runs the program: the alarm's index as its argument.
 		Sensor(Repeat(3, Still));
-		FormDriver.Answer(DialogResult.OK, () => AppState.ri());
+		FormDriver.Answer(DialogResult.OK, () => AppState.Startup());
 		int index = AppState.GetSettings().GetGlobalAlarm();
 		AppState.GetSettings().Alarms[index].Status = 1;
 		AppState.GetSettings().Alarms[index].AlarmTime = ThisMinute.AddMinutes(-1);
@@ -301,13 +301,13 @@ public class NightTests
 		Sensor(Repeat(20, Still).Concat(Repeat(15, FaceDown)).Concat(Repeat(2, Still)).ToArray());
 		AlarmSettingsForm form = StartNight(ThisMinute.AddMinutes(-1));
 		// A snooze as long as the add-to-timer step is still one snooze.
-		AppState.GetSettings().Alarms[AppState.B].SnoozeMinutes = AppState.GetSettings().AddToTimerInMinutes;
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].SnoozeMinutes = AppState.GetSettings().AddToTimerInMinutes;
 		Tick(form, 35);
-		Assert.True(AppState.A);
+		Assert.True(AppState.AlarmTriggered);
 		DateTime snoozed = ThisMinute;
 		Tick(form);
-		Assert.False(AppState.A);
-		Assert.InRange(AppState.y.Value, snoozed.AddMinutes(AppState.GetSettings().AddToTimerInMinutes), ThisMinute.AddMinutes(AppState.GetSettings().AddToTimerInMinutes));
+		Assert.False(AppState.AlarmTriggered);
+		Assert.InRange(AppState.RingTime.Value, snoozed.AddMinutes(AppState.GetSettings().AddToTimerInMinutes), ThisMinute.AddMinutes(AppState.GetSettings().AddToTimerInMinutes));
 		Assert.True(FormDriver.Get<bool>(form, "isRunning"));
 		End(form);
 	}
@@ -326,10 +326,10 @@ public class NightTests
 			Assert.False(FormDriver.Get<bool>(form, "isRunning"));
 			Assert.False(FormDriver.Get<bool>(form, "isRecording"));
 			// Without the sensor the update tick rings the alarm on time and raises its sound.
-			AppState.y = ThisMinute;
+			AppState.RingTime = ThisMinute;
 			FormDriver.Call(form, "OnUpdateTimerTick", form, EventArgs.Empty);
 			FormDriver.Call(form, "OnUpdateTimerTick", form, EventArgs.Empty);
-			Assert.True(AppState.A);
+			Assert.True(AppState.AlarmTriggered);
 			Assert.True(Player(form).settings.volume > 0);
 			End(form);
 

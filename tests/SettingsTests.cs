@@ -31,7 +31,7 @@ public class SettingsTests
 		FormDriver.Press(form, "LeftButton");
 		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
 		PageDriver.Close(form);
-		AppState.qw();
+		AppState.Shutdown();
 
 		form = FormDriver.Start();
 		Assert.Equal(1, AppState.GetSettings().Interface);
@@ -68,7 +68,7 @@ public class SettingsTests
 		PageDriver.Close(PageDriver.StartFresh());
 		AppState.GetSettings().StartPage = 1;
 		AppState.GetSettings().Interface = 1;
-		AppState.qw();
+		AppState.Shutdown();
 		AlarmSettingsForm form = FormDriver.Start();
 		Assert.Equal(100, FormDriver.Get<int[]>(form, "pageIds")[FormDriver.Get<int>(form, "currentPage")]);
 		Assert.Equal(3, FormDriver.Get<int>(form, "deviceMode"));

@@ -52,13 +52,13 @@ internal sealed class Accelerometer2 : PollingSensorBase
 	{
 		SensorReading reading = default(SensorReading);
 		SensorHelper.ReadVector(ref reading);
-		string text = string.Format(StringTable.a(746942663), new object[]
+		string text = string.Format(StringTable.Get(746942663), new object[]
 		{
 			reading.X,
 			reading.Y,
 			reading.Z
 		});
-		return StringTable.a(746942513) + text;
+		return StringTable.Get(746942513) + text;
 	}
 
 	public override Acceleration GetAcceleration()
@@ -75,7 +75,7 @@ internal sealed class Accelerometer2 : PollingSensorBase
 		// read.
 		if (smiResult != 0)
 		{
-			throw new InvalidOperationException(string.Format(StringTable.a(746934901), smiResult.ToString()));
+			throw new InvalidOperationException(string.Format(StringTable.Get(746934901), smiResult.ToString()));
 		}
 		// The result is passed through Scale with a factor of 10 before being returned.
 		return result.Scale(scale);

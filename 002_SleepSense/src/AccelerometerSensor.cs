@@ -59,7 +59,7 @@ public sealed class AccelerometerSensor : Accelerometer, IDisposable
         int result = AccelerometerSensor.TSRegisterAcceleration(moduleHandle, 100u, out sensor.registrationHandle);
         if (result != 0)
         {
-            throw new InvalidOperationException(string.Format(StringTable.a(746934901), result.ToString()));
+            throw new InvalidOperationException(string.Format(StringTable.Get(746934901), result.ToString()));
         }
         return sensor;
     }

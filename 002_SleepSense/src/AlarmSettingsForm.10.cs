@@ -398,7 +398,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private bool nextAlarmByMinute(int index, bool warn)
 	{
 		ApplicationSettings settings = AppState.GetSettings();
-		DateTime? next = FileSizeFormatter.StringToDateTime(settings.Alarms[index].AlarmTime, true);
+		DateTime? next = FileSizeFormatter.ToAlarmTime(settings.Alarms[index].AlarmTime, true);
 		if (!next.HasValue)
 		{
 			return false;
@@ -414,7 +414,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	/// <summary>
 	/// An alarm's picture or sound as a full path: a name in the folder, a name in brackets
-	/// (wSBracket) in the second folder (ApplicationPath for pictures, GetSignatureLocation for
+	/// (wSBracket) in the second folder (PicturesPath for pictures, SoundsPath for
 	/// sounds), no name a random picture or sound of the folder (empty when it has none).
 	/// </summary>
 	private string ResolveMediaFile(string folder, string file)
@@ -432,11 +432,11 @@ public sealed partial class AlarmSettingsForm : TForm
 			}
 			return files.Count == 0 ? string.Empty : files[mediaRandom.Next(files.Count)];
 		}
-		string bracket = AppState.GetLanguage().wSBracket;
+		string bracket = AppState.GetStrings().wSBracket;
 		int at = bracket.IndexOf("{0}");
 		if (at >= 0 && file.Length >= bracket.Length - 3 && file.StartsWith(bracket.Substring(0, at)) && file.EndsWith(bracket.Substring(at + 3)))
 		{
-			return (sound ? AppState.GetSignatureLocation() : AppState.ApplicationPath()) + file.Substring(at, file.Length - bracket.Length + 3);
+			return (sound ? AppState.SoundsPath() : AppState.PicturesPath()) + file.Substring(at, file.Length - bracket.Length + 3);
 		}
 		return folder + file;
 	}
@@ -561,7 +561,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			repeatOn += marker;
 		}
-		AppState.GetSettings().Alarms[AppState.B].RepeatOn = repeatOn;
+		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].RepeatOn = repeatOn;
 		AppState.GetSettings().Save();
 	}
 
@@ -587,11 +587,11 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void MoveRunningAlarm(int minutes)
 	{
-		ApplicationSettings.AlarmControl alarm = AppState.GetSettings().Alarms[AppState.B];
+		ApplicationSettings.AlarmControl alarm = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo];
 		alarm.AlarmTime = alarm.AlarmTime.AddMinutes(minutes);
-		if (AppState.y.HasValue)
+		if (AppState.RingTime.HasValue)
 		{
-			AppState.y = AppState.y.Value.AddMinutes(minutes);
+			AppState.RingTime = AppState.RingTime.Value.AddMinutes(minutes);
 		}
 		AppState.GetSettings().Save();
 		AppState.GetSettings().GetGlobalAlarm();
@@ -743,7 +743,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void ChangeCurrentSettingsPanel()
 	{
 		AppState.GetSettings().GetGlobalAlarm();
-		if (AppState.GetSettings().Alarms[AppState.ActiveAlarm].ThemeFolder != this.appliedThemeFolder)
+		if (AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ThemeFolder != this.appliedThemeFolder)
 		{
 			this.alarmsDirty = true;
 		}

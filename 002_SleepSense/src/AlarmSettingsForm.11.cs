@@ -84,9 +84,9 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void HandleFacingDown()
 	{
-		if (AppState.qy().TimeOutWithMovement == 1 || AppState.qy().TimeOutWithMovement == 2)
+		if (AppState.GetSettings().TimeOutWithMovement == 1 || AppState.GetSettings().TimeOutWithMovement == 2)
 		{
-			this.timeoutMinutes = AppState.qy().TimeOutMinutes;
+			this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
 		}
 	}
 
@@ -96,34 +96,34 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void HandlePickedUp()
 	{
-		if (AppState.qy().TimeOutWithMovement == 1 || AppState.qy().TimeOutWithMovement == 3)
+		if (AppState.GetSettings().TimeOutWithMovement == 1 || AppState.GetSettings().TimeOutWithMovement == 3)
 		{
-			this.timeoutMinutes = AppState.qy().TimeOutMinutes;
+			this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
 		}
 	}
 
 	/// <summary>
-	/// On the night's screen: once the ring target (AppState.y) is reached, the alarm rings (a
+	/// On the night's screen: once the ring target (AppState.RingTime) is reached, the alarm rings (a
 	/// wake-up sound or a snooze gives way to it). An alarm nobody stops ends the night after
 	/// AlarmExpireInMinutes; then true is returned, as the monitoring has stopped.
 	/// </summary>
 	private bool ProcessAlarmTime()
 	{
-		if (this.deviceMode != 100 || !AppState.y.HasValue)
+		if (this.deviceMode != 100 || !AppState.RingTime.HasValue)
 		{
 			return false;
 		}
 		DateTime now = DateTime.Now;
-		if (AppState.A && this.alarmPhase == 2)
+		if (AppState.AlarmTriggered && this.alarmPhase == 2)
 		{
-			if (AppState.qy().AlarmExpireInMinutes > 0 && now >= AppState.y.Value.AddMinutes((double)AppState.qy().AlarmExpireInMinutes))
+			if (AppState.GetSettings().AlarmExpireInMinutes > 0 && now >= AppState.RingTime.Value.AddMinutes((double)AppState.GetSettings().AlarmExpireInMinutes))
 			{
 				this.EndNight(false);
 				return true;
 			}
 			return false;
 		}
-		if (now < AppState.y.Value)
+		if (now < AppState.RingTime.Value)
 		{
 			return false;
 		}
@@ -140,25 +140,25 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void TriggerWakeUp()
 	{
-		ApplicationSettings.AlarmControl alarm = AppState.qy().Alarms[AppState.B];
+		ApplicationSettings.AlarmControl alarm = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo];
 		int level;
 		string sound;
 		bool vibrate;
 		if (this.alarmPhase == 1)
 		{
 			level = alarm.WakeUpVolumeLevel;
-			this.rampSteps = AppState.qy().WakeUpToMaximumSoundLevelInSeconds;
+			this.rampSteps = AppState.GetSettings().WakeUpToMaximumSoundLevelInSeconds;
 			sound = this.AddAlarmFullFileName(AppState.WakeUpSoundPath(), alarm.WakeUpSoundFile);
 			vibrate = alarm.WakeUpVibrate;
 		}
 		else
 		{
 			level = alarm.AlarmVolumeLevel;
-			this.rampSteps = AppState.qy().AlarmToMaximumSoundLevelInSeconds;
+			this.rampSteps = AppState.GetSettings().AlarmToMaximumSoundLevelInSeconds;
 			sound = this.AddAlarmFullFileName(AppState.AlarmSoundPath(), alarm.AlarmSoundFile);
 			vibrate = alarm.AlarmVibrate;
 		}
-		AppState.A = true;
+		AppState.AlarmTriggered = true;
 		this.alarmSuppressed = false;
 		this.alarmStatus = 2;
 		this.levelTarget = level < 0 ? 100.0 : (double)level;
@@ -181,7 +181,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void ShowAlarmScreen()
 	{
-		if (!this.isRunning && !AppState.A && !this.alarmSuppressed)
+		if (!this.isRunning && !AppState.AlarmTriggered && !this.alarmSuppressed)
 		{
 			this.sleepData = null;
 			this.alarmPhase = 0;
@@ -189,10 +189,10 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.lastPeriod = DateTime.MinValue;
 			this.countdownMinute = SensorItems.GetDateTimeMinute(DateTime.Now);
 			this.StopAlarm();
-			AppState.y = new DateTime?(AppState.qy().Alarms[AppState.B].AlarmTime);
+			AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
 		}
 		this.deviceMode = 100;
-		if (!AppState.A)
+		if (!AppState.AlarmTriggered)
 		{
 			this.alarmStatus = 1;
 		}
@@ -220,7 +220,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		base.Menu = this.toolsMainMenu;
 		this.RefreshMenu();
 		this.UpdateStatusIcons(true);
-		this.Text = ApplicationSettings.GetAlarmDescription(AppState.B, false);
+		this.Text = ApplicationSettings.GetAlarmDescription(AppState.GlobalAlarmNo, false);
 		this.ResumeLayout(false);
 		this.EnableTimers(true);
 	}
@@ -258,7 +258,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void OnAlarmCloseClicked(object sender, EventArgs e)
 	{
-		if (AppState.A)
+		if (AppState.AlarmTriggered)
 		{
 			this.ApplySnooze();
 			return;
@@ -273,7 +273,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void EndNight(bool stoppedByUser)
 	{
 		this.StopAlarm();
-		AppState.A = false;
+		AppState.AlarmTriggered = false;
 		this.alarmSuppressed = false;
 		this.alarmPhase = 0;
 		this.alarmStatus = 1;
@@ -293,26 +293,26 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void RefreshMenu()
 	{
 		bool snooze = this.IsSnoozeExpired();
-		int minutes = snooze ? AppState.qy().Alarms[AppState.B].SnoozeMinutes : AppState.qy().TimeOutMinutes;
-		this.toolsMenu.Text = AppState.qx().Menu;
-		this.toolsAlarmsMenu.Text = AppState.qx().Alarms;
-		this.applicationsMenuItem.Text = AppState.qx().CloseApplication;
-		this.toolsSnoozeMenu.Text = snooze ? AppState.qx().Snooze : AppState.qx().SleepTimer;
-		this.toolsSnoozeItemOne.Text = minutes.ToString() + StringTable.a(746935796) + AppState.qx().Minutes;
-		this.toolsSnoozeItemTwo.Text = AppState.qy().AddToTimerInMinutes.ToString() + StringTable.a(746935796) + AppState.qx().Minutes;
+		int minutes = snooze ? AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].SnoozeMinutes : AppState.GetSettings().TimeOutMinutes;
+		this.toolsMenu.Text = AppState.GetStrings().Menu;
+		this.toolsAlarmsMenu.Text = AppState.GetStrings().Alarms;
+		this.applicationsMenuItem.Text = AppState.GetStrings().CloseApplication;
+		this.toolsSnoozeMenu.Text = snooze ? AppState.GetStrings().Snooze : AppState.GetStrings().SleepTimer;
+		this.toolsSnoozeItemOne.Text = minutes.ToString() + StringTable.Get(746935796) + AppState.GetStrings().Minutes;
+		this.toolsSnoozeItemTwo.Text = AppState.GetSettings().AddToTimerInMinutes.ToString() + StringTable.Get(746935796) + AppState.GetStrings().Minutes;
 		// The programs the sleep timer closes are chosen among those running now.
-		if (!AppState.A)
+		if (!AppState.AlarmTriggered)
 		{
 			this.applicationsMenuItem.Enabled = true;
 			this.OnApplicationsMenuPopup(this, EventArgs.Empty);
 		}
-		if (AppState.A)
+		if (AppState.AlarmTriggered)
 		{
-			this.SetSoftKeyLabels(true, 1, AppState.qx().Snooze, 2, AppState.qx().BtnStop);
+			this.SetSoftKeyLabels(true, 1, AppState.GetStrings().Snooze, 2, AppState.GetStrings().BtnStop);
 		}
 		else
 		{
-			this.SetSoftKeyLabels(true, 1, AppState.qx().BtnStop, -1, string.Empty);
+			this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnStop, -1, string.Empty);
 		}
 		this.toolsExitItem.Text = this.LeftButton.Text;
 	}
@@ -324,10 +324,10 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void RefreshAlarmDisplay(bool force)
 	{
-		if (force && AppState.A)
+		if (force && AppState.AlarmTriggered)
 		{
 			this.StopAlarm();
-			AppState.A = false;
+			AppState.AlarmTriggered = false;
 			this.alarmStatus = 1;
 			this.alarmSuppressed = true;
 			this.RefreshMenu();
@@ -336,22 +336,22 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			return;
 		}
-		string state = AppState.qx().SensorStatus;
-		if (AppState.A)
+		string state = AppState.GetStrings().SensorStatus;
+		if (AppState.AlarmTriggered)
 		{
-			state = this.alarmPhase == 1 ? AppState.qx().WakeUpStatus : AppState.qx().AlarmStatus;
+			state = this.alarmPhase == 1 ? AppState.GetStrings().WakeUpStatus : AppState.GetStrings().AlarmStatus;
 		}
 		else if (this.alarmSuppressed)
 		{
-			state = AppState.qx().Snooze;
+			state = AppState.GetStrings().Snooze;
 		}
 		else if (this.batteryState > 0)
 		{
-			state = AppState.qx().LowBattery;
+			state = AppState.GetStrings().LowBattery;
 		}
-		DateTime target = AppState.y.HasValue ? AppState.y.Value : AppState.qy().Alarms[AppState.B].AlarmTime;
-		string text = string.Format(AppState.qx().DisplayTime, DateTime.Now);
-		string subText = state + " " + string.Format(AppState.qx().DisplayTime, target);
+		DateTime target = AppState.RingTime.HasValue ? AppState.RingTime.Value : AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime;
+		string text = string.Format(AppState.GetStrings().DisplayTime, DateTime.Now);
+		string subText = state + " " + string.Format(AppState.GetStrings().DisplayTime, target);
 		TouchListBox.TouchListItem item = this.SecondaryList.Items[0];
 		if (force || item.Text != text || item.SubText != subText)
 		{
@@ -376,7 +376,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		if (force && shown)
 		{
-			string battery = string.Format(AppState.qx().wPercentage, AlarmSelector.GetBatteryLevel());
+			string battery = string.Format(AppState.GetStrings().wPercentage, AlarmSelector.GetBatteryLevel());
 			if (this.LowerPicture.Text != battery)
 			{
 				this.LowerPicture.Text = battery;
@@ -388,7 +388,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		if (this.isRunning)
 		{
-			string lying = (this.isTiltedRight || this.isRolling) ? AppState.qx().Awake : FileSizeFormatter.Format(this.isFacingDown);
+			string lying = (this.isTiltedRight || this.isRolling) ? AppState.GetStrings().Awake : FileSizeFormatter.PlacementText(this.isFacingDown);
 			if (this.UpperPicture.Text != lying)
 			{
 				this.UpperPicture.Text = lying;

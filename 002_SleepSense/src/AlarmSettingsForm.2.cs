@@ -36,7 +36,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		// A mismatch marks the layout dirty so the theme and layout are rebuilt below.
 		if (isInitialized)
 		{
-			int GlobalAlarm = global::AppState.ActiveAlarm;
+			int GlobalAlarm = global::AppState.GlobalAlarmNo;
 			alarmIndex = global::AppState.GetSettings().GetGlobalAlarm();
 			if (alarmIndex != GlobalAlarm)
 			{
@@ -329,7 +329,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		global::AlarmSelector.SetShellVisible(true);
 		// When a wake-up is scheduled, power mode -2 is requested so the device can still wake for
 		// it after the app closes.
-		if (global::AppState.ScheduledWakeUp.HasValue)
+		if (global::AppState.RingTime.HasValue)
 		{
 			global::PowerController.SetPowerMode(true, -2);
 		}
@@ -413,9 +413,9 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.saveMenuItem.Enabled = true;
 		}
 		global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem touchListItem3 = new global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem();
-		touchListItem3.Text = SleepSense.ApplicationSettings.GetAlarmDescription(global::AppState.ActiveAlarm, true);
+		touchListItem3.Text = SleepSense.ApplicationSettings.GetAlarmDescription(global::AppState.GlobalAlarmNo, true);
 		touchListItem3.SubText = global::AppState.GetStrings().SubAlarmSettings;
-		// This uses alarmIndex, while the text and date use ActiveAlarm. The icon follows the
+		// This uses alarmIndex, while the text and date use GlobalAlarmNo. The icon follows the
 		// selected alarm, and the date shows only when that alarm's status is not 0.
 		if (global::AppState.GetSettings().Alarms[alarmIndex].Status == 0)
 		{
@@ -424,7 +424,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		else
 		{
 			global::SleepSense.ApplicationTheme.SetThemeTouchListItemIcon(global::StringTable.Get(746931587), ref touchListItem3);
-			touchListItem3.SubText = string.Format(global::AppState.GetStrings().DisplayDate, global::AppState.GetSettings().Alarms[global::AppState.ActiveAlarm].AlarmTime);
+			touchListItem3.SubText = string.Format(global::AppState.GetStrings().DisplayDate, global::AppState.GetSettings().Alarms[global::AppState.GlobalAlarmNo].AlarmTime);
 		}
 		this.PrimaryList.Items.Add(touchListItem3);
 		pageIds[count++] = 2;
@@ -492,11 +492,11 @@ public sealed partial class AlarmSettingsForm : TForm
 	{
 		// Theming is skipped while the active alarm's theme folder is unchanged.
 		// appliedThemeFolder is the cache key for this.
-		if (this.appliedThemeFolder == global::AppState.GetSettings().Alarms[global::AppState.ActiveAlarm].ThemeFolder)
+		if (this.appliedThemeFolder == global::AppState.GetSettings().Alarms[global::AppState.GlobalAlarmNo].ThemeFolder)
 		{
 			return;
 		}
-		this.appliedThemeFolder = global::AppState.GetSettings().Alarms[global::AppState.ActiveAlarm].ThemeFolder;
+		this.appliedThemeFolder = global::AppState.GetSettings().Alarms[global::AppState.GlobalAlarmNo].ThemeFolder;
 		global::SleepSense.ApplicationTheme.SetTheme_TVistaButton(global::StringTable.Get(746931508), ref this.LeftButton);
 		global::SleepSense.ApplicationTheme.CopyColorsTheme_TVistaButton(ref this.LeftButton, ref this.RightButton);
 		global::SleepSense.ApplicationTheme.CopyColorsTheme_TVistaButton(ref this.LeftButton, ref this.IconButton);
@@ -628,13 +628,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			if (alarmPhase == 1)
 			{
-				backgroundFile = global::AppState.GetSettings().Alarms[global::AppState.ActiveAlarm].WakeUpBackgroundFile;
-				backgroundFile = this.ResolveMediaFile(global::AppState.GetWakeUpMediaFolder(), backgroundFile);
+				backgroundFile = global::AppState.GetSettings().Alarms[global::AppState.GlobalAlarmNo].WakeUpBackgroundFile;
+				backgroundFile = this.ResolveMediaFile(global::AppState.WakeUpBackgroundPath(), backgroundFile);
 			}
 			else if (alarmPhase == 2)
 			{
-				backgroundFile = global::AppState.GetSettings().Alarms[global::AppState.ActiveAlarm].AlarmBackgroundFile;
-				backgroundFile = this.ResolveMediaFile(global::AppState.GetAlarmMediaFolder(), backgroundFile);
+				backgroundFile = global::AppState.GetSettings().Alarms[global::AppState.GlobalAlarmNo].AlarmBackgroundFile;
+				backgroundFile = this.ResolveMediaFile(global::AppState.AlarmBackgroundPath(), backgroundFile);
 			}
 			else
 			{

@@ -62,8 +62,8 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		TouchListItem item = new TouchListItem();
 
-		item.Text = AppState.Language().iTitle1;
-		item.SubText = AppState.Language().iPage1;
+		item.Text = AppState.GetStrings().iTitle1;
+		item.SubText = AppState.GetStrings().iPage1;
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
 
 		SecondaryList.Items.Add(item);
@@ -71,32 +71,32 @@ public sealed partial class AlarmSettingsForm : TForm
 		RowFieldIds[rowIndex++] = -1;
 
 		item = new TouchListItem();
-		item.Text = AppState.Language().iTitle2;
-		item.SubText = AppState.Language().iPage2;
+		item.Text = AppState.GetStrings().iTitle2;
+		item.SubText = AppState.GetStrings().iPage2;
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931587), ref item);
 		SecondaryList.Items.Add(item);
 
 		RowFieldIds[rowIndex++] = -1;
 
 		item = new TouchListItem();
-		item.Text = AppState.Language().iTitle3;
-		item.SubText = AppState.Language().iPage3;
+		item.Text = AppState.GetStrings().iTitle3;
+		item.SubText = AppState.GetStrings().iPage3;
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
 		SecondaryList.Items.Add(item);
 
 		RowFieldIds[rowIndex++] = -1;
 
 		item = new TouchListItem();
-		item.Text = AppState.Language().iTitle4;
-		item.SubText = AppState.Language().iPage4;
+		item.Text = AppState.GetStrings().iTitle4;
+		item.SubText = AppState.GetStrings().iPage4;
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931027), ref item);
 		SecondaryList.Items.Add(item);
 
 		RowFieldIds[rowIndex++] = -1;
 
 		item = new TouchListItem();
-		item.Text = AppState.Language().iTitle5;
-		item.SubText = AppState.Language().iPage5;
+		item.Text = AppState.GetStrings().iTitle5;
+		item.SubText = AppState.GetStrings().iPage5;
 
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746930876), ref item);
 
@@ -105,8 +105,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		RowFieldIds[rowIndex++] = -1;
 
 		item = new TouchListItem();
-		item.Text = AppState.Language().iTitle6;
-		item.SubText = AppState.Language().iPage6;
+		item.Text = AppState.GetStrings().iTitle6;
+		item.SubText = AppState.GetStrings().iPage6;
 
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931698), ref item);
 
@@ -175,10 +175,10 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		try
 		{
-			if (!Directory.Exists(AppState.DataDirectory()))
-				Directory.CreateDirectory(AppState.DataDirectory());
+			if (!Directory.Exists(AppState.DataPath()))
+				Directory.CreateDirectory(AppState.DataPath());
 
-			files = Directory.GetFiles(AppState.DataDirectory());
+			files = Directory.GetFiles(AppState.DataPath());
 
 			System.DateTime alarmDate;
 			string fileName;
@@ -202,7 +202,7 @@ public sealed partial class AlarmSettingsForm : TForm
 									2000 + int.Parse(fileName.Substring(0, 2)),
 									int.Parse(fileName.Substring(2, 2)),
 									int.Parse(fileName.Substring(4, 2)),
-									AppState.Settings().DefaultAlarmInHours,
+									AppState.GetSettings().DefaultAlarmInHours,
 									0,
 									0);
 
@@ -295,7 +295,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			ResumeLayout(false);
 
 			RefreshCurrentPage(false);
-			editFirstItem.Text = AppState.Language().Previous;
+			editFirstItem.Text = AppState.GetStrings().Previous;
 			editFirstItem.Enabled = true;
 
 			alarmMenu.Enabled = true;
@@ -313,44 +313,44 @@ public sealed partial class AlarmSettingsForm : TForm
 				editTimeMenu.Enabled = false;
 			}
 
-			editSecondItem.Text = AppState.Language().BtnHome;
-			editMenu.Text = AppState.Language().Menu;
-			editExitItem.Text = AppState.Language().BtnHome;
+			editSecondItem.Text = AppState.GetStrings().BtnHome;
+			editMenu.Text = AppState.GetStrings().Menu;
+			editExitItem.Text = AppState.GetStrings().BtnHome;
 
-			alarmMenu.Text = AppState.Language().Chart;
-			alarmOnItem.Text = AppState.Language().WakeUp;
-			alarmOffItem.Text = AppState.Language().Sleep;
-			alarmSnoozeItem.Text = AppState.Language().Sensor;
-			alarmSoundItem.Text = AppState.Language().Detailed;
-			alarmVibrateItem.Text = AppState.Language().Colors;
+			alarmMenu.Text = AppState.GetStrings().Chart;
+			alarmOnItem.Text = AppState.GetStrings().WakeUp;
+			alarmOffItem.Text = AppState.GetStrings().Sleep;
+			alarmSnoozeItem.Text = AppState.GetStrings().Sensor;
+			alarmSoundItem.Text = AppState.GetStrings().Detailed;
+			alarmVibrateItem.Text = AppState.GetStrings().Colors;
 
-			alarmLabelItem.Text = AppState.Language().Simulate;
-			alarmDeleteItem.Text = AppState.Language().Zoom;
+			alarmLabelItem.Text = AppState.GetStrings().Simulate;
+			alarmDeleteItem.Text = AppState.GetStrings().Zoom;
 
 			alarmSoundItem.Checked = false;
 			alarmVibrateItem.Checked = false;
 
 			// DefaultChart is treated as a list of tokens. One token turns on detailed mode and
 			// another turns on colors when the page opens.
-			if (StringExtensions.ContainsListItem(AppState.Settings().DefaultChart, StringTable.Get(746937010) + AppState.ChartDetail.Detailed.ToString()))
+			if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartDetail.Detailed.ToString()))
 			{
 				chartDetail = AppState.ChartDetail.Detailed;
 				alarmSoundItem.Checked = true;
 			}
 
-			if (StringExtensions.ContainsListItem(AppState.Settings().DefaultChart, StringTable.Get(746937002)))
+			if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937002)))
 				alarmVibrateItem.Checked = true;
 
-			repeatMenu.Text = AppState.Language().Remove;
-			repeatDailyItem.Text = AppState.Language().Average;
-			repeatWeeklyItem.Text = AppState.Language().DataAndChart;
+			repeatMenu.Text = AppState.GetStrings().Remove;
+			repeatDailyItem.Text = AppState.GetStrings().Average;
+			repeatWeeklyItem.Text = AppState.GetStrings().DataAndChart;
 
-			editTimeMenu.Text = AppState.Language().Send;
-			editTimeItem.Text = AppState.Language().ByEmail;
+			editTimeMenu.Text = AppState.GetStrings().Send;
+			editTimeItem.Text = AppState.GetStrings().ByEmail;
 
-			editSecondItem.Text = AppState.Language().Zoom;
+			editSecondItem.Text = AppState.GetStrings().Zoom;
 
-			Text = AppState.Language().Statistics;
+			Text = AppState.GetStrings().Statistics;
 
 			Menu = editMainMenu;
 
@@ -620,7 +620,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		// After the full-screen dialog closes, this form's window is brought back to the front.
 		AlarmSelector.Activate(nativeHandle);
 
-		Text = AppState.Language().Statistics;
+		Text = AppState.GetStrings().Statistics;
 
 	}
 
@@ -641,17 +641,17 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		// Each dialog stamps a shared tick value before it opens. If another dialog stamps a newer
 		// value while this one waits, the stamps no longer match and the action is dropped.
-		AppState.DialogTicks = System.DateTime.Now.Ticks;
+		AppState.DialogTimestamp = System.DateTime.Now.Ticks;
 
-		long ticks = AppState.DialogTicks;
+		long ticks = AppState.DialogTimestamp;
 
-		DialogResult answer = MessageBox.Show(AppState.Language().qRemoveAverage, AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+		DialogResult answer = MessageBox.Show(AppState.GetStrings().qRemoveAverage, AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 
 		if (answer == DialogResult.No)
 			return;
 
 		// This check only runs after Yes, so a stale confirmation never changes the data.
-		if (ticks != AppState.DialogTicks) return;
+		if (ticks != AppState.DialogTimestamp) return;
 
 		sleepData = new SensorItems(alarmDates[currentDateIndex]).LoadXML(false);
 
@@ -695,16 +695,16 @@ public sealed partial class AlarmSettingsForm : TForm
 			return;
 		}
 
-		AppState.DialogTicks = System.DateTime.Now.Ticks;
+		AppState.DialogTimestamp = System.DateTime.Now.Ticks;
 
-		long ticks = AppState.DialogTicks;
+		long ticks = AppState.DialogTimestamp;
 
-		DialogResult answer = MessageBox.Show(AppState.Language().qRemoveFiles, AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+		DialogResult answer = MessageBox.Show(AppState.GetStrings().qRemoveFiles, AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 
 		if (answer == DialogResult.No)
 			return;
 
-		if (ticks != AppState.DialogTicks) return;
+		if (ticks != AppState.DialogTimestamp) return;
 
 		string iconFile = string.Empty;
 
@@ -773,11 +773,11 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		string recipientAddress = string.Empty;
 
-		if (!string.IsNullOrEmpty(AppState.Language().EmailTo))
-			recipientAddress = AppState.Language().EmailTo.ToString();
+		if (!string.IsNullOrEmpty(AppState.GetStrings().EmailTo))
+			recipientAddress = AppState.GetStrings().EmailTo.ToString();
 
-		string subject = string.Format(AppState.Language().EmailSubject, sleepData.StartTime, sleepData.EndTime);
-		string body = string.Format(AppState.Language().EmailBody, sleepData.StartTime, sleepData.EndTime);
+		string subject = string.Format(AppState.GetStrings().EmailSubject, sleepData.StartTime, sleepData.EndTime);
+		string body = string.Format(AppState.GetStrings().EmailBody, sleepData.StartTime, sleepData.EndTime);
 
 		string[] attachments = new string[1];
 
@@ -789,7 +789,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 			if (recipientAddress.Length > 0)
 			{
-				Recipient recipient = new Recipient(AppState.Language().Title, recipientAddress);
+				Recipient recipient = new Recipient(AppState.GetStrings().Title, recipientAddress);
 				message.To.Add(recipient);
 			}
 
@@ -814,11 +814,11 @@ public sealed partial class AlarmSettingsForm : TForm
 				{
 					for (int index = 0; index < session.EmailAccounts.Count; index++)
 					{
-						AppState.DialogTicks = System.DateTime.Now.Ticks;
+						AppState.DialogTimestamp = System.DateTime.Now.Ticks;
 
-						long ticks = AppState.DialogTicks;
+						long ticks = AppState.DialogTimestamp;
 
-						DialogResult answer = MessageBox.Show(string.Format(AppState.Language().qUseEmailAccount, ((Microsoft.WindowsMobile.PocketOutlook.Account)session.EmailAccounts[index]).Name), AppState.Language().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+						DialogResult answer = MessageBox.Show(string.Format(AppState.GetStrings().qUseEmailAccount, ((Microsoft.WindowsMobile.PocketOutlook.Account)session.EmailAccounts[index]).Name), AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 
 						if (answer == DialogResult.Yes)
 						{
@@ -828,7 +828,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 						// If another dialog has opened in the meantime, the account search stops
 						// without composing a message.
-						if (ticks != AppState.DialogTicks) return;
+						if (ticks != AppState.DialogTimestamp) return;
 					}
 				}
 
@@ -856,7 +856,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	{
 		if (alarmDates.Count == 0)
 		{
-			SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+			SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.GetStrings().BtnHome);
 			return;
 		}
 
@@ -870,8 +870,8 @@ public sealed partial class AlarmSettingsForm : TForm
 
 			if (alarmDates.Count >= 1)
 			{
-				editFirstItem.Text = AppState.Language().Previous;
-				editSecondItem.Text = AppState.Language().BtnHome;
+				editFirstItem.Text = AppState.GetStrings().Previous;
+				editSecondItem.Text = AppState.GetStrings().BtnHome;
 
 				editFirstItem.Enabled = true;
 
@@ -882,24 +882,24 @@ public sealed partial class AlarmSettingsForm : TForm
 				if (alarmDates.Count == 1)
 				{
 					editFirstItem.Enabled = false;
-					SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+					SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.GetStrings().BtnHome);
 				}
 				else
 				{
-					SetSoftKeyLabels(true, 1, AppState.Language().Previous, 2, AppState.Language().BtnHome);
+					SetSoftKeyLabels(true, 1, AppState.GetStrings().Previous, 2, AppState.GetStrings().BtnHome);
 				}
 			}
 			else
 			{
-				editFirstItem.Text = AppState.Language().Previous;
+				editFirstItem.Text = AppState.GetStrings().Previous;
 				editFirstItem.Enabled = false;
 
 				alarmMenu.Enabled = false;
 				repeatMenu.Enabled = false;
 				editTimeMenu.Enabled = false;
 
-				editSecondItem.Text = AppState.Language().BtnHome;
-				SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.Language().BtnHome);
+				editSecondItem.Text = AppState.GetStrings().BtnHome;
+				SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.GetStrings().BtnHome);
 			}
 
 			ResumeLayout(false);
@@ -912,20 +912,20 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			RenderSensorChart(false, false);
 
-			editFirstItem.Text = AppState.Language().BtnHome;
-			editSecondItem.Text = AppState.Language().Next;
+			editFirstItem.Text = AppState.GetStrings().BtnHome;
+			editSecondItem.Text = AppState.GetStrings().Next;
 
-			SetSoftKeyLabels(refresh, 1, AppState.Language().BtnHome, 2, AppState.Language().Next);
+			SetSoftKeyLabels(refresh, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().Next);
 
 			return;
 		}
 
 		RenderSensorChart(false, false);
 
-		editFirstItem.Text = AppState.Language().Previous;
-		editSecondItem.Text = AppState.Language().Next;
+		editFirstItem.Text = AppState.GetStrings().Previous;
+		editSecondItem.Text = AppState.GetStrings().Next;
 
-		SetSoftKeyLabels(refresh, 1, AppState.Language().Previous, 2, AppState.Language().Next);
+		SetSoftKeyLabels(refresh, 1, AppState.GetStrings().Previous, 2, AppState.GetStrings().Next);
 	}
 
 	private void ResetPendingState(bool refresh)
@@ -1018,7 +1018,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		UpdateNavigation(false);
 
-		Text = AppState.Language().Statistics;
+		Text = AppState.GetStrings().Statistics;
 
 		Menu = editMainMenu;
 	}
@@ -1045,7 +1045,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			TouchListItem item = new TouchListItem();
 
-			item.Text = string.Format(AppState.Language().ListAlarmDate, alarmDates[index]);
+			item.Text = string.Format(AppState.GetStrings().ListAlarmDate, alarmDates[index]);
 			ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746931587), ref item);
 
 			SecondaryList.Items.Add(item);
@@ -1056,13 +1056,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		IconButton.Visible = false;
 		SecondaryList.Visible = true;
 
-		SetSoftKeyLabels(true, 1, AppState.Language().BtnBack, -1, string.Empty);
+		SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnBack, -1, string.Empty);
 
-		backItem.Text = AppState.Language().BtnBack;
+		backItem.Text = AppState.GetStrings().BtnBack;
 
 		Menu = backMainMenu;
 
-		Text = AppState.Language().SelectView;
+		Text = AppState.GetStrings().SelectView;
 
 		// The list highlights the night that is currently shown.
 		if (currentDateIndex >= 0)
@@ -1098,11 +1098,11 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		Logger.LogWarning(StringTable.Get(746933517));
 
-		homeItem.Text = AppState.Language().BtnHome;
-		testItem.Text = AppState.Language().BtnTest;
-		StringResources.Text = AppState.Language().Menu;
+		homeItem.Text = AppState.GetStrings().BtnHome;
+		testItem.Text = AppState.GetStrings().BtnTest;
+		StringResources.Text = AppState.GetStrings().Menu;
 
-		Text = AppState.Language().Test;
+		Text = AppState.GetStrings().Test;
 
 		Menu = settingsMainMenu;
 
@@ -1174,9 +1174,9 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		TouchListItem item = new TouchListItem();
 
-		item.Text = AppState.Language().tTitle1;
+		item.Text = AppState.GetStrings().tTitle1;
 		// The test row's subtext shows the face-down placement setting through FileSizeFormatter.
-		item.SubText = string.Format(AppState.Language().tPage1, FileSizeFormatter.Format(AppState.Settings().PhonePlacementFaceDown));
+		item.SubText = string.Format(AppState.GetStrings().tPage1, FileSizeFormatter.PlacementText(AppState.GetSettings().PhonePlacementFaceDown));
 
 		ApplicationTheme.SetThemeTouchListItemIcon(StringTable.Get(746935159), ref item);
 

@@ -18,19 +18,19 @@ public sealed partial class AlarmSettingsForm : TForm
             // Layout is suspended so the text, colour and soft-key changes are applied as one
             // update.
             SuspendLayout();
-            homeItem.Text = AppState.GetTexts().BtnHome;
-            testItem.Text = AppState.GetTexts().BtnTest;
+            homeItem.Text = AppState.GetStrings().BtnHome;
+            testItem.Text = AppState.GetStrings().BtnTest;
             WarnTextColors();
-            SetSoftKeyLabels(true, 1, AppState.GetTexts().BtnHome, 2, AppState.GetTexts().BtnTest);
+            SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().BtnTest);
             ResumeLayout(false);
         }
         else if (alarmStatus == 2)
         {
             SuspendLayout();
-            homeItem.Text = AppState.GetTexts().BtnHome;
-            testItem.Text = AppState.GetTexts().BtnStop;
+            homeItem.Text = AppState.GetStrings().BtnHome;
+            testItem.Text = AppState.GetStrings().BtnStop;
             HighlightTextColors();
-            SetSoftKeyLabels(true, 1, AppState.GetTexts().BtnHome, 2, AppState.GetTexts().BtnStop);
+            SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().BtnStop);
             ResumeLayout(false);
         }
     }
@@ -475,10 +475,10 @@ public sealed partial class AlarmSettingsForm : TForm
         SecondaryList.Visible = true;
         // Only the left soft key is used here (Back). Passing -1 with an empty label leaves the
         // right key without an action.
-        SetSoftKeyLabels(true, 1, AppState.GetTexts().BtnBack, -1, string.Empty);
-        backItem.Text = AppState.GetTexts().BtnBack;
+        SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnBack, -1, string.Empty);
+        backItem.Text = AppState.GetStrings().BtnBack;
         Menu = backMainMenu;
-        Text = AppState.GetTexts().SelectAlarm;
+        Text = AppState.GetStrings().SelectAlarm;
         // The previous selection is restored only when alarmIndex is not negative, so -1 leaves
         // the list without a selection.
         if (alarmIndex >= 0)
@@ -502,18 +502,18 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             return;
         }
-        // Stamp the moment the confirmation opens. Another dialog that restamps DialogTicks while
+        // Stamp the moment the confirmation opens. Another dialog that restamps DialogTimestamp while
         // this one is up makes the check after the box abort the removal.
-        AppState.DialogTicks = DateTime.Now.Ticks;
-        long dialogTicks = AppState.DialogTicks;
+        AppState.DialogTimestamp = DateTime.Now.Ticks;
+        long dialogTicks = AppState.DialogTimestamp;
         // The default button is No (Button2), so confirming by reflex keeps the alarm.
-        if (MessageBox.Show(AppState.GetTexts().qRemoveAlarm, AppState.GetTexts().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
+        if (MessageBox.Show(AppState.GetStrings().qRemoveAlarm, AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
         {
             return;
         }
         // A changed stamp means a newer dialog took over during the modal wait, so this answer is
         // stale and nothing is removed or saved.
-        if (dialogTicks != AppState.DialogTicks)
+        if (dialogTicks != AppState.DialogTimestamp)
         {
             return;
         }

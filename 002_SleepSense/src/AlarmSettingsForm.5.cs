@@ -27,223 +27,223 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 		this.PrimaryList.ShowSubText = true;
 		this.PrimaryList.SpaceLeft = 0;
 		TouchListBox.TouchListItem touchListItem;
-		string itemIcon = FileSizeFormatter.c(AppState.qu() + StringTable.a(746935049));
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746931048)))
+		string itemIcon = FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746935049));
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746931048)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmStatus;
-			touchListItem.SubText = string.Format(StringTable.a(746934901), FileSizeFormatter.si(AppState.qy().Alarms[this.alarmIndex].Status));
+			touchListItem.Text = AppState.GetStrings().AlarmStatus;
+			touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.GetStatusText(AppState.GetSettings().Alarms[this.alarmIndex].Status));
 			touchListItem.ShowItemIcon = true;
 			touchListItem.ItemIcon = itemIcon;
-			if (AppState.qy().Alarms[this.alarmIndex].Status == 0)
+			if (AppState.GetSettings().Alarms[this.alarmIndex].Status == 0)
 			{
-				ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.a(746931600), ref touchListItem);
+				ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931600), ref touchListItem);
 			}
 			else
 			{
-				ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.a(746931587), ref touchListItem);
+				ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931587), ref touchListItem);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			// The field ids 0 to 15 follow the fixed order of the blocks below. Code that reads
 			// RowFieldIds by selected row depends on this mapping, not on the row position.
 			this.RowFieldIds[num++] = 0;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934490)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934490)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().Description;
-			if (AppState.qy().Alarms[this.alarmIndex].Description.Length == 0)
+			touchListItem.Text = AppState.GetStrings().Description;
+			if (AppState.GetSettings().Alarms[this.alarmIndex].Description.Length == 0)
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qx().None);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetStrings().None);
 			}
 			else
 			{
-				touchListItem.SubText = AppState.qy().Alarms[this.alarmIndex].Description;
+				touchListItem.SubText = AppState.GetSettings().Alarms[this.alarmIndex].Description;
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 1;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934482)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934482)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmDate;
-			DateTime alarmTime = AppState.qy().Alarms[this.alarmIndex].AlarmTime;
+			touchListItem.Text = AppState.GetStrings().AlarmDate;
+			DateTime alarmTime = AppState.GetSettings().Alarms[this.alarmIndex].AlarmTime;
 			// A date that is not later than now shows NotApplicable instead of the stored date.
 			if (alarmTime.Ticks <= DateTime.Now.Ticks)
 			{
-				touchListItem.SubText = AppState.qx().NotApplicable;
+				touchListItem.SubText = AppState.GetStrings().NotApplicable;
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(AppState.qx().DisplayDate, AppState.qy().Alarms[this.alarmIndex].AlarmTime);
+				touchListItem.SubText = string.Format(AppState.GetStrings().DisplayDate, AppState.GetSettings().Alarms[this.alarmIndex].AlarmTime);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 2;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934474)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934474)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmTime;
-			touchListItem.SubText = string.Format(AppState.qx().DisplayTime, AppState.qy().Alarms[this.alarmIndex].AlarmTime);
+			touchListItem.Text = AppState.GetStrings().AlarmTime;
+			touchListItem.SubText = string.Format(AppState.GetStrings().DisplayTime, AppState.GetSettings().Alarms[this.alarmIndex].AlarmTime);
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 3;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934466)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934466)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().RepeatOn;
-			touchListItem.SubText = FileSizeFormatter.d(this.alarmIndex);
+			touchListItem.Text = AppState.GetStrings().RepeatOn;
+			touchListItem.SubText = FileSizeFormatter.RepeatDaysText(this.alarmIndex);
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 4;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934330)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934330)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmBackgroundImage;
-			if (AppState.qy().Alarms[this.alarmIndex].AlarmBackgroundFile.Length == 0)
+			touchListItem.Text = AppState.GetStrings().AlarmBackgroundImage;
+			if (AppState.GetSettings().Alarms[this.alarmIndex].AlarmBackgroundFile.Length == 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().Random.ToString());
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qy().Alarms[this.alarmIndex].AlarmBackgroundFile);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].AlarmBackgroundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 5;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934322)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934322)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmSoundFile;
-			if (AppState.qy().Alarms[this.alarmIndex].AlarmSoundFile.Length == 0)
+			touchListItem.Text = AppState.GetStrings().AlarmSoundFile;
+			if (AppState.GetSettings().Alarms[this.alarmIndex].AlarmSoundFile.Length == 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().Random.ToString());
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qy().Alarms[this.alarmIndex].AlarmSoundFile);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].AlarmSoundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 6;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934314)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934314)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmVolume;
+			touchListItem.Text = AppState.GetStrings().AlarmVolume;
 			// A negative level means the system volume, 0 shows the off text, and anything above
 			// shows as a percentage.
-			if (AppState.qy().Alarms[this.alarmIndex].AlarmVolumeLevel < 0)
+			if (AppState.GetSettings().Alarms[this.alarmIndex].AlarmVolumeLevel < 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().SystemLevel);
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SystemLevel);
 			}
-			else if (AppState.qy().Alarms[this.alarmIndex].AlarmVolumeLevel == 0)
+			else if (AppState.GetSettings().Alarms[this.alarmIndex].AlarmVolumeLevel == 0)
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), FileSizeFormatter.a(false));
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wPercentage, AppState.qy().Alarms[this.alarmIndex].AlarmVolumeLevel);
+				touchListItem.SubText = string.Format(AppState.GetStrings().wPercentage, AppState.GetSettings().Alarms[this.alarmIndex].AlarmVolumeLevel);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 7;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934306)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934306)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().AlarmVibrate;
-			touchListItem.SubText = string.Format(StringTable.a(746934901), FileSizeFormatter.a(AppState.qy().Alarms[this.alarmIndex].AlarmVibrate));
+			touchListItem.Text = AppState.GetStrings().AlarmVibrate;
+			touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(AppState.GetSettings().Alarms[this.alarmIndex].AlarmVibrate));
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 8;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934298)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934298)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().WakeUpBackgroundImage;
-			if (AppState.qy().Alarms[this.alarmIndex].WakeUpBackgroundFile.Length == 0)
+			touchListItem.Text = AppState.GetStrings().WakeUpBackgroundImage;
+			if (AppState.GetSettings().Alarms[this.alarmIndex].WakeUpBackgroundFile.Length == 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().Random.ToString());
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qy().Alarms[this.alarmIndex].WakeUpBackgroundFile);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].WakeUpBackgroundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 9;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934290)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934290)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().WakeUpSoundFile;
-			if (AppState.qy().Alarms[this.alarmIndex].WakeUpSoundFile.Length == 0)
+			touchListItem.Text = AppState.GetStrings().WakeUpSoundFile;
+			if (AppState.GetSettings().Alarms[this.alarmIndex].WakeUpSoundFile.Length == 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().Random.ToString());
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qy().Alarms[this.alarmIndex].WakeUpSoundFile);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].WakeUpSoundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 10;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934277)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934277)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().WakeUpVolume;
+			touchListItem.Text = AppState.GetStrings().WakeUpVolume;
 			// Same three-way rule as the alarm volume: negative means system, 0 means off, above 0
 			// means percent.
-			if (AppState.qy().Alarms[this.alarmIndex].WakeUpVolumeLevel < 0)
+			if (AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVolumeLevel < 0)
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wParenThesis, AppState.qx().SystemLevel);
+				touchListItem.SubText = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SystemLevel);
 			}
-			else if (AppState.qy().Alarms[this.alarmIndex].WakeUpVolumeLevel == 0)
+			else if (AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVolumeLevel == 0)
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), FileSizeFormatter.a(false));
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(AppState.qx().wPercentage, AppState.qy().Alarms[this.alarmIndex].WakeUpVolumeLevel);
+				touchListItem.SubText = string.Format(AppState.GetStrings().wPercentage, AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVolumeLevel);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 11;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934396)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934396)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().WakeUpVibrate;
-			touchListItem.SubText = string.Format(StringTable.a(746934901), FileSizeFormatter.a(AppState.qy().Alarms[this.alarmIndex].WakeUpVibrate));
+			touchListItem.Text = AppState.GetStrings().WakeUpVibrate;
+			touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVibrate));
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 12;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934391)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934391)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().Theme;
+			touchListItem.Text = AppState.GetStrings().Theme;
 			// When the working copy holds a different theme folder, that pending choice is shown
 			// instead of the stored one.
-			if (!AppState.qy().Alarms[this.alarmIndex].ThemeFolder.Equals(this.EditedAlarm.ThemeFolder))
+			if (!AppState.GetSettings().Alarms[this.alarmIndex].ThemeFolder.Equals(this.EditedAlarm.ThemeFolder))
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), this.EditedAlarm.ThemeFolder);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), this.EditedAlarm.ThemeFolder);
 			}
 			else
 			{
-				touchListItem.SubText = string.Format(StringTable.a(746934901), AppState.qy().Alarms[this.alarmIndex].ThemeFolder);
+				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].ThemeFolder);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 13;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934382)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934382)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().SnoozeTime;
-			touchListItem.SubText = string.Format(StringTable.a(746934802), AppState.qy().Alarms[this.alarmIndex].SnoozeMinutes, AppState.qx().Minutes);
+			touchListItem.Text = AppState.GetStrings().SnoozeTime;
+			touchListItem.SubText = string.Format(StringTable.Get(746934802), AppState.GetSettings().Alarms[this.alarmIndex].SnoozeMinutes, AppState.GetStrings().Minutes);
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 14;
 		}
-		if (AppState.qy().Interface == 1 || StringExtensions.ContainsListItem(AppState.qy().EasyItems, StringTable.a(746934369)))
+		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934369)))
 		{
 			touchListItem = new TouchListBox.TouchListItem();
-			touchListItem.Text = AppState.qx().PhaseTime;
-			touchListItem.SubText = string.Format(StringTable.a(746934802), AppState.qy().Alarms[this.alarmIndex].PhaseMinutes, AppState.qx().Minutes);
+			touchListItem.Text = AppState.GetStrings().PhaseTime;
+			touchListItem.SubText = string.Format(StringTable.Get(746934802), AppState.GetSettings().Alarms[this.alarmIndex].PhaseMinutes, AppState.GetStrings().Minutes);
 			this.PrimaryList.Items.Add(touchListItem);
 			this.RowFieldIds[num++] = 15;
 		}
@@ -269,7 +269,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 		this.v();
 		this.PrimaryList.Visible = true;
 		string imageFile = string.Empty;
-		ApplicationTheme.SetThemeImageFile1(StringTable.a(746930919), ref imageFile, true);
+		ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930919), ref imageFile, true);
 		this.IconButton.ImageFileIcon = imageFile;
 		this.IconButton.Visible = true;
 		this.IconButton.Enabled = true;
@@ -292,10 +292,10 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 		this.PrimaryList.SpaceLeft = 20;
 		// Edits go to a clone of the stored alarm, so the entry in Alarms is unchanged while
 		// editing.
-		this.EditedAlarm = (ApplicationSettings.AlarmControl)AppState.qy().Alarms[this.alarmIndex].Clone();
+		this.EditedAlarm = (ApplicationSettings.AlarmControl)AppState.GetSettings().Alarms[this.alarmIndex].Clone();
 		this.PrimaryList.Items.Clear();
 		TouchListBox.TouchListItem touchListItem = new TouchListBox.TouchListItem();
-		touchListItem.Text = string.Format(StringTable.a(746930950), this.TitleText, AppState.qx().cColon, this.TitleSuffix);
+		touchListItem.Text = string.Format(StringTable.Get(746930950), this.TitleText, AppState.GetStrings().cColon, this.TitleSuffix);
 		// Field 1, the description, uses the text box, so it gets no title row.
 		if (this.RowFieldIds[this.ListSelectedIndex] != 1)
 		{

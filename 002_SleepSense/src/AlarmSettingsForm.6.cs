@@ -54,7 +54,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // description
                 if (EditedAlarm.Description.Length == 0)
                 {
-                    EditedAlarm.Description = AppState.GetLanguage().TypeHere;
+                    EditedAlarm.Description = AppState.GetStrings().TypeHere;
                 }
                 descriptionBox.TextBoxText = EditedAlarm.Description;
 
@@ -154,7 +154,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     else
                         DetailSelectedIndex = counterItem;
 
-                    newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().Random.ToString());
+                    newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
                     PrimaryList.Items.Add(newItem);
 
                     defaultIndex = counterItem;
@@ -163,7 +163,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     // A second folder is listed after the "random" row. If it can't be read the
                     // failure is only logged and filePath is emptied to skip the loop, so the rows
                     // already added stay and the method goes on.
-                    string filePath = AppState.ApplicationPath();
+                    string filePath = AppState.PicturesPath();
                     try
                     {
                         dirs = Directory.GetFiles(filePath);
@@ -183,7 +183,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                                 newItem = new TouchListBox.TouchListItem();
 
                                 string upath = dir.Substring(dir.LastIndexOf(StringTable.Get(746930943)) + 1);
-                                newItem.Text = string.Format(AppState.GetLanguage().wSBracket, (upath).ToString());
+                                newItem.Text = string.Format(AppState.GetStrings().wSBracket, (upath).ToString());
 
                                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                                 // These rows are compared by their bracketed display text, not by
@@ -248,13 +248,13 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     else
                         DetailSelectedIndex = counterItem;
 
-                    newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().Random.ToString());
+                    newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
                     PrimaryList.Items.Add(newItem);
 
                     defaultIndex = counterItem;
                     counterItem = counterItem + 1;
 
-                    string filePath = AppState.GetSignatureLocation();
+                    string filePath = AppState.SoundsPath();
                     try
                     {
                         dirs = Directory.GetFiles(filePath);
@@ -274,7 +274,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                                 newItem = new TouchListBox.TouchListItem();
 
                                 string upath = dir.Substring(dir.LastIndexOf(StringTable.Get(746930943)) + 1);
-                                newItem.Text = string.Format(AppState.GetLanguage().wSBracket, (upath).ToString());
+                                newItem.Text = string.Format(AppState.GetStrings().wSBracket, (upath).ToString());
 
                                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                                 if (newItem.Text.Equals(EditedAlarm.AlarmSoundFile) == false)
@@ -308,7 +308,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 
                     if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931057)))
                     {
-                        newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().SystemLevel);
+                        newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SystemLevel);
                         // Automatic is stored as -1 and off as 0, so the mark check below compares
                         // them with AlarmVolumeLevel just like plain percentages. A plain level of
                         // 0 would collide with off.
@@ -317,14 +317,14 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     }
                     else if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931048)))
                     {
-                        newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(false));
+                        newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
                         sColorValue = 0;
                         defaultIndex = counterItem;
                     }
                     else
                     {
                         sColorValue = int.Parse((wVolumesSplit[wLoop]).ToString());
-                        newItem.Text = string.Format(AppState.GetLanguage().wPercentage, sColorValue.ToString());
+                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, sColorValue.ToString());
                     }
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                     // If several entries have the same value, the last row added wins
@@ -342,7 +342,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
             case 8:
                 // alarm vibrate
                 newItem = new TouchListBox.TouchListItem();
-                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(true));
+                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(true));
                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                 if (EditedAlarm.AlarmVibrate == false)
                     newItem.ShowCategoryIcon = false;
@@ -354,7 +354,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 
 
                 newItem = new TouchListBox.TouchListItem();
-                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(false));
+                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                 if (EditedAlarm.AlarmVibrate == true)
                     newItem.ShowCategoryIcon = false;
@@ -399,13 +399,13 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     else
                         DetailSelectedIndex = counterItem;
 
-                    newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().Random.ToString());
+                    newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
                     PrimaryList.Items.Add(newItem);
 
                     defaultIndex = counterItem;
                     counterItem = counterItem + 1;
 
-                    string filePath = AppState.ApplicationPath();
+                    string filePath = AppState.PicturesPath();
                     try
                     {
                         dirs = Directory.GetFiles(filePath);
@@ -425,7 +425,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                                 newItem = new TouchListBox.TouchListItem();
 
                                 string upath = dir.Substring(dir.LastIndexOf(StringTable.Get(746930943)) + 1);
-                                newItem.Text = string.Format(AppState.GetLanguage().wSBracket, (upath).ToString());
+                                newItem.Text = string.Format(AppState.GetStrings().wSBracket, (upath).ToString());
 
                                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                                 if (newItem.Text.Equals(EditedAlarm.WakeUpBackgroundFile) == false)
@@ -482,13 +482,13 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     else
                         DetailSelectedIndex = counterItem;
 
-                    newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().Random.ToString());
+                    newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().Random.ToString());
                     PrimaryList.Items.Add(newItem);
 
                     defaultIndex = counterItem;
                     counterItem = counterItem + 1;
 
-                    string filePath = AppState.GetSignatureLocation();
+                    string filePath = AppState.SoundsPath();
                     try
                     {
                         dirs = Directory.GetFiles(filePath);
@@ -508,7 +508,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                                 newItem = new TouchListBox.TouchListItem();
 
                                 string upath = dir.Substring(dir.LastIndexOf(StringTable.Get(746930943)) + 1);
-                                newItem.Text = string.Format(AppState.GetLanguage().wSBracket, (upath).ToString());
+                                newItem.Text = string.Format(AppState.GetStrings().wSBracket, (upath).ToString());
 
                                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                                 if (newItem.Text.Equals(EditedAlarm.WakeUpSoundFile) == false)
@@ -539,20 +539,20 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 
                     if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931057)))
                     {
-                        newItem.Text = string.Format(AppState.GetLanguage().wParenThesis, AppState.GetLanguage().SystemLevel);
+                        newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SystemLevel);
                         sColorValue = -1;
                         automaticIndex = counterItem;
                     }
                     else if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931048)))
                     {
-                        newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(false));
+                        newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
                         sColorValue = 0;
                         defaultIndex = counterItem;
                     }
                     else
                     {
                         sColorValue = int.Parse((wVolumesSplit[wLoop]).ToString());
-                        newItem.Text = string.Format(AppState.GetLanguage().wPercentage, sColorValue.ToString());
+                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, sColorValue.ToString());
                     }
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                     if (sColorValue != EditedAlarm.WakeUpVolumeLevel)
@@ -569,7 +569,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
             case 12:
                 // wake-up vibrate
                 newItem = new TouchListBox.TouchListItem();
-                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(true));
+                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(true));
                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                 if (EditedAlarm.WakeUpVibrate == false)
                     newItem.ShowCategoryIcon = false;
@@ -580,7 +580,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 counterItem = counterItem + 1;
 
                 newItem = new TouchListBox.TouchListItem();
-                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.ToggleSB(false));
+                newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
                 ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                 if (EditedAlarm.WakeUpVibrate == true)
                     newItem.ShowCategoryIcon = false;
@@ -597,7 +597,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 {
                     // Themes are listed as subfolders, not files. The folder name is compared with
                     // ThemeFolder as it is, with no "random" or default row.
-                    dirs = Directory.GetDirectories(AppState.ThemesPath());
+                    dirs = Directory.GetDirectories(AppState.GetSkinPath());
 
                     foreach (string dir in dirs)
                     {
@@ -618,7 +618,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 }
                 catch (Exception ex)
                 {
-                    Logger.LogExceptionAndShowFormatted(ex, StringTable.Get(746932547), ex.Message.ToString(), AppState.ThemesPath());
+                    Logger.LogExceptionAndShowFormatted(ex, StringTable.Get(746932547), ex.Message.ToString(), AppState.GetSkinPath());
                 }
                 break;
 
@@ -633,7 +633,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     newItem = new TouchListBox.TouchListItem();
 
                     sColorValue = int.Parse((wSnoozeMinutesSplit[wLoop]).ToString());
-                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetLanguage().Minutes);
+                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetStrings().Minutes);
 
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                     if (sColorValue != EditedAlarm.SnoozeMinutes)
@@ -654,7 +654,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     newItem = new TouchListBox.TouchListItem();
 
                     sColorValue = int.Parse((wPhaseMinutesSplit[wLoop]).ToString());
-                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetLanguage().Minutes);
+                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetStrings().Minutes);
 
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                     if (sColorValue != EditedAlarm.PhaseMinutes)
@@ -708,7 +708,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                         // nextAlarmByMinute. If the time can't be parsed, the "off" row is marked
                         // again and Status is left unchanged. If nextAlarmByMinute says no,
                         // nothing is marked.
-                        wTime = FileSizeFormatter.StringToDateTime(AppState.GetSettings().Alarms[alarmIndex].AlarmTime, false);
+                        wTime = FileSizeFormatter.ToAlarmTime(AppState.GetSettings().Alarms[alarmIndex].AlarmTime, false);
 
                         if (wTime != null)
                         {
@@ -895,7 +895,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                         // Reads the level back from the row text up to the percent character, so
                         // the text must begin with the number. If the character is missing,
                         // IndexOf gives -1 and Substring throws.
-                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetLanguage().cPercentage));
+                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetStrings().cPercentage));
                         EditedAlarm.AlarmVolumeLevel = int.Parse(wNameCharacter);
 
                         logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
@@ -1023,7 +1023,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         wNameCharacter = ((PrimaryList.Items[DetailSelectedIndex].Text).ToString());
 
-                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetLanguage().cPercentage));
+                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetStrings().cPercentage));
                         EditedAlarm.WakeUpVolumeLevel = int.Parse(wNameCharacter);
 
                         logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);

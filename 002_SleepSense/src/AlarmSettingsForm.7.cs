@@ -22,7 +22,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // the field id hits the default branch and nothing is written.
         hasChanges = true;
 
-        ApplicationSettings settings = AppState.GetApplicationSettings();
+        ApplicationSettings settings = AppState.GetSettings();
 
         // The switch is on the field id, not the row number, because rows are hidden or shown by
         // settings and the visible position of a field shifts.
@@ -161,9 +161,9 @@ public sealed partial class AlarmSettingsForm : TForm
 
         // The formatter file is loaded before any SubText is built because the InterfaceName and
         // OnOffText calls below read from it.
-        FileSizeFormatter.LoadFile(AppState.GetDataPath() + StringTable.Get(746935049));
+        FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746935049));
 
-        ApplicationSettings settings = AppState.GetApplicationSettings();
+        ApplicationSettings settings = AppState.GetSettings();
         TouchListBox.TouchListItem item;
 
         //Interface
@@ -409,7 +409,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // A clone is taken on each build so checkmarks compare against settings as they stood when
         // the list was opened, and edits to the live settings do not move the mark while the list
         // is open.
-        settingsSnapshot = (ApplicationSettings)AppState.GetApplicationSettings().Clone();
+        settingsSnapshot = (ApplicationSettings)AppState.GetSettings().Clone();
 
         PrimaryList.Items.Clear();
 
@@ -476,7 +476,7 @@ public sealed partial class AlarmSettingsForm : TForm
         string[] array;
         int v = 0;
 
-        ApplicationSettings settings = AppState.GetApplicationSettings();
+        ApplicationSettings settings = AppState.GetSettings();
 
         switch (RowFieldIds[ListSelectedIndex])
         {

@@ -442,7 +442,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void OnHelpClick(object sender, EventArgs e)
 	{
-		MessageBox.Show(string.Format(AppState.GetStrings().About, AppState.GetVersion()), AppState.GetStrings().Title);
+		MessageBox.Show(string.Format(AppState.GetStrings().About, AppState.GetCurrentVersion()), AppState.GetStrings().Title);
 	}
 
 	/// <summary>

@@ -14,10 +14,10 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private bool CanSnoozeOnTilt(string reason)
     {
-        Logger.LogWarning(string.Format(StringTable.a(746937803), reason));
-        // A tilt only counts while AppState.A is set, deviceMode is 100 and alarmStatus is 2. In
+        Logger.LogWarning(string.Format(StringTable.Get(746937803), reason));
+        // A tilt only counts while AppState.AlarmTriggered is set, deviceMode is 100 and alarmStatus is 2. In
         // every other state this returns false and the tick goes on as usual.
-        if (!AppState.A)
+        if (!AppState.AlarmTriggered)
         {
             return false;
         }
@@ -38,8 +38,8 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private bool CanSnoozeOnStill(string reason)
     {
-        Logger.LogWarning(string.Format(StringTable.a(746937650), reason));
-        if (!AppState.A)
+        Logger.LogWarning(string.Format(StringTable.Get(746937650), reason));
+        if (!AppState.AlarmTriggered)
         {
             return false;
         }
@@ -60,7 +60,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private bool ApplySnooze()
     {
-        if (AppState.A)
+        if (AppState.AlarmTriggered)
         {
             if (this.alarmPhase == 1)
             {
@@ -69,7 +69,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             else
             {
-                this.snoozeMinutes = AppState.qy().Alarms[AppState.B].SnoozeMinutes;
+                this.snoozeMinutes = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].SnoozeMinutes;
                 this.OnSnoozeClicked(null, null);
             }
         }
@@ -91,11 +91,11 @@ public sealed partial class AlarmSettingsForm : TForm
     {
         MenuItem menuItem = sender as MenuItem;
         int num = 0;
-        if (menuItem != null && menuItem.Text.IndexOf(StringTable.a(746935796)) > -1)
+        if (menuItem != null && menuItem.Text.IndexOf(StringTable.Get(746935796)) > -1)
         {
             try
             {
-                num = int.Parse(menuItem.Text.Substring(0, menuItem.Text.IndexOf(StringTable.a(746935796))));
+                num = int.Parse(menuItem.Text.Substring(0, menuItem.Text.IndexOf(StringTable.Get(746935796))));
             }
             catch
             {
@@ -112,7 +112,7 @@ public sealed partial class AlarmSettingsForm : TForm
             // A value at or above AddToTimerInMinutes adds to the existing total, and a smaller
             // value replaces it. For example, with a threshold of 5 and extraMinutes at 10,
             // choosing 5 gives 15, while choosing 3 gives 3.
-            if (num >= AppState.qy().AddToTimerInMinutes)
+            if (num >= AppState.GetSettings().AddToTimerInMinutes)
             {
                 this.extraMinutes += num;
             }
@@ -120,7 +120,7 @@ public sealed partial class AlarmSettingsForm : TForm
             {
                 this.extraMinutes = num;
             }
-            Logger.LogWarning(string.Format(StringTable.a(746937626), this.extraMinutes));
+            Logger.LogWarning(string.Format(StringTable.Get(746937626), this.extraMinutes));
             if (this.extraMinutes == 0)
             {
                 this.OnDismissClicked(sender, e);
@@ -151,7 +151,7 @@ public sealed partial class AlarmSettingsForm : TForm
             this.snoozeMinutes = 0;
         }
         // The same add-or-replace rule as above, applied here to snoozeMinutes.
-        if (num >= AppState.qy().AddToTimerInMinutes)
+        if (num >= AppState.GetSettings().AddToTimerInMinutes)
         {
             this.snoozeMinutes += num;
         }
@@ -170,15 +170,15 @@ public sealed partial class AlarmSettingsForm : TForm
         // If the alarm time has already passed, the snooze counts from the current minute.
         // Otherwise it counts from the alarm time, so snoozing before the alarm pushes the alarm
         // itself later.
-        if (other.CompareTo(AppState.qy().Alarms[AppState.B].AlarmTime) >= 0)
+        if (other.CompareTo(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime) >= 0)
         {
-            AppState.y = new DateTime?(other.AddMinutes((double)this.snoozeMinutes));
+            AppState.RingTime = new DateTime?(other.AddMinutes((double)this.snoozeMinutes));
         }
         else
         {
-            AppState.y = new DateTime?(AppState.qy().Alarms[AppState.B].AlarmTime.AddMinutes((double)this.snoozeMinutes));
+            AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime.AddMinutes((double)this.snoozeMinutes));
         }
-        Logger.LogWarning(string.Format(StringTable.a(746937600), this.snoozeMinutes, AppState.y.Value));
+        Logger.LogWarning(string.Format(StringTable.Get(746937600), this.snoozeMinutes, AppState.RingTime.Value));
         this.RefreshMenu();
         this.RefreshAlarmDisplay(true);
         this.InputModeController = true;
@@ -193,15 +193,15 @@ public sealed partial class AlarmSettingsForm : TForm
     {
         // Fills in the target with the current alarm's time on first use, so the HasValue test
         // below can only fail if that assignment produced no value.
-        if (!AppState.y.HasValue)
+        if (!AppState.RingTime.HasValue)
         {
-            AppState.y = new DateTime?(AppState.qy().Alarms[AppState.B].AlarmTime);
+            AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
         }
         if (this.alarmPhase > 0)
         {
             return true;
         }
-        if (!AppState.y.HasValue)
+        if (!AppState.RingTime.HasValue)
         {
             return false;
         }
@@ -209,10 +209,10 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             return true;
         }
-        DateTime dateTime = SensorItems.GetDateTimeMinute(AppState.y.Value);
+        DateTime dateTime = SensorItems.GetDateTimeMinute(AppState.RingTime.Value);
         // The window opens SnoozePeriodInHours before the target, with the target truncated to
         // whole minutes.
-        dateTime = dateTime.AddHours((double)(-AppState.qy().SnoozePeriodInHours));
+        dateTime = dateTime.AddHours((double)(-AppState.GetSettings().SnoozePeriodInHours));
         if (dateTime.Ticks < DateTime.Now.Ticks)
         {
             return true;
@@ -255,7 +255,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionDetails(ex, StringTable.a(746937694));
+            Logger.LogExceptionDetails(ex, StringTable.Get(746937694));
         }
     }
 
@@ -268,7 +268,7 @@ public sealed partial class AlarmSettingsForm : TForm
     {
         try
         {
-            AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut = string.Empty;
+            AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut = string.Empty;
             if (this.applicationItems == null || this.applicationItems.Count == 0)
             {
                 return;
@@ -288,19 +288,19 @@ public sealed partial class AlarmSettingsForm : TForm
                     // that the list joins correctly.
                     if (text.Length == 0)
                     {
-                        text = StringTable.a(746937524);
+                        text = StringTable.Get(746937524);
                     }
                     else
                     {
-                        text = StringTable.a(746937509);
+                        text = StringTable.Get(746937509);
                     }
-                    AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut = string.Format(text, AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut, this.applicationItems[i].Name);
+                    AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut = string.Format(text, AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut, this.applicationItems[i].Name);
                 }
             }
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionDetails(ex, StringTable.a(746937493));
+            Logger.LogExceptionDetails(ex, StringTable.Get(746937493));
         }
     }
 
@@ -313,11 +313,11 @@ public sealed partial class AlarmSettingsForm : TForm
         try
         {
             this.ClearApplicationsMenu(true);
-            if (AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut.Length == 0)
+            if (AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut.Length == 0)
             {
                 return;
             }
-            Logger.LogWarning(string.Format(StringTable.a(746937580), AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut));
+            Logger.LogWarning(string.Format(StringTable.Get(746937580), AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut));
             this.applicationItems = AppManager.GetInstance().GetRunningApplications();
             if (this.applicationItems == null || this.applicationItems.Count == 0)
             {
@@ -325,13 +325,13 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             // A terminator is appended before the Contains test, so each formatted name can be
             // matched against the stored list, including the last one.
-            string value = AppState.qy().Alarms[AppState.B].ApplicationsToTimeOut + StringTable.a(746935706);
+            string value = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ApplicationsToTimeOut + StringTable.Get(746935706);
             for (int i = 0; i < this.applicationItems.Count; i++)
             {
-                string text = string.Format(StringTable.a(746937551), this.applicationItems[i].Name);
-                if (value.Contains(text) && !text.Contains(AppState.qx().Title))
+                string text = string.Format(StringTable.Get(746937551), this.applicationItems[i].Name);
+                if (value.Contains(text) && !text.Contains(AppState.GetStrings().Title))
                 {
-                    Logger.LogWarning(string.Format(StringTable.a(746937538), this.applicationItems[i].Name, this.applicationItems[i].Description));
+                    Logger.LogWarning(string.Format(StringTable.Get(746937538), this.applicationItems[i].Name, this.applicationItems[i].Description));
                     lock (this)
                     {
                         AppManager.GetInstance().CloseApplication(this.applicationItems[i].Handle);
@@ -341,7 +341,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionDetails(ex, StringTable.a(746937374));
+            Logger.LogExceptionDetails(ex, StringTable.Get(746937374));
         }
     }
 
@@ -371,7 +371,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionDetails(ex, StringTable.a(746937468));
+            Logger.LogExceptionDetails(ex, StringTable.Get(746937468));
         }
     }
 
@@ -388,15 +388,15 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         if (this.batteryState != 0)
         {
-            Logger.LogInfo(string.Format(StringTable.a(746937436), AlarmSelector.GetBatteryLevel()));
+            Logger.LogInfo(string.Format(StringTable.Get(746937436), AlarmSelector.GetBatteryLevel()));
             return;
         }
         this.tickCount = 0;
-        this.shortIntervalTicks = 2000 / AppState.qy().SensorReadInMs;
-        this.longIntervalTicks = 2500 / AppState.qy().SensorReadInMs;
+        this.shortIntervalTicks = 2000 / AppState.GetSettings().SensorReadInMs;
+        this.longIntervalTicks = 2500 / AppState.GetSettings().SensorReadInMs;
         this.stillUntilTick = 0;
         this.tiltUntilTick = 0;
-        this.timeoutMinutes = AppState.qy().TimeOutMinutes;
+        this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
         this.elapsedTime = TimeSpan.Zero;
         this.isAdjusted = false;
         this.isFirstSample = true;
@@ -404,7 +404,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // the same record. If InitXML returns null in mode 100, monitoring is cancelled.
         if (this.sleepData == null)
         {
-            this.sleepData = new SensorItems(AppState.qy().Alarms[AppState.B].AlarmTime);
+            this.sleepData = new SensorItems(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
             this.sleepData.StartTime = DateTime.Now;
             if (this.deviceMode == 100)
             {
@@ -421,8 +421,8 @@ public sealed partial class AlarmSettingsForm : TForm
             this.powerState = AlarmSelector.GetPowerStateFlags();
             AlarmSelector.ForcePowerOn();
         }
-        Logger.LogWarning(StringTable.a(746938289));
-        this.sensor = SensorRegistry.Open(AppState.qy().GSensorID);
+        Logger.LogWarning(StringTable.Get(746938289));
+        this.sensor = SensorRegistry.Open(AppState.GetSettings().GSensorID);
         // When the sensor cannot be opened, the error is logged, and outside mode 100 the user is
         // offered a choice to disable the sensor ID. The code then carries on without a sensor,
         // and each tick reads all zeros.
@@ -432,26 +432,26 @@ public sealed partial class AlarmSettingsForm : TForm
             AlarmSelector.Beep();
             AlarmSelector.Beep();
             AlarmSelector.Beep();
-            Logger.LogInfo(StringTable.a(746938275));
+            Logger.LogInfo(StringTable.Get(746938275));
             if (this.deviceMode != 100)
             {
                 DateTime now = DateTime.Now;
-                AppState.w = now.Ticks;
-                long stamp = AppState.w;
-                MessageBox.Show(string.Format(AppState.qx().xNoSensorFound, AppState.qy().GSensorID), AppState.qx().Title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
-                // AppState.w is stamped before each dialog. If the stamp changed while a dialog
-                // was open, another dialog was shown over this one, so the sensor is not disabled
-                // and monitoring stops instead.
-                if (stamp == AppState.w && AppState.qy().GSensorID != -1)
+                AppState.DialogTimestamp = now.Ticks;
+                long stamp = AppState.DialogTimestamp;
+                MessageBox.Show(string.Format(AppState.GetStrings().xNoSensorFound, AppState.GetSettings().GSensorID), AppState.GetStrings().Title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                // AppState.DialogTimestamp is stamped before each dialog. If the stamp changed while a
+                // dialog was open, another dialog was shown over this one, so the sensor is not
+                // disabled and monitoring stops instead.
+                if (stamp == AppState.DialogTimestamp && AppState.GetSettings().GSensorID != -1)
                 {
-                    AppState.w = DateTime.Now.Ticks;
-                    stamp = AppState.w;
-                    if (MessageBox.Show(AppState.qx().qDisableSensor, AppState.qx().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                    AppState.DialogTimestamp = DateTime.Now.Ticks;
+                    stamp = AppState.DialogTimestamp;
+                    if (MessageBox.Show(AppState.GetStrings().qDisableSensor, AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     {
-                        if (stamp == AppState.w)
+                        if (stamp == AppState.DialogTimestamp)
                         {
-                            AppState.qy().GSensorID = -1;
-                            AppState.qy().Save();
+                            AppState.GetSettings().GSensorID = -1;
+                            AppState.GetSettings().Save();
                         }
                         else
                         {
@@ -464,11 +464,11 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         else
         {
-            Logger.LogInfo(string.Format(StringTable.a(746938244), this.sensor.GetAcceleration().ToString()));
+            Logger.LogInfo(string.Format(StringTable.Get(746938244), this.sensor.GetAcceleration().ToString()));
         }
         DisposeExtensions.DisposeIfNeeded(this.sampleTimer);
         this.sampleTimer = new Timer();
-        this.sampleTimer.Interval = AppState.qy().SensorReadInMs;
+        this.sampleTimer.Interval = AppState.GetSettings().SensorReadInMs;
         this.sampleTimer.Tick += new EventHandler(this.OnSampleTimerTick);
         this.sampleTimer.Enabled = true;
         RegistryKey registryKey = null;
@@ -476,63 +476,63 @@ public sealed partial class AlarmSettingsForm : TForm
         // The name of the device to keep powered is built from two registry values plus a suffix.
         // A name that is not exactly 5 characters is replaced by a fixed default before requesting
         // full power (D0).
-        registryKey = Registry.LocalMachine.OpenSubKey(StringTable.a(746938353));
+        registryKey = Registry.LocalMachine.OpenSubKey(StringTable.Get(746938353));
         if (registryKey != null)
         {
             string text = string.Empty;
-            obj = registryKey.GetValue(StringTable.a(746938326));
-            Logger.LogWarning(string.Format(StringTable.a(746938309), obj.ToString()));
+            obj = registryKey.GetValue(StringTable.Get(746938326));
+            Logger.LogWarning(string.Format(StringTable.Get(746938309), obj.ToString()));
             text += obj.ToString();
-            obj = registryKey.GetValue(StringTable.a(746938138));
-            Logger.LogWarning(string.Format(StringTable.a(746938126), obj.ToString()));
+            obj = registryKey.GetValue(StringTable.Get(746938138));
+            Logger.LogWarning(string.Format(StringTable.Get(746938126), obj.ToString()));
             text += obj.ToString();
-            text += StringTable.a(746938204);
+            text += StringTable.Get(746938204);
             if (text.Length != 5)
             {
-                Logger.LogWarning(string.Format(StringTable.a(746938196), text));
-                text = StringTable.a(746938042);
+                Logger.LogWarning(string.Format(StringTable.Get(746938196), text));
+                text = StringTable.Get(746938042);
             }
             this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(text, AlarmSelector.ay.D0, 4097u, null, 0ul);
-            Logger.LogWarning(string.Format(StringTable.a(746938030), this.powerRequirementHandle.ToString(), text));
+            Logger.LogWarning(string.Format(StringTable.Get(746938030), this.powerRequirementHandle.ToString(), text));
             registryKey.Close();
         }
         else
         {
-            registryKey = Registry.LocalMachine.OpenSubKey(StringTable.a(746938003));
+            registryKey = Registry.LocalMachine.OpenSubKey(StringTable.Get(746938003));
             if (registryKey != null)
             {
                 string text2 = string.Empty;
-                obj = registryKey.GetValue(StringTable.a(746938326));
-                Logger.LogWarning(string.Format(StringTable.a(746938100), obj.ToString()));
+                obj = registryKey.GetValue(StringTable.Get(746938326));
+                Logger.LogWarning(string.Format(StringTable.Get(746938100), obj.ToString()));
                 text2 += obj.ToString();
-                obj = registryKey.GetValue(StringTable.a(746938138));
-                Logger.LogWarning(string.Format(StringTable.a(746938057), obj.ToString()));
+                obj = registryKey.GetValue(StringTable.Get(746938138));
+                Logger.LogWarning(string.Format(StringTable.Get(746938057), obj.ToString()));
                 text2 = string.Concat(text2.ToUpper(), obj.ToString());
-                text2 += StringTable.a(746938204);
+                text2 += StringTable.Get(746938204);
                 if (text2.Length != 5)
                 {
-                    Logger.LogWarning(string.Format(StringTable.a(746937891), text2));
-                    text2 = StringTable.a(746937857);
+                    Logger.LogWarning(string.Format(StringTable.Get(746937891), text2));
+                    text2 = StringTable.Get(746937857);
                 }
                 this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(text2, AlarmSelector.ay.D0, 4097u, null, 0ul);
-                Logger.LogWarning(string.Format(StringTable.a(746937973), this.secondPowerRequirementHandle.ToString(), text2));
+                Logger.LogWarning(string.Format(StringTable.Get(746937973), this.secondPowerRequirementHandle.ToString(), text2));
                 // If the name built from the second registry key differs from one fixed device
                 // name, full power is also requested for that fixed device. The handle is kept in
                 // the third slot so that StopMonitoring releases it too.
-                if (!text2.Equals(StringTable.a(746937941)))
+                if (!text2.Equals(StringTable.Get(746937941)))
                 {
-                    Logger.LogWarning(string.Format(StringTable.a(746937929), text2));
-                    text2 = StringTable.a(746937941);
+                    Logger.LogWarning(string.Format(StringTable.Get(746937929), text2));
+                    text2 = StringTable.Get(746937941);
                     this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(text2, AlarmSelector.ay.D0, 4097u, null, 0ul);
-                    Logger.LogWarning(string.Format(StringTable.a(746936745), this.thirdPowerRequirementHandle.ToString(), text2));
+                    Logger.LogWarning(string.Format(StringTable.Get(746936745), this.thirdPowerRequirementHandle.ToString(), text2));
                 }
                 registryKey.Close();
             }
             else
             {
-                string deviceName = StringTable.a(746937857);
+                string deviceName = StringTable.Get(746937857);
                 this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
-                Logger.LogWarning(string.Format(StringTable.a(746936713), this.secondPowerRequirementHandle.ToString(), deviceName));
+                Logger.LogWarning(string.Format(StringTable.Get(746936713), this.secondPowerRequirementHandle.ToString(), deviceName));
             }
         }
         // Two smoothing filters with lengths 2 and 9. On each tick, the gap between their outputs,
@@ -542,25 +542,25 @@ public sealed partial class AlarmSettingsForm : TForm
         if (this.deviceMode != 100)
         {
             this.logger.SetVolume(0);
-            this.logger.OpenFileMedia(string.Concat(AppState.jv, StringTable.a(746936812)));
+            this.logger.OpenFileMedia(string.Concat(AppState.GetApplicationPath(), StringTable.Get(746936812)));
             this.logger.StartMedia();
         }
         this.isRunning = true;
         this.isTiltedRight = false;
         this.isRolling = false;
         this.UpdateStatusIcons(true);
-        Logger.LogWarning(StringTable.a(746936780));
+        Logger.LogWarning(StringTable.Get(746936780));
         // The balloon is shown once at start, only while recording in mode 100 with interface 0
         // and the warning enabled. It appears when the alarm is at least
         // PowerWarningWhenAlarmInHours away and AlarmSelector.IsExternalPower() returns false.
-        if (AppState.qy().Interface == 0 && this.deviceMode == 100 && !AppState.A && this.isRecording && AppState.qy().PowerWarningWhenAlarmInHours > 0 && AppState.qy().LowBatteryLevel != 0)
+        if (AppState.GetSettings().Interface == 0 && this.deviceMode == 100 && !AppState.AlarmTriggered && this.isRecording && AppState.GetSettings().PowerWarningWhenAlarmInHours > 0 && AppState.GetSettings().LowBatteryLevel != 0)
         {
             // Hours uses only the hours component of the TimeSpan. A span of 1 day and 2 hours
             // gives 2, not 26.
-            TimeSpan value = AppState.y.Value - DateTime.Now;
-            if (value.Hours >= AppState.qy().PowerWarningWhenAlarmInHours && !AlarmSelector.IsExternalPower())
+            TimeSpan value = AppState.RingTime.Value - DateTime.Now;
+            if (value.Hours >= AppState.GetSettings().PowerWarningWhenAlarmInHours && !AlarmSelector.IsExternalPower())
             {
-                this.ShowBalloon(string.Format(AppState.qx().nNoPowerLine, AppState.qy().LowBatteryLevel, value.Hours), 180);
+                this.ShowBalloon(string.Format(AppState.GetStrings().nNoPowerLine, AppState.GetSettings().LowBatteryLevel, value.Hours), 180);
             }
         }
     }
@@ -573,7 +573,7 @@ public sealed partial class AlarmSettingsForm : TForm
             // is created.
             DisposeExtensions.DisposeIfNeeded(this.balloonNotification);
             this.balloonNotification = new Notification();
-            this.balloonNotification.Caption = AppState.qx().Title;
+            this.balloonNotification.Caption = AppState.GetStrings().Title;
             this.balloonNotification.Text = text;
             this.balloonNotification.InitialDuration = duration;
             this.balloonNotification.Critical = false;
@@ -604,7 +604,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private void SetPendingMessage(string message)
     {
-        AlarmSelector.WriteRegistryString(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref message);
+        AlarmSelector.WriteRegistryString(Registry.CurrentUser, StringTable.Get(746934753) + AppState.ProgramId, StringTable.Get(746936632), ref message);
     }
 
     /// <summary>
@@ -614,7 +614,7 @@ public sealed partial class AlarmSettingsForm : TForm
     private void LoadPendingMessage()
     {
         this.registryValue = string.Empty;
-        AlarmSelector.ReadRegistryString(Registry.CurrentUser, StringTable.a(746934753) + AppState.jw, StringTable.a(746936632), ref this.registryValue);
+        AlarmSelector.ReadRegistryString(Registry.CurrentUser, StringTable.Get(746934753) + AppState.ProgramId, StringTable.Get(746936632), ref this.registryValue);
         if (this.registryValue.Length > 0)
         {
             this.SetPendingMessage(string.Empty);
@@ -625,7 +625,7 @@ public sealed partial class AlarmSettingsForm : TForm
     {
         if (this.isSuspended)
         {
-            Logger.LogDebug(string.Format(StringTable.a(746936608), this.errorCode));
+            Logger.LogDebug(string.Format(StringTable.Get(746936608), this.errorCode));
             return;
         }
         if (!this.isRunning)
@@ -646,7 +646,7 @@ public sealed partial class AlarmSettingsForm : TForm
                     {
                         TimeSpan timeSpan = DateTime.Now - this.lastSampleTime;
                         this.elapsedTime += timeSpan;
-                        Logger.LogInfo(string.Format(StringTable.a(746936581), timeSpan, this.tickCount.ToString()));
+                        Logger.LogInfo(string.Format(StringTable.Get(746936581), timeSpan, this.tickCount.ToString()));
                     }
                 }
             }
@@ -686,7 +686,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // When GSensorAdjustment is 1, the sensor is read two more times. If the first magnitude
         // exceeds both later ones, the drift is logged and the tick is skipped. isAdjusted is set
         // afterwards, so this test runs at most once until it is reset.
-        if (!this.isAdjusted && this.sensor != null && AppState.qy().GSensorAdjustment == 1)
+        if (!this.isAdjusted && this.sensor != null && AppState.GetSettings().GSensorAdjustment == 1)
         {
             Acceleration secondReading = this.sensor.GetAcceleration();
             float secondMagnitude = (float)secondReading.GetX() + 11f + (float)secondReading.GetY() + 11f;
@@ -699,7 +699,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 if (magnitude > thirdMagnitude)
                 {
                     drift = drift + magnitude - thirdMagnitude;
-                    Logger.LogWarning(string.Format(StringTable.a(746936674), drift.ToString(StringTable.a(746936651))));
+                    Logger.LogWarning(string.Format(StringTable.Get(746936674), drift.ToString(StringTable.Get(746936651))));
                     this.isAdjusted = true;
                     return;
                 }
@@ -734,8 +734,8 @@ public sealed partial class AlarmSettingsForm : TForm
             {
                 if (this.isFacingDown)
                 {
-                    Logger.LogWarning(StringTable.a(746936503));
-                    if (this.tickCount <= this.tiltUntilTick && this.CanSnoozeOnStill(StringTable.a(746936482)))
+                    Logger.LogWarning(StringTable.Get(746936503));
+                    if (this.tickCount <= this.tiltUntilTick && this.CanSnoozeOnStill(StringTable.Get(746936482)))
                     {
                         return;
                     }
@@ -748,8 +748,8 @@ public sealed partial class AlarmSettingsForm : TForm
                 }
                 else
                 {
-                    Logger.LogWarning(StringTable.a(746936457));
-                    if (this.tickCount <= this.stillUntilTick && this.CanSnoozeOnStill(StringTable.a(746936570)))
+                    Logger.LogWarning(StringTable.Get(746936457));
+                    if (this.tickCount <= this.stillUntilTick && this.CanSnoozeOnStill(StringTable.Get(746936570)))
                     {
                         return;
                     }
@@ -768,11 +768,11 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         // A reading above 15 on x or y in either direction counts as a tilt gesture. The tick
         // returns only if the snooze stopped monitoring.
-        if (Math.Abs(reading.GetX()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936545)))
+        if (Math.Abs(reading.GetX()) > 15d && this.CanSnoozeOnTilt(StringTable.Get(746936545)))
         {
             return;
         }
-        if (Math.Abs(reading.GetY()) > 15d && this.CanSnoozeOnTilt(StringTable.a(746936528)))
+        if (Math.Abs(reading.GetY()) > 15d && this.CanSnoozeOnTilt(StringTable.Get(746936528)))
         {
             return;
         }
@@ -782,7 +782,7 @@ public sealed partial class AlarmSettingsForm : TForm
             this.isTiltedRight = true;
             if (this.tickCount > this.nextCheckTick)
             {
-                Logger.LogWarning(StringTable.a(746936518));
+                Logger.LogWarning(StringTable.Get(746936518));
                 if (this.deviceMode == 100)
                 {
                     this.HandlePickedUp();
@@ -798,7 +798,7 @@ public sealed partial class AlarmSettingsForm : TForm
         this.UpdateStatusIcons(false);
         float difference = Math.Abs(this.shortFilter.Avg() - this.longFilter.Avg()) * 100f;
         this.motionLevel = (int)difference;
-        int excess = this.motionLevel - AppState.qy().GSensorSensitivityLevel;
+        int excess = this.motionLevel - AppState.GetSettings().GSensorSensitivityLevel;
         bool isMoving = excess > 0;
         // isAdjusted follows the movement result, so the drift check above runs again only after a
         // tick with no movement.
@@ -814,7 +814,7 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             if (isMoving || pickedUp)
             {
-                this.LeftButton.Text = string.Format(StringTable.a(746936365), this.motionLevel, AppState.qx().cGreatherThen, AppState.qy().GSensorSensitivityLevel);
+                this.LeftButton.Text = string.Format(StringTable.Get(746936365), this.motionLevel, AppState.GetStrings().cGreatherThen, AppState.GetSettings().GSensorSensitivityLevel);
                 this.logger.SetVolume(-1);
                 this.ResetTextColors();
                 // motionScore is capped at 10. Each movement adds 5 and each still tick takes away
@@ -830,7 +830,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 this.motionScore--;
                 if (this.motionScore <= 0)
                 {
-                    this.LeftButton.Text = AppState.qx().BtnHome;
+                    this.LeftButton.Text = AppState.GetStrings().BtnHome;
                     this.logger.SetVolume(0);
                     this.HighlightTextColors();
                     this.motionScore = 0;
@@ -845,18 +845,18 @@ public sealed partial class AlarmSettingsForm : TForm
                 this.InputModeController = true;
                 if (this.timeoutMinutes <= 0)
                 {
-                    this.timeoutMinutes = AppState.qy().TimeOutMinutes;
+                    this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
                 }
             }
         }
         if (this.ProcessAlarmTime())
         {
-            Logger.LogWarning(StringTable.a(746936326));
+            Logger.LogWarning(StringTable.Get(746936326));
             return;
         }
         if (this.isRecording || this.deviceMode != 100)
         {
-            if (AppState.A)
+            if (AppState.AlarmTriggered)
             {
                 if (this.alarmPhase == 1)
                 {
@@ -873,39 +873,39 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             if (this.isFirstSample)
             {
-                sensorItem.Phase = AppState.qy().AwakeInMs;
+                sensorItem.Phase = AppState.GetSettings().AwakeInMs;
                 this.eventKind = AppState.SleepEvent.Start;
                 sensorItem.Event = StringExtensions.AppendListItem(sensorItem.Event, this.eventKind.ToString());
             }
             if (pickedUp)
             {
-                sensorItem.Phase = AppState.qy().AwakeInMs;
+                sensorItem.Phase = AppState.GetSettings().AwakeInMs;
                 this.eventKind = AppState.SleepEvent.IsPickedUp;
                 sensorItem.Event = StringExtensions.AppendListItem(sensorItem.Event, this.eventKind.ToString());
             }
             if (this.timeoutMinutes > 0)
             {
-                sensorItem.Phase = AppState.qy().AwakeInMs;
+                sensorItem.Phase = AppState.GetSettings().AwakeInMs;
                 this.eventKind = AppState.SleepEvent.Timeout;
                 sensorItem.Event = StringExtensions.AppendListItem(sensorItem.Event, this.eventKind.ToString());
             }
             // Once the timeout and extra minutes are used up, a minute marked awake only because
             // of a timeout returns to a single read's worth of phase.
-            if (this.extraMinutes == 0 && this.timeoutMinutes == 0 && sensorItem.Phase == AppState.qy().AwakeInMs && StringExtensions.ContainsListItem(sensorItem.Event, AppState.SleepEvent.Timeout.ToString()))
+            if (this.extraMinutes == 0 && this.timeoutMinutes == 0 && sensorItem.Phase == AppState.GetSettings().AwakeInMs && StringExtensions.ContainsListItem(sensorItem.Event, AppState.SleepEvent.Timeout.ToString()))
             {
-                sensorItem.Phase = AppState.qy().SensorReadInMs;
+                sensorItem.Phase = AppState.GetSettings().SensorReadInMs;
             }
             // Each moving tick adds SensorReadInMs to the minute's phase, up to AwakeInMs. Values
             // above that limit are clamped to AwakeInMs - 10, so that only the explicit awake
             // marks reach AwakeInMs.
-            if (isMoving && sensorItem.Phase < AppState.qy().AwakeInMs)
+            if (isMoving && sensorItem.Phase < AppState.GetSettings().AwakeInMs)
             {
-                sensorItem.Phase += AppState.qy().SensorReadInMs;
+                sensorItem.Phase += AppState.GetSettings().SensorReadInMs;
                 this.longFilter.AddValue(magnitude);
             }
-            if (sensorItem.Phase > AppState.qy().AwakeInMs)
+            if (sensorItem.Phase > AppState.GetSettings().AwakeInMs)
             {
-                sensorItem.Phase = AppState.qy().AwakeInMs - 10;
+                sensorItem.Phase = AppState.GetSettings().AwakeInMs - 10;
             }
             this.longFilter.AddValue(magnitude);
             if (this.sleepData.Entries.Count > 2 && this.phaseStage == 1)
@@ -914,7 +914,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             // Smart wake-up runs once per new minute when WakeUpMode is 1 and there are more than
             // two entries in the record. It checks the minute before the current one.
-            if (this.deviceMode == 100 && this.lastPeriod != sensorItem.Period && this.alarmPhase == 0 && !AppState.A && this.isRecording && this.batteryState == 0 && this.sleepData.Entries.Count > 2 && AppState.qy().Alarms[AppState.B].WakeUpMode == 1)
+            if (this.deviceMode == 100 && this.lastPeriod != sensorItem.Period && this.alarmPhase == 0 && !AppState.AlarmTriggered && this.isRecording && this.batteryState == 0 && this.sleepData.Entries.Count > 2 && AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].WakeUpMode == 1)
             {
                 int lastIndex = this.sleepData.Entries.Count - 2;
                 // At phaseStage 1, the alarm is moved to 4 minutes from the current minute and
@@ -922,14 +922,14 @@ public sealed partial class AlarmSettingsForm : TForm
                 if (this.phaseStage == 1)
                 {
                     this.phaseStage = 2;
-                    AppState.y = new DateTime?(SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0)));
+                    AppState.RingTime = new DateTime?(SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0)));
                     this.sleepData.AlarmTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
-                    AppState.qy().Alarms[AppState.B].AlarmTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
+                    AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
                 }
                 // The wake-up window runs from PhaseMinutes before the alarm up to the alarm time.
                 // For example, an alarm at 07:00 with 30 phase minutes gives a window from 06:30
                 // to 06:59.
-                DateTime phaseStart = this.sleepData.AlarmTime.AddMinutes((double)(-AppState.qy().Alarms[AppState.B].PhaseMinutes));
+                DateTime phaseStart = this.sleepData.AlarmTime.AddMinutes((double)(-AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes));
                 if (this.sleepData.Entries[lastIndex].Period.CompareTo(phaseStart) >= 0)
                 {
                     if (this.sleepData.Entries[lastIndex].Period.CompareTo(this.sleepData.AlarmTime) < 0)
@@ -970,20 +970,20 @@ public sealed partial class AlarmSettingsForm : TForm
                         {
                             // The alarm goes off early when the last full minute moved more than
                             // the last smoothed peak, while still being below the awake level.
-                            if (this.sleepData.Entries[lastIndex].Phase > sensorItems.Entries[itmLastPeak].Phase && this.sleepData.Entries[lastIndex].Phase < AppState.qy().AwakeInMs)
+                            if (this.sleepData.Entries[lastIndex].Phase > sensorItems.Entries[itmLastPeak].Phase && this.sleepData.Entries[lastIndex].Phase < AppState.GetSettings().AwakeInMs)
                             {
                                 this.sleepData.Entries[lastIndex].Event = StringExtensions.AppendListItem(this.sleepData.Entries[lastIndex].Event, AppState.SleepEvent.WakeUp.ToString());
-                                Logger.LogDebug(string.Format(StringTable.a(746936424), lastIndex, this.sleepData.Entries[lastIndex].ToString(), itmLastPeak, sensorItems.Entries[itmLastPeak].ToString()));
+                                Logger.LogDebug(string.Format(StringTable.Get(746936424), lastIndex, this.sleepData.Entries[lastIndex].ToString(), itmLastPeak, sensorItems.Entries[itmLastPeak].ToString()));
                                 this.alarmPhase = 1;
                                 this.snoozeMinutes = 0;
                                 this.TriggerWakeUp();
                                 return;
                             }
-                            Logger.LogDebug(string.Format(StringTable.a(746937269), lastIndex, this.sleepData.Entries[lastIndex].ToString(), itmLastPeak, sensorItems.Entries[itmLastPeak].ToString()));
+                            Logger.LogDebug(string.Format(StringTable.Get(746937269), lastIndex, this.sleepData.Entries[lastIndex].ToString(), itmLastPeak, sensorItems.Entries[itmLastPeak].ToString()));
                         }
                         else
                         {
-                            Logger.LogDebug(string.Format(StringTable.a(746937216), itmFellASleep, itmLastPeak));
+                            Logger.LogDebug(string.Format(StringTable.Get(746937216), itmFellASleep, itmLastPeak));
                         }
                     }
                 }
@@ -991,12 +991,12 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             // A per-tick trace line with the tick number, x, y, z, motion level, phase and events.
             // It goes to the info log outside mode 100 and to the trace log otherwise.
-            string text = string.Format(StringTable.a(746937297), new object[]
+            string text = string.Format(StringTable.Get(746937297), new object[]
             {
-                this.tickCount.ToString(StringTable.a(746937122)),
-                reading.GetX().ToString(StringTable.a(746936651)),
-                reading.GetY().ToString(StringTable.a(746936651)),
-                reading.GetZ().ToString(StringTable.a(746936651)),
+                this.tickCount.ToString(StringTable.Get(746937122)),
+                reading.GetX().ToString(StringTable.Get(746936651)),
+                reading.GetY().ToString(StringTable.Get(746936651)),
+                reading.GetZ().ToString(StringTable.Get(746936651)),
                 this.motionLevel.ToString(),
                 sensorItem.Phase.ToString(),
                 (sensorItem.Event == null) ? string.Empty : sensorItem.Event.ToString()
@@ -1017,7 +1017,7 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             this.StopMonitoring(false);
             this.isRecording = false;
-            this.SetPendingMessage(string.Format(AppState.qx().nBatteryLow, AppState.qy().LowBatteryLevel, DateTime.Now));
+            this.SetPendingMessage(string.Format(AppState.GetStrings().nBatteryLow, AppState.GetSettings().LowBatteryLevel, DateTime.Now));
             this.batteryState = 2;
         }
     }
@@ -1041,7 +1041,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     this.levelCurrent = this.levelTarget;
                 }
-                Logger.LogDebug(string.Format(StringTable.a(746936349), this.levelCurrent, this.levelTarget));
+                Logger.LogDebug(string.Format(StringTable.Get(746936349), this.levelCurrent, this.levelTarget));
                 if (this.levelCurrent > this.levelTarget)
                 {
                     this.levelCurrent = this.levelTarget;
@@ -1088,11 +1088,11 @@ public sealed partial class AlarmSettingsForm : TForm
         this.isTiltedRight = false;
         this.isRolling = false;
         this.UpdateStatusIcons(true);
-        Logger.LogWarning(StringTable.a(746937110));
+        Logger.LogWarning(StringTable.Get(746937110));
         // A nonzero elapsedTime means the timer stalled at some point during the session.
         if (this.elapsedTime != TimeSpan.Zero)
         {
-            Logger.LogInfo(string.Format(StringTable.a(746937213), this.elapsedTime));
+            Logger.LogInfo(string.Format(StringTable.Get(746937213), this.elapsedTime));
         }
         if (this.deviceMode != 100)
         {
@@ -1131,13 +1131,13 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         catch (Exception ex)
         {
-            Logger.LogInfo(string.Format(StringTable.a(746937180), ex.Message));
+            Logger.LogInfo(string.Format(StringTable.Get(746937180), ex.Message));
         }
         if (this.deviceMode == 100 && this.sleepData != null && this.isRecording)
         {
             if (this.sleepData.Entries.Count > 1)
             {
-                this.sleepData.Entries[this.sleepData.Entries.Count - 1].Phase = AppState.qy().AwakeInMs;
+                this.sleepData.Entries[this.sleepData.Entries.Count - 1].Phase = AppState.GetSettings().AwakeInMs;
                 if (this.batteryState > 0)
                 {
                     this.sleepData.Entries[this.sleepData.Entries.Count - 1].Event = AppState.SleepEvent.LowBatteryLevel.ToString();
@@ -1155,29 +1155,29 @@ public sealed partial class AlarmSettingsForm : TForm
                 bool chartChosen = false;
                 this.chartDetail = AppState.ChartDetail.Normal;
                 this.chartKind = AppState.ChartKind.WakeUp;
-                if (StringExtensions.ContainsListItem(AppState.qy().DefaultChart, StringTable.a(746937010) + AppState.ChartKind.Sleep.ToString()))
+                if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartKind.Sleep.ToString()))
                 {
                     chartChosen = true;
                     this.chartKind = AppState.ChartKind.Sleep;
                 }
-                if (StringExtensions.ContainsListItem(AppState.qy().DefaultChart, StringTable.a(746937010) + AppState.ChartKind.Sensor.ToString()))
+                if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartKind.Sensor.ToString()))
                 {
                     chartChosen = true;
                     this.chartKind = AppState.ChartKind.Sensor;
                 }
                 // WakeUp is the default chart kind when no other kind is chosen. Only that kind
                 // saves smoothed data instead of raw data.
-                if (!chartChosen || StringExtensions.ContainsListItem(AppState.qy().DefaultChart, StringTable.a(746937010) + AppState.ChartKind.WakeUp.ToString()))
+                if (!chartChosen || StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartKind.WakeUp.ToString()))
                 {
                     chartChosen = true;
                     this.chartKind = AppState.ChartKind.WakeUp;
                     this.sleepData = this.sleepData.Smooth();
                 }
-                if (StringExtensions.ContainsListItem(AppState.qy().DefaultChart, StringTable.a(746937010) + AppState.ChartDetail.Detailed.ToString()))
+                if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartDetail.Detailed.ToString()))
                 {
                     this.chartDetail = AppState.ChartDetail.Detailed;
                 }
-                if (StringExtensions.ContainsListItem(AppState.qy().DefaultChart, StringTable.a(746937002)))
+                if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937002)))
                 {
                     hideTop = true;
                 }
@@ -1188,6 +1188,6 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         this.shortFilter = null;
         this.longFilter = null;
-        Logger.LogWarning(StringTable.a(746936984));
+        Logger.LogWarning(StringTable.Get(746936984));
     }
 }

@@ -6,8 +6,7 @@ using SleepSense;
 
 /// <summary>
 /// The program's shared state: settings, texts and theme, the folders beside the program, the
-/// alarm being run and the values the screens hand to each other. Several callers use other
-/// names for the same member; those forward to one member.
+/// alarm being run and the values the screens hand to each other.
 /// </summary>
 internal static class AppState
 {
@@ -49,7 +48,7 @@ internal static class AppState
 	/// <summary>
 	/// The program's identity: the single-instance name and the registry key suffix.
 	/// </summary>
-	public static string jw = "SleepSense";
+	public static string ProgramId = "SleepSense";
 
 	public static string NAME = "SleepSense";
 
@@ -60,7 +59,7 @@ internal static class AppState
 	/// <summary>
 	/// True once settings, texts and theme are loaded.
 	/// </summary>
-	public static bool ko;
+	public static bool IsLoaded;
 
 	private static ApplicationSettings settings;
 
@@ -76,7 +75,7 @@ internal static class AppState
 	/// <summary>
 	/// The time the running alarm rings at; null when no alarm is active.
 	/// </summary>
-	public static DateTime? TimeUntilAlarm;
+	public static DateTime? RingTime;
 
 	public static bool AlarmTriggered;
 
@@ -114,37 +113,15 @@ internal static class AppState
 
 	public static List<string> AdvancedSettings = new List<string>();
 
-	public static string ApplicationName { get { return NAME; } }
-
-	public static string ApplicationTitle { get { return NAME; } }
-
-	public static int B { get { return GlobalAlarmNo; } set { GlobalAlarmNo = value; } }
-
-	public static int ActiveAlarm { get { return GlobalAlarmNo; } set { GlobalAlarmNo = value; } }
-
-	public static int ActiveSetIdx { get { return GlobalAlarmNo; } set { GlobalAlarmNo = value; } }
-
-	public static DateTime? y { get { return TimeUntilAlarm; } set { TimeUntilAlarm = value; } }
-
-	public static DateTime? ScheduledWakeUp { get { return TimeUntilAlarm; } set { TimeUntilAlarm = value; } }
-
-	public static bool A { get { return AlarmTriggered; } set { AlarmTriggered = value; } }
-
-	public static long w { get { return DialogTimestamp; } set { DialogTimestamp = value; } }
-
-	public static long DialogTicks { get { return DialogTimestamp; } set { DialogTimestamp = value; } }
-
-	public static long Ticks { get { return DialogTimestamp; } set { DialogTimestamp = value; } }
-
 	/// <summary>
 	/// Start-up: loads the texts, the settings and the theme (each falls back to its defaults and
 	/// writes them when its file can't be read) and creates the folders. False stops the start.
 	/// </summary>
-	public static bool ri()
+	public static bool Startup()
 	{
 		try
 		{
-			foreach (string folder in new string[] { GetApplicationPath(), BackupFolder(), GetSkinPath(), AlarmBackgroundPath(), AlarmSoundPath(), WakeUpBackgroundPath(), WakeUpSoundPath(), ApplicationPath(), GetSignatureLocation() })
+			foreach (string folder in new string[] { GetApplicationPath(), DataPath(), GetSkinPath(), AlarmBackgroundPath(), AlarmSoundPath(), WakeUpBackgroundPath(), WakeUpSoundPath(), PicturesPath(), SoundsPath() })
 			{
 				Directory.CreateDirectory(folder);
 			}
@@ -164,7 +141,7 @@ internal static class AppState
 			{
 				theme.Save();
 			}
-			ko = true;
+			IsLoaded = true;
 		}
 		catch (Exception ex)
 		{
@@ -177,7 +154,7 @@ internal static class AppState
 	/// <summary>
 	/// Shutdown: saves the settings and removes the files queued for deletion.
 	/// </summary>
-	public static void qw()
+	public static void Shutdown()
 	{
 		if (settings != null)
 		{
@@ -186,7 +163,7 @@ internal static class AppState
 		Cleanup();
 	}
 
-	public static ApplicationSettings GetApplicationSettings()
+	public static ApplicationSettings GetSettings()
 	{
 		return settings;
 	}
@@ -201,48 +178,20 @@ internal static class AppState
 		Logger.FileLogLevel = settings.DebugLevel;
 	}
 
-	public static ApplicationSettings qy() { return GetApplicationSettings(); }
-
-	public static ApplicationSettings GetSettings() { return GetApplicationSettings(); }
-
-	public static ApplicationSettings Settings() { return GetApplicationSettings(); }
-
-	public static ApplicationSettings iniFile { get { return GetApplicationSettings(); } }
-
-	public static ApplicationTexts GetLanguage()
+	public static ApplicationTexts GetStrings()
 	{
 		return texts;
 	}
 
-	public static ApplicationTexts qx() { return GetLanguage(); }
-
-	public static ApplicationTexts GetStrings() { return GetLanguage(); }
-
-	public static ApplicationTexts Language() { return GetLanguage(); }
-
-	public static ApplicationTexts GetTexts() { return GetLanguage(); }
-
-	public static ApplicationTexts GetText() { return GetLanguage(); }
-
-	public static ApplicationTexts Texts() { return GetLanguage(); }
-
-	public static ApplicationTheme CurrentTheme()
+	public static ApplicationTheme GetTheme()
 	{
 		return theme;
 	}
-
-	public static ApplicationTheme GetTheme() { return CurrentTheme(); }
 
 	public static string GetCurrentVersion()
 	{
 		return Assembly.GetExecutingAssembly().GetName().Version.ToString();
 	}
-
-	public static string GetVersionNumber() { return GetCurrentVersion(); }
-
-	public static string GetVersion() { return GetCurrentVersion(); }
-
-	public static string GetProgrammVersion() { return GetCurrentVersion(); }
 
 	/// <summary>
 	/// The program's folder; like every folder handed out here it ends with the separator.
@@ -252,15 +201,6 @@ internal static class AppState
 		return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
 	}
 
-	public static string jv { get { return GetApplicationPath(); } }
-
-	/// <summary>
-	/// The program's own pictures and icons.
-	/// </summary>
-	public static string GetDataPath() { return GetApplicationPath(); }
-
-	public static string qu() { return GetDataPath(); }
-
 	private static string SubFolder(string name)
 	{
 		return GetApplicationPath() + name + Path.DirectorySeparatorChar;
@@ -269,21 +209,13 @@ internal static class AppState
 	/// <summary>
 	/// The recorded nights (XML and PNG).
 	/// </summary>
-	public static string BackupFolder() { return SubFolder("Data"); }
-
-	public static string DataDirectory() { return BackupFolder(); }
+	public static string DataPath() { return SubFolder("Data"); }
 
 	public static string GetSkinPath() { return SubFolder("Themes"); }
 
-	public static string ThemesPath() { return GetSkinPath(); }
-
 	public static string AlarmBackgroundPath() { return SubFolder("AlarmPictures"); }
 
-	public static string GetAlarmMediaFolder() { return AlarmBackgroundPath(); }
-
 	public static string WakeUpBackgroundPath() { return SubFolder("WakeUpPictures"); }
-
-	public static string GetWakeUpMediaFolder() { return WakeUpBackgroundPath(); }
 
 	public static string AlarmSoundPath() { return SubFolder("AlarmSounds"); }
 
@@ -292,12 +224,12 @@ internal static class AppState
 	/// <summary>
 	/// The second picture folder, listed after the alarm and wake-up backgrounds.
 	/// </summary>
-	public static string ApplicationPath() { return SubFolder("Pictures"); }
+	public static string PicturesPath() { return SubFolder("Pictures"); }
 
 	/// <summary>
 	/// The second sound folder, listed after the alarm and wake-up sounds.
 	/// </summary>
-	public static string GetSignatureLocation() { return SubFolder("Sounds"); }
+	public static string SoundsPath() { return SubFolder("Sounds"); }
 
 	/// <summary>
 	/// Names of the sensors GSensorID 1 to 4 opens (see SensorRegistry: 3 and 4 open the same

@@ -12,7 +12,7 @@ public sealed class BackgroundPickerForm : Form
 	{
 		string file = AppState.ShowImage ? AppState.ImagePath : AppState.SelectedAlarmFullPathFile;
 		AppState.ShowImage = false;
-		this.Text = AppState.GetLanguage().Title;
+		this.Text = AppState.GetStrings().Title;
 		this.FormBorderStyle = FormBorderStyle.None;
 		this.StartPosition = FormStartPosition.Manual;
 		this.Bounds = Screen.PrimaryScreen.Bounds;

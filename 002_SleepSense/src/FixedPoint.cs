@@ -110,7 +110,7 @@ public sealed class FixedPoint {
         return other != null && (X == other.X && this.Y == other.Y);
     }
     public override string ToString() {
-        return StringTable.a(746939545) + new FixedNumber(X) + StringTable.a(746935706) + new FixedNumber(this.Y) + StringTable.a(746935698);
+        return StringTable.Get(746939545) + new FixedNumber(X) + StringTable.Get(746935706) + new FixedNumber(this.Y) + StringTable.Get(746935698);
     }
     public override int GetHashCode() {
         // Stays on reference identity, so two equal points can hash differently. Equal points must

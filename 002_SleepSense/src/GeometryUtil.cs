@@ -112,7 +112,7 @@ public sealed class GeometryUtil
     // dividing by zero.
     if (length < epsilon)
     {
-      throw new Exception(StringTable.a(746942493));
+      throw new Exception(StringTable.Get(746942493));
     }
     // Cross product of the line direction and the offset is twice the triangle area; dividing by
     // length gives perpendicular distance, e.g. point (0,1) to line (0,0)-(2,0) gives 2 / 2 = 1.

@@ -57,19 +57,19 @@ public sealed class Logger
 
 	public static void LogExceptionWithContext(Exception exception, string context)
 	{
-		Logger.LogInfo(string.Format(StringTable.a(746929925), context, exception.Message));
+		Logger.LogInfo(string.Format(StringTable.Get(746929925), context, exception.Message));
 	}
 
 	public static void LogExceptionDetails(Exception exception, string context)
 	{
-		Logger.LogInfo(string.Format(StringTable.a(746930025), context));
-		Logger.LogInfo(string.Format(StringTable.a(746945701), exception.Message));
-		Logger.LogInfo(string.Format(StringTable.a(746927871), exception.StackTrace));
-		Logger.LogInfo(string.Format(StringTable.a(746927845), exception.GetBaseException()));
+		Logger.LogInfo(string.Format(StringTable.Get(746930025), context));
+		Logger.LogInfo(string.Format(StringTable.Get(746945701), exception.Message));
+		Logger.LogInfo(string.Format(StringTable.Get(746927871), exception.StackTrace));
+		Logger.LogInfo(string.Format(StringTable.Get(746927845), exception.GetBaseException()));
 		if (exception.InnerException != null)
 		{
-			Logger.LogInfo(string.Format(StringTable.a(746927817), exception.InnerException.Message));
-			Logger.LogInfo(string.Format(StringTable.a(746930010), exception.InnerException.StackTrace));
+			Logger.LogInfo(string.Format(StringTable.Get(746927817), exception.InnerException.Message));
+			Logger.LogInfo(string.Format(StringTable.Get(746930010), exception.InnerException.StackTrace));
 		}
 	}
 
@@ -115,12 +115,12 @@ public sealed class Logger
 
 	public static void ReportFormattedError(string message, string source, string detail)
 	{
-		Logger.ReportFatalError(string.Format(StringTable.a(746929855), source, message, detail));
+		Logger.ReportFatalError(string.Format(StringTable.Get(746929855), source, message, detail));
 	}
 
 	public static void ReportError(string source, string message)
 	{
-		Logger.ReportFatalError(string.Format(StringTable.a(746929828), source, message));
+		Logger.ReportFatalError(string.Format(StringTable.Get(746929828), source, message));
 	}
 
 	public static void ReportException(Exception exception, string message)
@@ -151,13 +151,13 @@ public sealed class Logger
 	public static void LogExceptionAndShowFormatted(Exception exception, string message, string source, string detail)
 	{
 		Logger.LogExceptionDetails(exception, detail);
-		Logger.ShowErrorDialog(string.Format(StringTable.a(746929855), source, message, detail));
+		Logger.ShowErrorDialog(string.Format(StringTable.Get(746929855), source, message, detail));
 	}
 
 	public static void LogExceptionAndShow(Exception exception, string source, string message)
 	{
 		Logger.LogExceptionDetails(exception, message);
-		Logger.ShowErrorDialog(string.Format(StringTable.a(746929828), source, message));
+		Logger.ShowErrorDialog(string.Format(StringTable.Get(746929828), source, message));
 	}
 
 	public static void LogExceptionAndShowText(Exception exception, string message)
@@ -178,7 +178,7 @@ public sealed class Logger
 		// With DetailedHeader on, the path includes StartTime, so each run gets its own file.
 		if (Logger.DetailedHeader)
 		{
-			text = string.Format(StringTable.a(746930306), new object[]
+			text = string.Format(StringTable.Get(746930306), new object[]
 			{
 				Logger.AppDirectory,
 				Logger.StartTime,
@@ -187,7 +187,7 @@ public sealed class Logger
 		}
 		else
 		{
-			text = string.Format(StringTable.a(746930324), Logger.AppDirectory, Logger.Caption);
+			text = string.Format(StringTable.Get(746930324), Logger.AppDirectory, Logger.Caption);
 		}
 		return text;
 	}
@@ -230,16 +230,16 @@ public sealed class Logger
 					}
 					// LogSizeChecked starts true, so this block runs only after other code sets it
 					// false and CheckLogSize true; it then runs once.
-					if (Logger.CheckLogSize && !Logger.LogSizeChecked && File.Exists(text) && AppState.ko)
+					if (Logger.CheckLogSize && !Logger.LogSizeChecked && File.Exists(text) && AppState.IsLoaded)
 					{
 						Logger.LogSizeChecked = true;
-						if (AppState.qy().LogFileSizeCheckInBytes != 0L)
+						if (AppState.GetSettings().LogFileSizeCheckInBytes != 0L)
 						{
 							// The length in bytes is compared with the limit, which is in bytes too.
 							long sizeInBytes = new FileInfo(text).Length;
-							if (sizeInBytes > AppState.qy().LogFileSizeCheckInBytes)
+							if (sizeInBytes > AppState.GetSettings().LogFileSizeCheckInBytes)
 							{
-								DialogResult dialogResult = MessageBox.Show(string.Format(AppState.qx().qLogFileisLarge, text, FileSizeFormatter.a(text)), AppState.qx().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+								DialogResult dialogResult = MessageBox.Show(string.Format(AppState.GetStrings().qLogFileisLarge, text, FileSizeFormatter.FileSizeText(text)), AppState.GetStrings().Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 								if (dialogResult == DialogResult.Yes)
 								{
 									File.Delete(text);
@@ -251,7 +251,7 @@ public sealed class Logger
 					streamWriter = fileInfo.AppendText();
 					if (newLine)
 					{
-						string format = StringTable.a(746929809);
+						string format = StringTable.Get(746929809);
 						object[] array = new object[]
 						{
 							DateTime.Now,
@@ -264,7 +264,7 @@ public sealed class Logger
 					}
 					else
 					{
-						streamWriter.Write(string.Format(StringTable.a(746934901), message.ToString()));
+						streamWriter.Write(string.Format(StringTable.Get(746934901), message.ToString()));
 					}
 					// The suppression state is updated only after a successful write, so a failed
 					// write does not mute the next identical message.

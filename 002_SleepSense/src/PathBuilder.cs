@@ -243,7 +243,7 @@ sealed public class PathBuilder {
         path.pointCount = 0;
     }
     public void ThrowNotSupported() {
-        throw new Exception(StringTable.a(746916391));
+        throw new Exception(StringTable.Get(746916391));
     }
     /// <summary>
     /// The first matrix is stored as given, not copied. Later matrices are combined into it in
@@ -263,6 +263,6 @@ sealed public class PathBuilder {
         return this.GetBounds(matrix, null);
     }
     public System.Drawing.RectangleF GetBounds(TransformState matrix, System.Drawing.Pen pen) {
-        throw new Exception(StringTable.a(746916391));
+        throw new Exception(StringTable.Get(746916391));
     }
 }

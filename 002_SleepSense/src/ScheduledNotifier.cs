@@ -23,7 +23,7 @@ public static partial class ScheduledNotifier
 		{
 			// Token must fit the last string slot; the ApplicationName and CommandLine slots are
 			// not length-checked, and a longer string there makes CopyTo throw.
-			if (this.Token.Length > 31) throw new ArgumentException(StringTable.a(746944468));
+			if (this.Token.Length > 31) throw new ArgumentException(StringTable.Get(746944468));
 			// The buffer holds a 16-byte Guid, three 8-byte values, two 520-byte and one 64-byte
 			// Unicode string slots and one flag byte, so 16 + 24 + 1040 + 64 + 1 = 1145.
 			byte[] array = new byte[1145];
@@ -165,7 +165,7 @@ public static partial class ScheduledNotifier
 		Marshal.FreeBSTR(argumentsPointer);
 		if (handle == IntPtr.Zero)
 		{
-			throw new ExternalException(string.Format(StringTable.a(746944294), new object[] { time, application, arguments }));
+			throw new ExternalException(string.Format(StringTable.Get(746944294), new object[] { time, application, arguments }));
 		}
 	}
 
@@ -184,21 +184,21 @@ public static partial class ScheduledNotifier
 		{
 			start = DateTime.Now.AddSeconds(20.0);
 		}
-		string commandLine = string.Join(StringTable.a(746935796), arguments);
+		string commandLine = string.Join(StringTable.Get(746935796), arguments);
 		ScheduledNotifier.SetNotification(application, commandLine, start);
-		Logger.LogWarning(string.Format(StringTable.a(746944370), new object[] { application, commandLine, start }));
+		Logger.LogWarning(string.Format(StringTable.Get(746944370), new object[] { application, commandLine, start }));
 	}
 
 	public static void ScheduleHelperLaunch(DateTime time)
 	{
 		string codeBase = Assembly.GetExecutingAssembly().Location;
 		string directory = Path.GetDirectoryName(codeBase);
-		string helperPath = Path.Combine(directory, StringTable.a(746944327));
+		string helperPath = Path.Combine(directory, StringTable.Get(746944327));
 		// When the helper file is absent nothing is scheduled and nothing is logged.
 		if (File.Exists(helperPath))
 		{
 			ScheduledNotifier.SetNotification(helperPath, codeBase, time);
-			Logger.LogWarning(string.Format(StringTable.a(746944177), new object[] { helperPath, time }));
+			Logger.LogWarning(string.Format(StringTable.Get(746944177), new object[] { helperPath, time }));
 		}
 	}
 
@@ -220,7 +220,7 @@ public static partial class ScheduledNotifier
 
 	static string GetShortcutPath(string application)
 	{
-		return Path.Combine(StringTable.a(746944145), Path.ChangeExtension(Path.GetFileName(application), StringTable.a(746944254)));
+		return Path.Combine(StringTable.Get(746944145), Path.ChangeExtension(Path.GetFileName(application), StringTable.Get(746944254)));
 	}
 
 	public static void CreateShortcut(string application, string[] arguments)
@@ -235,18 +235,18 @@ public static partial class ScheduledNotifier
 		catch (Exception)
 		{
 		}
-		string target = string.Format(StringTable.a(746944243), new object[] { application });
+		string target = string.Format(StringTable.Get(746944243), new object[] { application });
 		// A null arguments array leaves the target as just the formatted application.
 		if (arguments != null)
 		{
-			target = string.Format(StringTable.a(746934802), new object[] { target, string.Join(StringTable.a(746935796), arguments) });
+			target = string.Format(StringTable.Get(746934802), new object[] { target, string.Join(StringTable.Get(746935796), arguments) });
 		}
 		if (!ScheduledNotifier.SHCreateShortcut(shortcutPath, target))
 		{
-			Logger.ShowErrorDialog(string.Format(StringTable.a(746944231), target));
+			Logger.ShowErrorDialog(string.Format(StringTable.Get(746944231), target));
 			return;
 		}
-		Logger.LogWarning(string.Format(StringTable.a(746944049), target));
+		Logger.LogWarning(string.Format(StringTable.Get(746944049), target));
 	}
 
 	public static void DeleteShortcut(string application)
@@ -254,11 +254,11 @@ public static partial class ScheduledNotifier
 		try
 		{
 			File.Delete(ScheduledNotifier.GetShortcutPath(application));
-			Logger.LogWarning(string.Format(StringTable.a(746944014), application));
+			Logger.LogWarning(string.Format(StringTable.Get(746944014), application));
 		}
 		catch (Exception ex)
 		{
-			Logger.LogExceptionDetails(ex, string.Format(StringTable.a(746944014), application));
+			Logger.LogExceptionDetails(ex, string.Format(StringTable.Get(746944014), application));
 		}
 	}
 
@@ -307,7 +307,7 @@ public static partial class ScheduledNotifier
 			}
 			// Entries naming the helper match when their argument is this application's path and
 			// both sit in the same directory.
-			if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.a(746944097)) != -1)
+			if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.Get(746944097)) != -1)
 			{
 				if (arguments != null && arguments.ToLower() == application.ToLower())
 				{
@@ -319,7 +319,7 @@ public static partial class ScheduledNotifier
 					}
 				}
 			}
-			else if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.a(746944082)) != -1 && dialogText != null && dialogText.IndexOf(AppState.qx().Title) != -1)
+			else if (applicationName != null && applicationName.ToLower().IndexOf(StringTable.Get(746944082)) != -1 && dialogText != null && dialogText.IndexOf(AppState.GetStrings().Title) != -1)
 			{
 				return handle;
 			}

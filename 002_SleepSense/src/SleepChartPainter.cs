@@ -186,9 +186,9 @@ public sealed class SleepChartPainter
 			// 245 + 25.
 			SleepChartPainter.plotHeight = (int) ((double) rectangle.Height * 0.91);
 			SleepChartPainter.timeBarHeight = rectangle.Height - SleepChartPainter.plotHeight;
-			DateTime headerStart = sensorItems.StartTime.AddHours((double) AppState.Settings().FromStartToPreviousDayInHours);
-			string text = string.Format(AppState.Texts().Header, headerStart, sensorItems.EndTime);
-			text = FileSizeFormatter.FormatText(text);
+			DateTime headerStart = sensorItems.StartTime.AddHours((double) AppState.GetSettings().FromStartToPreviousDayInHours);
+			string text = string.Format(AppState.GetStrings().Header, headerStart, sensorItems.EndTime);
+			text = FileSizeFormatter.FormatClockTimes(text);
 			textSize = graphics.MeasureString(text, SleepChartPainter.headerFont);
 			int left = rectangle.Left;
 			// The header is drawn 39 px above the chart rectangle, in the top margin of the
@@ -218,7 +218,7 @@ public sealed class SleepChartPainter
 			}
 			if (sensorItems.TotalTime != null && sensorItems.TotalTime.Length != 0)
 			{
-				text = string.Format(AppState.Texts().TotalTime, sensorItems.TotalTime);
+				text = string.Format(AppState.GetStrings().TotalTime, sensorItems.TotalTime);
 				textSize = graphics.MeasureString(text, SleepChartPainter.summaryFont);
 				left = rectangle.Left + rectangle.Width - (int) textSize.Width;
 				top = rectangle.Top + rectangle.Height + 17;
@@ -226,7 +226,7 @@ public sealed class SleepChartPainter
 			}
 			if (sensorItems.AverageTime != null && sensorItems.AveragePer != 0 && sensorItems.AverageTime.Length != 0 && sensorItems.AveragePer > 1)
 			{
-				text = string.Format(AppState.Texts().AverageOverDays, sensorItems.AveragePer, sensorItems.AverageTime);
+				text = string.Format(AppState.GetStrings().AverageOverDays, sensorItems.AveragePer, sensorItems.AverageTime);
 				textSize = graphics.MeasureString(text, SleepChartPainter.summaryFont);
 				left = rectangle.Left + rectangle.Width - (int) textSize.Width;
 				top = rectangle.Top + rectangle.Height + 43;
@@ -235,22 +235,22 @@ public sealed class SleepChartPainter
 			int marginX = rectangle.Width / 100;
 			int marginY = rectangle.Height / 100;
 			float legendTextWidth = 0f;
-			textSize = graphics.MeasureString(AppState.Texts().Awake, SleepChartPainter.legendFont);
+			textSize = graphics.MeasureString(AppState.GetStrings().Awake, SleepChartPainter.legendFont);
 			if (legendTextWidth < textSize.Width)
 			{
 				legendTextWidth = textSize.Width;
 			}
-			textSize = graphics.MeasureString(AppState.Texts().Dreaming, SleepChartPainter.legendFont);
+			textSize = graphics.MeasureString(AppState.GetStrings().Dreaming, SleepChartPainter.legendFont);
 			if (legendTextWidth < textSize.Width)
 			{
 				legendTextWidth = textSize.Width;
 			}
-			textSize = graphics.MeasureString(AppState.Texts().DeepSleep, SleepChartPainter.legendFont);
+			textSize = graphics.MeasureString(AppState.GetStrings().DeepSleep, SleepChartPainter.legendFont);
 			if (legendTextWidth < textSize.Width)
 			{
 				legendTextWidth = textSize.Width;
 			}
-			text = string.Format(AppState.Texts().DisplayTime, sensorItems.StartTime);
+			text = string.Format(AppState.GetStrings().DisplayTime, sensorItems.StartTime);
 			textSize = graphics.MeasureString(text, SleepChartPainter.startTimeFont);
 			// The legend must also fit the start-time label in the time bar below it, plus margins
 			// on both sides.
@@ -263,19 +263,19 @@ public sealed class SleepChartPainter
 			graphics.FillRectangle(SleepChartPainter.legendBackBrush, rectangle.Left, rectangle.Top, SleepChartPainter.legendWidth, SleepChartPainter.plotHeight);
 			left = rectangle.Left + marginX;
 			top = rectangle.Top + 3 * marginY;
-			textSize = graphics.MeasureString(AppState.Texts().Awake, SleepChartPainter.legendFont);
-			graphics.DrawString(AppState.Texts().Awake, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
+			textSize = graphics.MeasureString(AppState.GetStrings().Awake, SleepChartPainter.legendFont);
+			graphics.DrawString(AppState.GetStrings().Awake, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
 			top = top + (int) (2f * textSize.Height) + 6 * marginY;
-			graphics.DrawString(AppState.Texts().Dreaming, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
-			textSize = graphics.MeasureString(AppState.Texts().DeepSleep, SleepChartPainter.legendFont);
+			graphics.DrawString(AppState.GetStrings().Dreaming, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
+			textSize = graphics.MeasureString(AppState.GetStrings().DeepSleep, SleepChartPainter.legendFont);
 			top = rectangle.Top + SleepChartPainter.plotHeight - (int) (1.5 * (double) textSize.Height);
-			graphics.DrawString(AppState.Texts().DeepSleep, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
+			graphics.DrawString(AppState.GetStrings().DeepSleep, SleepChartPainter.legendFont, SleepChartPainter.legendTextBrush, (float) left, (float) top);
 			graphics.FillRectangle(SleepChartPainter.timeBarBackBrush, rectangle.Left, rectangle.Top + SleepChartPainter.plotHeight, rectangle.Width, SleepChartPainter.timeBarHeight);
 			graphics.DrawLine(SleepChartPainter.borderPen, rectangle.Left, rectangle.Top + SleepChartPainter.plotHeight, rectangle.Left + rectangle.Width - 1, rectangle.Top + SleepChartPainter.plotHeight);
 			textSize = graphics.MeasureString(StringTable.Get(746939635), SleepChartPainter.timeLabelFont);
 			SleepChartPainter.timeLabelY = (float) rectangle.Top + (float) SleepChartPainter.plotHeight + ((float) SleepChartPainter.timeBarHeight - textSize.Height) / 2f;
 			graphics.DrawLine(SleepChartPainter.borderPen, rectangle.Left + SleepChartPainter.legendWidth, rectangle.Top, rectangle.Left + SleepChartPainter.legendWidth, rectangle.Top + rectangle.Height);
-			text = string.Format(AppState.Texts().DisplayTime, sensorItems.StartTime);
+			text = string.Format(AppState.GetStrings().DisplayTime, sensorItems.StartTime);
 			textSize = graphics.MeasureString(text, SleepChartPainter.startTimeFont);
 			int startLabelSpace = SleepChartPainter.legendWidth - (int) textSize.Width - 2 * marginX;
 			// When the start label leaves 1 px or less of room, two substrings are removed from it
@@ -289,7 +289,7 @@ public sealed class SleepChartPainter
 			SleepChartPainter.timeLabelY = (float) rectangle.Top + (float) SleepChartPainter.plotHeight + ((float) SleepChartPainter.timeBarHeight - textSize.Height) / 2f;
 			graphics.DrawString(text, SleepChartPainter.startTimeFont, SleepChartPainter.timeLabelBrush, (float) rectangle.Left + (float) SleepChartPainter.legendWidth - textSize.Width - (float) (2 * marginX), SleepChartPainter.timeLabelY);
 			int endLabelX = rectangle.Left + rectangle.Width;
-			text = string.Format(AppState.Texts().DisplayTime, sensorItems.EndTime);
+			text = string.Format(AppState.GetStrings().DisplayTime, sensorItems.EndTime);
 			textSize = graphics.MeasureString(text, SleepChartPainter.timeLabelFont);
 			endLabelX = rectangle.Left + rectangle.Width - (int) textSize.Width - 2 * marginX;
 			SleepChartPainter.timeLabelY = (float) rectangle.Top + (float) SleepChartPainter.plotHeight + ((float) SleepChartPainter.timeBarHeight - textSize.Height) / 2f;
@@ -309,16 +309,16 @@ public sealed class SleepChartPainter
 					progress = (float) index / (float) sensorItems.Entries.Count;
 					// Phase is clamped to 4%..96% of AwakeInMs so the curve never touches the top
 					// or bottom edge. Values within 10 ms of AwakeInMs also count as fully awake.
-					float phaseMargin = AppState.Settings().AwakeInMs * 0.04f;
-					if (phase >= AppState.Settings().AwakeInMs - 10f)
+					float phaseMargin = AppState.GetSettings().AwakeInMs * 0.04f;
+					if (phase >= AppState.GetSettings().AwakeInMs - 10f)
 					{
-						phase = AppState.Settings().AwakeInMs - phaseMargin;
+						phase = AppState.GetSettings().AwakeInMs - phaseMargin;
 					}
 					if (phase < phaseMargin)
 					{
 						phase = phaseMargin;
 					}
-					normalizedPhase = phase * (1f / AppState.Settings().AwakeInMs);
+					normalizedPhase = phase * (1f / AppState.GetSettings().AwakeInMs);
 					pointX = (int) (progress * (float) (SleepChartPainter.plotWidth - SleepChartPainter.curveOffset));
 					// Maps phase to a pixel row with awake at the top. normalized 1 gives y 0, and
 					// 0 gives plotHeight. Example: plotHeight 245 and normalized 0.25 give y 184.
@@ -383,7 +383,7 @@ public sealed class SleepChartPainter
 						}
 						if (direction == -1)
 						{
-							if (sourcePoints.Count / reducedPoints.Count <= AppState.Settings().SleepNoiseLevel)
+							if (sourcePoints.Count / reducedPoints.Count <= AppState.GetSettings().SleepNoiseLevel)
 							{
 								direction = 1;
 								tolerance += 5;
@@ -396,7 +396,7 @@ public sealed class SleepChartPainter
 						}
 						else if (direction == 0)
 						{
-							if (sourcePoints.Count / reducedPoints.Count <= AppState.Settings().SleepNoiseLevel)
+							if (sourcePoints.Count / reducedPoints.Count <= AppState.GetSettings().SleepNoiseLevel)
 							{
 								break;
 							}
@@ -404,7 +404,7 @@ public sealed class SleepChartPainter
 						}
 						else if (direction == 1)
 						{
-							if (sourcePoints.Count / reducedPoints.Count >= AppState.Settings().SleepNoiseLevel)
+							if (sourcePoints.Count / reducedPoints.Count >= AppState.GetSettings().SleepNoiseLevel)
 							{
 								break;
 							}
@@ -607,7 +607,7 @@ public sealed class SleepChartPainter
 					}
 				}
 			}
-			normalizedPhase = meanPhase * (1f / AppState.Settings().AwakeInMs);
+			normalizedPhase = meanPhase * (1f / AppState.GetSettings().AwakeInMs);
 			// The mean phase line is measured from the top, not inverted like the curve.
 			pointY = rectangle.Top + 3 + Math.Abs((int) (normalizedPhase * (float) SleepChartPainter.plotHeight));
 			if (SleepChartPainter.showMarkers)
@@ -637,102 +637,102 @@ public sealed class SleepChartPainter
 			property = StringTable.Get(746946303);
 			// Each theme property is optional; a null value keeps the current default. property
 			// tracks the step for the error log.
-			if (AppState.CurrentTheme().Controls[index].BackColor != null)
+			if (AppState.GetTheme().Controls[index].BackColor != null)
 			{
-				SleepChartPainter.canvasBackColor = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackColor, SleepChartPainter.canvasBackColor);
+				SleepChartPainter.canvasBackColor = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackColor, SleepChartPainter.canvasBackColor);
 			}
 			property = StringTable.Get(746945600);
-			if (AppState.CurrentTheme().Controls[index].BorderColor != null)
+			if (AppState.GetTheme().Controls[index].BorderColor != null)
 			{
-				SleepChartPainter.borderPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BorderColor, SleepChartPainter.borderPen.Color);
+				SleepChartPainter.borderPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BorderColor, SleepChartPainter.borderPen.Color);
 			}
 			property = StringTable.Get(746946540);
-			if (AppState.CurrentTheme().Controls[index].BackgroundColor1 != null)
+			if (AppState.GetTheme().Controls[index].BackgroundColor1 != null)
 			{
-				SleepChartPainter.curvePen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackgroundColor1, SleepChartPainter.curvePen.Color);
+				SleepChartPainter.curvePen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackgroundColor1, SleepChartPainter.curvePen.Color);
 			}
 			property = StringTable.Get(746946517);
-			if (AppState.CurrentTheme().Controls[index].BackgroundColor2 != null)
+			if (AppState.GetTheme().Controls[index].BackgroundColor2 != null)
 			{
-				SleepChartPainter.hourLinePen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackgroundColor2, SleepChartPainter.hourLinePen.Color);
+				SleepChartPainter.hourLinePen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackgroundColor2, SleepChartPainter.hourLinePen.Color);
 			}
 			property = StringTable.Get(746946498);
-			if (AppState.CurrentTheme().Controls[index].BackgroundColor3 != null)
+			if (AppState.GetTheme().Controls[index].BackgroundColor3 != null)
 			{
-				SleepChartPainter.markerPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackgroundColor3, SleepChartPainter.markerPen.Color);
+				SleepChartPainter.markerPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackgroundColor3, SleepChartPainter.markerPen.Color);
 			}
 			property = StringTable.Get(746946347);
-			if (AppState.CurrentTheme().Controls[index].BackgroundColor4 != null)
+			if (AppState.GetTheme().Controls[index].BackgroundColor4 != null)
 			{
-				SleepChartPainter.alarmPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackgroundColor4, SleepChartPainter.alarmPen.Color);
+				SleepChartPainter.alarmPen.Color = SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackgroundColor4, SleepChartPainter.alarmPen.Color);
 			}
 			property = StringTable.Get(746946453);
-			if (AppState.CurrentTheme().Controls[index].Font != null)
+			if (AppState.GetTheme().Controls[index].Font != null)
 			{
-				SleepChartPainter.startTimeFont = SleepSense.ApplicationTheme.StringToFont(AppState.CurrentTheme().Controls[index].Font, SleepChartPainter.startTimeFont);
+				SleepChartPainter.startTimeFont = SleepSense.ApplicationTheme.StringToFont(AppState.GetTheme().Controls[index].Font, SleepChartPainter.startTimeFont);
 			}
 			objectName = StringTable.Get(746943018);
 			index = SleepSense.ApplicationTheme.SearchForObject(objectName);
 			property = StringTable.Get(746946303);
-			if (AppState.CurrentTheme().Controls[index].BackColor != null)
+			if (AppState.GetTheme().Controls[index].BackColor != null)
 			{
-				SleepChartPainter.legendBackBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackColor, Color.White));
+				SleepChartPainter.legendBackBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackColor, Color.White));
 			}
 			property = StringTable.Get(746946446);
-			if (AppState.CurrentTheme().Controls[index].ForeColor != null)
+			if (AppState.GetTheme().Controls[index].ForeColor != null)
 			{
-				SleepChartPainter.legendTextBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].ForeColor, Color.White));
+				SleepChartPainter.legendTextBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].ForeColor, Color.White));
 			}
 			property = StringTable.Get(746946453);
-			if (AppState.CurrentTheme().Controls[index].Font != null)
+			if (AppState.GetTheme().Controls[index].Font != null)
 			{
-				SleepChartPainter.legendFont = SleepSense.ApplicationTheme.StringToFont(AppState.CurrentTheme().Controls[index].Font, SleepChartPainter.legendFont);
+				SleepChartPainter.legendFont = SleepSense.ApplicationTheme.StringToFont(AppState.GetTheme().Controls[index].Font, SleepChartPainter.legendFont);
 			}
 			objectName = StringTable.Get(746942998);
 			index = SleepSense.ApplicationTheme.SearchForObject(objectName);
 			property = StringTable.Get(746946303);
-			if (AppState.CurrentTheme().Controls[index].BackColor != null)
+			if (AppState.GetTheme().Controls[index].BackColor != null)
 			{
-				SleepChartPainter.timeBarBackBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BackColor, Color.White));
+				SleepChartPainter.timeBarBackBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BackColor, Color.White));
 			}
 			property = StringTable.Get(746945600);
-			if (AppState.CurrentTheme().Controls[index].BorderColor != null)
+			if (AppState.GetTheme().Controls[index].BorderColor != null)
 			{
-				SleepChartPainter.timeLabelBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].BorderColor, Color.Black));
+				SleepChartPainter.timeLabelBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].BorderColor, Color.Black));
 			}
 			property = StringTable.Get(746946446);
-			if (AppState.CurrentTheme().Controls[index].ForeColor != null)
+			if (AppState.GetTheme().Controls[index].ForeColor != null)
 			{
-				SleepChartPainter.hourLabelBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].ForeColor, Color.White));
+				SleepChartPainter.hourLabelBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].ForeColor, Color.White));
 			}
 			property = StringTable.Get(746946453);
-			if (AppState.CurrentTheme().Controls[index].Font != null)
+			if (AppState.GetTheme().Controls[index].Font != null)
 			{
-				SleepChartPainter.timeLabelFont = SleepSense.ApplicationTheme.StringToFont(AppState.CurrentTheme().Controls[index].Font, SleepChartPainter.timeLabelFont);
+				SleepChartPainter.timeLabelFont = SleepSense.ApplicationTheme.StringToFont(AppState.GetTheme().Controls[index].Font, SleepChartPainter.timeLabelFont);
 			}
 			objectName = StringTable.Get(746943100);
 			index = SleepSense.ApplicationTheme.SearchForObject(objectName);
 			property = StringTable.Get(746946446);
-			if (AppState.CurrentTheme().Controls[index].ForeColor != null)
+			if (AppState.GetTheme().Controls[index].ForeColor != null)
 			{
-				SleepChartPainter.headerBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].ForeColor, Color.White));
+				SleepChartPainter.headerBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].ForeColor, Color.White));
 			}
 			property = StringTable.Get(746946453);
-			if (AppState.CurrentTheme().Controls[index].Font != null)
+			if (AppState.GetTheme().Controls[index].Font != null)
 			{
-				SleepChartPainter.headerFont = SleepSense.ApplicationTheme.StringToFont(AppState.CurrentTheme().Controls[index].Font, SleepChartPainter.headerFont);
+				SleepChartPainter.headerFont = SleepSense.ApplicationTheme.StringToFont(AppState.GetTheme().Controls[index].Font, SleepChartPainter.headerFont);
 			}
 			objectName = StringTable.Get(746943081);
 			index = SleepSense.ApplicationTheme.SearchForObject(objectName);
 			property = StringTable.Get(746946446);
-			if (AppState.CurrentTheme().Controls[index].ForeColor != null)
+			if (AppState.GetTheme().Controls[index].ForeColor != null)
 			{
-				SleepChartPainter.summaryBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.CurrentTheme().Controls[index].ForeColor, Color.White));
+				SleepChartPainter.summaryBrush = new SolidBrush(SleepSense.ApplicationTheme.StringToColor(AppState.GetTheme().Controls[index].ForeColor, Color.White));
 			}
 			property = StringTable.Get(746946453);
-			if (AppState.CurrentTheme().Controls[index].Font != null)
+			if (AppState.GetTheme().Controls[index].Font != null)
 			{
-				SleepChartPainter.summaryFont = SleepSense.ApplicationTheme.StringToFont(AppState.CurrentTheme().Controls[index].Font, SleepChartPainter.summaryFont);
+				SleepChartPainter.summaryFont = SleepSense.ApplicationTheme.StringToFont(AppState.GetTheme().Controls[index].Font, SleepChartPainter.summaryFont);
 			}
 		}
 		catch (Exception exception)
@@ -852,13 +852,13 @@ public sealed class SleepChartPainter
 						// int and used as pixel rows.
 						if (i > 2 || i + 2 < SleepChartPainter.simplifiedPoints.Count)
 						{
-							if (point.Y < (int) AppState.Settings().ChartSleepPeakMin)
+							if (point.Y < (int) AppState.GetSettings().ChartSleepPeakMin)
 							{
-								point.Y = (int) AppState.Settings().ChartSleepPeakMin;
+								point.Y = (int) AppState.GetSettings().ChartSleepPeakMin;
 							}
-							if (point.Y > (int) AppState.Settings().ChartSleepPeakMax)
+							if (point.Y > (int) AppState.GetSettings().ChartSleepPeakMax)
 							{
-								point.Y = (int) AppState.Settings().ChartSleepPeakMax;
+								point.Y = (int) AppState.GetSettings().ChartSleepPeakMax;
 							}
 						}
 						SleepChartPainter.splinePoints.Add(point);

@@ -8,10 +8,10 @@ public static class StringExtensions
     {
         // Splits on a pattern, then strips one pair of matching quote marks from parts wrapped in
         // them.
-        string[] parts = Regex.Split(text, StringTable.a(746939955));
+        string[] parts = Regex.Split(text, StringTable.Get(746939955));
         for (int i = 0; i < parts.Length; i++)
         {
-            if (parts[i].Length > 1 && parts[i].StartsWith(StringTable.a(746934997)) && parts[i].EndsWith(StringTable.a(746934997)))
+            if (parts[i].Length > 1 && parts[i].StartsWith(StringTable.Get(746934997)) && parts[i].EndsWith(StringTable.Get(746934997)))
             {
                 parts[i] = parts[i].Substring(1, parts[i].Length - 2);
             }
@@ -47,7 +47,7 @@ public static class StringExtensions
         }
         else
         {
-            result = result + StringTable.a(746935706) + item.ToString();
+            result = result + StringTable.Get(746935706) + item.ToString();
         }
         return result;
     }
@@ -68,22 +68,22 @@ public static class StringExtensions
         {
             // Wrapping the list in separators lets the first and last items match the same pattern
             // as middle ones.
-            result = (StringTable.a(746935706) + list + StringTable.a(746935706)).Replace(string.Concat(new object[]
+            result = (StringTable.Get(746935706) + list + StringTable.Get(746935706)).Replace(string.Concat(new object[]
 				{
-					StringTable.a(746935706),
+					StringTable.Get(746935706),
 					item,
-					StringTable.a(746935706)
-				}), StringTable.a(746935706));
+					StringTable.Get(746935706)
+				}), StringTable.Get(746935706));
             // The added separators come off again.
-            if (result.IndexOf(StringTable.a(746935706)) == 0)
+            if (result.IndexOf(StringTable.Get(746935706)) == 0)
             {
-                result = result.Substring(StringTable.a(746935706).Length);
+                result = result.Substring(StringTable.Get(746935706).Length);
             }
-            if (result.EndsWith(StringTable.a(746935706)))
+            if (result.EndsWith(StringTable.Get(746935706)))
             {
-                result = result.Substring(0, result.Length - StringTable.a(746935706).Length);
+                result = result.Substring(0, result.Length - StringTable.Get(746935706).Length);
             }
-            result = result.Replace(StringTable.a(746939912), StringTable.a(746935706));
+            result = result.Replace(StringTable.Get(746939912), StringTable.Get(746935706));
         }
         // A list left blank returns the default, or null when the default is null.
         if (result.Trim().Length == 0)
@@ -106,12 +106,12 @@ public static class StringExtensions
         {
             // Wrapping in separators means only whole items match, not substrings of a longer
             // item.
-            string wrapped = StringTable.a(746935706) + list + StringTable.a(746935706);
+            string wrapped = StringTable.Get(746935706) + list + StringTable.Get(746935706);
             if (wrapped.Contains(string.Concat(new object[]
 				{
-					StringTable.a(746935706),
+					StringTable.Get(746935706),
 					item,
-					StringTable.a(746935706)
+					StringTable.Get(746935706)
 				})))
             {
                 return true;
@@ -124,12 +124,12 @@ public static class StringExtensions
     {
         if (list != null)
         {
-            string wrapped = StringTable.a(746939907) + list + StringTable.a(746939907);
+            string wrapped = StringTable.Get(746939907) + list + StringTable.Get(746939907);
             if (wrapped.Contains(string.Concat(new object[]
 				{
-					StringTable.a(746939907),
+					StringTable.Get(746939907),
 					item,
-					StringTable.a(746939907)
+					StringTable.Get(746939907)
 				})))
             {
                 return true;

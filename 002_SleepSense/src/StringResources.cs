@@ -21,7 +21,7 @@ internal sealed class StringResources
       // may each create one.
       if (object.ReferenceEquals(resourceManager, null))
       {
-        resourceManager = new ResourceManager(StringTable.a(746927545), typeof(StringResources).Assembly);
+        resourceManager = new ResourceManager(StringTable.Get(746927545), typeof(StringResources).Assembly);
       }
       return resourceManager;
     }

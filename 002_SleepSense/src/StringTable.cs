@@ -4,12 +4,8 @@
 /// </summary>
 internal static class StringTable
 {
-    public static string a(int id)
-    {
-        return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
-    }
     public static string Get(int id)
     {
-        return a(id);
+        return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }

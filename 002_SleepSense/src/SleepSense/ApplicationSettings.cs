@@ -17,7 +17,7 @@ namespace SleepSense
     {
         private static bool _SaveValues = false;
         private static bool _ReadSettings = true;
-        private static int _i = 0;
+        private static int _NodeIndex = 0;
         private static string _ParentKey = string.Empty;
         private static int _Entry = 0;
 
@@ -288,8 +288,8 @@ namespace SleepSense
             {
                 boExit = false;
 
-                // TimeUntilAlarm stays null unless an active alarm is found in the first pass.
-                AppState.TimeUntilAlarm = null;
+                // RingTime stays null unless an active alarm is found in the first pass.
+                AppState.RingTime = null;
                 // One second is taken off now so an alarm set for exactly this moment counts as
                 // future rather than overdue.
                 DateTime myCheckTime = DateTime.Now.AddSeconds(-1);
@@ -331,7 +331,7 @@ namespace SleepSense
 
                 if (boExist)
                 {
-                    AppState.TimeUntilAlarm = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime;
+                    AppState.RingTime = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime;
                 }
                 #endregion
 
@@ -391,7 +391,7 @@ namespace SleepSense
 
         public static string GetAlarmDescription(int iAlarm, bool bWithTime)
         {
-            string ad = string.Empty;
+            string description = string.Empty;
             // An alarm without its own description gets the shared text, numbered from 1 only when
             // there is more than one alarm; e.g. index 2 of three shows the shared text followed
             // by "3".
@@ -399,37 +399,37 @@ namespace SleepSense
             {
                 if (AppState.GetSettings().Alarms.Count > 1)
                 {
-                    ad = string.Format("{0} {1}", AppState.GetText().AlarmDescription, (iAlarm + 1).ToString());
+                    description = string.Format("{0} {1}", AppState.GetStrings().AlarmDescription, (iAlarm + 1).ToString());
                 }
                 else
                 {
-                    ad = string.Format("{0}", AppState.GetText().AlarmDescription);
+                    description = string.Format("{0}", AppState.GetStrings().AlarmDescription);
                 }
             }
             else
             {
-                ad = AppState.GetSettings().Alarms[iAlarm].Description.ToString();
+                description = AppState.GetSettings().Alarms[iAlarm].Description.ToString();
             }
 
             if (!bWithTime)
             {
-                return ad;
+                return description;
             }
 
-            int myL = ad.Length;
+            int length = description.Length;
             string myDesc;
             // With time, the description is cut to 13 characters so it fits the formatted line.
-            if (myL > 13)
+            if (length > 13)
             {
-                myL = 13;
-                myDesc = ad.Substring(0, myL);
+                length = 13;
+                myDesc = description.Substring(0, length);
             }
             else
             {
-                myDesc = ad.ToString(); ;
+                myDesc = description.ToString(); ;
             }
 
-            return string.Format(AppState.GetText().AlarmSettings, myDesc.ToString(), AppState.GetSettings().Alarms[iAlarm].AlarmTime);
+            return string.Format(AppState.GetStrings().AlarmSettings, myDesc.ToString(), AppState.GetSettings().Alarms[iAlarm].AlarmTime);
         }
 
         public static bool IsConnected
@@ -512,7 +512,7 @@ namespace SleepSense
                 }
                 else
                 {
-                    MessageBox.Show(AppState.GetText().xResetSettings, AppState.NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                    MessageBox.Show(AppState.GetStrings().xResetSettings, AppState.NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                 }
 
                 _SaveValues = true;
@@ -603,13 +603,13 @@ namespace SleepSense
         }
 
         /// <summary>
-        /// Collects the file's values into AdvancedSettings by walking the XML tree; _i starts at
+        /// Collects the file's values into AdvancedSettings by walking the XML tree; _NodeIndex starts at
         /// -3 for the walk.
         /// </summary>
         public static void GetAdvancedSettings()
         {
             _ReadSettings = true;
-            _i = -3;
+            _NodeIndex = -3;
             XmlDocument myXml = new XmlDocument();
             // No resolver, so the loaded file can't pull in external entities or DTDs.
             myXml.XmlResolver = null;
@@ -633,7 +633,7 @@ namespace SleepSense
         public static void SetAdvancedSettings()
         {
             _ReadSettings = false;
-            _i = -3;
+            _NodeIndex = -3;
             XmlDocument myXml = new XmlDocument();
             myXml.XmlResolver = null;
             try
@@ -649,7 +649,7 @@ namespace SleepSense
         }
 
         /// <summary>
-        /// Walks the file's nodes in order and counts them in _i, so the root and the Version
+        /// Walks the file's nodes in order and counts them in _NodeIndex, so the root and the Version
         /// element with its text come before 0; from there each element that holds only a value
         /// is one entry "Parent.Name=Value". Reading adds the entries to AdvancedSettings, writing
         /// puts each entry's value back into its element.
@@ -657,11 +657,11 @@ namespace SleepSense
         private static void RecurseXmlDocument(XmlNode node)
         {
             bool isValue = node.NodeType == XmlNodeType.Element && (node.ChildNodes.Count == 0 || (node.ChildNodes.Count == 1 && node.FirstChild.NodeType == XmlNodeType.Text));
-            if (_i == -3)
+            if (_NodeIndex == -3)
             {
                 _Entry = 0;
             }
-            if (_i >= 0 && isValue)
+            if (_NodeIndex >= 0 && isValue)
             {
                 if (_ReadSettings)
                 {
@@ -674,7 +674,7 @@ namespace SleepSense
                 }
                 _Entry++;
             }
-            _i++;
+            _NodeIndex++;
             string parentKey = _ParentKey;
             if (!isValue && node.ParentNode != node.OwnerDocument)
             {

@@ -28,7 +28,7 @@ namespace SleepSense
             // Runs before deserialization fills the fields, so a loaded object ends up with the
             // file's Version when the file has one, and the running application's version
             // otherwise.
-            Version = AppState.GetVersionNumber();
+            Version = AppState.GetCurrentVersion();
         }
         /// <summary>
         /// Public, so it is written to the file on Save and read back on Load like the texts.
@@ -310,16 +310,16 @@ namespace SleepSense
                 if (_File.Length == 0)
                 {
                     string id;
-                    string iContact;
+                    string cultureName;
                     CultureInfo ci = CultureInfo.CurrentCulture;
                     id = ci.LCID.ToString();
-                    iContact = ci.Name.ToString();
+                    cultureName = ci.Name.ToString();
 
                     // 1. check if a text file exists with the name:
-                    Logger.LogInfo(string.Format(StringTable.Get(746942179), id, iContact));
+                    Logger.LogInfo(string.Format(StringTable.Get(746942179), id, cultureName));
                     // The culture name, for example "en-US", forms part of the file name, so each
                     // culture can ship its own file in the application folder.
-                    _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), iContact);
+                    _File = string.Format(StringTable.Get(746942147), AppState.GetApplicationPath(), cultureName);
                     
                     if (File.Exists(_File) == false)
                     {
@@ -434,7 +434,7 @@ namespace SleepSense
                     else
                     {
                         MessageBox.Show(StringTable.Get(746916853),
-                AppState.ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                AppState.NAME, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     }
                     // Marks the defaults as unsaved so the caller can query SaveValues and write
                     // them out.

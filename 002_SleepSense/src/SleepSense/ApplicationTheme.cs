@@ -74,10 +74,10 @@ namespace SleepSense {
                 writer = new StreamWriter(ThemeFile);
                 XmlWriter xw = System.Xml.XmlWriter.Create(writer);
                 xw.WriteStartDocument();
-                xw.WriteComment(string.Format(StringTable.Get(746942561), AppState.GetVersion()));
+                xw.WriteComment(string.Format(StringTable.Get(746942561), AppState.GetCurrentVersion()));
 
-                System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(ApplicationTheme));
-                x.Serialize(xw, this);
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ApplicationTheme));
+                serializer.Serialize(xw, this);
 
                 // The XmlWriter is flushed and closed before the underlying StreamWriter so
                 // buffered XML reaches the file.
@@ -105,8 +105,8 @@ namespace SleepSense {
         private static ApplicationTheme Initialize()
         {
             ApplicationTheme tConfig = new ApplicationTheme();
-            tConfig.Name = AppState.GetLanguage().Title;
-            tConfig.Version = AppState.GetVersion();
+            tConfig.Name = AppState.GetStrings().Title;
+            tConfig.Version = AppState.GetCurrentVersion();
 
             ThemeControl tControl = new ThemeControl();
             tControl.Type = StringTable.Get(746931672);
@@ -518,7 +518,7 @@ namespace SleepSense {
         /// </summary>
         public static ApplicationTheme Load()
         {
-            ApplicationTheme survey = null;
+            ApplicationTheme theme = null;
             string exception = string.Empty;
             StreamReader reader = null;
             try
@@ -526,22 +526,22 @@ namespace SleepSense {
                 // Open the stream and read it back.
                 reader = new StreamReader(ThemeFile);
 
-                XmlSerializer x = new XmlSerializer(typeof(ApplicationTheme));
+                XmlSerializer serializer = new XmlSerializer(typeof(ApplicationTheme));
 
-                survey = (ApplicationTheme)x.Deserialize(reader);
+                theme = (ApplicationTheme)serializer.Deserialize(reader);
             }
             catch (System.IO.IOException ex)
             {
                 // The empty instance is replaced on the next line; only the Initialize result is
                 // kept.
-                survey = new ApplicationTheme();
-                survey = Initialize();
+                theme = new ApplicationTheme();
+                theme = Initialize();
                 exception = string.Format(StringTable.Get(746945817), ex.Message.ToString());
             }
             catch (System.Exception ex)
             {
-                survey = new ApplicationTheme();
-                survey = Initialize();
+                theme = new ApplicationTheme();
+                theme = Initialize();
                 exception = string.Format(StringTable.Get(746945910), ex.Message.ToString());
             }
             finally
@@ -557,7 +557,7 @@ namespace SleepSense {
                     // otherwise the same notice goes to the log without interrupting the user.
                     if (StringConstants.EmptyText.Length == 0)
                     {
-                        MessageBox.Show(string.Format(AppState.GetLanguage().xResetTheme, ThemeFile), AppState.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                        MessageBox.Show(string.Format(AppState.GetStrings().xResetTheme, ThemeFile), AppState.NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                     }
                     else
                     {
@@ -581,7 +581,7 @@ namespace SleepSense {
                 DisposeExtensions.DisposeIfNeeded(reader);
             }
 
-            return survey;
+            return theme;
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace SleepSense {
             int r = 0;
             int g = 0;
             int b = 0;
-            bool boolResult = false;
+            bool parsed = false;
             try
             {
                 if (StringColor.Length == 6)
@@ -634,7 +634,7 @@ namespace SleepSense {
                     r = Int32.Parse(StringColor.Substring(0, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
                     g = Int32.Parse(StringColor.Substring(2, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
                     b = Int32.Parse(StringColor.Substring(4, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
-                    boolResult = true;
+                    parsed = true;
                 }
                 else if (StringColor.Length == 3)
                 {
@@ -642,7 +642,7 @@ namespace SleepSense {
                     r = Int32.Parse(StringColor[0].ToString() + StringColor[0].ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
                     g = Int32.Parse(StringColor[1].ToString() + StringColor[1].ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
                     b = Int32.Parse(StringColor[2].ToString() + StringColor[2].ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
-                    boolResult = true;
+                    parsed = true;
                 }
                 else
                 {
@@ -650,17 +650,17 @@ namespace SleepSense {
                     string newString = StringColor.Trim();
                     newString = newString.Replace(StringTable.Get(746935796), string.Empty);
                     string[] words = newString.Split(',');
-                    // Any other count of comma-separated parts leaves boolResult false and the
+                    // Any other count of comma-separated parts leaves parsed false and the
                     // current colour unchanged.
                     if (words.Length == 3)
                     {
                         r = int.Parse(words[0]);
                         g = int.Parse(words[1]);
                         b = int.Parse(words[2]);
-                        boolResult = true;
+                        parsed = true;
                     }
                 }
-                if (boolResult == true)
+                if (parsed == true)
                 {
                     // Components above 255 make FromArgb throw, which is caught and logged,
                     // leaving the current colour.
@@ -683,11 +683,11 @@ namespace SleepSense {
         public static string FontToString(Font fn)
         {
             // Only used for the comparison, then disposed.
-            Font currFont = new Font(StringTable.Get(746931341), 9, FontStyle.Regular);
+            Font defaultFont = new Font(StringTable.Get(746931341), 9, FontStyle.Regular);
             string sFn = string.Format(StringTable.Get(746936365), fn.Name, fn.Size, fn.Style);
-            string sCurrFont = string.Format(StringTable.Get(746936365), currFont.Name, currFont.Size, currFont.Style);
-            DisposeExtensions.DisposeIfNeeded(currFont);
-            if (sFn.Equals(sCurrFont))
+            string sDefaultFont = string.Format(StringTable.Get(746936365), defaultFont.Name, defaultFont.Size, defaultFont.Style);
+            DisposeExtensions.DisposeIfNeeded(defaultFont);
+            if (sFn.Equals(sDefaultFont))
             {
                 return string.Empty;
             }
@@ -976,8 +976,7 @@ namespace SleepSense {
         }
 
         /// <summary>
-        /// Applies colours, font and image to a picture box. Its image is resolved under the data
-        /// path, unlike button icons and list images, which use the application path.
+        /// Applies colours, font and image to a picture box.
         /// </summary>
         public static void SetThemeTPictureBox(string Type, ref TPictureBox rObject)
         {
@@ -1010,7 +1009,7 @@ namespace SleepSense {
                 sThisStep = StringTable.Get(746946287);
                 if (AppState.GetTheme().Controls[c].ImageFile1 != null && AppState.GetTheme().Controls[c].ImageFile1.Length != 0)
                 {
-                    rObject.ImageFile = FileSizeFormatter.ResolveFilePath(AppState.GetDataPath() + StringTable.Get(746930943) + AppState.GetTheme().Controls[c].ImageFile1);
+                    rObject.ImageFile = FileSizeFormatter.ResolveFilePath(AppState.GetApplicationPath() + StringTable.Get(746930943) + AppState.GetTheme().Controls[c].ImageFile1);
                 }
             }
             catch (System.Exception ex)

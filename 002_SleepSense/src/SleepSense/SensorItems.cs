@@ -52,7 +52,7 @@ namespace SleepSense
         public SensorItems() // needed for serialization
         {
             this._CalcAverageTimeSpan = false;
-            Version = AppState.GetProgrammVersion();    // For XML/File Version control
+            Version = AppState.GetCurrentVersion();    // For XML/File Version control
 
             this._StartTime = DateTime.MinValue;
             this._EndTime = DateTime.MinValue;
@@ -68,7 +68,7 @@ namespace SleepSense
         public SensorItems(DateTime dtAlarmTime)
         {
             this._CalcAverageTimeSpan = false;
-            Version = AppState.GetProgrammVersion();    // For XML/File Version control
+            Version = AppState.GetCurrentVersion();    // For XML/File Version control
 
             this._StartTime = DateTime.MinValue;
             this._EndTime = DateTime.MinValue;
@@ -123,7 +123,7 @@ namespace SleepSense
         /// When ToLastPeakXaxisInMinutes is 0, every reader, including the serializer, gets half of
         /// the stored mean. That lowers the threshold used by GetItmFellASleep and GetItmLastPeak.
         /// </summary>
-        public float MeanPhaseInMs { get { if (AppState.iniFile.ToLastPeakXaxisInMinutes == 0) return _MeanPhaseInMs / 2; else return _MeanPhaseInMs; } set { _MeanPhaseInMs = value; } }
+        public float MeanPhaseInMs { get { if (AppState.GetSettings().ToLastPeakXaxisInMinutes == 0) return _MeanPhaseInMs / 2; else return _MeanPhaseInMs; } set { _MeanPhaseInMs = value; } }
 
         [XmlElement("SensorItem")]
         public List<SensorItem> Entries { get; set; }
@@ -178,12 +178,12 @@ namespace SleepSense
 
         public string FileNameXML
         {
-            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
+            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.DataPath(), this._AlarmTime, AppState.AppNameWithBits); }
         }
 
         public string FileNamePNG
         {
-            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.png", AppState.BackupFolder(), this._AlarmTime, AppState.AppNameWithBits); }
+            get { return string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.png", AppState.DataPath(), this._AlarmTime, AppState.AppNameWithBits); }
         }
 
         /// <summary>
@@ -194,8 +194,8 @@ namespace SleepSense
         {
             try
             {
-                if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                    System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+                if (!System.IO.Directory.Exists(AppState.DataPath()))
+                    System.IO.Directory.CreateDirectory(AppState.DataPath());
 
                 if (System.IO.File.Exists(this.FileNamePNG))
                 {
@@ -251,8 +251,8 @@ namespace SleepSense
         {
             try
             {
-                if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                    System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+                if (!System.IO.Directory.Exists(AppState.DataPath()))
+                    System.IO.Directory.CreateDirectory(AppState.DataPath());
 
                 if (System.IO.File.Exists(this.FileNameXML))
                 {
@@ -304,10 +304,10 @@ namespace SleepSense
             double dAverageFromFile = 0;
             CalcTotalTimeSpan();
             // must sleep at least minaverage hours
-            if (_TotalTimeSpan.Hours >= AppState.iniFile.MinimalSleepTimeForAverageInHours)
+            if (_TotalTimeSpan.Hours >= AppState.GetSettings().MinimalSleepTimeForAverageInHours)
             {
-                if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                    System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+                if (!System.IO.Directory.Exists(AppState.DataPath()))
+                    System.IO.Directory.CreateDirectory(AppState.DataPath());
                 int iLastDays = -1;
                 // Walks back one day at a time from the day before the alarm. The loop ends at the
                 // first earlier night whose file passes the checks, because that file already
@@ -320,12 +320,12 @@ namespace SleepSense
                     // The period boundary is tested before that day's file is read, so the day
                     // that starts the week, or a day in the previous month, is never included. Any
                     // other setting falls back to a limit of 31 days.
-                    if (AppState.iniFile.CalculateAveragePer == 1)
+                    if (AppState.GetSettings().CalculateAveragePer == 1)
                     {
                         if (dtNewAlarm.DayOfWeek == Thread.CurrentThread.CurrentUICulture.DateTimeFormat.FirstDayOfWeek)
                             break;
                     }
-                    else if (AppState.iniFile.CalculateAveragePer == 2)
+                    else if (AppState.GetSettings().CalculateAveragePer == 2)
                     {
                         // month
                         if (dtNewAlarm.Month != this._AlarmTime.Month)
@@ -335,7 +335,7 @@ namespace SleepSense
                         break;
 
                     // This must build the same text as FileNameXML for the earlier alarm time.
-                    string sFileName = string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.BackupFolder(), dtNewAlarm, AppState.AppNameWithBits);
+                    string sFileName = string.Format("{0}{1:yyMMdd}_SensorDailyItemsXML.{2}.xml", AppState.DataPath(), dtNewAlarm, AppState.AppNameWithBits);
                     try
                     {
                         if (System.IO.File.Exists(sFileName))
@@ -411,7 +411,7 @@ namespace SleepSense
                                     loadTotalTimeSpan = loadEnd - loadStart;
                                 }
 
-                                if (loadTotalTimeSpan.TotalHours >= AppState.iniFile.MinimalSleepTimeForAverageInHours)
+                                if (loadTotalTimeSpan.TotalHours >= AppState.GetSettings().MinimalSleepTimeForAverageInHours)
                                 {
                                     double dAverageNow = 0;
                                     if (iValidate == 2)
@@ -481,7 +481,7 @@ namespace SleepSense
                 int c = 0;
                 foreach (SensorItem si in this.Entries)
                 {
-                    if (si.Phase < AppState.iniFile.AwakeInMs)
+                    if (si.Phase < AppState.GetSettings().AwakeInMs)
                         if (si.Phase > 0)
                             if (si.Period.CompareTo(this.AlarmTime) < 0)
                             {
@@ -602,7 +602,7 @@ namespace SleepSense
                 if (iFellSleep == -1)
                 {
                     // search first avg crossing as start
-                    if (this.Entries[i].Phase > 0 && this.Entries[i].Phase <= fAverage && this.Entries[i].Phase < AppState.iniFile.AwakeInMs)
+                    if (this.Entries[i].Phase > 0 && this.Entries[i].Phase <= fAverage && this.Entries[i].Phase < AppState.GetSettings().AwakeInMs)
                     {
                         iFellSleep = i;
                     }
@@ -649,7 +649,7 @@ namespace SleepSense
             }
             iFellSleep = siSmooth.GetItmFellASleep();
             iPeak = siSmooth.GetItmLastPeak();
-            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.Alarms[AppState.ActiveSetIdx].PhaseMinutes);
+            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes);
             for (int j = 0; j < siSmooth.Entries.Count; j++)
             {
                 if (siSmooth.Entries[j].Event != null)
@@ -687,7 +687,7 @@ namespace SleepSense
                     if (siSmooth.Entries[j].Period < siSmooth.AlarmTime)
                         if (iPeak != -1)
                             if (this.Entries[j].Phase > siSmooth.Entries[iPeak].Phase)    // compare Phase
-                                if (this.Entries[j].Phase < AppState.iniFile.AwakeInMs)     // compare Phase
+                                if (this.Entries[j].Phase < AppState.GetSettings().AwakeInMs)     // compare Phase
                                     siSmooth.Entries[j].Event = StringExtensions.AppendListItem(siSmooth.Entries[j].Event, AppState.SleepEvent.WakeUpMarker.ToString());
 
                 }
@@ -714,7 +714,7 @@ namespace SleepSense
             int iPeak = -1;
             int iEnd = -1;
             int iFellSleep = this.GetItmFellASleep();
-            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.iniFile.Alarms[AppState.ActiveSetIdx].PhaseMinutes);
+            DateTime DT_WAKE = this.AlarmTime.AddMinutes(-AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes);
             if (this.Entries.Count > 0)
             {
                 for (int i = this.Entries.Count - 1; i >= 0; i--)
@@ -739,13 +739,13 @@ namespace SleepSense
             // Zero moves it 100 minutes earlier.
             int iStart = iEnd;
             // this value can be negative/profile dependent. to get a much better ^ peak we can set this value to the half of the phase time in minutes
-            if (AppState.iniFile.ToLastPeakXaxisInMinutes < 0)
+            if (AppState.GetSettings().ToLastPeakXaxisInMinutes < 0)
             {
-                iStart -= Math.Abs(AppState.iniFile.ToLastPeakXaxisInMinutes);
+                iStart -= Math.Abs(AppState.GetSettings().ToLastPeakXaxisInMinutes);
             }
-            else if (AppState.iniFile.ToLastPeakXaxisInMinutes > 0)
+            else if (AppState.GetSettings().ToLastPeakXaxisInMinutes > 0)
             {
-                iStart += Math.Abs(AppState.iniFile.ToLastPeakXaxisInMinutes);
+                iStart += Math.Abs(AppState.GetSettings().ToLastPeakXaxisInMinutes);
             }
             else
             {
@@ -770,7 +770,7 @@ namespace SleepSense
             {
                 for (int i = iStart; i < iEnd; i++)     // find new peak before alarm time
                 {
-                    if (this.Entries[i].Phase >= fAverage && this.Entries[i].Phase < AppState.iniFile.AwakeInMs)
+                    if (this.Entries[i].Phase >= fAverage && this.Entries[i].Phase < AppState.GetSettings().AwakeInMs)
                     {
                         if (iPeak == -1)
                         {
@@ -790,7 +790,7 @@ namespace SleepSense
                         // With an X offset of 0, the range grows by another 100 minutes on each
                         // retry until it reaches the sleep start. After that, one final try is
                         // made from index 0.
-                        if (AppState.iniFile.ToLastPeakXaxisInMinutes == 0)
+                        if (AppState.GetSettings().ToLastPeakXaxisInMinutes == 0)
                         {
                             iStart -= 100;
                             if (iStart < iFellSleep)
@@ -822,13 +822,13 @@ namespace SleepSense
                 {
                     // to tweak the real peak y axis we can apply some offset
                     int iNewPeak = iPeak;
-                    if (AppState.iniFile.ToLastPeakYaxisInMinutes < 0)
+                    if (AppState.GetSettings().ToLastPeakYaxisInMinutes < 0)
                     {
-                        iNewPeak = iPeak - Math.Abs(AppState.iniFile.ToLastPeakYaxisInMinutes);
+                        iNewPeak = iPeak - Math.Abs(AppState.GetSettings().ToLastPeakYaxisInMinutes);
                     }
                     else
                     {
-                        iNewPeak = iPeak + Math.Abs(AppState.iniFile.ToLastPeakYaxisInMinutes);
+                        iNewPeak = iPeak + Math.Abs(AppState.GetSettings().ToLastPeakYaxisInMinutes);
                     }
                     // When the Y offset would move the peak outside 0 to iEnd, the peak is
                     // returned without the offset.
@@ -859,8 +859,8 @@ namespace SleepSense
         {
             try
             {
-                if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                    System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+                if (!System.IO.Directory.Exists(AppState.DataPath()))
+                    System.IO.Directory.CreateDirectory(AppState.DataPath());
 
                     if (System.IO.File.Exists(this.FileNameXML))
                     {
@@ -881,12 +881,12 @@ namespace SleepSense
                             {
                                 return LoadXML(true);
                             }
-                        // If another caller changes AppState.Ticks while the modal box is open,
+                        // If another caller changes AppState.DialogTimestamp while the modal box is open,
                         // this answer is out of date and is dropped.
                         long lTicks = DateTime.Now.Ticks;
-                        AppState.Ticks = lTicks;
-                        DialogResult dialog = MessageBox.Show(string.Format(AppState.Language().qDeleteXML, this.FileNameXML), AppState.Language().Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
-                        if (lTicks != AppState.Ticks)
+                        AppState.DialogTimestamp = lTicks;
+                        DialogResult dialog = MessageBox.Show(string.Format(AppState.GetStrings().qDeleteXML, this.FileNameXML), AppState.GetStrings().Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                        if (lTicks != AppState.DialogTimestamp)
                             return null;
                         if (dialog == DialogResult.No)
                         {
@@ -936,8 +936,8 @@ namespace SleepSense
             try
             {
                 this._CalcAverageTimeSpan = bCalcAverageTimeSpan;
-                if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                    System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+                if (!System.IO.Directory.Exists(AppState.DataPath()))
+                    System.IO.Directory.CreateDirectory(AppState.DataPath());
                 Logger.LogWarning(string.Format("SaveAsXML() as new file:{0}", this.FileNameXML));
                 sw = new StreamWriter(this.FileNameXML);
                 XmlSerializer xs = new XmlSerializer(typeof(SensorItems));
@@ -958,13 +958,13 @@ namespace SleepSense
 
         public SensorItems LoadXML(bool AppendToFile)
         {
-            if (!System.IO.Directory.Exists(AppState.BackupFolder()))
-                System.IO.Directory.CreateDirectory(AppState.BackupFolder());
+            if (!System.IO.Directory.Exists(AppState.DataPath()))
+                System.IO.Directory.CreateDirectory(AppState.DataPath());
 
             if (!System.IO.File.Exists(this.FileNameXML))
                 return null;
 
-            SensorItems ad = null;
+            SensorItems loaded = null;
             StreamReader reader = null;
 
             Logger.LogWarning(string.Format("LoadXML() from file '{0}'.", this.FileNameXML));
@@ -974,7 +974,7 @@ namespace SleepSense
             {
                 reader = new StreamReader(this.FileNameXML);
                 xs = new XmlSerializer(typeof(SensorItems));
-                ad = (SensorItems)xs.Deserialize(reader);
+                loaded = (SensorItems)xs.Deserialize(reader);
             }
             catch (Exception ex)
             {
@@ -992,28 +992,28 @@ namespace SleepSense
             if (reader != null)
             {
                 reader.Close();  // must close only once
-                if (AppendToFile && ad != null)
+                if (AppendToFile && loaded != null)
                 {
                     // The alarm time entered now replaces the stored one. The file name is derived
                     // from the alarm time, so both must fall on the same target minute.
-                    ad.AlarmTime = this.AlarmTime;       // new target time entered, must be same target date
-                    if (ad.Entries.Count > 0)
+                    loaded.AlarmTime = this.AlarmTime;       // new target time entered, must be same target date
+                    if (loaded.Entries.Count > 0)
                     {
                         int iIdx = 0;
                         // Every minute missing between the last stored entry and now is filled
                         // with an awake-level Timeout entry, so the graph has no gap. Beyond 500
                         // added entries it gives up and returns this object instead of the loaded
                         // one.
-                        while (ad.Entries[ad.Entries.Count - 1].Period.CompareTo(DateTime.Now) < 0)
+                        while (loaded.Entries[loaded.Entries.Count - 1].Period.CompareTo(DateTime.Now) < 0)
                         {
-                            DateTime dt = ad.Entries[ad.Entries.Count - 1].Period;
+                            DateTime dt = loaded.Entries[loaded.Entries.Count - 1].Period;
                             DateTime dtNew = dt.AddMinutes(1);
 
                             SensorItem si = new SensorItem();
                             si.Period = dtNew;
-                            si.Phase = AppState.iniFile.AwakeInMs;
+                            si.Phase = AppState.GetSettings().AwakeInMs;
                             si.Event = AppState.SleepEvent.Timeout.ToString();
-                            ad.Entries.Add(si);
+                            loaded.Entries.Add(si);
                             iIdx++;         // prevent potential runaway
                             if (iIdx > 500)
                                 return this;
@@ -1021,7 +1021,7 @@ namespace SleepSense
                     }
                 }
             }
-            return ad;
+            return loaded;
         }
 
         /// <summary>
@@ -1033,7 +1033,7 @@ namespace SleepSense
         {
             int indFirst = -1;
             this._CalcAverageTimeSpan = false;
-            Version = AppState.GetProgrammVersion();    // For XML/File Version control
+            Version = AppState.GetCurrentVersion();    // For XML/File Version control
 
             this._TotalTimeInHoursMinutes = string.Empty;
             this._AverageTimeInHoursMinutes = string.Empty;
