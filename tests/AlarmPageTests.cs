@@ -113,7 +113,7 @@ public class AlarmPageTests
 		List<string> asked = FormDriver.Answer(DialogResult.Yes, () => { FormDriver.Get<MenuItem>(form, "viewFirstItem").PerformClick(); Application.DoEvents(); });
 		Assert.Equal(new List<string> { AppState.GetStrings().qRemoveAlarm }, asked);
 		Assert.Single(AppState.GetSettings().Alarms);
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		PageDriver.Close(form);
 	}
 
@@ -126,10 +126,10 @@ public class AlarmPageTests
 		string bracket = AppState.GetStrings().wSBracket;
 		try
 		{
-			Assert.Equal(folder + "bell.wav", FormDriver.Call(form, "AddAlarmFullFileName", folder, string.Empty));
-			Assert.Equal(folder + "gong.mp3", FormDriver.Call(form, "AddAlarmFullFileName", folder, "gong.mp3"));
+			Assert.Equal(folder + "bell.wav", FormDriver.Call(form, "ResolveMediaFile", folder, string.Empty));
+			Assert.Equal(folder + "gong.mp3", FormDriver.Call(form, "ResolveMediaFile", folder, "gong.mp3"));
 			AppState.GetStrings().wSBracket = "[{0}]";
-			Assert.Equal(AppState.SoundsPath() + "gong.mp3", FormDriver.Call(form, "AddAlarmFullFileName", folder, "[gong.mp3]"));
+			Assert.Equal(AppState.SoundsPath() + "gong.mp3", FormDriver.Call(form, "ResolveMediaFile", folder, "[gong.mp3]"));
 		}
 		finally
 		{

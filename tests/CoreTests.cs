@@ -87,7 +87,7 @@ public class CoreTests
 		int errors = Logger.ErrorCount;
 		AppState.GetTheme().Controls[ApplicationTheme.SearchForObject(StringTable.Get(746931560) + StringTable.Get(746934490))].ImageFile1 = "Missing.png";
 		AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ThemeFolder += "2";
-		FormDriver.Call(form, "ChangeCurrentSettingsPanel");
+		FormDriver.Call(form, "RefreshActiveAlarm");
 		Assert.Single(FormDriver.Answer(DialogResult.OK, () => FormDriver.Call(form, "LoadMainScreen", false)));
 		// Its error box counts among the process's errors: the next test starts without it.
 		Logger.ErrorCount = errors;

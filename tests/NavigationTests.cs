@@ -20,7 +20,7 @@ public class NavigationTests
 		Assert.Equal(AppState.GetStrings().Instructions, form.Text);
 
 		FormDriver.Press(form, "LeftButton");
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		Assert.True(home.Visible);
 		Assert.Equal(AppState.GetStrings().Title, form.Text);
 

@@ -54,7 +54,7 @@ public class NightTests
 		FormDriver.Answer(DialogResult.No, () => FormDriver.Press(form, "RightButton"));
 		FormDriver.Get<Timer>(form, "sampleTimer").Enabled = false;
 		FormDriver.Call(form, "EnableTimers", false);
-		Assert.Equal(100, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(100, FormDriver.Get<int>(form, "screenMode"));
 		Assert.True(FormDriver.Get<bool>(form, "isRecording"));
 		return form;
 	}
@@ -66,7 +66,7 @@ public class NightTests
 	{
 		for (int i = 0; i < count; i++)
 		{
-			FormDriver.Set(form, "lastSelection", -1);
+			FormDriver.Set(form, "lastSecond", -1);
 			FormDriver.Call(form, "OnSampleTimerTick", form, EventArgs.Empty);
 		}
 	}
@@ -78,7 +78,7 @@ public class NightTests
 
 	private static WindowsMediaPlayer Player(AlarmSettingsForm form)
 	{
-		return FormDriver.Get<WindowsMediaPlayer>(FormDriver.Get<MediaPlayer>(form, "logger"), "player");
+		return FormDriver.Get<WindowsMediaPlayer>(FormDriver.Get<MediaPlayer>(form, "mediaPlayer"), "player");
 	}
 
 	private static DateTime ThisMinute
@@ -116,7 +116,7 @@ public class NightTests
 
 		// Home: the sound stops and the keys are back in their own colour.
 		FormDriver.Press(form, "LeftButton");
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		Assert.False(Player(form).playState == WMPPlayState.wmppsPlaying);
 		Assert.Equal(FormDriver.Get<Color>(form, "buttonTextColor"), FormDriver.Get<Control>(form, "LeftButton").ForeColor);
 		End(form);
@@ -263,7 +263,7 @@ public class NightTests
 		FormDriver.Get<SensorItems>(form, "sleepData").Entries.Insert(0, before);
 		FormDriver.Press(form, "RightButton");
 		Assert.False(AppState.AlarmTriggered);
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		string saved = File.ReadAllText(xml);
 		Assert.Contains("<Phase>450</Phase>", saved);
 		Assert.Contains(AppState.SleepEvent.Awake.ToString(), saved);
@@ -287,7 +287,7 @@ public class NightTests
 		AlarmSettingsForm form = FormDriver.Start(index.ToString());
 		FormDriver.Get<Timer>(form, "sampleTimer").Enabled = false;
 		FormDriver.Call(form, "EnableTimers", false);
-		Assert.Equal(100, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(100, FormDriver.Get<int>(form, "screenMode"));
 		Assert.True(FormDriver.Get<bool>(form, "isRunning"));
 		Tick(form, 2);
 		Assert.Equal(2, FormDriver.Get<int>(form, "alarmPhase"));

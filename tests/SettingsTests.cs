@@ -29,7 +29,7 @@ public class SettingsTests
 		FormDriver.Choose(form, "PrimaryList", 2);
 		FormDriver.Press(form, "RightButton");
 		FormDriver.Press(form, "LeftButton");
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		PageDriver.Close(form);
 		AppState.Shutdown();
 
@@ -71,7 +71,7 @@ public class SettingsTests
 		AppState.Shutdown();
 		AlarmSettingsForm form = FormDriver.Start();
 		Assert.Equal(100, FormDriver.Get<int[]>(form, "pageIds")[FormDriver.Get<int>(form, "currentPage")]);
-		Assert.Equal(3, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(3, FormDriver.Get<int>(form, "screenMode"));
 		Assert.Equal(2, FormDriver.Get<EvreRex.iWheel>(form, "RightWheel").Cylinders.Count);
 		PageDriver.Close(form);
 	}
@@ -88,7 +88,7 @@ public class SettingsTests
 		Assert.Equal(new List<string> { AppState.GetStrings().qAdvancedSettings, AppState.GetStrings().qResetToDefaultSettings }, asked);
 		Assert.Equal(30, AppState.GetSettings().LowBatteryLevel);
 		Assert.Equal(0, AppState.GetSettings().Interface);
-		Assert.Equal(2, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(2, FormDriver.Get<int>(form, "screenMode"));
 
 		TouchListBox list = FormDriver.Get<TouchListBox>(form, "PrimaryList");
 		Assert.Equal(AppState.AdvancedSettings.Count, list.Items.Count);
@@ -102,7 +102,7 @@ public class SettingsTests
 
 		Assert.Contains("<LowBatteryLevel>15</LowBatteryLevel>", File.ReadAllText(ApplicationSettings.ApplicationDataFile));
 		Assert.Equal(15, AppState.GetSettings().LowBatteryLevel);
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		PageDriver.Close(form);
 	}
 }

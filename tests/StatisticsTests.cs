@@ -73,7 +73,7 @@ public class StatisticsTests
 		Assert.Equal(nights[2].FileNamePNG, chart.Items[0].ItemIcon);
 		// The newest night has no Next: its second key goes home.
 		FormDriver.Press(form, "RightButton");
-		Assert.Equal(1, FormDriver.Get<int>(form, "deviceMode"));
+		Assert.Equal(1, FormDriver.Get<int>(form, "screenMode"));
 		form.Dispose();
 	}
 
@@ -82,7 +82,7 @@ public class StatisticsTests
 	{
 		List<SensorItems> nights = new List<SensorItems>();
 		AlarmSettingsForm form = OpenStatistics(nights);
-		MenuItem byEmail = FormDriver.Get<MenuItem>(form, "editTimeItem");
+		MenuItem byEmail = FormDriver.Get<MenuItem>(form, "emailItem");
 		string outbox = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outbox");
 		if (Directory.Exists(outbox))
 		{
@@ -97,7 +97,7 @@ public class StatisticsTests
 		// A night whose data is gone is neither sent nor shown, and the wait cursor goes.
 		File.Delete(nights[1].FileNameXML);
 		FormDriver.Set(form, "currentDateIndex", 1);
-		foreach (MenuItem item in new[] { byEmail, FormDriver.Get<MenuItem>(form, "alarmDeleteItem") })
+		foreach (MenuItem item in new[] { byEmail, FormDriver.Get<MenuItem>(form, "zoomItem") })
 		{
 			item.PerformClick();
 			Assert.Equal(Cursors.Default, Cursor.Current);
@@ -117,7 +117,7 @@ public class StatisticsTests
 	{
 		List<SensorItems> nights = new List<SensorItems>();
 		AlarmSettingsForm form = OpenStatistics(nights);
-		MenuItem remove = FormDriver.Get<MenuItem>(form, "repeatWeeklyItem");
+		MenuItem remove = FormDriver.Get<MenuItem>(form, "removeFilesItem");
 		FormDriver.Answer(DialogResult.No, () => remove.PerformClick());
 		Assert.True(File.Exists(nights[2].FileNameXML));
 

@@ -19,7 +19,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private static Random mediaRandom = new Random();
 
 	/// <summary>
-	/// The setting each row of the settings page edits, by field id (BuildMainList).
+	/// The setting each row of the settings page edits, by field id (BuildSettingsList).
 	/// </summary>
 	private static readonly string[] settingNames = { "Interface", "LowBatteryLevel", "DebugLevel", "TimeOutMinutes", "VibrateLedID", "GSensorID", "GSensorSensitivityLevel", "GSensorAdjustment", "PhonePlacementFaceDown", "MenuItems", "StartPage", "TimeOutWithMovement", "PowerUsage" };
 
@@ -30,19 +30,19 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void OpenSettingsPage()
 	{
-		bool fromHome = this.deviceMode == 1;
+		bool fromHome = this.screenMode == 1;
 		int page = this.pageIds[this.currentPage];
-		this.deviceMode = 2;
-		this.alarmStatus = 1;
+		this.screenMode = 2;
+		this.pageState = 1;
 		this.SecondaryList.Visible = false;
-		this.ResetTextColors();
+		this.SetDefaultTextColor();
 		if (page == 2 || page == 100)
 		{
 			this.EditedAlarm = (ApplicationSettings.AlarmControl)AppState.GetSettings().Alarms[this.alarmIndex].Clone();
 			this.Text = ApplicationSettings.GetAlarmDescription(this.alarmIndex, false);
 			this.BuildAlarmList();
 			this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, -1, string.Empty);
-			this.viewSettingsItem.Text = AppState.GetStrings().BtnHome;
+			this.viewHomeItem.Text = AppState.GetStrings().BtnHome;
 			this.viewFirstItem.Text = AppState.GetStrings().Remove;
 			this.viewSecondItem.Text = AppState.GetStrings().Add;
 			base.Menu = this.viewMainMenu;
@@ -61,7 +61,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		if (page == 4)
 		{
 			this.Text = AppState.GetStrings().Settings;
-			this.BuildMainList();
+			this.BuildSettingsList();
 			this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, -1, string.Empty);
 		}
 		else
@@ -70,8 +70,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.BuildAdvancedList();
 			this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnCancel, 2, AppState.GetStrings().BtnSave);
 		}
-		this.AppContext.Text = this.LeftButton.Text;
-		this.ErrorLogger.Text = this.RightButton.Text;
+		this.alarmsFirstItem.Text = this.LeftButton.Text;
+		this.alarmsSecondItem.Text = this.RightButton.Text;
 		base.Menu = this.alarmsMainMenu;
 		this.UpdateButtons();
 	}
@@ -116,15 +116,15 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void OpenSelectedItem()
 	{
-		this.deviceMode = 3;
+		this.screenMode = 3;
 		switch (this.pageIds[this.currentPage])
 		{
 		case 2:
 		case 100:
-			this.BuildDetailList();
+			this.BuildAlarmDetailList();
 			break;
 		case 4:
-			this.BuildDetailList2();
+			this.BuildSettingDetailList();
 			break;
 		case 102:
 			string entry = AppState.AdvancedSettings[this.ListSelectedIndex];
@@ -143,8 +143,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		this.IconButton.Visible = false;
 		this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnCancel, 2, AppState.GetStrings().BtnOK);
-		this.AppContext.Text = AppState.GetStrings().BtnCancel;
-		this.ErrorLogger.Text = AppState.GetStrings().BtnOK;
+		this.alarmsFirstItem.Text = AppState.GetStrings().BtnCancel;
+		this.alarmsSecondItem.Text = AppState.GetStrings().BtnOK;
 		base.Menu = this.alarmsMainMenu;
 		this.UpdateButtons();
 	}
@@ -157,11 +157,11 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void OnCancelClicked(object sender, EventArgs e)
 	{
 		int page = this.pageIds[this.currentPage];
-		if (this.deviceMode == 3)
+		if (this.screenMode == 3)
 		{
 			this.CloseEditor(false);
 		}
-		else if (this.alarmStatus == 2 && (page == 2 || page == 100))
+		else if (this.pageState == 2 && (page == 2 || page == 100))
 		{
 			this.OpenSettingsPage();
 		}
@@ -184,7 +184,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void CloseEditor(bool keep)
 	{
 		int page = this.pageIds[this.currentPage];
-		this.logger.StopMedia();
+		this.mediaPlayer.StopMedia();
 		if (this.IsEditing)
 		{
 			this.IsEditing = false;
@@ -223,11 +223,11 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			if (field == 2)
 			{
-				this.formDateSaveResponse();
+				this.ReadDateWheel();
 			}
 			else
 			{
-				this.formTimeSaveResponse();
+				this.ReadTimeWheel();
 			}
 			this.DetailSelectedIndex = 0;
 			this.ApplySelection();
@@ -235,7 +235,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.SaveRowValue();
 		if ((field == 2 || field == 3) && AppState.GetSettings().Alarms[this.alarmIndex].Status == 1)
 		{
-			this.nextAlarmByMinute(this.alarmIndex, true);
+			this.AdvanceAlarmTime(this.alarmIndex, true);
 			AppState.GetSettings().GetGlobalAlarm();
 		}
 	}
@@ -243,9 +243,9 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// After a layout change: the alarm's options again, unless the alarms list is shown.
 	/// </summary>
-	private void ShowAlarmPage(bool firstLoad)
+	private void RefreshAlarmPage(bool firstLoad)
 	{
-		if (this.alarmStatus != 2)
+		if (this.pageState != 2)
 		{
 			this.BuildAlarmList();
 		}
@@ -254,23 +254,15 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// After a layout change: the row's editor again.
 	/// </summary>
-	private void ShowEditPage(bool firstLoad)
+	private void RefreshEditor(bool firstLoad)
 	{
 		this.OpenSelectedItem();
 	}
 
 	/// <summary>
-	/// A choice picked on the alarm page opened at start: as on the alarm page.
-	/// </summary>
-	private void ConfirmAlarm()
-	{
-		this.ApplySelection();
-	}
-
-	/// <summary>
 	/// Places the time panel in the popup area, the date wheel filling it.
 	/// </summary>
-	private void Ja()
+	private void PlaceDateWheel()
 	{
 		this.TimePanel.Bounds = new Rectangle(this.PopupX, this.PopupY, this.PopupWidth, this.PopupHeight);
 		this.DateWheel.Bounds = new Rectangle(this.PopupOffsetX, this.PopupOffsetY, this.PopupWidth - 2 * this.PopupOffsetX, this.PopupHeight - 2 * this.PopupOffsetY);
@@ -281,7 +273,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// Places the time panel in the popup area, the time wheel in its middle and the given
 	/// percentage of its width wide.
 	/// </summary>
-	private void c(int percent)
+	private void PlaceTimeWheel(int percent)
 	{
 		this.TimePanel.Bounds = new Rectangle(this.PopupX, this.PopupY, this.PopupWidth, this.PopupHeight);
 		int width = (this.PopupWidth - 2 * this.PopupOffsetX) * percent / 100;
@@ -292,7 +284,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// Fills the date wheel with day, month and year drums turned to PickerDate.
 	/// </summary>
-	private void Ka()
+	private void FillDateWheel()
 	{
 		int firstYear = Math.Min(DateTime.Now.Year, this.PickerDate.Year);
 		string[] days = new string[31];
@@ -317,7 +309,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// Fills the time wheel with an hour drum and a minute drum in steps of MinutesInWheel,
 	/// turned to PickerDate (a minute between two steps to the step before it).
 	/// </summary>
-	private void La()
+	private void FillTimeWheel()
 	{
 		int step = AppState.GetSettings().MinutesInWheel;
 		string[] hours = new string[24];
@@ -363,7 +355,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// Clears the marks of all rows before the chosen row is marked.
 	/// </summary>
-	private void formSaveResponse()
+	private void ClearOptionMarks()
 	{
 		foreach (TouchListBox.TouchListItem item in this.PrimaryList.Items)
 		{
@@ -374,7 +366,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// Reads the hour and minute off the time wheel.
 	/// </summary>
-	private void formTimeSaveResponse()
+	private void ReadTimeWheel()
 	{
 		this.alarmHour = int.Parse(DrumText(this.RightWheel, 0));
 		this.alarmMinute = int.Parse(DrumText(this.RightWheel, 1));
@@ -383,7 +375,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// Reads the date off the date wheel; a day the month hasn't got (31 April) becomes its last.
 	/// </summary>
-	private void formDateSaveResponse()
+	private void ReadDateWheel()
 	{
 		this.pickedYear = int.Parse(DrumText(this.DateWheel, 2));
 		this.pickedMonth = this.DateWheel.Cylinders[1].SelectedIndex + 1;
@@ -395,7 +387,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// rings tomorrow); with warn, a time farther away than AlarmToFarWayInHours is warned about.
 	/// False when the alarm has no time.
 	/// </summary>
-	private bool nextAlarmByMinute(int index, bool warn)
+	private bool AdvanceAlarmTime(int index, bool warn)
 	{
 		ApplicationSettings settings = AppState.GetSettings();
 		DateTime? next = FileSizeFormatter.ToAlarmTime(settings.Alarms[index].AlarmTime, true);
@@ -439,16 +431,6 @@ public sealed partial class AlarmSettingsForm : TForm
 			return (sound ? AppState.SoundsPath() : AppState.PicturesPath()) + file.Substring(at, file.Length - bracket.Length + 3);
 		}
 		return folder + file;
-	}
-
-	private string formWorkoutImage(string folder, string file)
-	{
-		return this.ResolveMediaFile(folder, file);
-	}
-
-	private string AddAlarmFullFileName(string folder, string file)
-	{
-		return this.ResolveMediaFile(folder, file);
 	}
 
 	/// <summary>
@@ -515,24 +497,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			alarm.Status = 0;
 		}
-		else if (this.nextAlarmByMinute(index, true))
+		else if (this.AdvanceAlarmTime(index, true))
 		{
 			alarm.Status = 1;
 		}
 		AppState.GetSettings().Save();
 		AppState.GetSettings().GetGlobalAlarm();
 		this.RefreshAlarmDisplay(true);
-	}
-
-	// The snooze items read their minutes from their text (OnSnoozeClicked).
-	private void OnSnoozeOptionOneClick(object sender, EventArgs e)
-	{
-		this.OnSnoozeClicked(sender, e);
-	}
-
-	private void OnSnoozeOptionTwoClick(object sender, EventArgs e)
-	{
-		this.OnSnoozeClicked(sender, e);
 	}
 
 	/// <summary>
@@ -602,7 +573,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// A tap on one of a setting's choices: the setting takes that row's value (settingsSnapshot
 	/// keeps the value from when the list opened) and the row is marked.
 	/// </summary>
-	private void SaveSettings()
+	private void ApplySettingChoice()
 	{
 		if (this.DetailSelectedIndex <= 0)
 		{
@@ -613,13 +584,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		int value = this.SettingChoices(field)[this.DetailSelectedIndex - 1];
 		setting.SetValue(AppState.GetSettings(), setting.PropertyType == typeof(bool) ? (object)(value != 0) : value, null);
 		this.hasChanges = true;
-		this.formSaveResponse();
+		this.ClearOptionMarks();
 		this.PrimaryList.Items[this.DetailSelectedIndex].ShowCategoryIcon = true;
 		this.PrimaryList.UpdateList(true);
 	}
 
 	/// <summary>
-	/// The values of a setting's choice rows in the order MarkDetailSelection lists them, read
+	/// The values of a setting's choice rows in the order PopulateSettingOptions lists them, read
 	/// from the same lists and tokens.
 	/// </summary>
 	private List<int> SettingChoices(int field)
@@ -740,7 +711,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// After an alarm option was stored: the alarm the program runs is chosen again (its start
 	/// scheduled); when that alarm's theme changed, it is applied on the way home.
 	/// </summary>
-	private void ChangeCurrentSettingsPanel()
+	private void RefreshActiveAlarm()
 	{
 		AppState.GetSettings().GetGlobalAlarm();
 		if (AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].ThemeFolder != this.appliedThemeFolder)
@@ -753,7 +724,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// After an alarm option was stored: the page's title shows the alarm's description, the log
 	/// the alarm.
 	/// </summary>
-	private void ShowAlarmLogItems()
+	private void ShowAlarmDescription()
 	{
 		this.Text = ApplicationSettings.GetAlarmDescription(this.alarmIndex, false);
 		Logger.LogWarning(ApplicationSettings.GetAlarmDescription(this.alarmIndex, true));

@@ -1,4 +1,4 @@
-// The night's monitor and alarm: the screen of a recorded night (deviceMode 100), the wake-up and
+// The night's monitor and alarm: the screen of a recorded night (screenMode 100), the wake-up and
 // the alarm with their rising sound, snooze and dismiss, the sleep timer's countdown and the status
 // icons; the sample tick (AlarmSettingsForm.cs) calls into it.
 using System;
@@ -29,17 +29,17 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			this.PauseSensors(false);
 		}
-		if (this.InputModeController)
+		if (this.userInputPending)
 		{
-			this.InputModeController = false;
-			if (this.deviceMode == 100)
+			this.userInputPending = false;
+			if (this.screenMode == 100)
 			{
 				AlarmSelector.ResetIdleTimer();
 				AlarmSelector.ResetShellIdleTimer();
 			}
 		}
 		this.UpdateStatusIcons(true);
-		if (this.deviceMode != 100)
+		if (this.screenMode != 100)
 		{
 			return;
 		}
@@ -109,7 +109,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private bool ProcessAlarmTime()
 	{
-		if (this.deviceMode != 100 || !AppState.RingTime.HasValue)
+		if (this.screenMode != 100 || !AppState.RingTime.HasValue)
 		{
 			return false;
 		}
@@ -148,24 +148,24 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			level = alarm.WakeUpVolumeLevel;
 			this.rampSteps = AppState.GetSettings().WakeUpToMaximumSoundLevelInSeconds;
-			sound = this.AddAlarmFullFileName(AppState.WakeUpSoundPath(), alarm.WakeUpSoundFile);
+			sound = this.ResolveMediaFile(AppState.WakeUpSoundPath(), alarm.WakeUpSoundFile);
 			vibrate = alarm.WakeUpVibrate;
 		}
 		else
 		{
 			level = alarm.AlarmVolumeLevel;
 			this.rampSteps = AppState.GetSettings().AlarmToMaximumSoundLevelInSeconds;
-			sound = this.AddAlarmFullFileName(AppState.AlarmSoundPath(), alarm.AlarmSoundFile);
+			sound = this.ResolveMediaFile(AppState.AlarmSoundPath(), alarm.AlarmSoundFile);
 			vibrate = alarm.AlarmVibrate;
 		}
 		AppState.AlarmTriggered = true;
 		this.alarmSuppressed = false;
-		this.alarmStatus = 2;
+		this.pageState = 2;
 		this.levelTarget = level < 0 ? 100.0 : (double)level;
 		this.levelCurrent = 0.0;
-		this.logger.SetVolume(0);
-		this.logger.OpenFileMedia(sound);
-		this.logger.StartMedia();
+		this.mediaPlayer.SetVolume(0);
+		this.mediaPlayer.OpenFileMedia(sound);
+		this.mediaPlayer.StartMedia();
 		AlarmSelector.ForcePowerOn();
 		if (vibrate)
 		{
@@ -175,7 +175,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	}
 
 	/// <summary>
-	/// The night's screen (deviceMode 100): one row with the clock, the state and the ring target,
+	/// The night's screen (screenMode 100): one row with the clock, the state and the ring target,
 	/// the tools menu, and the soft keys of the state (RefreshMenu). Opened for a new night it
 	/// begins a new record aimed at the active alarm.
 	/// </summary>
@@ -191,10 +191,10 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.StopAlarm();
 			AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
 		}
-		this.deviceMode = 100;
+		this.screenMode = 100;
 		if (!AppState.AlarmTriggered)
 		{
-			this.alarmStatus = 1;
+			this.pageState = 1;
 		}
 		this.SuspendLayout();
 		this.ClearContent();
@@ -216,7 +216,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.RefreshContentPanel();
 		this.SecondaryList.Visible = true;
 		this.IconButton.Visible = false;
-		this.ResetTextColors();
+		this.SetDefaultTextColor();
 		base.Menu = this.toolsMainMenu;
 		this.RefreshMenu();
 		this.UpdateStatusIcons(true);
@@ -233,15 +233,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.levelTarget = 0.0;
 		this.levelCurrent = 0.0;
 		this.rampSteps = 0;
-		this.logger.StopMedia();
-	}
-
-	/// <summary>
-	/// A row chosen on the night's page: it silences the sound, as on the night's screen.
-	/// </summary>
-	private void ApplyChoice()
-	{
-		this.StopAlarm();
+		this.mediaPlayer.StopMedia();
 	}
 
 	/// <summary>
@@ -276,7 +268,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		AppState.AlarmTriggered = false;
 		this.alarmSuppressed = false;
 		this.alarmPhase = 0;
-		this.alarmStatus = 1;
+		this.pageState = 1;
 		this.StopMonitoring(stoppedByUser);
 		this.isRecording = false;
 		this.ClearContent();
@@ -292,7 +284,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void RefreshMenu()
 	{
-		bool snooze = this.IsSnoozeExpired();
+		bool snooze = this.IsInSnoozeWindow();
 		int minutes = snooze ? AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].SnoozeMinutes : AppState.GetSettings().TimeOutMinutes;
 		this.toolsMenu.Text = AppState.GetStrings().Menu;
 		this.toolsAlarmsMenu.Text = AppState.GetStrings().Alarms;
@@ -328,11 +320,11 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			this.StopAlarm();
 			AppState.AlarmTriggered = false;
-			this.alarmStatus = 1;
+			this.pageState = 1;
 			this.alarmSuppressed = true;
 			this.RefreshMenu();
 		}
-		if (this.deviceMode != 100 || this.SecondaryList.Items.Count == 0)
+		if (this.screenMode != 100 || this.SecondaryList.Items.Count == 0)
 		{
 			return;
 		}
@@ -368,7 +360,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void UpdateStatusIcons(bool force)
 	{
-		bool shown = this.isRunning || this.deviceMode == 100;
+		bool shown = this.isRunning || this.screenMode == 100;
 		if (this.LowerPicture.Visible != shown)
 		{
 			this.LowerPicture.Visible = shown;
@@ -388,7 +380,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		if (this.isRunning)
 		{
-			string lying = (this.isTiltedRight || this.isRolling) ? AppState.GetStrings().Awake : FileSizeFormatter.PlacementText(this.isFacingDown);
+			string lying = (this.isPickedUp || this.isRolling) ? AppState.GetStrings().Awake : FileSizeFormatter.PlacementText(this.isFacingDown);
 			if (this.UpperPicture.Text != lying)
 			{
 				this.UpperPicture.Text = lying;

@@ -19,14 +19,14 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.EnableTimers(false);
 		bool showList = true;
 		extraMinutes = global::AppState.GetSettings().TimeOutMinutes;
-		this.InputModeController = true;
+		this.userInputPending = true;
 		global::AppState.DialogTimestamp = 0L;
 		// A triggered or suppressed alarm takes over the screen instead of the main list. Mode 100
 		// is excluded so that reloading while the alarm page is already up does not open it a
 		// second time.
 		if (global::AppState.AlarmTriggered || alarmSuppressed)
 		{
-			if (deviceMode != 100)
+			if (screenMode != 100)
 			{
 				this.ShowAlarmScreen();
 				return;
@@ -36,9 +36,9 @@ public sealed partial class AlarmSettingsForm : TForm
 		// A mismatch marks the layout dirty so the theme and layout are rebuilt below.
 		if (isInitialized)
 		{
-			int GlobalAlarm = global::AppState.GlobalAlarmNo;
+			int activeAlarm = global::AppState.GlobalAlarmNo;
 			alarmIndex = global::AppState.GetSettings().GetGlobalAlarm();
-			if (alarmIndex != GlobalAlarm)
+			if (alarmIndex != activeAlarm)
 			{
 				alarmsDirty = true;
 			}
@@ -50,10 +50,10 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		this.CalculateVisibleItems();
 		global::Logger.LogWarning(global::StringTable.Get(746936964));
-		// DeviceMode 1 is the main list and alarmStatus 1 its default sub-state. These are set
-		// before BuildMainMenu and RefreshCurrentPage, which branch on deviceMode.
-		deviceMode = 1;
-		alarmStatus = 1;
+		// screenMode 1 is the main list and pageState 1 its default sub-state. These are set
+		// before BuildMainMenu and RefreshCurrentPage, which branch on screenMode.
+		screenMode = 1;
+		pageState = 1;
 		ListSelectedIndex = -1;
 		this.SuspendLayout();
 		this.SetSoftKeyLabels(true, -1, string.Empty, -1, string.Empty);
@@ -64,7 +64,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.BuildMainMenu(showList);
 		// This is checked a second time after the menu is built, because building the menu can
 		// take long enough for the alarm to fire meanwhile.
-		if (global::AppState.AlarmTriggered && deviceMode != 100)
+		if (global::AppState.AlarmTriggered && screenMode != 100)
 		{
 			global::Logger.LogWarning(global::StringTable.Get(746937079));
 			this.ShowAlarmScreen();
@@ -85,12 +85,12 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.RefreshCurrentPage(firstLoad);
 		this.fileMenu.Text = global::AppState.GetStrings().Menu;
 		this.exitMenuItem.Text = global::AppState.GetStrings().Exit;
-		this.openMenuItem.Text = global::AppState.GetStrings().Instructions;
-		this.saveMenuItem.Text = global::AppState.GetStrings().Test;
-		this.printMenuItem.Text = global::AppState.GetStrings().Alarm;
-		this.closeMenuItem.Text = global::AppState.GetStrings().Statistics;
-		this.helpMenuItem.Text = global::AppState.GetStrings().Settings;
-		this.aboutMenuItem.Text = global::AppState.GetStrings().Start;
+		this.instructionsMenuItem.Text = global::AppState.GetStrings().Instructions;
+		this.testMenuItem.Text = global::AppState.GetStrings().Test;
+		this.alarmMenuItem.Text = global::AppState.GetStrings().Alarm;
+		this.statisticsMenuItem.Text = global::AppState.GetStrings().Statistics;
+		this.settingsMenuItem.Text = global::AppState.GetStrings().Settings;
+		this.startMenuItem.Text = global::AppState.GetStrings().Start;
 		this.Text = global::AppState.GetStrings().Title;
 		// The menu texts are reassigned on every load so that a language change in settings shows
 		// up without restarting.
@@ -102,12 +102,12 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.IconButton.Visible = true;
 		this.IconButton.Enabled = true;
 		base.ResumeLayout(false);
-		if (registryValue.Length > 0)
+		if (pendingMessage.Length > 0)
 		{
-			// 0x258 is 600, the display time passed to ShowTimedMessage. Clearing registryValue
+			// 0x258 is 600, the display time passed to ShowBalloon. Clearing pendingMessage
 			// afterwards makes the message show only once.
-			this.ShowTimedMessage(registryValue, 0x258);
-			registryValue = string.Empty;
+			this.ShowBalloon(pendingMessage, 0x258);
+			pendingMessage = string.Empty;
 		}
 		if (global::AppState.AlarmTriggered || !global::AppState.RestartRequired)
 		{
@@ -132,7 +132,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 	}
 
-	private void ShowHomePage(bool firstLoad)
+	private void RefreshHomePage(bool firstLoad)
 	{
 	}
 
@@ -149,7 +149,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			global::Logger.LogWarning(string.Format(global::StringTable.Get(746936874), global::AppState.GetStrings().Title));
 			global::AlarmSelector.SetShellVisible(IsEditing);
 			global::AlarmSelector.SetTaskBarVisible(false);
-			this.InputModeController = true;
+			this.userInputPending = true;
 			this.nextCheckTick = this.tickCount + this.shortIntervalTicks;
 			if (notificationWindow != System.IntPtr.Zero)
 			{
@@ -209,7 +209,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			if (actionTimer != null)
 			{
 				actionTimer.Enabled = false;
-				actionTimer.Tick -= new System.EventHandler(this.OnActionButtonClick);
+				actionTimer.Tick -= new System.EventHandler(this.OnActionTimerTick);
 				actionTimer.Dispose();
 				actionTimer = null;
 			}
@@ -217,22 +217,22 @@ public sealed partial class AlarmSettingsForm : TForm
 		if (!isClosing)
 		{
 			e.Cancel = true;
-			if (deviceMode == 1)
+			if (screenMode == 1)
 			{
 				this.SaveCurrentState();
 				e.Cancel = false;
 			}
-			else if (deviceMode == 2)
+			else if (screenMode == 2)
 			{
 				// These are separate if blocks rather than else-if. A handler that changes
 				// currentPage can therefore let a later branch fire in the same call.
 				if (pageIds[currentPage] == 101)
 				{
-					this.OnBackClicked(sender, e);
+					this.OnTestClicked(sender, e);
 				}
 				if (pageIds[currentPage] == 100)
 				{
-					this.OnBackClicked(sender, e);
+					this.OnTestClicked(sender, e);
 				}
 				if (pageIds[currentPage] == 0)
 				{
@@ -240,7 +240,7 @@ public sealed partial class AlarmSettingsForm : TForm
 				}
 				if (pageIds[currentPage] == 1)
 				{
-					if (alarmStatus == 1)
+					if (pageState == 1)
 					{
 						this.OnStopClicked(sender, e);
 					}
@@ -251,7 +251,7 @@ public sealed partial class AlarmSettingsForm : TForm
 				}
 				if (pageIds[currentPage] == 2)
 				{
-					this.OnBackClicked(sender, e);
+					this.OnTestClicked(sender, e);
 				}
 				if (pageIds[currentPage] == 3)
 				{
@@ -259,14 +259,14 @@ public sealed partial class AlarmSettingsForm : TForm
 				}
 				if (pageIds[currentPage] == 4)
 				{
-					this.OnBackClicked(sender, e);
+					this.OnTestClicked(sender, e);
 				}
 			}
-			else if (deviceMode == 3)
+			else if (screenMode == 3)
 			{
 				this.OnCancelClicked(sender, e);
 			}
-			else if (deviceMode == 100)
+			else if (screenMode == 100)
 			{
 				this.OnAlarmCloseClicked(sender, e);
 			}
@@ -282,10 +282,10 @@ public sealed partial class AlarmSettingsForm : TForm
 	{
 		Cursor.Current = Cursors.WaitCursor;
 		global::Logger.LogWarning(base.Name.ToString() + global::StringTable.Get(746936935));
-		if (logger != null)
+		if (mediaPlayer != null)
 		{
-			logger.Dispose();
-			logger = null;
+			mediaPlayer.Dispose();
+			mediaPlayer = null;
 		}
 		if (this.cradleState != null)
 		{
@@ -308,7 +308,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		if (actionTimer != null)
 		{
 			actionTimer.Enabled = false;
-			actionTimer.Tick -= new System.EventHandler(this.OnActionButtonClick);
+			actionTimer.Tick -= new System.EventHandler(this.OnActionTimerTick);
 			actionTimer.Dispose();
 			actionTimer = null;
 		}
@@ -388,7 +388,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.PrimaryList.ItemHeight = itemHeight;
 		this.ContentPanel.Visible = false;
 		this.PrimaryList.Visible = false;
-		this.openMenuItem.Enabled = false;
+		this.instructionsMenuItem.Enabled = false;
 		// Instructions, test and statistics appear only when a G-sensor is present or sensor items
 		// are forced visible.
 		if (global::AppState.GetSettings().GSensorID >= 0 || global::AppState.GetSettings().ShowSensorRelatedItems)
@@ -399,9 +399,9 @@ public sealed partial class AlarmSettingsForm : TForm
 			global::SleepSense.ApplicationTheme.SetThemeTouchListItemIcon(global::StringTable.Get(746935159), ref touchListItem);
 			this.PrimaryList.Items.Add(touchListItem);
 			pageIds[count++] = 0;
-			this.openMenuItem.Enabled = true;
+			this.instructionsMenuItem.Enabled = true;
 		}
-		this.saveMenuItem.Enabled = false;
+		this.testMenuItem.Enabled = false;
 		if (global::AppState.GetSettings().GSensorID >= 0 || global::AppState.GetSettings().ShowSensorRelatedItems)
 		{
 			global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem touchListItem2 = new global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem();
@@ -410,7 +410,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			global::SleepSense.ApplicationTheme.SetThemeTouchListItemIcon(global::StringTable.Get(746931616), ref touchListItem2);
 			this.PrimaryList.Items.Add(touchListItem2);
 			pageIds[count++] = 1;
-			this.saveMenuItem.Enabled = true;
+			this.testMenuItem.Enabled = true;
 		}
 		global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem touchListItem3 = new global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem();
 		touchListItem3.Text = SleepSense.ApplicationSettings.GetAlarmDescription(global::AppState.GlobalAlarmNo, true);
@@ -428,8 +428,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		this.PrimaryList.Items.Add(touchListItem3);
 		pageIds[count++] = 2;
-		this.printMenuItem.Enabled = true;
-		this.closeMenuItem.Enabled = false;
+		this.alarmMenuItem.Enabled = true;
+		this.statisticsMenuItem.Enabled = false;
 		if (global::AppState.GetSettings().GSensorID >= 0 || global::AppState.GetSettings().ShowSensorRelatedItems)
 		{
 			global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem touchListItem4 = new global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem();
@@ -439,7 +439,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			global::SleepSense.ApplicationTheme.SetThemeTouchListCategoryIcon(global::StringTable.Get(746931672), ref touchListItem4);
 			this.PrimaryList.Items.Add(touchListItem4);
 			pageIds[count++] = 3;
-			this.closeMenuItem.Enabled = true;
+			this.statisticsMenuItem.Enabled = true;
 		}
 		global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem touchListItem5 = new global::mirabyte.Mobile.TouchControls.TouchListBox.TouchListItem();
 		touchListItem5.Text = global::AppState.GetStrings().Settings;
@@ -448,9 +448,9 @@ public sealed partial class AlarmSettingsForm : TForm
 		global::SleepSense.ApplicationTheme.SetThemeTouchListCategoryIcon(global::StringTable.Get(746931672), ref touchListItem5);
 		this.PrimaryList.Items.Add(touchListItem5);
 		pageIds[count++] = 4;
-		this.helpMenuItem.Enabled = true;
+		this.settingsMenuItem.Enabled = true;
 		pageIds[count++] = 100;
-		this.aboutMenuItem.Enabled = true;
+		this.startMenuItem.Enabled = true;
 		pageIds[count++] = 101;
 		pageIds[count++] = 102;
 		// The list height is capped at the visible rows, for example 6 items with visibleItemCount
@@ -561,34 +561,34 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void RefreshCurrentPage(bool firstLoad)
 	{
-		if (deviceMode == 1)
+		if (screenMode == 1)
 		{
-			this.ShowHomePage(firstLoad);
+			this.RefreshHomePage(firstLoad);
 			return;
 		}
-		if (deviceMode == 2)
+		if (screenMode == 2)
 		{
 			if (pageIds[currentPage] == 0)
 			{
-				this.HandleEmptyState(firstLoad);
+				this.RefreshInstructionsPage(firstLoad);
 			}
 			if (pageIds[currentPage] == 1)
 			{
-				this.OnLayoutChanged(firstLoad);
+				this.RefreshTestPage(firstLoad);
 			}
 			if (pageIds[currentPage] == 2)
 			{
-				this.ShowAlarmPage(firstLoad);
+				this.RefreshAlarmPage(firstLoad);
 			}
 			if (pageIds[currentPage] == 3)
 			{
-				this.ResetPendingState(firstLoad);
+				this.RefreshStatisticsPage(firstLoad);
 				return;
 			}
 		}
-		else if (deviceMode == 3)
+		else if (screenMode == 3)
 		{
-			this.ShowEditPage(firstLoad);
+			this.RefreshEditor(firstLoad);
 		}
 	}
 
@@ -624,7 +624,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	private void LoadBackgroundImage(bool firstLoad)
 	{
 		string backgroundFile = string.Empty;
-		if (deviceMode == 100)
+		if (screenMode == 100)
 		{
 			if (alarmPhase == 1)
 			{
@@ -681,7 +681,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.ApplyWideScreenLayout();
 			return;
 		}
-		this.ApplyMediumScreenLayout();
+		this.ApplySmallScreenFonts();
 	}
 
 	private void AdjustButtonPosition(bool firstLoad)
@@ -748,11 +748,6 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void ApplyWideScreenLayout()
 	{
-	}
-
-	private void ApplyMediumScreenLayout()
-	{
-		this.ApplySmallScreenFonts();
 	}
 
 	private void SetSoftKeyLabels(bool enabled, int leftIndex, string leftText, int rightIndex, string rightText)
@@ -837,20 +832,20 @@ public sealed partial class AlarmSettingsForm : TForm
 				this.SecondaryList.Items[index].SubText
 			}));
 			extraMinutes = global::AppState.GetSettings().TimeOutMinutes;
-			this.InputModeController = true;
-			if (deviceMode == 100)
+			this.userInputPending = true;
+			if (screenMode == 100)
 			{
-				if (alarmStatus == 1)
+				if (pageState == 1)
 				{
 					this.StopAlarm();
 				}
 			}
-			else if (deviceMode == 2)
+			else if (screenMode == 2)
 			{
 				selectedDetailItem = index;
 				if (pageIds[currentPage] == 101)
 				{
-					this.ApplyChoice();
+					this.StopAlarm();
 				}
 				if (pageIds[currentPage] == 2)
 				{
@@ -860,13 +855,13 @@ public sealed partial class AlarmSettingsForm : TForm
 				}
 				if (pageIds[currentPage] == 3)
 				{
-					if (alarmStatus == 1)
+					if (pageState == 1)
 					{
 						this.OnShowImageClicked(sender, null);
 					}
-					if (alarmStatus == 2)
+					if (pageState == 2)
 					{
-						selectedEntry = index;
+						currentDateIndex = index;
 						this.ShowSingleEntry();
 					}
 				}
@@ -908,12 +903,12 @@ public sealed partial class AlarmSettingsForm : TForm
 				index,
 				this.PrimaryList.Items[index].SubText
 			}));
-			if (deviceMode == 1)
+			if (screenMode == 1)
 			{
 				this.SaveCurrentState();
 				currentPage = index;
 			}
-			else if (deviceMode == 2)
+			else if (screenMode == 2)
 			{
 				if (pageIds[currentPage] == 4 && RowFieldIds[index] == 20)
 				{
@@ -938,7 +933,7 @@ public sealed partial class AlarmSettingsForm : TForm
 						}
 						this.ResetAdvancedSettings();
 						this.ShowPage(102);
-						deviceMode = 1;
+						screenMode = 1;
 					}
 					return;
 				}
@@ -955,7 +950,7 @@ public sealed partial class AlarmSettingsForm : TForm
 					ListSelectedIndex = index;
 				}
 			}
-			else if (deviceMode == 3)
+			else if (screenMode == 3)
 			{
 				DetailSelectedIndex = index;
 			}
@@ -969,7 +964,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		actionTimer.Enabled = true;
 	}
 
-	private void OnActionButtonClick(object sender, EventArgs e)
+	private void OnActionTimerTick(object sender, EventArgs e)
 	{
 		if (isSuspended)
 		{
@@ -979,10 +974,10 @@ public sealed partial class AlarmSettingsForm : TForm
 		try
 		{
 			extraMinutes = global::AppState.GetSettings().TimeOutMinutes;
-			this.InputModeController = true;
+			this.userInputPending = true;
 			// The timer is stopped first, so each selection opens its page only once.
 			actionTimer.Enabled = false;
-			if (deviceMode == 1)
+			if (screenMode == 1)
 			{
 				switch (pageIds[currentPage])
 				{
@@ -1032,7 +1027,7 @@ public sealed partial class AlarmSettingsForm : TForm
 					break;
 				}
 			}
-			else if (deviceMode == 2)
+			else if (screenMode == 2)
 			{
 				// Page 101 handles its own selection in OnSubListItemSelected, so it is skipped
 				// here.
@@ -1042,7 +1037,7 @@ public sealed partial class AlarmSettingsForm : TForm
 				}
 				this.OpenSelectedItem();
 			}
-			else if (deviceMode == 3)
+			else if (screenMode == 3)
 			{
 				switch (pageIds[currentPage])
 				{
@@ -1054,10 +1049,10 @@ public sealed partial class AlarmSettingsForm : TForm
 					this.ApplySelection();
 					break;
 				case 4:
-					this.SaveSettings();
+					this.ApplySettingChoice();
 					break;
 				case 100:
-					this.ConfirmAlarm();
+					this.ApplySelection();
 					break;
 				case 102:
 					this.SaveAndClose();

@@ -15,7 +15,7 @@ public sealed partial class AlarmSettingsForm : TForm
 {
 	#region Private views
 
-	private void BuildMainMenu()
+	private void BuildInstructionsList()
 	{
 		CalculateVisibleItems();
 		ListSelectedIndex = -1;
@@ -135,7 +135,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		ResumeLayout(false);
 	}
 
-	private void HandleEmptyState(bool refresh)
+	private void RefreshInstructionsPage(bool firstLoad)
 	{
 	}
 
@@ -149,7 +149,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	{
 	}
 
-	private void OnMenuClicked(object sender, System.EventArgs e)
+	private void OnStatisticsClicked(object sender, System.EventArgs e)
 	{
 		ShowPage(3);
 	}
@@ -160,8 +160,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		alarmDates.Clear();
 		currentDateIndex = -1;
 		renderedDateIndex = -1;
-		deviceMode = 2;
-		alarmStatus = 1;
+		screenMode = 2;
+		pageState = 1;
 		chartDetail = AppState.ChartDetail.Normal;
 		chartKind = AppState.ChartKind.WakeUp;
 
@@ -275,7 +275,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 			TouchListItem item = new TouchListItem();
 
-			// A themed placeholder image stands in as the icon until RenderSensorChart swaps in
+			// A themed placeholder image stands in as the icon until RenderChart swaps in
 			// the chart PNG.
 			iconFile = string.Empty;
 
@@ -295,64 +295,64 @@ public sealed partial class AlarmSettingsForm : TForm
 			ResumeLayout(false);
 
 			RefreshCurrentPage(false);
-			editFirstItem.Text = AppState.GetStrings().Previous;
-			editFirstItem.Enabled = true;
+			statisticsFirstItem.Text = AppState.GetStrings().Previous;
+			statisticsFirstItem.Enabled = true;
 
-			alarmMenu.Enabled = true;
-			repeatMenu.Enabled = true;
-			editTimeMenu.Enabled = true;
+			chartMenu.Enabled = true;
+			removeMenu.Enabled = true;
+			sendMenu.Enabled = true;
 
 			// Without recorded nights, every chart, remove and send menu is disabled, so their
 			// handlers cannot reach an empty alarmDates.
 			if (alarmDates.Count == 0)
 			{
-				editFirstItem.Enabled = false;
+				statisticsFirstItem.Enabled = false;
 
-				alarmMenu.Enabled = false;
-				repeatMenu.Enabled = false;
-				editTimeMenu.Enabled = false;
+				chartMenu.Enabled = false;
+				removeMenu.Enabled = false;
+				sendMenu.Enabled = false;
 			}
 
-			editSecondItem.Text = AppState.GetStrings().BtnHome;
-			editMenu.Text = AppState.GetStrings().Menu;
-			editExitItem.Text = AppState.GetStrings().BtnHome;
+			statisticsSecondItem.Text = AppState.GetStrings().BtnHome;
+			statisticsMenu.Text = AppState.GetStrings().Menu;
+			statisticsExitItem.Text = AppState.GetStrings().BtnHome;
 
-			alarmMenu.Text = AppState.GetStrings().Chart;
-			alarmOnItem.Text = AppState.GetStrings().WakeUp;
-			alarmOffItem.Text = AppState.GetStrings().Sleep;
-			alarmSnoozeItem.Text = AppState.GetStrings().Sensor;
-			alarmSoundItem.Text = AppState.GetStrings().Detailed;
-			alarmVibrateItem.Text = AppState.GetStrings().Colors;
+			chartMenu.Text = AppState.GetStrings().Chart;
+			wakeUpChartItem.Text = AppState.GetStrings().WakeUp;
+			sleepChartItem.Text = AppState.GetStrings().Sleep;
+			sensorChartItem.Text = AppState.GetStrings().Sensor;
+			detailedItem.Text = AppState.GetStrings().Detailed;
+			colorsItem.Text = AppState.GetStrings().Colors;
 
-			alarmLabelItem.Text = AppState.GetStrings().Simulate;
-			alarmDeleteItem.Text = AppState.GetStrings().Zoom;
+			simulateItem.Text = AppState.GetStrings().Simulate;
+			zoomItem.Text = AppState.GetStrings().Zoom;
 
-			alarmSoundItem.Checked = false;
-			alarmVibrateItem.Checked = false;
+			detailedItem.Checked = false;
+			colorsItem.Checked = false;
 
 			// DefaultChart is treated as a list of tokens. One token turns on detailed mode and
 			// another turns on colors when the page opens.
 			if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937010) + AppState.ChartDetail.Detailed.ToString()))
 			{
 				chartDetail = AppState.ChartDetail.Detailed;
-				alarmSoundItem.Checked = true;
+				detailedItem.Checked = true;
 			}
 
 			if (StringExtensions.ContainsListItem(AppState.GetSettings().DefaultChart, StringTable.Get(746937002)))
-				alarmVibrateItem.Checked = true;
+				colorsItem.Checked = true;
 
-			repeatMenu.Text = AppState.GetStrings().Remove;
-			repeatDailyItem.Text = AppState.GetStrings().Average;
-			repeatWeeklyItem.Text = AppState.GetStrings().DataAndChart;
+			removeMenu.Text = AppState.GetStrings().Remove;
+			removeAverageItem.Text = AppState.GetStrings().Average;
+			removeFilesItem.Text = AppState.GetStrings().DataAndChart;
 
-			editTimeMenu.Text = AppState.GetStrings().Send;
-			editTimeItem.Text = AppState.GetStrings().ByEmail;
+			sendMenu.Text = AppState.GetStrings().Send;
+			emailItem.Text = AppState.GetStrings().ByEmail;
 
-			editSecondItem.Text = AppState.GetStrings().Zoom;
+			statisticsSecondItem.Text = AppState.GetStrings().Zoom;
 
 			Text = AppState.GetStrings().Statistics;
 
-			Menu = editMainMenu;
+			Menu = statisticsMainMenu;
 
 			// This call renders the chart for currentDateIndex and sets the soft keys for its
 			// position.
@@ -373,17 +373,17 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 	}
 
-	private void ResetAlarmView()
+	private void CloseStatisticsView()
 	{
 		Logger.LogWarning(StringTable.Get(746930901));
 
 		IconButton.Visible = false;
 
-		editFirstItem.Enabled = true;
-		alarmMenu.Enabled = true;
+		statisticsFirstItem.Enabled = true;
+		chartMenu.Enabled = true;
 
-		repeatMenu.Enabled = true;
-		editTimeMenu.Enabled = true;
+		removeMenu.Enabled = true;
+		sendMenu.Enabled = true;
 
 		alarmDates.Clear();
 
@@ -396,7 +396,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		AppState.Cleanup();
 	}
 
-	private void RenderSensorChart(bool regenerate, bool force)
+	private void RenderChart(bool regenerate, bool force)
 	{
 		if (currentDateIndex == -1)
 			return;
@@ -447,7 +447,7 @@ public sealed partial class AlarmSettingsForm : TForm
 						if (regenerate)
 							sleepData.SaveAsXML(true);
 
-						if (alarmSoundItem.Checked)
+						if (detailedItem.Checked)
 							chartDetail = AppState.ChartDetail.Detailed;
 						else
 							chartDetail = AppState.ChartDetail.Normal;
@@ -456,17 +456,17 @@ public sealed partial class AlarmSettingsForm : TForm
 						// charts use the raw values.
 						if (chartKind == AppState.ChartKind.WakeUp)
 						{
-							SleepChartPainter.SaveSleepChart(sleepData.Smooth(), (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+							SleepChartPainter.SaveSleepChart(sleepData.Smooth(), (int)chartKind, (int)chartDetail, colorsItem.Checked);
 						}
 
 						if (chartKind == AppState.ChartKind.Sleep)
 						{
-							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, colorsItem.Checked);
 						}
 
 						if ((int)chartKind == 0)
 						{
-							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, alarmVibrateItem.Checked);
+							SleepChartPainter.SaveSleepChart(sleepData, (int)chartKind, (int)chartDetail, colorsItem.Checked);
 						}
 					}
 
@@ -505,7 +505,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		// The index is reset so the next render redraws the same night with the new chart kind.
 		renderedDateIndex = -1;
 
-		RenderSensorChart(true, false);
+		RenderChart(true, false);
 	}
 
 	private void OnSleepChartClick(object sender, System.EventArgs e)
@@ -524,7 +524,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		renderedDateIndex = -1;
 
-		RenderSensorChart(true, false);
+		RenderChart(true, false);
 	}
 
 	private void OnSensorChartClick(object sender, System.EventArgs e)
@@ -538,7 +538,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		renderedDateIndex = -1;
 
-		RenderSensorChart(true, false);
+		RenderChart(true, false);
 	}
 
 	private void OnDetailedToggled(object sender, System.EventArgs e)
@@ -550,9 +550,9 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		// This only flips the menu check and the detail level. The chart keeps its old look until
 		// it is regenerated.
-		alarmSoundItem.Checked = !alarmSoundItem.Checked;
+		detailedItem.Checked = !detailedItem.Checked;
 
-		if (alarmSoundItem.Checked)
+		if (detailedItem.Checked)
 			chartDetail = AppState.ChartDetail.Detailed;
 		else
 			chartDetail = AppState.ChartDetail.Normal;
@@ -562,9 +562,9 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void OnColorsToggled(object sender, System.EventArgs e)
 	{
-		alarmVibrateItem.Checked = !alarmVibrateItem.Checked;
+		colorsItem.Checked = !colorsItem.Checked;
 
-		Logger.LogWarning(string.Format(StringTable.Get(746930785), alarmVibrateItem.Checked.ToString()));
+		Logger.LogWarning(string.Format(StringTable.Get(746930785), colorsItem.Checked.ToString()));
 	}
 
 	private void OnLoadDataClicked(object sender, System.EventArgs e)
@@ -581,7 +581,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			return;
 		}
 
-		ResetAlarmView();
+		CloseStatisticsView();
 		dataLoaded = true;
 		loadedMode = 1;
 
@@ -669,7 +669,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		// force = true makes the PNG get redrawn without the average, even though it already
 		// exists.
-		RenderSensorChart(false, true);
+		RenderChart(false, true);
 	}
 
 
@@ -733,11 +733,11 @@ public sealed partial class AlarmSettingsForm : TForm
 
 			if (alarmDates.Count == 0)
 			{
-				editFirstItem.Enabled = false;
+				statisticsFirstItem.Enabled = false;
 
-				alarmMenu.Enabled = false;
-				repeatMenu.Enabled = false;
-				editTimeMenu.Enabled = false;
+				chartMenu.Enabled = false;
+				removeMenu.Enabled = false;
+				sendMenu.Enabled = false;
 			}
 
 			renderedDateIndex = -1;
@@ -866,22 +866,22 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 			SuspendLayout();
 
-			RenderSensorChart(false, false);
+			RenderChart(false, false);
 
 			if (alarmDates.Count >= 1)
 			{
-				editFirstItem.Text = AppState.GetStrings().Previous;
-				editSecondItem.Text = AppState.GetStrings().BtnHome;
+				statisticsFirstItem.Text = AppState.GetStrings().Previous;
+				statisticsSecondItem.Text = AppState.GetStrings().BtnHome;
 
-				editFirstItem.Enabled = true;
+				statisticsFirstItem.Enabled = true;
 
-				alarmMenu.Enabled = true;
-				repeatMenu.Enabled = true;
-				editTimeMenu.Enabled = true;
+				chartMenu.Enabled = true;
+				removeMenu.Enabled = true;
+				sendMenu.Enabled = true;
 
 				if (alarmDates.Count == 1)
 				{
-					editFirstItem.Enabled = false;
+					statisticsFirstItem.Enabled = false;
 					SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.GetStrings().BtnHome);
 				}
 				else
@@ -891,14 +891,14 @@ public sealed partial class AlarmSettingsForm : TForm
 			}
 			else
 			{
-				editFirstItem.Text = AppState.GetStrings().Previous;
-				editFirstItem.Enabled = false;
+				statisticsFirstItem.Text = AppState.GetStrings().Previous;
+				statisticsFirstItem.Enabled = false;
 
-				alarmMenu.Enabled = false;
-				repeatMenu.Enabled = false;
-				editTimeMenu.Enabled = false;
+				chartMenu.Enabled = false;
+				removeMenu.Enabled = false;
+				sendMenu.Enabled = false;
 
-				editSecondItem.Text = AppState.GetStrings().BtnHome;
+				statisticsSecondItem.Text = AppState.GetStrings().BtnHome;
 				SetSoftKeyLabels(true, -1, string.Empty, 1, AppState.GetStrings().BtnHome);
 			}
 
@@ -910,36 +910,36 @@ public sealed partial class AlarmSettingsForm : TForm
 		// On the oldest night, the first key changes from Previous to Home.
 		if (currentDateIndex == 0)
 		{
-			RenderSensorChart(false, false);
+			RenderChart(false, false);
 
-			editFirstItem.Text = AppState.GetStrings().BtnHome;
-			editSecondItem.Text = AppState.GetStrings().Next;
+			statisticsFirstItem.Text = AppState.GetStrings().BtnHome;
+			statisticsSecondItem.Text = AppState.GetStrings().Next;
 
 			SetSoftKeyLabels(refresh, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().Next);
 
 			return;
 		}
 
-		RenderSensorChart(false, false);
+		RenderChart(false, false);
 
-		editFirstItem.Text = AppState.GetStrings().Previous;
-		editSecondItem.Text = AppState.GetStrings().Next;
+		statisticsFirstItem.Text = AppState.GetStrings().Previous;
+		statisticsSecondItem.Text = AppState.GetStrings().Next;
 
 		SetSoftKeyLabels(refresh, 1, AppState.GetStrings().Previous, 2, AppState.GetStrings().Next);
 	}
 
-	private void ResetPendingState(bool refresh)
+	private void RefreshStatisticsPage(bool firstLoad)
 	{
 	}
 
 	private void OnPreviousClicked(object sender, System.EventArgs e)
 	{
-		if (alarmStatus == 1)
+		if (pageState == 1)
 		{
 			// At index 0, or with no nights, Previous leaves the statistics page.
 			if (currentDateIndex <= 0)
 			{
-				ResetAlarmView();
+				CloseStatisticsView();
 				LoadMainScreen(false);
 			}
 			else if (currentDateIndex > 0)
@@ -949,8 +949,8 @@ public sealed partial class AlarmSettingsForm : TForm
 			}
 		}
 
-		// alarmStatus 2 is the date list page. Either soft key returns to the single chart view.
-		if (alarmStatus == 2)
+		// pageState 2 is the date list page. Either soft key returns to the single chart view.
+		if (pageState == 2)
 		{
 			ShowSingleEntry();
 		}
@@ -958,16 +958,16 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void OnNextClicked(object sender, System.EventArgs e)
 	{
-		if (alarmStatus == 1)
+		if (pageState == 1)
 		{
 			if (alarmDates.Count == 0)
 			{
-				ResetAlarmView();
+				CloseStatisticsView();
 				LoadMainScreen(false);
 			}
 			else if (currentDateIndex == alarmDates.Count - 1)
 			{
-				ResetAlarmView();
+				CloseStatisticsView();
 				LoadMainScreen(false);
 			}
 			else
@@ -977,7 +977,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			}
 		}
 
-		if (alarmStatus == 2)
+		if (pageState == 2)
 		{
 			ShowSingleEntry();
 		}
@@ -1014,20 +1014,20 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		// The mode is set back to 1 before UpdateNavigation, so the soft keys are set for chart
 		// navigation.
-		alarmStatus = 1;
+		pageState = 1;
 
 		UpdateNavigation(false);
 
 		Text = AppState.GetStrings().Statistics;
 
-		Menu = editMainMenu;
+		Menu = statisticsMainMenu;
 	}
 
-	private void ShowAlarmList()
+	private void ShowDateList()
 	{
 		Logger.LogWarning(StringTable.Get(746933549));
 
-		alarmStatus = 2;
+		pageState = 2;
 
 		RefreshCurrentPage(false);
 
@@ -1071,7 +1071,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		ResumeLayout(false);
 	}
 
-	private void OnBackClicked(object sender, System.EventArgs e)
+	private void OnTestClicked(object sender, System.EventArgs e)
 	{
 		ShowPage(1);
 	}
@@ -1085,12 +1085,12 @@ public sealed partial class AlarmSettingsForm : TForm
 		isRecording = false;
 		CalculateVisibleItems();
 
-		deviceMode = 2;
-		alarmStatus = 1;
+		screenMode = 2;
+		pageState = 1;
 
 		SuspendLayout();
 
-		BuildTestMenu();
+		BuildTestList();
 
 		Logger.LogWarning(StringTable.Get(746933531));
 
@@ -1100,11 +1100,11 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		homeItem.Text = AppState.GetStrings().BtnHome;
 		testItem.Text = AppState.GetStrings().BtnTest;
-		StringResources.Text = AppState.GetStrings().Menu;
+		testMenu.Text = AppState.GetStrings().Menu;
 
 		Text = AppState.GetStrings().Test;
 
-		Menu = settingsMainMenu;
+		Menu = testMainMenu;
 
 		RefreshMenuLabels(false);
 
@@ -1115,7 +1115,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		Logger.LogWarning(StringTable.Get(746933625));
 	}
 
-	private void BuildTestMenu()
+	private void BuildTestList()
 	{
 		CalculateVisibleItems();
 
@@ -1202,40 +1202,25 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		Logger.LogWarning(StringTable.Get(746933397));
 	}
-
-	private void ResetTextColors()
-	{
-		SetDefaultTextColor();
-	}
-
-	private void HighlightTextColors()
-	{
-		SetSelectedTextColor();
-	}
-
-	private void WarnTextColors()
-	{
-		SetWarningTextColor();
-	}
 	#endregion
 
 	#region Helper
 	private void SetDefaultTextColor()
 	{
-		LeftButton.ForeColor = defaultTextColor;
-		RightButton.ForeColor = defaultTextColor;
+		LeftButton.ForeColor = buttonTextColor;
+		RightButton.ForeColor = buttonTextColor;
 	}
 
 	private void SetSelectedTextColor()
 	{
-		LeftButton.ForeColor = selectedTextColor;
-		RightButton.ForeColor = selectedTextColor;
+		LeftButton.ForeColor = greenColor;
+		RightButton.ForeColor = greenColor;
 	}
 
 	private void SetWarningTextColor()
 	{
-		LeftButton.ForeColor = warningTextColor;
-		RightButton.ForeColor = warningTextColor;
+		LeftButton.ForeColor = redColor;
+		RightButton.ForeColor = redColor;
 	}
 	#endregion
 
@@ -1251,7 +1236,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
 		SuspendLayout();
 
-		ResetTextColors();
+		SetDefaultTextColor();
 
 		ClearContent();
 

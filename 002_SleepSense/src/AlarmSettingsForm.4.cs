@@ -7,35 +7,35 @@ using mirabyte.Mobile.TouchControls;
 public sealed partial class AlarmSettingsForm : TForm
 {
     /// <summary>
-    /// Updates the home and test soft keys for the current alarmStatus. Status 1 shows Test with
+    /// Updates the home and test soft keys for the current pageState. Status 1 shows Test with
     /// warning colours, and status 2 shows Stop with highlight colours. Any other value leaves the
     /// labels unchanged, and force is not read.
     /// </summary>
     private void RefreshMenuLabels(bool force)
     {
-        if (alarmStatus == 1)
+        if (pageState == 1)
         {
             // Layout is suspended so the text, colour and soft-key changes are applied as one
             // update.
             SuspendLayout();
             homeItem.Text = AppState.GetStrings().BtnHome;
             testItem.Text = AppState.GetStrings().BtnTest;
-            WarnTextColors();
+            SetWarningTextColor();
             SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().BtnTest);
             ResumeLayout(false);
         }
-        else if (alarmStatus == 2)
+        else if (pageState == 2)
         {
             SuspendLayout();
             homeItem.Text = AppState.GetStrings().BtnHome;
             testItem.Text = AppState.GetStrings().BtnStop;
-            HighlightTextColors();
+            SetSelectedTextColor();
             SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnHome, 2, AppState.GetStrings().BtnStop);
             ResumeLayout(false);
         }
     }
 
-    private void OnLayoutChanged(bool force)
+    private void RefreshTestPage(bool firstLoad)
     {
     }
 
@@ -45,12 +45,12 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private void OnStopClicked(object sender, EventArgs e)
     {
-        if (alarmStatus == 1)
+        if (pageState == 1)
         {
             ExitTestScreen();
             LoadMainScreen(false);
         }
-        else if (alarmStatus == 2)
+        else if (pageState == 2)
         {
             StopMonitoring(true);
             // Same-second repeat suppression is switched off after a run so later log entries are
@@ -68,20 +68,20 @@ public sealed partial class AlarmSettingsForm : TForm
     /// </summary>
     private void OnToggleClicked(object sender, EventArgs e)
     {
-        if (alarmStatus == 1)
+        if (pageState == 1)
         {
-            alarmStatus = 2;
+            pageState = 2;
             RefreshMenuLabels(false);
             Logger.LogWarning(string.Format(StringTable.Get(746933502), new object[0]));
             Logger.SuppressSameSecondRepeats = false;
             StartMonitoring();
         }
-        else if (alarmStatus == 2)
+        else if (pageState == 2)
         {
             // When stopping, the log entry is written first and the status returns to 1 before
             // StopMonitoring, so the menu already shows Test again.
             Logger.LogWarning(string.Format(StringTable.Get(746933481), new object[0]));
-            alarmStatus = 1;
+            pageState = 1;
             RefreshMenuLabels(false);
             StopMonitoring(true);
             Logger.SuppressSameSecondRepeats = false;
@@ -90,20 +90,20 @@ public sealed partial class AlarmSettingsForm : TForm
 
     /// <summary>
     /// Each builder creates its own MainMenu instance. The form switches between them by assigning
-    /// Menu, for example backMainMenu in ShowAlarmList2.
+    /// Menu, for example backMainMenu in ShowStoredAlarmList.
     /// </summary>
     private void BuildMenus()
     {
-        BuildMainMenu2();
+        BuildMainMenuBar();
         BuildAlarmsMenu();
-        BuildSettingsMenu();
-        BuildToolsMenu();
-        BuildEditMenu();
+        BuildTestMainMenu();
+        BuildBackMenu();
+        BuildStatisticsMenu();
         BuildViewMenu();
         BuildToolsSubMenus();
     }
 
-    private void BuildMainMenu2()
+    private void BuildMainMenuBar()
     {
         // Items are added to MenuItems in the order they are created, and that order is the order
         // on screen. exitMenuItem becomes the right-hand top-level key because it is added after
@@ -114,33 +114,33 @@ public sealed partial class AlarmSettingsForm : TForm
         exitMenuItem = new System.Windows.Forms.MenuItem();
         exitMenuItem.Click += new System.EventHandler(this.OnExitMenuClick);
         exitMenuItem.Text = StringTable.Get(746933456);
-        openMenuItem = new System.Windows.Forms.MenuItem();
-        fileMenu.MenuItems.Add(openMenuItem);
-        openMenuItem.Text = StringTable.Get(746933451);
-        openMenuItem.Click += new System.EventHandler(this.OnOpenClicked);
-        saveMenuItem = new System.Windows.Forms.MenuItem();
-        fileMenu.MenuItems.Add(saveMenuItem);
-        saveMenuItem.Text = StringTable.Get(746933442);
-        saveMenuItem.Click += new System.EventHandler(this.OnBackClicked);
-        printMenuItem = new System.Windows.Forms.MenuItem();
-        printMenuItem.Text = StringTable.Get(746933302);
-        printMenuItem.Click += new System.EventHandler(this.OnBackClicked2);
-        fileMenu.MenuItems.Add(printMenuItem);
-        closeMenuItem = new System.Windows.Forms.MenuItem();
-        fileMenu.MenuItems.Add(closeMenuItem);
-        closeMenuItem.Text = StringTable.Get(746933284);
-        closeMenuItem.Click += new System.EventHandler(this.OnMenuClicked);
-        helpMenuItem = new System.Windows.Forms.MenuItem();
-        fileMenu.MenuItems.Add(helpMenuItem);
-        helpMenuItem.Text = StringTable.Get(746933272);
-        helpMenuItem.Click += new System.EventHandler(this.OnMenuItemClick);
+        instructionsMenuItem = new System.Windows.Forms.MenuItem();
+        fileMenu.MenuItems.Add(instructionsMenuItem);
+        instructionsMenuItem.Text = StringTable.Get(746933451);
+        instructionsMenuItem.Click += new System.EventHandler(this.OnInstructionsClicked);
+        testMenuItem = new System.Windows.Forms.MenuItem();
+        fileMenu.MenuItems.Add(testMenuItem);
+        testMenuItem.Text = StringTable.Get(746933442);
+        testMenuItem.Click += new System.EventHandler(this.OnTestClicked);
+        alarmMenuItem = new System.Windows.Forms.MenuItem();
+        alarmMenuItem.Text = StringTable.Get(746933302);
+        alarmMenuItem.Click += new System.EventHandler(this.OnAlarmClicked);
+        fileMenu.MenuItems.Add(alarmMenuItem);
+        statisticsMenuItem = new System.Windows.Forms.MenuItem();
+        fileMenu.MenuItems.Add(statisticsMenuItem);
+        statisticsMenuItem.Text = StringTable.Get(746933284);
+        statisticsMenuItem.Click += new System.EventHandler(this.OnStatisticsClicked);
+        settingsMenuItem = new System.Windows.Forms.MenuItem();
+        fileMenu.MenuItems.Add(settingsMenuItem);
+        settingsMenuItem.Text = StringTable.Get(746933272);
+        settingsMenuItem.Click += new System.EventHandler(this.OnSettingsClicked);
         fileSeparatorItem = new System.Windows.Forms.MenuItem();
         fileMenu.MenuItems.Add(fileSeparatorItem);
         fileSeparatorItem.Text = StringTable.Get(746933260);
-        aboutMenuItem = new System.Windows.Forms.MenuItem();
-        fileMenu.MenuItems.Add(aboutMenuItem);
-        aboutMenuItem.Text = StringTable.Get(746933252);
-        aboutMenuItem.Click += new System.EventHandler(this.OnAboutClicked);
+        startMenuItem = new System.Windows.Forms.MenuItem();
+        fileMenu.MenuItems.Add(startMenuItem);
+        startMenuItem.Text = StringTable.Get(746933252);
+        startMenuItem.Click += new System.EventHandler(this.OnStartClicked);
         mainMenuBar.MenuItems.Add(fileMenu);
         mainMenuBar.MenuItems.Add(exitMenuItem);
     }
@@ -151,39 +151,39 @@ public sealed partial class AlarmSettingsForm : TForm
         alarmsMenu = new System.Windows.Forms.MenuItem();
         alarmsMenu.Text = StringTable.Get(746933374);
         alarmsMainMenu.MenuItems.Add(alarmsMenu);
-        AppContext = new System.Windows.Forms.MenuItem();
-        AppContext.Text = StringTable.Get(746933361);
-        alarmsMenu.MenuItems.Add(AppContext);
-        AppContext.Click += new System.EventHandler(this.OnFirstItemClicked);
-        ErrorLogger = new System.Windows.Forms.MenuItem();
-        ErrorLogger.Text = StringTable.Get(746933355);
-        alarmsMenu.MenuItems.Add(ErrorLogger);
-        ErrorLogger.Click += new System.EventHandler(this.OnSecondItemClicked);
+        alarmsFirstItem = new System.Windows.Forms.MenuItem();
+        alarmsFirstItem.Text = StringTable.Get(746933361);
+        alarmsMenu.MenuItems.Add(alarmsFirstItem);
+        alarmsFirstItem.Click += new System.EventHandler(this.OnFirstItemClicked);
+        alarmsSecondItem = new System.Windows.Forms.MenuItem();
+        alarmsSecondItem.Text = StringTable.Get(746933355);
+        alarmsMenu.MenuItems.Add(alarmsSecondItem);
+        alarmsSecondItem.Click += new System.EventHandler(this.OnSecondItemClicked);
         alarmsExitItem = new System.Windows.Forms.MenuItem();
         alarmsExitItem.Text = StringTable.Get(746933341);
         alarmsMainMenu.MenuItems.Add(alarmsExitItem);
         alarmsExitItem.Click += new System.EventHandler(this.OnExitMenuClick);
     }
 
-    private void BuildSettingsMenu()
+    private void BuildTestMainMenu()
     {
-        settingsMainMenu = new System.Windows.Forms.MainMenu();
-        StringResources = new System.Windows.Forms.MenuItem();
-        StringResources.Text = StringTable.Get(746933332);
-        settingsMainMenu.MenuItems.Add(StringResources);
+        testMainMenu = new System.Windows.Forms.MainMenu();
+        testMenu = new System.Windows.Forms.MenuItem();
+        testMenu.Text = StringTable.Get(746933332);
+        testMainMenu.MenuItems.Add(testMenu);
         // homeItem and testItem are relabelled later by RefreshMenuLabels, so the texts set here
         // only apply until the first refresh.
         homeItem = new System.Windows.Forms.MenuItem();
         homeItem.Text = StringTable.Get(746933327);
-        StringResources.MenuItems.Add(homeItem);
+        testMenu.MenuItems.Add(homeItem);
         homeItem.Click += new System.EventHandler(this.OnFirstItemClicked);
         testItem = new System.Windows.Forms.MenuItem();
         testItem.Text = StringTable.Get(746933313);
-        StringResources.MenuItems.Add(testItem);
+        testMenu.MenuItems.Add(testItem);
         testItem.Click += new System.EventHandler(this.OnSecondItemClicked);
     }
 
-    private void BuildToolsMenu()
+    private void BuildBackMenu()
     {
         backMainMenu = new System.Windows.Forms.MainMenu();
         backItem = new System.Windows.Forms.MenuItem();
@@ -192,85 +192,85 @@ public sealed partial class AlarmSettingsForm : TForm
         backMainMenu.MenuItems.Add(backItem);
     }
 
-    private void BuildEditMenu()
+    private void BuildStatisticsMenu()
     {
-        editMainMenu = new System.Windows.Forms.MainMenu();
-        editMenu = new System.Windows.Forms.MenuItem();
-        editMenu.Text = StringTable.Get(746934194);
-        editMainMenu.MenuItems.Add(editMenu);
-        alarmMenu = new System.Windows.Forms.MenuItem();
-        alarmMenu.Text = StringTable.Get(746934181);
-        editMenu.MenuItems.Add(alarmMenu);
-        alarmOnItem = new System.Windows.Forms.MenuItem();
-        alarmOnItem.Text = StringTable.Get(746934175);
-        alarmMenu.MenuItems.Add(alarmOnItem);
-        alarmOnItem.Click += new System.EventHandler(this.OnWakeUpChartClick);
-        alarmOffItem = new System.Windows.Forms.MenuItem();
-        alarmOffItem.Text = StringTable.Get(746934163);
-        alarmMenu.MenuItems.Add(alarmOffItem);
-        alarmOffItem.Click += new System.EventHandler(this.OnSleepChartClick);
-        alarmSnoozeItem = new System.Windows.Forms.MenuItem();
-        alarmSnoozeItem.Text = StringTable.Get(746934151);
-        alarmMenu.MenuItems.Add(alarmSnoozeItem);
-        alarmSnoozeItem.Click += new System.EventHandler(this.OnSensorChartClick);
-        alarmSeparatorItem = new System.Windows.Forms.MenuItem();
-        alarmMenu.MenuItems.Add(alarmSeparatorItem);
-        alarmSeparatorItem.Text = StringTable.Get(746933260);
-        alarmSoundItem = new System.Windows.Forms.MenuItem();
-        alarmSoundItem.Text = StringTable.Get(746934267);
-        alarmMenu.MenuItems.Add(alarmSoundItem);
-        alarmSoundItem.Click += new System.EventHandler(this.OnDetailedToggled);
-        alarmVibrateItem = new System.Windows.Forms.MenuItem();
-        alarmVibrateItem.Text = StringTable.Get(746934255);
-        alarmMenu.MenuItems.Add(alarmVibrateItem);
-        alarmVibrateItem.Click += new System.EventHandler(this.OnColorsToggled);
-        alarmSeparatorItem2 = new System.Windows.Forms.MenuItem();
-        alarmMenu.MenuItems.Add(alarmSeparatorItem2);
-        alarmSeparatorItem2.Text = StringTable.Get(746933260);
-        alarmLabelItem = new System.Windows.Forms.MenuItem();
-        alarmLabelItem.Text = StringTable.Get(746934243);
-        alarmMenu.MenuItems.Add(alarmLabelItem);
-        alarmLabelItem.Click += new System.EventHandler(this.OnLoadDataClicked);
-        alarmDeleteItem = new System.Windows.Forms.MenuItem();
-        alarmDeleteItem.Text = StringTable.Get(746934231);
-        alarmMenu.MenuItems.Add(alarmDeleteItem);
-        alarmDeleteItem.Click += new System.EventHandler(this.OnShowImageClicked);
-        repeatMenu = new System.Windows.Forms.MenuItem();
-        repeatMenu.Text = StringTable.Get(746934219);
-        editMenu.MenuItems.Add(repeatMenu);
-        repeatDailyItem = new System.Windows.Forms.MenuItem();
-        repeatDailyItem.Text = StringTable.Get(746934077);
-        repeatMenu.MenuItems.Add(repeatDailyItem);
-        repeatDailyItem.Click += new System.EventHandler(this.OnRemoveAverageClicked);
-        repeatWeeklyItem = new System.Windows.Forms.MenuItem();
-        repeatWeeklyItem.Text = StringTable.Get(746934065);
-        repeatMenu.MenuItems.Add(repeatWeeklyItem);
-        repeatWeeklyItem.Click += new System.EventHandler(this.OnRemoveFilesClicked);
-        editSeparatorItem2 = new System.Windows.Forms.MenuItem();
-        editMenu.MenuItems.Add(editSeparatorItem2);
-        editSeparatorItem2.Text = StringTable.Get(746933260);
-        editTimeMenu = new System.Windows.Forms.MenuItem();
-        editTimeMenu.Text = StringTable.Get(746934053);
-        editMenu.MenuItems.Add(editTimeMenu);
-        editTimeItem = new System.Windows.Forms.MenuItem();
-        editTimeItem.Text = StringTable.Get(746934047);
-        editTimeMenu.MenuItems.Add(editTimeItem);
-        editTimeItem.Click += new System.EventHandler(this.OnEmailClicked);
-        editSeparatorItem = new System.Windows.Forms.MenuItem();
-        editMenu.MenuItems.Add(editSeparatorItem);
-        editSeparatorItem.Text = StringTable.Get(746933260);
-        editFirstItem = new System.Windows.Forms.MenuItem();
-        editFirstItem.Text = StringTable.Get(746934035);
-        editMenu.MenuItems.Add(editFirstItem);
-        editFirstItem.Click += new System.EventHandler(this.OnFirstItemClicked);
-        editSecondItem = new System.Windows.Forms.MenuItem();
-        editSecondItem.Text = StringTable.Get(746934021);
-        editMenu.MenuItems.Add(editSecondItem);
-        editSecondItem.Click += new System.EventHandler(this.OnSecondItemClicked);
-        editExitItem = new System.Windows.Forms.MenuItem();
-        editExitItem.Text = StringTable.Get(746934143);
-        editMainMenu.MenuItems.Add(editExitItem);
-        editExitItem.Click += new System.EventHandler(this.OnExitMenuClick);
+        statisticsMainMenu = new System.Windows.Forms.MainMenu();
+        statisticsMenu = new System.Windows.Forms.MenuItem();
+        statisticsMenu.Text = StringTable.Get(746934194);
+        statisticsMainMenu.MenuItems.Add(statisticsMenu);
+        chartMenu = new System.Windows.Forms.MenuItem();
+        chartMenu.Text = StringTable.Get(746934181);
+        statisticsMenu.MenuItems.Add(chartMenu);
+        wakeUpChartItem = new System.Windows.Forms.MenuItem();
+        wakeUpChartItem.Text = StringTable.Get(746934175);
+        chartMenu.MenuItems.Add(wakeUpChartItem);
+        wakeUpChartItem.Click += new System.EventHandler(this.OnWakeUpChartClick);
+        sleepChartItem = new System.Windows.Forms.MenuItem();
+        sleepChartItem.Text = StringTable.Get(746934163);
+        chartMenu.MenuItems.Add(sleepChartItem);
+        sleepChartItem.Click += new System.EventHandler(this.OnSleepChartClick);
+        sensorChartItem = new System.Windows.Forms.MenuItem();
+        sensorChartItem.Text = StringTable.Get(746934151);
+        chartMenu.MenuItems.Add(sensorChartItem);
+        sensorChartItem.Click += new System.EventHandler(this.OnSensorChartClick);
+        chartSeparatorItem = new System.Windows.Forms.MenuItem();
+        chartMenu.MenuItems.Add(chartSeparatorItem);
+        chartSeparatorItem.Text = StringTable.Get(746933260);
+        detailedItem = new System.Windows.Forms.MenuItem();
+        detailedItem.Text = StringTable.Get(746934267);
+        chartMenu.MenuItems.Add(detailedItem);
+        detailedItem.Click += new System.EventHandler(this.OnDetailedToggled);
+        colorsItem = new System.Windows.Forms.MenuItem();
+        colorsItem.Text = StringTable.Get(746934255);
+        chartMenu.MenuItems.Add(colorsItem);
+        colorsItem.Click += new System.EventHandler(this.OnColorsToggled);
+        chartSeparatorItem2 = new System.Windows.Forms.MenuItem();
+        chartMenu.MenuItems.Add(chartSeparatorItem2);
+        chartSeparatorItem2.Text = StringTable.Get(746933260);
+        simulateItem = new System.Windows.Forms.MenuItem();
+        simulateItem.Text = StringTable.Get(746934243);
+        chartMenu.MenuItems.Add(simulateItem);
+        simulateItem.Click += new System.EventHandler(this.OnLoadDataClicked);
+        zoomItem = new System.Windows.Forms.MenuItem();
+        zoomItem.Text = StringTable.Get(746934231);
+        chartMenu.MenuItems.Add(zoomItem);
+        zoomItem.Click += new System.EventHandler(this.OnShowImageClicked);
+        removeMenu = new System.Windows.Forms.MenuItem();
+        removeMenu.Text = StringTable.Get(746934219);
+        statisticsMenu.MenuItems.Add(removeMenu);
+        removeAverageItem = new System.Windows.Forms.MenuItem();
+        removeAverageItem.Text = StringTable.Get(746934077);
+        removeMenu.MenuItems.Add(removeAverageItem);
+        removeAverageItem.Click += new System.EventHandler(this.OnRemoveAverageClicked);
+        removeFilesItem = new System.Windows.Forms.MenuItem();
+        removeFilesItem.Text = StringTable.Get(746934065);
+        removeMenu.MenuItems.Add(removeFilesItem);
+        removeFilesItem.Click += new System.EventHandler(this.OnRemoveFilesClicked);
+        statisticsSeparatorItem2 = new System.Windows.Forms.MenuItem();
+        statisticsMenu.MenuItems.Add(statisticsSeparatorItem2);
+        statisticsSeparatorItem2.Text = StringTable.Get(746933260);
+        sendMenu = new System.Windows.Forms.MenuItem();
+        sendMenu.Text = StringTable.Get(746934053);
+        statisticsMenu.MenuItems.Add(sendMenu);
+        emailItem = new System.Windows.Forms.MenuItem();
+        emailItem.Text = StringTable.Get(746934047);
+        sendMenu.MenuItems.Add(emailItem);
+        emailItem.Click += new System.EventHandler(this.OnEmailClicked);
+        statisticsSeparatorItem = new System.Windows.Forms.MenuItem();
+        statisticsMenu.MenuItems.Add(statisticsSeparatorItem);
+        statisticsSeparatorItem.Text = StringTable.Get(746933260);
+        statisticsFirstItem = new System.Windows.Forms.MenuItem();
+        statisticsFirstItem.Text = StringTable.Get(746934035);
+        statisticsMenu.MenuItems.Add(statisticsFirstItem);
+        statisticsFirstItem.Click += new System.EventHandler(this.OnFirstItemClicked);
+        statisticsSecondItem = new System.Windows.Forms.MenuItem();
+        statisticsSecondItem.Text = StringTable.Get(746934021);
+        statisticsMenu.MenuItems.Add(statisticsSecondItem);
+        statisticsSecondItem.Click += new System.EventHandler(this.OnSecondItemClicked);
+        statisticsExitItem = new System.Windows.Forms.MenuItem();
+        statisticsExitItem.Text = StringTable.Get(746934143);
+        statisticsMainMenu.MenuItems.Add(statisticsExitItem);
+        statisticsExitItem.Click += new System.EventHandler(this.OnExitMenuClick);
     }
 
     private void BuildViewMenu()
@@ -293,14 +293,14 @@ public sealed partial class AlarmSettingsForm : TForm
         viewSeparatorItem = new System.Windows.Forms.MenuItem();
         viewMenu.MenuItems.Add(viewSeparatorItem);
         viewSeparatorItem.Text = StringTable.Get(746933260);
-        viewSettingsItem = new System.Windows.Forms.MenuItem();
-        viewSettingsItem.Text = StringTable.Get(746934091);
-        viewMenu.MenuItems.Add(viewSettingsItem);
-        viewSettingsItem.Click += new System.EventHandler(this.OnFirstItemClicked);
-        viewAboutItem = new System.Windows.Forms.MenuItem();
-        viewAboutItem.Text = StringTable.Get(746933949);
-        viewMenu.MenuItems.Add(viewAboutItem);
-        viewAboutItem.Click += new System.EventHandler(this.OnSecondItemClicked);
+        viewHomeItem = new System.Windows.Forms.MenuItem();
+        viewHomeItem.Text = StringTable.Get(746934091);
+        viewMenu.MenuItems.Add(viewHomeItem);
+        viewHomeItem.Click += new System.EventHandler(this.OnFirstItemClicked);
+        viewDoneItem = new System.Windows.Forms.MenuItem();
+        viewDoneItem.Text = StringTable.Get(746933949);
+        viewMenu.MenuItems.Add(viewDoneItem);
+        viewDoneItem.Click += new System.EventHandler(this.OnSecondItemClicked);
         viewExitItem = new System.Windows.Forms.MenuItem();
         viewExitItem.Text = StringTable.Get(746933943);
         viewMainMenu.MenuItems.Add(viewExitItem);
@@ -316,7 +316,7 @@ public sealed partial class AlarmSettingsForm : TForm
         toolsExitItem = new System.Windows.Forms.MenuItem();
         toolsExitItem.Text = StringTable.Get(746933921);
         toolsMainMenu.MenuItems.Add(toolsExitItem);
-        toolsExitItem.Click += new System.EventHandler(OnToolsExitClick);
+        toolsExitItem.Click += new System.EventHandler(OnExitMenuClick);
         toolsAlarmsMenu = new System.Windows.Forms.MenuItem();
         toolsAlarmsMenu.Text = StringTable.Get(746933912);
         toolsMenu.MenuItems.Add(toolsAlarmsMenu);
@@ -367,11 +367,11 @@ public sealed partial class AlarmSettingsForm : TForm
         toolsSnoozeItemOne = new System.Windows.Forms.MenuItem();
         toolsSnoozeItemOne.Text = StringTable.Get(746933784);
         toolsSnoozeMenu.MenuItems.Add(toolsSnoozeItemOne);
-        toolsSnoozeItemOne.Click += new System.EventHandler(this.OnSnoozeOptionOneClick);
+        toolsSnoozeItemOne.Click += new System.EventHandler(this.OnSnoozeClicked);
         toolsSnoozeItemTwo = new System.Windows.Forms.MenuItem();
         toolsSnoozeItemTwo.Text = StringTable.Get(746933772);
         toolsSnoozeMenu.MenuItems.Add(toolsSnoozeItemTwo);
-        toolsSnoozeItemTwo.Click += new System.EventHandler(this.OnSnoozeOptionTwoClick);
+        toolsSnoozeItemTwo.Click += new System.EventHandler(this.OnSnoozeClicked);
         toolsRepeatMenu = new System.Windows.Forms.MenuItem();
         toolsRepeatMenu.Text = StringTable.Get(746933760);
         toolsMenu.MenuItems.Add(toolsRepeatMenu);
@@ -424,7 +424,7 @@ public sealed partial class AlarmSettingsForm : TForm
         IconButton.Enabled = true;
         SecondaryList.Visible = false;
         PrimaryList.Visible = false;
-        alarmStatus = 1;
+        pageState = 1;
         ApplyTestMenu();
     }
 
@@ -432,10 +432,10 @@ public sealed partial class AlarmSettingsForm : TForm
     /// Shows the saved alarms as a selectable list. The status is set to 2 before the page refresh,
     /// so RefreshCurrentPage and CalculateVisibleItems see the list state.
     /// </summary>
-    private void ShowAlarmList2()
+    private void ShowStoredAlarmList()
     {
         Logger.LogWarning(StringTable.Get(746932630));
-        alarmStatus = 2;
+        pageState = 2;
         RefreshCurrentPage(false);
         CalculateVisibleItems();
         SuspendLayout();
@@ -488,7 +488,7 @@ public sealed partial class AlarmSettingsForm : TForm
         ResumeLayout(false);
     }
 
-    private void OnBackClicked2(object sender, EventArgs e)
+    private void OnAlarmClicked(object sender, EventArgs e)
     {
         ShowPage(2);
     }

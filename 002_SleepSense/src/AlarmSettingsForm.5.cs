@@ -14,7 +14,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 	private void BuildAlarmList()
 	{
 		this.CalculateVisibleItems();
-		int num = 0;
+		int row = 0;
 		// Panels stay hidden and layout suspended during the rebuild, so the list is never drawn
 		// half-filled.
 		base.SuspendLayout();
@@ -46,7 +46,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			this.PrimaryList.Items.Add(touchListItem);
 			// The field ids 0 to 15 follow the fixed order of the blocks below. Code that reads
 			// RowFieldIds by selected row depends on this mapping, not on the row position.
-			this.RowFieldIds[num++] = 0;
+			this.RowFieldIds[row++] = 0;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934490)))
 		{
@@ -61,7 +61,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = AppState.GetSettings().Alarms[this.alarmIndex].Description;
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 1;
+			this.RowFieldIds[row++] = 1;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934482)))
 		{
@@ -78,7 +78,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(AppState.GetStrings().DisplayDate, AppState.GetSettings().Alarms[this.alarmIndex].AlarmTime);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 2;
+			this.RowFieldIds[row++] = 2;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934474)))
 		{
@@ -86,7 +86,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().AlarmTime;
 			touchListItem.SubText = string.Format(AppState.GetStrings().DisplayTime, AppState.GetSettings().Alarms[this.alarmIndex].AlarmTime);
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 3;
+			this.RowFieldIds[row++] = 3;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934466)))
 		{
@@ -94,7 +94,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().RepeatOn;
 			touchListItem.SubText = FileSizeFormatter.RepeatDaysText(this.alarmIndex);
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 4;
+			this.RowFieldIds[row++] = 4;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934330)))
 		{
@@ -109,7 +109,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].AlarmBackgroundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 5;
+			this.RowFieldIds[row++] = 5;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934322)))
 		{
@@ -124,7 +124,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].AlarmSoundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 6;
+			this.RowFieldIds[row++] = 6;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934314)))
 		{
@@ -145,7 +145,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(AppState.GetStrings().wPercentage, AppState.GetSettings().Alarms[this.alarmIndex].AlarmVolumeLevel);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 7;
+			this.RowFieldIds[row++] = 7;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934306)))
 		{
@@ -153,7 +153,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().AlarmVibrate;
 			touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(AppState.GetSettings().Alarms[this.alarmIndex].AlarmVibrate));
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 8;
+			this.RowFieldIds[row++] = 8;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934298)))
 		{
@@ -168,7 +168,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].WakeUpBackgroundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 9;
+			this.RowFieldIds[row++] = 9;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934290)))
 		{
@@ -183,7 +183,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].WakeUpSoundFile);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 10;
+			this.RowFieldIds[row++] = 10;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934277)))
 		{
@@ -204,7 +204,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(AppState.GetStrings().wPercentage, AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVolumeLevel);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 11;
+			this.RowFieldIds[row++] = 11;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934396)))
 		{
@@ -212,7 +212,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().WakeUpVibrate;
 			touchListItem.SubText = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(AppState.GetSettings().Alarms[this.alarmIndex].WakeUpVibrate));
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 12;
+			this.RowFieldIds[row++] = 12;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934391)))
 		{
@@ -229,7 +229,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 				touchListItem.SubText = string.Format(StringTable.Get(746934901), AppState.GetSettings().Alarms[this.alarmIndex].ThemeFolder);
 			}
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 13;
+			this.RowFieldIds[row++] = 13;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934382)))
 		{
@@ -237,7 +237,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().SnoozeTime;
 			touchListItem.SubText = string.Format(StringTable.Get(746934802), AppState.GetSettings().Alarms[this.alarmIndex].SnoozeMinutes, AppState.GetStrings().Minutes);
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 14;
+			this.RowFieldIds[row++] = 14;
 		}
 		if (AppState.GetSettings().Interface == 1 || StringExtensions.ContainsListItem(AppState.GetSettings().EasyItems, StringTable.Get(746934369)))
 		{
@@ -245,16 +245,16 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			touchListItem.Text = AppState.GetStrings().PhaseTime;
 			touchListItem.SubText = string.Format(StringTable.Get(746934802), AppState.GetSettings().Alarms[this.alarmIndex].PhaseMinutes, AppState.GetStrings().Minutes);
 			this.PrimaryList.Items.Add(touchListItem);
-			this.RowFieldIds[num++] = 15;
+			this.RowFieldIds[row++] = 15;
 		}
-		int num2 = this.PrimaryList.Items.Count;
+		int rows = this.PrimaryList.Items.Count;
 		// The list height is capped at MaxVisibleItems rows, and the rest scrolls. For example, 16
 		// rows with a cap of 6 and itemHeight 40 give a height of 240.
-		if (num2 > this.MaxVisibleItems)
+		if (rows > this.MaxVisibleItems)
 		{
-			num2 = this.MaxVisibleItems;
+			rows = this.MaxVisibleItems;
 		}
-		this.PrimaryList.Height = num2 * this.itemHeight;
+		this.PrimaryList.Height = rows * this.itemHeight;
 		// The panel follows the list height plus ListPadding, so it must be sized after the list
 		// height is set.
 		this.ContentPanel.Size = new Size(this.ContentPanel.Size.Width, this.PrimaryList.Height + this.ListPadding);
@@ -266,7 +266,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			this.PrimaryList.SelectedIndex = this.ListSelectedIndex;
 		}
 		this.ContentPanel.Visible = true;
-		this.v();
+		this.RefreshContentPanel();
 		this.PrimaryList.Visible = true;
 		string imageFile = string.Empty;
 		ApplicationTheme.SetThemeImageFile1(StringTable.Get(746930919), ref imageFile, true);
@@ -280,7 +280,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 	/// Shows the editor for the option at ListSelectedIndex. ListSelectedIndex must be a valid row,
 	/// because it indexes RowFieldIds.
 	/// </summary>
-	private void BuildDetailList()
+	private void BuildAlarmDetailList()
 	{
 		this.CalculateVisibleItems();
 		base.SuspendLayout();
@@ -302,17 +302,17 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			this.PrimaryList.Items.Add(touchListItem);
 		}
 		this.PopulateOptions();
-		int num = this.PrimaryList.Items.Count;
+		int rows = this.PrimaryList.Items.Count;
 		// An empty list still gets one row of height, so the panel never collapses to zero.
-		if (num == 0)
+		if (rows == 0)
 		{
-			num = 1;
+			rows = 1;
 		}
-		if (num > this.MaxVisibleItems)
+		if (rows > this.MaxVisibleItems)
 		{
-			num = this.MaxVisibleItems;
+			rows = this.MaxVisibleItems;
 		}
-		this.PrimaryList.Height = num * this.itemHeight;
+		this.PrimaryList.Height = rows * this.itemHeight;
 		this.ContentPanel.Size = new Size(this.ContentPanel.Size.Width, this.PrimaryList.Height + this.ListPadding);
 		// Called after the list height is set, because the popup position is taken from the list
 		// bounds.
@@ -327,7 +327,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 		// same pass.
 		this.ActivateEditor();
 		this.ContentPanel.Visible = true;
-		this.v();
+		this.RefreshContentPanel();
 		this.PrimaryList.Visible = true;
 		base.ResumeLayout(false);
 	}
@@ -341,19 +341,19 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 	private void PositionPopup()
 	{
 		this.CalculateVisibleItems();
-		int num = this.MaxVisibleItems;
-		int num2 = this.itemHeight;
+		int rows = this.MaxVisibleItems;
+		int gap = this.itemHeight;
 		// With 3 or fewer visible rows, the popup is treated as 4 rows tall and the gap is halved,
 		// which leaves the picker some room.
-		if (num <= 3)
+		if (rows <= 3)
 		{
-			num = 4;
-			num2 /= 2;
+			rows = 4;
+			gap /= 2;
 		}
 		this.PopupX = this.ContentPanel.Bounds.Location.X + this.PrimaryList.Bounds.Location.X;
-		this.PopupY = this.ContentPanel.Bounds.Location.Y + this.PrimaryList.Bounds.Location.Y + this.PrimaryList.Bounds.Size.Height + num2;
+		this.PopupY = this.ContentPanel.Bounds.Location.Y + this.PrimaryList.Bounds.Location.Y + this.PrimaryList.Bounds.Size.Height + gap;
 		this.PopupWidth = this.PrimaryList.Bounds.Width;
-		this.PopupHeight = this.ContentPanel.Bounds.Location.Y + this.PrimaryList.Bounds.Location.Y + num * this.itemHeight - this.PopupY;
+		this.PopupHeight = this.ContentPanel.Bounds.Location.Y + this.PrimaryList.Bounds.Location.Y + rows * this.itemHeight - this.PopupY;
 		this.PopupOffsetX = 0;
 		this.PopupOffsetY = 0;
 		// Only the date (2) and time (3) fields need extra placement. Other fields keep the
@@ -363,10 +363,10 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 		default:
 			return;
 		case 2:
-			this.Ja();
+			this.PlaceDateWheel();
 			return;
 		case 3:
-			this.c(100);
+			this.PlaceTimeWheel(100);
 			return;
 		}
 	}
@@ -395,7 +395,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			// PickerDate is loaded from the working copy before the wheels are set up, so they
 			// start at the alarm's current date.
 			PickerDate = this.EditedAlarm.AlarmTime;
-			this.Ka();
+			this.FillDateWheel();
 			this.TimePanel.Visible = true;
 			this.DateWheel.Visible = true;
 			// The date field shows only the date wheel, and the time field below shows only the
@@ -407,7 +407,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
 			base.SuspendLayout();
 			// As for the date, the wheels start from the working copy's time.
 			PickerDate = this.EditedAlarm.AlarmTime;
-			this.La();
+			this.FillTimeWheel();
 			this.TimePanel.Visible = true;
 			this.DateWheel.Visible = false;
 			this.RightWheel.Visible = true;

@@ -20,7 +20,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         TouchListBox.TouchListItem newItem;
         int counterItem = 1;
         string[] dirs;
-        int sColorValue = 0;
+        int value = 0;
         switch (RowFieldIds[ListSelectedIndex])
         {
             case 0:
@@ -88,8 +88,8 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // in that same order.
                 do
                 {
-                    DateTime QdtSample = DateTime.Now;
-                    DateTime wDateTime = new DateTime(QdtSample.Year, 1, wDate);
+                    DateTime now = DateTime.Now;
+                    DateTime wDateTime = new DateTime(now.Year, 1, wDate);
                     newItem = new TouchListBox.TouchListItem();
                     string wFormattedDate = wDateTime.ToString(StringTable.Get(746932697), System.Globalization.CultureInfo.CurrentCulture);
                     // The day name is lowered and then title-cased so every row is capitalised the
@@ -312,24 +312,24 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                         // Automatic is stored as -1 and off as 0, so the mark check below compares
                         // them with AlarmVolumeLevel just like plain percentages. A plain level of
                         // 0 would collide with off.
-                        sColorValue = -1;
+                        value = -1;
                         automaticIndex = counterItem;
                     }
                     else if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931048)))
                     {
                         newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
-                        sColorValue = 0;
+                        value = 0;
                         defaultIndex = counterItem;
                     }
                     else
                     {
-                        sColorValue = int.Parse((wVolumesSplit[wLoop]).ToString());
-                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, sColorValue.ToString());
+                        value = int.Parse((wVolumesSplit[wLoop]).ToString());
+                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, value.ToString());
                     }
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
                     // If several entries have the same value, the last row added wins
                     // DetailSelectedIndex, but every matching row keeps its mark.
-                    if (sColorValue != EditedAlarm.AlarmVolumeLevel)
+                    if (value != EditedAlarm.AlarmVolumeLevel)
                         newItem.ShowCategoryIcon = false;
                     else
                         DetailSelectedIndex = counterItem;
@@ -540,22 +540,22 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931057)))
                     {
                         newItem.Text = string.Format(AppState.GetStrings().wParenThesis, AppState.GetStrings().SystemLevel);
-                        sColorValue = -1;
+                        value = -1;
                         automaticIndex = counterItem;
                     }
                     else if (wVolumesSplit[wLoop].Equals(StringTable.Get(746931048)))
                     {
                         newItem.Text = string.Format(StringTable.Get(746934901), FileSizeFormatter.OnOffText(false));
-                        sColorValue = 0;
+                        value = 0;
                         defaultIndex = counterItem;
                     }
                     else
                     {
-                        sColorValue = int.Parse((wVolumesSplit[wLoop]).ToString());
-                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, sColorValue.ToString());
+                        value = int.Parse((wVolumesSplit[wLoop]).ToString());
+                        newItem.Text = string.Format(AppState.GetStrings().wPercentage, value.ToString());
                     }
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
-                    if (sColorValue != EditedAlarm.WakeUpVolumeLevel)
+                    if (value != EditedAlarm.WakeUpVolumeLevel)
                         newItem.ShowCategoryIcon = false;
                     else
                         DetailSelectedIndex = counterItem;
@@ -632,11 +632,11 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 {
                     newItem = new TouchListBox.TouchListItem();
 
-                    sColorValue = int.Parse((wSnoozeMinutesSplit[wLoop]).ToString());
-                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetStrings().Minutes);
+                    value = int.Parse((wSnoozeMinutesSplit[wLoop]).ToString());
+                    newItem.Text = string.Format(StringTable.Get(746934802), value.ToString(), AppState.GetStrings().Minutes);
 
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
-                    if (sColorValue != EditedAlarm.SnoozeMinutes)
+                    if (value != EditedAlarm.SnoozeMinutes)
                         newItem.ShowCategoryIcon = false;
                     else
                         DetailSelectedIndex = counterItem;
@@ -653,11 +653,11 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 {
                     newItem = new TouchListBox.TouchListItem();
 
-                    sColorValue = int.Parse((wPhaseMinutesSplit[wLoop]).ToString());
-                    newItem.Text = string.Format(StringTable.Get(746934802), sColorValue.ToString(), AppState.GetStrings().Minutes);
+                    value = int.Parse((wPhaseMinutesSplit[wLoop]).ToString());
+                    newItem.Text = string.Format(StringTable.Get(746934802), value.ToString(), AppState.GetStrings().Minutes);
 
                     ApplicationTheme.SetThemeTouchListCategoryIcon(StringTable.Get(746931040), ref newItem);
-                    if (sColorValue != EditedAlarm.PhaseMinutes)
+                    if (value != EditedAlarm.PhaseMinutes)
                         newItem.ShowCategoryIcon = false;
                     else
                         DetailSelectedIndex = counterItem;
@@ -684,7 +684,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
         int wLoop;
         string wFileName;
         BackgroundPickerForm form;
-        string wNameCharacter;
+        string levelText;
 
         switch (RowFieldIds[ListSelectedIndex])
         {
@@ -692,10 +692,10 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // status
                 if (DetailSelectedIndex > 0)
                 {
-                    // formSaveResponse runs before each change and before the new row is marked.
+                    // ClearOptionMarks runs before each change and before the new row is marked.
                     // It is expected to clear the earlier mark, because the code below only sets
                     // the new one.
-                    formSaveResponse();
+                    ClearOptionMarks();
                     if (DetailSelectedIndex == 1)
                     {
                         EditedAlarm.Status = 0;
@@ -705,14 +705,14 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     if (DetailSelectedIndex == 2)
                     {
                         // Switching on needs a time that can be parsed and a next alarm from
-                        // nextAlarmByMinute. If the time can't be parsed, the "off" row is marked
-                        // again and Status is left unchanged. If nextAlarmByMinute says no,
+                        // AdvanceAlarmTime. If the time can't be parsed, the "off" row is marked
+                        // again and Status is left unchanged. If AdvanceAlarmTime says no,
                         // nothing is marked.
                         wTime = FileSizeFormatter.ToAlarmTime(AppState.GetSettings().Alarms[alarmIndex].AlarmTime, false);
 
                         if (wTime != null)
                         {
-                            if (nextAlarmByMinute(alarmIndex, false) == true)
+                            if (AdvanceAlarmTime(alarmIndex, false) == true)
                             {
                                 EditedAlarm.Status = 1;
                                 PrimaryList.Items[2].ShowCategoryIcon = true;
@@ -737,7 +737,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     // each with seconds set to 0.
                     PickerDate = new DateTime(wDateTime.Year, wDateTime.Month, wDateTime.Day, alarmHour, alarmMinute, 0);
 
-                    formTimeSaveResponse();
+                    ReadTimeWheel();
                 }
                 break;
 
@@ -747,7 +747,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 {
                     PickerDate = new DateTime(pickedYear, pickedMonth, pickedDay, EditedAlarm.AlarmTime.Hour, EditedAlarm.AlarmTime.Minute, 0);
 
-                    formDateSaveResponse();
+                    ReadDateWheel();
                 }
                 break;
 
@@ -755,7 +755,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // repeat days
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     wRepeat = string.Empty;
                     // Rebuilds RepeatOn one character at a time and flips only the character at
@@ -765,8 +765,8 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         if (wLoop == DetailSelectedIndex - 1)
                         {
-                            char sRep = (EditedAlarm.RepeatOn[wLoop]);
-                            if ((sRep.ToString()) == StringTable.Get(746934490))
+                            char dayMark = (EditedAlarm.RepeatOn[wLoop]);
+                            if ((dayMark.ToString()) == StringTable.Get(746934490))
                             {
                                 wRepeat = wRepeat + (StringTable.Get(746931048));
                             }
@@ -782,7 +782,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     }
 
                     // Marks every row whose day is on. Rows that were turned off are left for
-                    // formSaveResponse to clear.
+                    // ClearOptionMarks to clear.
                     for (wLoop = 0; wLoop < wRepeat.Length; wLoop++)
                     {
                         if ((wRepeat[wLoop].ToString()) == StringTable.Get(746934490))
@@ -800,7 +800,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // alarm backgrounds
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     // The "random" row is stored as an empty name. Any other row stores its
                     // display text. For rows from the second folder this is the bracketed text,
@@ -822,7 +822,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     // Previews the picked picture in a modal BackgroundPickerForm. It then
                     // releases the native bitmap and refreshes the title, because the dialog may
                     // have changed the shared state.
-                    AppState.SelectedAlarmFullPathFile = formWorkoutImage(AppState.AlarmBackgroundPath(), wFileName);
+                    AppState.SelectedAlarmFullPathFile = ResolveMediaFile(AppState.AlarmBackgroundPath(), wFileName);
                     AppState.IsWorkoutScreenFormUsed = false;
                     form = new BackgroundPickerForm();
                     form.ShowDialog();
@@ -837,7 +837,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // alarm sounds
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     if (DetailSelectedIndex == defaultIndex)
                     {
@@ -853,11 +853,11 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.Items[DetailSelectedIndex].ShowCategoryIcon = true;
                     PrimaryList.UpdateList(true);
 
-                    logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
+                    mediaPlayer.SetVolume(EditedAlarm.AlarmVolumeLevel);
                     // Starts the sound preview straight away at the alarm's saved volume, even
                     // when the "random" row (empty name) is picked.
-                    logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), wFileName));
-                    logger.StartMedia();
+                    mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.AlarmSoundPath(), wFileName));
+                    mediaPlayer.StartMedia();
                 }
                 break;
 
@@ -865,7 +865,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // alarm volumes
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
                     // Automatic always restarts the preview. Off and fixed levels only start it if
                     // nothing is playing, so that changing the level while it plays only changes
                     // the volume.
@@ -873,36 +873,36 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     {
                         EditedAlarm.AlarmVolumeLevel = -1;
 
-                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
-                        logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
-                        logger.StartMedia();
+                        mediaPlayer.SetVolume(EditedAlarm.AlarmVolumeLevel);
+                        mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
+                        mediaPlayer.StartMedia();
                     }
                     else if (DetailSelectedIndex == defaultIndex)
                     {
                         EditedAlarm.AlarmVolumeLevel = 0;
 
-                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
-                        if (logger.MediaIsPlaying() == false)
+                        mediaPlayer.SetVolume(EditedAlarm.AlarmVolumeLevel);
+                        if (mediaPlayer.MediaIsPlaying() == false)
                         {
-                            logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
-                            logger.StartMedia();
+                            mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
+                            mediaPlayer.StartMedia();
                         }
                     }
                     else
                     {
-                        wNameCharacter = ((PrimaryList.Items[DetailSelectedIndex].Text).ToString());
+                        levelText = ((PrimaryList.Items[DetailSelectedIndex].Text).ToString());
 
                         // Reads the level back from the row text up to the percent character, so
                         // the text must begin with the number. If the character is missing,
                         // IndexOf gives -1 and Substring throws.
-                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetStrings().cPercentage));
-                        EditedAlarm.AlarmVolumeLevel = int.Parse(wNameCharacter);
+                        levelText = levelText.Substring(0, levelText.IndexOf(AppState.GetStrings().cPercentage));
+                        EditedAlarm.AlarmVolumeLevel = int.Parse(levelText);
 
-                        logger.SetVolume(EditedAlarm.AlarmVolumeLevel);
-                        if (logger.MediaIsPlaying() == false)
+                        mediaPlayer.SetVolume(EditedAlarm.AlarmVolumeLevel);
+                        if (mediaPlayer.MediaIsPlaying() == false)
                         {
-                            logger.OpenFileMedia(AddAlarmFullFileName(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
-                            logger.StartMedia();
+                            mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.AlarmSoundPath(), EditedAlarm.AlarmSoundFile));
+                            mediaPlayer.StartMedia();
                         }
                     }
 
@@ -915,7 +915,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // alarm vibrate
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
                     if (DetailSelectedIndex == 1)
                     {
                         EditedAlarm.AlarmVibrate = true;
@@ -942,7 +942,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // wake-up backgrounds
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     if (DetailSelectedIndex == defaultIndex)
                     {
@@ -958,7 +958,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.Items[DetailSelectedIndex].ShowCategoryIcon = true;
                     PrimaryList.UpdateList(true);
 
-                    AppState.SelectedAlarmFullPathFile = formWorkoutImage(AppState.WakeUpBackgroundPath(), wFileName);
+                    AppState.SelectedAlarmFullPathFile = ResolveMediaFile(AppState.WakeUpBackgroundPath(), wFileName);
                     AppState.IsWorkoutScreenFormUsed = false;
                     form = new BackgroundPickerForm();
                     form.ShowDialog();
@@ -973,7 +973,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // wake-up sounds
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     if (DetailSelectedIndex == defaultIndex)
                     {
@@ -989,9 +989,9 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.Items[DetailSelectedIndex].ShowCategoryIcon = true;
                     PrimaryList.UpdateList(true);
 
-                    logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
-                    logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), wFileName));
-                    logger.StartMedia();
+                    mediaPlayer.SetVolume(EditedAlarm.WakeUpVolumeLevel);
+                    mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.WakeUpSoundPath(), wFileName));
+                    mediaPlayer.StartMedia();
                 }
                 break;
 
@@ -999,38 +999,38 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // wake-up volumes
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
                     if (DetailSelectedIndex == automaticIndex)
                     {
                         EditedAlarm.WakeUpVolumeLevel = -1;
 
-                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
-                        logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
-                        logger.StartMedia();
+                        mediaPlayer.SetVolume(EditedAlarm.WakeUpVolumeLevel);
+                        mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
+                        mediaPlayer.StartMedia();
                     }
                     else if (DetailSelectedIndex == defaultIndex)
                     {
                         EditedAlarm.WakeUpVolumeLevel = 0;
 
-                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
-                        if (logger.MediaIsPlaying() == false)
+                        mediaPlayer.SetVolume(EditedAlarm.WakeUpVolumeLevel);
+                        if (mediaPlayer.MediaIsPlaying() == false)
                         {
-                            logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
-                            logger.StartMedia();
+                            mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
+                            mediaPlayer.StartMedia();
                         }
                     }
                     else
                     {
-                        wNameCharacter = ((PrimaryList.Items[DetailSelectedIndex].Text).ToString());
+                        levelText = ((PrimaryList.Items[DetailSelectedIndex].Text).ToString());
 
-                        wNameCharacter = wNameCharacter.Substring(0, wNameCharacter.IndexOf(AppState.GetStrings().cPercentage));
-                        EditedAlarm.WakeUpVolumeLevel = int.Parse(wNameCharacter);
+                        levelText = levelText.Substring(0, levelText.IndexOf(AppState.GetStrings().cPercentage));
+                        EditedAlarm.WakeUpVolumeLevel = int.Parse(levelText);
 
-                        logger.SetVolume(EditedAlarm.WakeUpVolumeLevel);
-                        if (logger.MediaIsPlaying() == false)
+                        mediaPlayer.SetVolume(EditedAlarm.WakeUpVolumeLevel);
+                        if (mediaPlayer.MediaIsPlaying() == false)
                         {
-                            logger.OpenFileMedia(AddAlarmFullFileName(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
-                            logger.StartMedia();
+                            mediaPlayer.OpenFileMedia(ResolveMediaFile(AppState.WakeUpSoundPath(), EditedAlarm.WakeUpSoundFile));
+                            mediaPlayer.StartMedia();
                         }
                     }
 
@@ -1043,7 +1043,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // wake-up vibrate
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
                     if (DetailSelectedIndex == 1)
                     {
                         EditedAlarm.WakeUpVibrate = true;
@@ -1068,7 +1068,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // themes
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     // Stores the row's display text as ThemeFolder. PopulateOptions compares
                     // ThemeFolder with the bare folder name, so the two only match if the display
@@ -1084,7 +1084,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // snooze minutes
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     wFileName = (PrimaryList.Items[DetailSelectedIndex].Text).ToString();
                     // The number is the text before the first match of the separator string that
@@ -1103,7 +1103,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                 // phase minutes
                 if (DetailSelectedIndex > 0)
                 {
-                    formSaveResponse();
+                    ClearOptionMarks();
 
                     wFileName = (PrimaryList.Items[DetailSelectedIndex].Text).ToString();
                     wFileName = wFileName.Substring(0, wFileName.IndexOf(StringTable.Get(746935796)));

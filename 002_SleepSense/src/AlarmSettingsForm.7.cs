@@ -117,14 +117,14 @@ public sealed partial class AlarmSettingsForm : TForm
 
         // Both refreshes run after the store so the shown log items and the current panel read the
         // values just saved.
-        this.ShowAlarmLogItems();
-        this.ChangeCurrentSettingsPanel();
+        this.ShowAlarmDescription();
+        this.RefreshActiveAlarm();
     }
 
     /// <summary>
     /// Any click on this menu item shows page 4, whatever the sender or arguments.
     /// </summary>
-    private void OnMenuItemClick(object sender, EventArgs e)
+    private void OnSettingsClicked(object sender, EventArgs e)
     {
         this.ShowPage(4);
     }
@@ -140,7 +140,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// save code act on the wrong field. Example: with Interface not 1, only the Interface and
     /// debug rows are shown, so row 1 maps to field id 2.
     /// </summary>
-    private void BuildMainList()
+    private void BuildSettingsList()
     {
         this.CalculateVisibleItems();
 
@@ -355,7 +355,7 @@ public sealed partial class AlarmSettingsForm : TForm
             item.SubText = string.Empty;
             PrimaryList.Items.Add(item);
             // The advanced entry uses id 20, outside the 0 to 12 range handled by
-            // MarkDetailSelection, so it opens no checkmark list there.
+            // PopulateSettingOptions, so it opens no checkmark list there.
             RowFieldIds[row++] = 20;
         }
 
@@ -380,10 +380,10 @@ public sealed partial class AlarmSettingsForm : TForm
             PrimaryList.SelectedIndex = ListSelectedIndex;
         }
 
-        // The panel is shown before RaiseAlarmTimer and the list after it, keeping this order on
+        // The panel is shown before RefreshContentPanel and the list after it, keeping this order on
         // every rebuild.
         ContentPanel.Visible = true;
-        this.RaiseAlarmTimer();
+        this.RefreshContentPanel();
         PrimaryList.Visible = true;
 
         this.ResumeLayout(false);
@@ -393,7 +393,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// Builds the checkmark list for the field chosen in the main list: a title row first, then one
     /// row per possible value.
     /// </summary>
-    private void BuildDetailList2()
+    private void BuildSettingDetailList()
     {
         this.CalculateVisibleItems();
 
@@ -421,7 +421,7 @@ public sealed partial class AlarmSettingsForm : TForm
 
         // Must run after the title row is added: it numbers value rows from 1, so
         // DetailSelectedIndex already counts the title.
-        this.MarkDetailSelection();
+        this.PopulateSettingOptions();
 
         int newTouchListHeight = PrimaryList.Items.Count;
 
@@ -445,7 +445,7 @@ public sealed partial class AlarmSettingsForm : TForm
         this.OnDetailListBuilt();
 
         ContentPanel.Visible = true;
-        this.RaiseAlarmTimer();
+        this.RefreshContentPanel();
         PrimaryList.Visible = true;
 
         this.ResumeLayout(false);
@@ -464,14 +464,14 @@ public sealed partial class AlarmSettingsForm : TForm
     /// automaticIndex for the automatic entry and defaultIndex for the default entry. Each is -1
     /// when no row holds it. ListSelectedIndex must be valid because it indexes RowFieldIds.
     /// </summary>
-    private void MarkDetailSelection()
+    private void PopulateSettingOptions()
     {
         automaticIndex = -1;
         defaultIndex = -1;
         DetailSelectedIndex = -1;
 
         TouchListBox.TouchListItem item;
-        // Starts at 1 because row 0 is the title added by BuildDetailList2.
+        // Starts at 1 because row 0 is the title added by BuildSettingDetailList.
         int row = 1;
         string[] array;
         int v = 0;
@@ -589,7 +589,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 break;
 
             case 4: //VibrateLedID
-                // The automatic token maps to -1, the same value BuildMainList shows as automatic,
+                // The automatic token maps to -1, the same value BuildSettingsList shows as automatic,
                 // and marks automaticIndex.
                 array = settings.VibrateLedArray.Replace(StringTable.Get(746935796), string.Empty).Split(',');
                 for (int index = array.Length - 1; index >= 0; index--)

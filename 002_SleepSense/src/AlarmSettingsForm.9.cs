@@ -35,18 +35,18 @@ public sealed partial class AlarmSettingsForm : TForm
 	private MainMenu AppMenu;
 
 	private MainMenu mainMenuBar;
-	private MenuItem fileMenu, exitMenuItem, openMenuItem, saveMenuItem, printMenuItem, closeMenuItem, helpMenuItem, fileSeparatorItem, aboutMenuItem;
+	private MenuItem fileMenu, exitMenuItem, instructionsMenuItem, testMenuItem, alarmMenuItem, statisticsMenuItem, settingsMenuItem, fileSeparatorItem, startMenuItem;
 	private MainMenu alarmsMainMenu;
-	private MenuItem alarmsMenu, AppContext, ErrorLogger, alarmsExitItem;
-	private MainMenu settingsMainMenu;
-	private MenuItem StringResources, homeItem, testItem;
+	private MenuItem alarmsMenu, alarmsFirstItem, alarmsSecondItem, alarmsExitItem;
+	private MainMenu testMainMenu;
+	private MenuItem testMenu, homeItem, testItem;
 	private MainMenu backMainMenu;
 	private MenuItem backItem;
-	private MainMenu editMainMenu;
-	private MenuItem editMenu, alarmMenu, alarmOnItem, alarmOffItem, alarmSnoozeItem, alarmSeparatorItem, alarmSoundItem, alarmVibrateItem, alarmSeparatorItem2, alarmLabelItem, alarmDeleteItem;
-	private MenuItem repeatMenu, repeatDailyItem, repeatWeeklyItem, editSeparatorItem2, editTimeMenu, editTimeItem, editSeparatorItem, editFirstItem, editSecondItem, editExitItem;
+	private MainMenu statisticsMainMenu;
+	private MenuItem statisticsMenu, chartMenu, wakeUpChartItem, sleepChartItem, sensorChartItem, chartSeparatorItem, detailedItem, colorsItem, chartSeparatorItem2, simulateItem, zoomItem;
+	private MenuItem removeMenu, removeAverageItem, removeFilesItem, statisticsSeparatorItem2, sendMenu, emailItem, statisticsSeparatorItem, statisticsFirstItem, statisticsSecondItem, statisticsExitItem;
 	private MainMenu viewMainMenu;
-	private MenuItem viewMenu, viewSubMenu, viewFirstItem, viewSecondItem, viewSeparatorItem, viewSettingsItem, viewAboutItem, viewExitItem;
+	private MenuItem viewMenu, viewSubMenu, viewFirstItem, viewSecondItem, viewSeparatorItem, viewHomeItem, viewDoneItem, viewExitItem;
 	private MainMenu toolsMainMenu;
 	private MenuItem toolsMenu, toolsExitItem, toolsAlarmsMenu, applicationsMenuItem, toolsSeparatorItem, toolsLogItem, toolsHelpItem;
 	private MenuItem toolsAlarmItemOne, toolsAlarmItemTwo, toolsAlarmItemThree, toolsAlarmItemFour, toolsAlarmItemFive, toolsAlarmItemSix, toolsAlarmItemSeven, toolsAlarmItemEight;
@@ -64,7 +64,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// The sound player (alarm, wake-up and test sounds).
 	/// </summary>
-	private MediaPlayer logger;
+	private MediaPlayer mediaPlayer;
 	private Accelerometer sensor;
 	private SmoothingFilter shortFilter;
 	private SmoothingFilter longFilter;
@@ -76,8 +76,8 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// 1 home list, 2 a page, 3 a page's detail editor, 100 the night's monitor and alarm.
 	/// </summary>
-	private int deviceMode;
-	private int alarmStatus;
+	private int screenMode;
+	private int pageState;
 	private int alarmPhase;
 	private int currentPage;
 	/// <summary>
@@ -98,21 +98,20 @@ public sealed partial class AlarmSettingsForm : TForm
 	private bool isInitialized, alarmsDirty, startWithAlarm, activationSuppressed, requireExit, IsEditing;
 	private bool isRunning, isRecording, isForeground, hasChanges, dataLoaded, isClosing, isSuspended, alarmSuppressed;
 	private int loadedMode;
-	private bool InputModeController;
+	private bool userInputPending;
 
-	private int tickCount, nextCheckTick, shortIntervalTicks, longIntervalTicks, stillUntilTick, tiltUntilTick;
-	private int lastSelection, motionLevel, motionScore, phaseStage, rampSteps;
+	private int tickCount, nextCheckTick, shortIntervalTicks, longIntervalTicks, flipUpUntilTick, flipDownUntilTick;
+	private int lastSecond, motionLevel, motionScore, phaseStage, rampSteps;
 	private double levelCurrent, levelTarget;
 	private DateTime lastSampleTime, lastPeriod;
 	private TimeSpan elapsedTime;
-	private bool isAdjusted, isFirstSample, isFacingDown, lastTilt, isTiltedRight, isRolling;
+	private bool skipDriftCheck, isFirstSample, isFacingDown, wasFacingDown, isPickedUp, isRolling;
 	private AppState.SleepEvent eventKind;
 	private int snoozeMinutes, extraMinutes, timeoutMinutes, batteryState, batteryLevel, errorCode;
 
 	private SensorItems sleepData;
 	private List<DateTime> alarmDates = new List<DateTime>();
 	private int currentDateIndex = -1, renderedDateIndex = -1;
-	private int selectedEntry { get { return currentDateIndex; } set { currentDateIndex = value; } }
 	private List<NativeEntry> applicationItems;
 	private AppState.ChartKind chartKind;
 	private AppState.ChartDetail chartDetail;
@@ -120,13 +119,10 @@ public sealed partial class AlarmSettingsForm : TForm
 	private ApplicationSettings settingsSnapshot;
 	private DateTime PickerDate;
 	private int alarmHour, alarmMinute, pickedYear, pickedMonth, pickedDay;
-	private string registryValue = string.Empty;
+	private string pendingMessage = string.Empty;
 	private string appliedThemeFolder;
 
 	private Color gradientColor2, gradientColor3, redColor = Color.Red, greenColor = Color.Green, buttonTextColor = Color.White, primaryListBackColor, secondaryListBackColor;
-	private Color defaultTextColor { get { return buttonTextColor; } }
-	private Color selectedTextColor { get { return greenColor; } }
-	private Color warningTextColor { get { return redColor; } }
 	#endregion
 
 	public AlarmSettingsForm(string[] args)
@@ -145,13 +141,13 @@ public sealed partial class AlarmSettingsForm : TForm
 		// handling.
 		this.actionTimer = new Timer();
 		this.actionTimer.Interval = 50;
-		this.actionTimer.Tick += new EventHandler(this.OnActionButtonClick);
+		this.actionTimer.Tick += new EventHandler(this.OnActionTimerTick);
 		this.updateTimer = new Timer();
 		this.updateTimer.Interval = 1000;
 		this.updateTimer.Tick += new EventHandler(this.OnUpdateTimerTick);
 		this.batteryStateMonitor = new SystemState(SystemProperty.PowerBatteryStrength);
 		this.batteryStateMonitor.Changed += new ChangeEventHandler(this.OnBatteryLevelChanged);
-		this.logger = new MediaPlayer();
+		this.mediaPlayer = new MediaPlayer();
 		this.nativeHandle = base.Handle;
 		this.LoadPendingMessage();
 		this.alarmIndex = AppState.GetSettings().GetGlobalAlarm();
@@ -183,7 +179,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.ShowAlarmScreen();
 			return;
 		}
-		this.deviceMode = 1;
+		this.screenMode = 1;
 		this.actionTimer.Enabled = true;
 	}
 
@@ -218,16 +214,6 @@ public sealed partial class AlarmSettingsForm : TForm
 		this.ContentPanel.Refresh();
 	}
 
-	private void v()
-	{
-		this.RefreshContentPanel();
-	}
-
-	private void RaiseAlarmTimer()
-	{
-		this.RefreshContentPanel();
-	}
-
 	/// <summary>
 	/// Keeps the soft keys and the icon button above the panels.
 	/// </summary>
@@ -250,11 +236,6 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 	}
 
-	private void ShowTimedMessage(string text, int duration)
-	{
-		this.ShowBalloon(text, duration);
-	}
-
 	/// <summary>
 	/// While paused, the lists and the sensor's ticks are ignored; the update timer resumes once
 	/// the form is in front again.
@@ -266,8 +247,8 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void ShowInstructions()
 	{
-		this.deviceMode = 2;
-		this.BuildMainMenu();
+		this.screenMode = 2;
+		this.BuildInstructionsList();
 		this.SetSoftKeyLabels(true, 1, AppState.GetStrings().BtnBack, -1, string.Empty);
 		this.backItem.Text = AppState.GetStrings().BtnBack;
 		base.Menu = this.backMainMenu;
@@ -282,7 +263,7 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void OnDoneClicked(object sender, EventArgs e)
 	{
-		if (this.deviceMode == 3)
+		if (this.screenMode == 3)
 		{
 			this.CloseEditor(true);
 			return;
@@ -293,7 +274,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		}
 		if (this.pageIds[this.currentPage] == 3)
 		{
-			this.ResetAlarmView();
+			this.CloseStatisticsView();
 		}
 		else
 		{
@@ -321,15 +302,15 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void OnFirstItemClicked(object sender, EventArgs e)
 	{
-		if (this.deviceMode == 1)
+		if (this.screenMode == 1)
 		{
 			this.OnExitMenuClick(sender, e);
 		}
-		else if (this.deviceMode == 3)
+		else if (this.screenMode == 3)
 		{
 			this.OnCancelClicked(sender, e);
 		}
-		else if (this.deviceMode == 100)
+		else if (this.screenMode == 100)
 		{
 			this.OnAlarmCloseClicked(sender, e);
 		}
@@ -355,15 +336,15 @@ public sealed partial class AlarmSettingsForm : TForm
 
 	private void OnSecondItemClicked(object sender, EventArgs e)
 	{
-		if (this.deviceMode == 1)
+		if (this.screenMode == 1)
 		{
-			this.OnAboutClicked(sender, e);
+			this.OnStartClicked(sender, e);
 		}
-		else if (this.deviceMode == 3)
+		else if (this.screenMode == 3)
 		{
 			this.OnDoneClicked(sender, e);
 		}
-		else if (this.deviceMode == 100)
+		else if (this.screenMode == 100)
 		{
 			this.OnDismissClicked(sender, e);
 		}
@@ -390,12 +371,12 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// </summary>
 	private void OnIconButtonClick(object sender, EventArgs e)
 	{
-		if (this.deviceMode == 1)
+		if (this.screenMode == 1)
 		{
 			this.ShowPage(2);
 			return;
 		}
-		if (this.deviceMode != 2)
+		if (this.screenMode != 2)
 		{
 			return;
 		}
@@ -403,10 +384,10 @@ public sealed partial class AlarmSettingsForm : TForm
 		{
 		case 2:
 		case 100:
-			this.ShowAlarmList2();
+			this.ShowStoredAlarmList();
 			break;
 		case 3:
-			this.ShowAlarmList();
+			this.ShowDateList();
 			break;
 		}
 	}
@@ -420,12 +401,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		base.Close();
 	}
 
-	private void OnToolsExitClick(object sender, EventArgs e)
-	{
-		this.OnExitMenuClick(sender, e);
-	}
-
-	private void OnOpenClicked(object sender, EventArgs e)
+	private void OnInstructionsClicked(object sender, EventArgs e)
 	{
 		this.ShowPage(0);
 	}
@@ -433,11 +409,11 @@ public sealed partial class AlarmSettingsForm : TForm
 	/// <summary>
 	/// Start: begins the night's recording as the home list's Start does.
 	/// </summary>
-	private void OnAboutClicked(object sender, EventArgs e)
+	private void OnStartClicked(object sender, EventArgs e)
 	{
 		this.currentPage = Array.IndexOf(this.pageIds, 101);
-		this.deviceMode = 1;
-		this.OnActionButtonClick(sender, e);
+		this.screenMode = 1;
+		this.OnActionTimerTick(sender, e);
 	}
 
 	private void OnHelpClick(object sender, EventArgs e)

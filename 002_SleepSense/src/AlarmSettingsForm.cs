@@ -12,20 +12,20 @@ public sealed partial class AlarmSettingsForm : TForm
     /// true only when the snooze was applied and monitoring stopped, so the tick can return without
     /// touching the stopped state.
     /// </summary>
-    private bool CanSnoozeOnTilt(string reason)
+    private bool TrySnoozeOnTilt(string reason)
     {
         Logger.LogWarning(string.Format(StringTable.Get(746937803), reason));
-        // A tilt only counts while AppState.AlarmTriggered is set, deviceMode is 100 and alarmStatus is 2. In
+        // A tilt only counts while AppState.AlarmTriggered is set, screenMode is 100 and pageState is 2. In
         // every other state this returns false and the tick goes on as usual.
         if (!AppState.AlarmTriggered)
         {
             return false;
         }
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
             return false;
         }
-        if (this.alarmStatus != 2)
+        if (this.pageState != 2)
         {
             return false;
         }
@@ -36,18 +36,18 @@ public sealed partial class AlarmSettingsForm : TForm
     /// Called when the phone is flipped face down and back again within longIntervalTicks of each
     /// other. The guard conditions are the same as for a tilt; only the logged reason differs.
     /// </summary>
-    private bool CanSnoozeOnStill(string reason)
+    private bool TrySnoozeOnFlip(string reason)
     {
         Logger.LogWarning(string.Format(StringTable.Get(746937650), reason));
         if (!AppState.AlarmTriggered)
         {
             return false;
         }
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
             return false;
         }
-        if (this.alarmStatus != 2)
+        if (this.pageState != 2)
         {
             return false;
         }
@@ -90,12 +90,12 @@ public sealed partial class AlarmSettingsForm : TForm
     private void OnSnoozeClicked(object sender, EventArgs e)
     {
         MenuItem menuItem = sender as MenuItem;
-        int num = 0;
+        int minutes = 0;
         if (menuItem != null && menuItem.Text.IndexOf(StringTable.Get(746935796)) > -1)
         {
             try
             {
-                num = int.Parse(menuItem.Text.Substring(0, menuItem.Text.IndexOf(StringTable.Get(746935796))));
+                minutes = int.Parse(menuItem.Text.Substring(0, menuItem.Text.IndexOf(StringTable.Get(746935796))));
             }
             catch
             {
@@ -103,7 +103,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         // Before the snooze window opens, the chosen minutes go into extraMinutes. A value of 0
         // here dismisses the alarm instead of snoozing it.
-        if (!this.IsSnoozeExpired())
+        if (!this.IsInSnoozeWindow())
         {
             if (this.extraMinutes < 0)
             {
@@ -112,13 +112,13 @@ public sealed partial class AlarmSettingsForm : TForm
             // A value at or above AddToTimerInMinutes adds to the existing total, and a smaller
             // value replaces it. For example, with a threshold of 5 and extraMinutes at 10,
             // choosing 5 gives 15, while choosing 3 gives 3.
-            if (num >= AppState.GetSettings().AddToTimerInMinutes)
+            if (minutes >= AppState.GetSettings().AddToTimerInMinutes)
             {
-                this.extraMinutes += num;
+                this.extraMinutes += minutes;
             }
             else
             {
-                this.extraMinutes = num;
+                this.extraMinutes = minutes;
             }
             Logger.LogWarning(string.Format(StringTable.Get(746937626), this.extraMinutes));
             if (this.extraMinutes == 0)
@@ -127,7 +127,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             else
             {
-                this.InputModeController = true;
+                this.userInputPending = true;
                 // This branch is only reached with a nonzero extraMinutes, so the inner test never
                 // passes.
                 if (this.extraMinutes == 0)
@@ -143,7 +143,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // as the amount, and it takes the place of the total instead of adding to itself.
         if (menuItem == null)
         {
-            num = this.snoozeMinutes;
+            minutes = this.snoozeMinutes;
             this.snoozeMinutes = 0;
         }
         if (this.snoozeMinutes < 0)
@@ -151,13 +151,13 @@ public sealed partial class AlarmSettingsForm : TForm
             this.snoozeMinutes = 0;
         }
         // The same add-or-replace rule as above, applied here to snoozeMinutes.
-        if (num >= AppState.GetSettings().AddToTimerInMinutes)
+        if (minutes >= AppState.GetSettings().AddToTimerInMinutes)
         {
-            this.snoozeMinutes += num;
+            this.snoozeMinutes += minutes;
         }
         else
         {
-            this.snoozeMinutes = num;
+            this.snoozeMinutes = minutes;
         }
         // A zero snooze also clears the extra and timeout minutes, so no later tick can count
         // them.
@@ -181,7 +181,7 @@ public sealed partial class AlarmSettingsForm : TForm
         Logger.LogWarning(string.Format(StringTable.Get(746937600), this.snoozeMinutes, AppState.RingTime.Value));
         this.RefreshMenu();
         this.RefreshAlarmDisplay(true);
-        this.InputModeController = true;
+        this.userInputPending = true;
     }
 
     /// <summary>
@@ -189,7 +189,7 @@ public sealed partial class AlarmSettingsForm : TForm
     /// when the alarm is suppressed, or when less than SnoozePeriodInHours remain before the target
     /// time. Example: with the target at 07:00 and a 2-hour period, this returns true after 05:00.
     /// </summary>
-    private bool IsSnoozeExpired()
+    private bool IsInSnoozeWindow()
     {
         // Fills in the target with the current alarm's time on first use, so the HasValue test
         // below can only fail if that assignment produced no value.
@@ -394,11 +394,11 @@ public sealed partial class AlarmSettingsForm : TForm
         this.tickCount = 0;
         this.shortIntervalTicks = 2000 / AppState.GetSettings().SensorReadInMs;
         this.longIntervalTicks = 2500 / AppState.GetSettings().SensorReadInMs;
-        this.stillUntilTick = 0;
-        this.tiltUntilTick = 0;
+        this.flipUpUntilTick = 0;
+        this.flipDownUntilTick = 0;
         this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
         this.elapsedTime = TimeSpan.Zero;
-        this.isAdjusted = false;
+        this.skipDriftCheck = false;
         this.isFirstSample = true;
         // Sleep data is created only once per session, so a restart after a snooze keeps adding to
         // the same record. If InitXML returns null in mode 100, monitoring is cancelled.
@@ -406,7 +406,7 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             this.sleepData = new SensorItems(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
             this.sleepData.StartTime = DateTime.Now;
-            if (this.deviceMode == 100)
+            if (this.screenMode == 100)
             {
                 this.sleepData = this.sleepData.InitXML(this.isRecording);
                 if (this.sleepData == null)
@@ -416,7 +416,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 }
             }
         }
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
             this.powerState = AlarmSelector.GetPowerStateFlags();
             AlarmSelector.ForcePowerOn();
@@ -433,7 +433,7 @@ public sealed partial class AlarmSettingsForm : TForm
             AlarmSelector.Beep();
             AlarmSelector.Beep();
             Logger.LogInfo(StringTable.Get(746938275));
-            if (this.deviceMode != 100)
+            if (this.screenMode != 100)
             {
                 DateTime now = DateTime.Now;
                 AppState.DialogTimestamp = now.Ticks;
@@ -472,28 +472,28 @@ public sealed partial class AlarmSettingsForm : TForm
         this.sampleTimer.Tick += new EventHandler(this.OnSampleTimerTick);
         this.sampleTimer.Enabled = true;
         RegistryKey registryKey = null;
-        object obj = null;
+        object keyValue = null;
         // The name of the device to keep powered is built from two registry values plus a suffix.
         // A name that is not exactly 5 characters is replaced by a fixed default before requesting
         // full power (D0).
         registryKey = Registry.LocalMachine.OpenSubKey(StringTable.Get(746938353));
         if (registryKey != null)
         {
-            string text = string.Empty;
-            obj = registryKey.GetValue(StringTable.Get(746938326));
-            Logger.LogWarning(string.Format(StringTable.Get(746938309), obj.ToString()));
-            text += obj.ToString();
-            obj = registryKey.GetValue(StringTable.Get(746938138));
-            Logger.LogWarning(string.Format(StringTable.Get(746938126), obj.ToString()));
-            text += obj.ToString();
-            text += StringTable.Get(746938204);
-            if (text.Length != 5)
+            string deviceName = string.Empty;
+            keyValue = registryKey.GetValue(StringTable.Get(746938326));
+            Logger.LogWarning(string.Format(StringTable.Get(746938309), keyValue.ToString()));
+            deviceName += keyValue.ToString();
+            keyValue = registryKey.GetValue(StringTable.Get(746938138));
+            Logger.LogWarning(string.Format(StringTable.Get(746938126), keyValue.ToString()));
+            deviceName += keyValue.ToString();
+            deviceName += StringTable.Get(746938204);
+            if (deviceName.Length != 5)
             {
-                Logger.LogWarning(string.Format(StringTable.Get(746938196), text));
-                text = StringTable.Get(746938042);
+                Logger.LogWarning(string.Format(StringTable.Get(746938196), deviceName));
+                deviceName = StringTable.Get(746938042);
             }
-            this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(text, AlarmSelector.ay.D0, 4097u, null, 0ul);
-            Logger.LogWarning(string.Format(StringTable.Get(746938030), this.powerRequirementHandle.ToString(), text));
+            this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+            Logger.LogWarning(string.Format(StringTable.Get(746938030), this.powerRequirementHandle.ToString(), deviceName));
             registryKey.Close();
         }
         else
@@ -501,30 +501,30 @@ public sealed partial class AlarmSettingsForm : TForm
             registryKey = Registry.LocalMachine.OpenSubKey(StringTable.Get(746938003));
             if (registryKey != null)
             {
-                string text2 = string.Empty;
-                obj = registryKey.GetValue(StringTable.Get(746938326));
-                Logger.LogWarning(string.Format(StringTable.Get(746938100), obj.ToString()));
-                text2 += obj.ToString();
-                obj = registryKey.GetValue(StringTable.Get(746938138));
-                Logger.LogWarning(string.Format(StringTable.Get(746938057), obj.ToString()));
-                text2 = string.Concat(text2.ToUpper(), obj.ToString());
-                text2 += StringTable.Get(746938204);
-                if (text2.Length != 5)
+                string deviceName = string.Empty;
+                keyValue = registryKey.GetValue(StringTable.Get(746938326));
+                Logger.LogWarning(string.Format(StringTable.Get(746938100), keyValue.ToString()));
+                deviceName += keyValue.ToString();
+                keyValue = registryKey.GetValue(StringTable.Get(746938138));
+                Logger.LogWarning(string.Format(StringTable.Get(746938057), keyValue.ToString()));
+                deviceName = string.Concat(deviceName.ToUpper(), keyValue.ToString());
+                deviceName += StringTable.Get(746938204);
+                if (deviceName.Length != 5)
                 {
-                    Logger.LogWarning(string.Format(StringTable.Get(746937891), text2));
-                    text2 = StringTable.Get(746937857);
+                    Logger.LogWarning(string.Format(StringTable.Get(746937891), deviceName));
+                    deviceName = StringTable.Get(746937857);
                 }
-                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(text2, AlarmSelector.ay.D0, 4097u, null, 0ul);
-                Logger.LogWarning(string.Format(StringTable.Get(746937973), this.secondPowerRequirementHandle.ToString(), text2));
+                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+                Logger.LogWarning(string.Format(StringTable.Get(746937973), this.secondPowerRequirementHandle.ToString(), deviceName));
                 // If the name built from the second registry key differs from one fixed device
                 // name, full power is also requested for that fixed device. The handle is kept in
                 // the third slot so that StopMonitoring releases it too.
-                if (!text2.Equals(StringTable.Get(746937941)))
+                if (!deviceName.Equals(StringTable.Get(746937941)))
                 {
-                    Logger.LogWarning(string.Format(StringTable.Get(746937929), text2));
-                    text2 = StringTable.Get(746937941);
-                    this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(text2, AlarmSelector.ay.D0, 4097u, null, 0ul);
-                    Logger.LogWarning(string.Format(StringTable.Get(746936745), this.thirdPowerRequirementHandle.ToString(), text2));
+                    Logger.LogWarning(string.Format(StringTable.Get(746937929), deviceName));
+                    deviceName = StringTable.Get(746937941);
+                    this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+                    Logger.LogWarning(string.Format(StringTable.Get(746936745), this.thirdPowerRequirementHandle.ToString(), deviceName));
                 }
                 registryKey.Close();
             }
@@ -539,21 +539,21 @@ public sealed partial class AlarmSettingsForm : TForm
         // multiplied by 100, gives motionLevel.
         this.shortFilter = new SmoothingFilter(2);
         this.longFilter = new SmoothingFilter(9);
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
-            this.logger.SetVolume(0);
-            this.logger.OpenFileMedia(string.Concat(AppState.GetApplicationPath(), StringTable.Get(746936812)));
-            this.logger.StartMedia();
+            this.mediaPlayer.SetVolume(0);
+            this.mediaPlayer.OpenFileMedia(string.Concat(AppState.GetApplicationPath(), StringTable.Get(746936812)));
+            this.mediaPlayer.StartMedia();
         }
         this.isRunning = true;
-        this.isTiltedRight = false;
+        this.isPickedUp = false;
         this.isRolling = false;
         this.UpdateStatusIcons(true);
         Logger.LogWarning(StringTable.Get(746936780));
         // The balloon is shown once at start, only while recording in mode 100 with interface 0
         // and the warning enabled. It appears when the alarm is at least
         // PowerWarningWhenAlarmInHours away and AlarmSelector.IsExternalPower() returns false.
-        if (AppState.GetSettings().Interface == 0 && this.deviceMode == 100 && !AppState.AlarmTriggered && this.isRecording && AppState.GetSettings().PowerWarningWhenAlarmInHours > 0 && AppState.GetSettings().LowBatteryLevel != 0)
+        if (AppState.GetSettings().Interface == 0 && this.screenMode == 100 && !AppState.AlarmTriggered && this.isRecording && AppState.GetSettings().PowerWarningWhenAlarmInHours > 0 && AppState.GetSettings().LowBatteryLevel != 0)
         {
             // Hours uses only the hours component of the TimeSpan. A span of 1 day and 2 hours
             // gives 2, not 26.
@@ -608,14 +608,14 @@ public sealed partial class AlarmSettingsForm : TForm
     }
 
     /// <summary>
-    /// Reads the pending message into registryValue and clears it in the registry, so the message
+    /// Reads the pending message into pendingMessage and clears it in the registry, so the message
     /// is shown only once.
     /// </summary>
     private void LoadPendingMessage()
     {
-        this.registryValue = string.Empty;
-        AlarmSelector.ReadRegistryString(Registry.CurrentUser, StringTable.Get(746934753) + AppState.ProgramId, StringTable.Get(746936632), ref this.registryValue);
-        if (this.registryValue.Length > 0)
+        this.pendingMessage = string.Empty;
+        AlarmSelector.ReadRegistryString(Registry.CurrentUser, StringTable.Get(746934753) + AppState.ProgramId, StringTable.Get(746936632), ref this.pendingMessage);
+        if (this.pendingMessage.Length > 0)
         {
             this.SetPendingMessage(string.Empty);
         }
@@ -636,13 +636,13 @@ public sealed partial class AlarmSettingsForm : TForm
         int second = DateTime.Now.Second;
         // A jump of more than one second between ticks means the timer stalled. The stall time is
         // added to elapsedTime and logged. The 59-to-0 wrap counts as a normal step.
-        if (second != this.lastSelection)
+        if (second != this.lastSecond)
         {
             if (this.tickCount > this.nextCheckTick)
             {
-                if (this.lastSelection != 59 || second != 0)
+                if (this.lastSecond != 59 || second != 0)
                 {
-                    if (second - 1 != this.lastSelection)
+                    if (second - 1 != this.lastSecond)
                     {
                         TimeSpan timeSpan = DateTime.Now - this.lastSampleTime;
                         this.elapsedTime += timeSpan;
@@ -652,7 +652,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             secondChanged = true;
         }
-        this.lastSelection = second;
+        this.lastSecond = second;
         this.lastSampleTime = DateTime.Now;
         this.tickCount++;
         // The counter wraps well before int overflow. The next check is then set so that gesture
@@ -664,7 +664,7 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         this.eventKind = AppState.SleepEvent.None;
         this.motionLevel = 0;
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
             if (secondChanged)
             {
@@ -684,9 +684,9 @@ public sealed partial class AlarmSettingsForm : TForm
         // The input to the filters is the sum of the x and y readings, each offset by 11.
         float magnitude = (float)reading.GetX() + 11f + (float)reading.GetY() + 11f;
         // When GSensorAdjustment is 1, the sensor is read two more times. If the first magnitude
-        // exceeds both later ones, the drift is logged and the tick is skipped. isAdjusted is set
+        // exceeds both later ones, the drift is logged and the tick is skipped. skipDriftCheck is set
         // afterwards, so this test runs at most once until it is reset.
-        if (!this.isAdjusted && this.sensor != null && AppState.GetSettings().GSensorAdjustment == 1)
+        if (!this.skipDriftCheck && this.sensor != null && AppState.GetSettings().GSensorAdjustment == 1)
         {
             Acceleration secondReading = this.sensor.GetAcceleration();
             float secondMagnitude = (float)secondReading.GetX() + 11f + (float)secondReading.GetY() + 11f;
@@ -700,7 +700,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     drift = drift + magnitude - thirdMagnitude;
                     Logger.LogWarning(string.Format(StringTable.Get(746936674), drift.ToString(StringTable.Get(746936651))));
-                    this.isAdjusted = true;
+                    this.skipDriftCheck = true;
                     return;
                 }
             }
@@ -710,7 +710,7 @@ public sealed partial class AlarmSettingsForm : TForm
             this.shortFilter.AddValue(magnitude);
         }
         SensorItems.SensorItem sensorItem = null;
-        if (this.isRecording || this.deviceMode != 100)
+        if (this.isRecording || this.screenMode != 100)
         {
             sensorItem = this.GetCurrentSensorItem();
         }
@@ -728,19 +728,19 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         // A change in facing is acted on only after nextCheckTick, or on the first sample.
         // Flipping back within longIntervalTicks of the opposite flip counts as a snooze gesture.
-        if (this.isFacingDown != this.lastTilt || this.isFirstSample)
+        if (this.isFacingDown != this.wasFacingDown || this.isFirstSample)
         {
             if (this.tickCount > this.nextCheckTick || this.isFirstSample)
             {
                 if (this.isFacingDown)
                 {
                     Logger.LogWarning(StringTable.Get(746936503));
-                    if (this.tickCount <= this.tiltUntilTick && this.CanSnoozeOnStill(StringTable.Get(746936482)))
+                    if (this.tickCount <= this.flipDownUntilTick && this.TrySnoozeOnFlip(StringTable.Get(746936482)))
                     {
                         return;
                     }
-                    this.stillUntilTick = this.tickCount + this.longIntervalTicks;
-                    if (this.deviceMode == 100)
+                    this.flipUpUntilTick = this.tickCount + this.longIntervalTicks;
+                    if (this.screenMode == 100)
                     {
                         this.HandleFacingDown();
                     }
@@ -749,13 +749,13 @@ public sealed partial class AlarmSettingsForm : TForm
                 else
                 {
                     Logger.LogWarning(StringTable.Get(746936457));
-                    if (this.tickCount <= this.stillUntilTick && this.CanSnoozeOnStill(StringTable.Get(746936570)))
+                    if (this.tickCount <= this.flipUpUntilTick && this.TrySnoozeOnFlip(StringTable.Get(746936570)))
                     {
                         return;
                     }
-                    this.tiltUntilTick = this.tickCount + this.longIntervalTicks;
+                    this.flipDownUntilTick = this.tickCount + this.longIntervalTicks;
                 }
-                this.lastTilt = this.isFacingDown;
+                this.wasFacingDown = this.isFacingDown;
             }
         }
         if (!this.isFacingDown && reading.GetX() > 5d)
@@ -768,22 +768,22 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         // A reading above 15 on x or y in either direction counts as a tilt gesture. The tick
         // returns only if the snooze stopped monitoring.
-        if (Math.Abs(reading.GetX()) > 15d && this.CanSnoozeOnTilt(StringTable.Get(746936545)))
+        if (Math.Abs(reading.GetX()) > 15d && this.TrySnoozeOnTilt(StringTable.Get(746936545)))
         {
             return;
         }
-        if (Math.Abs(reading.GetY()) > 15d && this.CanSnoozeOnTilt(StringTable.Get(746936528)))
+        if (Math.Abs(reading.GetY()) > 15d && this.TrySnoozeOnTilt(StringTable.Get(746936528)))
         {
             return;
         }
         if (!this.isFacingDown && reading.GetY() > 5d)
         {
             pickedUp = true;
-            this.isTiltedRight = true;
+            this.isPickedUp = true;
             if (this.tickCount > this.nextCheckTick)
             {
                 Logger.LogWarning(StringTable.Get(746936518));
-                if (this.deviceMode == 100)
+                if (this.screenMode == 100)
                 {
                     this.HandlePickedUp();
                 }
@@ -793,16 +793,16 @@ public sealed partial class AlarmSettingsForm : TForm
         }
         else
         {
-            this.isTiltedRight = false;
+            this.isPickedUp = false;
         }
         this.UpdateStatusIcons(false);
         float difference = Math.Abs(this.shortFilter.Avg() - this.longFilter.Avg()) * 100f;
         this.motionLevel = (int)difference;
         int excess = this.motionLevel - AppState.GetSettings().GSensorSensitivityLevel;
         bool isMoving = excess > 0;
-        // isAdjusted follows the movement result, so the drift check above runs again only after a
+        // skipDriftCheck follows the movement result, so the drift check above runs again only after a
         // tick with no movement.
-        this.isAdjusted = isMoving;
+        this.skipDriftCheck = isMoving;
         if (this.eventKind == AppState.SleepEvent.None)
         {
             if (isMoving)
@@ -810,13 +810,13 @@ public sealed partial class AlarmSettingsForm : TForm
                 this.eventKind = AppState.SleepEvent.IsMoving;
             }
         }
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
             if (isMoving || pickedUp)
             {
                 this.LeftButton.Text = string.Format(StringTable.Get(746936365), this.motionLevel, AppState.GetStrings().cGreatherThen, AppState.GetSettings().GSensorSensitivityLevel);
-                this.logger.SetVolume(-1);
-                this.ResetTextColors();
+                this.mediaPlayer.SetVolume(-1);
+                this.SetDefaultTextColor();
                 // motionScore is capped at 10. Each movement adds 5 and each still tick takes away
                 // 1, so the display returns to the idle state after up to 10 still ticks.
                 this.motionScore += 5;
@@ -831,18 +831,18 @@ public sealed partial class AlarmSettingsForm : TForm
                 if (this.motionScore <= 0)
                 {
                     this.LeftButton.Text = AppState.GetStrings().BtnHome;
-                    this.logger.SetVolume(0);
-                    this.HighlightTextColors();
+                    this.mediaPlayer.SetVolume(0);
+                    this.SetSelectedTextColor();
                     this.motionScore = 0;
                 }
             }
         }
         this.RaiseSoundLevel(secondChanged);
-        if (this.deviceMode == 100)
+        if (this.screenMode == 100)
         {
             if (pickedUp)
             {
-                this.InputModeController = true;
+                this.userInputPending = true;
                 if (this.timeoutMinutes <= 0)
                 {
                     this.timeoutMinutes = AppState.GetSettings().TimeOutMinutes;
@@ -854,7 +854,7 @@ public sealed partial class AlarmSettingsForm : TForm
             Logger.LogWarning(StringTable.Get(746936326));
             return;
         }
-        if (this.isRecording || this.deviceMode != 100)
+        if (this.isRecording || this.screenMode != 100)
         {
             if (AppState.AlarmTriggered)
             {
@@ -914,7 +914,7 @@ public sealed partial class AlarmSettingsForm : TForm
             }
             // Smart wake-up runs once per new minute when WakeUpMode is 1 and there are more than
             // two entries in the record. It checks the minute before the current one.
-            if (this.deviceMode == 100 && this.lastPeriod != sensorItem.Period && this.alarmPhase == 0 && !AppState.AlarmTriggered && this.isRecording && this.batteryState == 0 && this.sleepData.Entries.Count > 2 && AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].WakeUpMode == 1)
+            if (this.screenMode == 100 && this.lastPeriod != sensorItem.Period && this.alarmPhase == 0 && !AppState.AlarmTriggered && this.isRecording && this.batteryState == 0 && this.sleepData.Entries.Count > 2 && AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].WakeUpMode == 1)
             {
                 int lastIndex = this.sleepData.Entries.Count - 2;
                 // At phaseStage 1, the alarm is moved to 4 minutes from the current minute and
@@ -1001,7 +1001,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 sensorItem.Phase.ToString(),
                 (sensorItem.Event == null) ? string.Empty : sensorItem.Event.ToString()
             });
-            if (this.deviceMode != 100)
+            if (this.screenMode != 100)
             {
                 Logger.LogInfo(text);
             }
@@ -1029,7 +1029,7 @@ public sealed partial class AlarmSettingsForm : TForm
     {
         // In mode 100, the level rises by levelTarget divided by rampSteps once per second, capped
         // at the target. For example, a target of 100 over 20 steps adds 5 each second.
-        if (this.deviceMode == 100 && this.levelCurrent < this.levelTarget)
+        if (this.screenMode == 100 && this.levelCurrent < this.levelTarget)
         {
             if (secondChanged && this.levelTarget != 0.0)
             {
@@ -1046,7 +1046,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     this.levelCurrent = this.levelTarget;
                 }
-                this.logger.SetVolume((int)(this.levelCurrent * 1.0));
+                this.mediaPlayer.SetVolume((int)(this.levelCurrent * 1.0));
             }
         }
     }
@@ -1085,7 +1085,7 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             return;
         }
-        this.isTiltedRight = false;
+        this.isPickedUp = false;
         this.isRolling = false;
         this.UpdateStatusIcons(true);
         Logger.LogWarning(StringTable.Get(746937110));
@@ -1094,9 +1094,9 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             Logger.LogInfo(string.Format(StringTable.Get(746937213), this.elapsedTime));
         }
-        if (this.deviceMode != 100)
+        if (this.screenMode != 100)
         {
-            this.logger.StopMedia();
+            this.mediaPlayer.StopMedia();
         }
         if (this.sensor != null)
         {
@@ -1133,7 +1133,7 @@ public sealed partial class AlarmSettingsForm : TForm
         {
             Logger.LogInfo(string.Format(StringTable.Get(746937180), ex.Message));
         }
-        if (this.deviceMode == 100 && this.sleepData != null && this.isRecording)
+        if (this.screenMode == 100 && this.sleepData != null && this.isRecording)
         {
             if (this.sleepData.Entries.Count > 1)
             {
