@@ -32,7 +32,7 @@ internal sealed class Accelerometer2 : PollingSensorBase
 	public static extern SmiResult SmiAccelerometerRegisterHandler(uint period, EventHandler handler);
 
 	[DllImport("SamsungMobileSDK_2.dll", EntryPoint = "SmiAccelerometerUnregisterHandler")]
-	public static extern SmiResult PostWakeMessage();
+	public static extern SmiResult SmiAccelerometerUnregisterHandler();
 
 	private Accelerometer2()
 	{

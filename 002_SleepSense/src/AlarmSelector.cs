@@ -12,7 +12,7 @@ public static class AlarmSelector
     /// <summary>
     /// A device power state (CEDEVICE_POWER_STATE): D0 is full on, D4 off.
     /// </summary>
-    public enum ay
+    public enum DevicePowerState
     {
         Unspecified = -1,
         D0 = 0,
@@ -49,7 +49,7 @@ public static class AlarmSelector
     private const int SW_SHOW = 5;
 
     [DllImport("coredll.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-    public static extern IntPtr SetPowerRequirement(string device, AlarmSelector.ay deviceState, uint deviceFlags, string systemState, ulong stateFlags);
+    public static extern IntPtr SetPowerRequirement(string device, AlarmSelector.DevicePowerState deviceState, uint deviceFlags, string systemState, ulong stateFlags);
     [DllImport("coredll.dll", SetLastError = true)]
     public static extern uint ReleasePowerRequirement(IntPtr handle);
     [DllImport("coredll.dll")]

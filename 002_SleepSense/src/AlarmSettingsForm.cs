@@ -492,7 +492,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 Logger.LogWarning(string.Format(StringTable.Get(746938196), deviceName));
                 deviceName = StringTable.Get(746938042);
             }
-            this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+            this.powerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.DevicePowerState.D0, 4097u, null, 0ul);
             Logger.LogWarning(string.Format(StringTable.Get(746938030), this.powerRequirementHandle.ToString(), deviceName));
             registryKey.Close();
         }
@@ -514,7 +514,7 @@ public sealed partial class AlarmSettingsForm : TForm
                     Logger.LogWarning(string.Format(StringTable.Get(746937891), deviceName));
                     deviceName = StringTable.Get(746937857);
                 }
-                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.DevicePowerState.D0, 4097u, null, 0ul);
                 Logger.LogWarning(string.Format(StringTable.Get(746937973), this.secondPowerRequirementHandle.ToString(), deviceName));
                 // If the name built from the second registry key differs from one fixed device
                 // name, full power is also requested for that fixed device. The handle is kept in
@@ -523,7 +523,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     Logger.LogWarning(string.Format(StringTable.Get(746937929), deviceName));
                     deviceName = StringTable.Get(746937941);
-                    this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+                    this.thirdPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.DevicePowerState.D0, 4097u, null, 0ul);
                     Logger.LogWarning(string.Format(StringTable.Get(746936745), this.thirdPowerRequirementHandle.ToString(), deviceName));
                 }
                 registryKey.Close();
@@ -531,7 +531,7 @@ public sealed partial class AlarmSettingsForm : TForm
             else
             {
                 string deviceName = StringTable.Get(746937857);
-                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.ay.D0, 4097u, null, 0ul);
+                this.secondPowerRequirementHandle = AlarmSelector.SetPowerRequirement(deviceName, AlarmSelector.DevicePowerState.D0, 4097u, null, 0ul);
                 Logger.LogWarning(string.Format(StringTable.Get(746936713), this.secondPowerRequirementHandle.ToString(), deviceName));
             }
         }
