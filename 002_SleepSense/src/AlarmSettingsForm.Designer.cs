@@ -9,7 +9,6 @@ using mirabyte.Mobile.TouchControls;
 
 public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TForm
 {
-    // Methods
     private void InitializeComponent()
     {
         EvreRex.Margins margins = new EvreRex.Margins();

@@ -26,13 +26,12 @@ public sealed class ColorRamp : RasterSource
 		this.paintTransform.Translate(-(x1 + x2) / 2, -(y1 + y2) / 2);
 		this.paintTransform.Rotate(-angle);
 		this.gradientMode = mode;
-		int halfAngle = FixedMath.ArcSin(FixedMath.Divide(this.bounds.GetHeight(), (int)((this.bounds.GetWidth() == 0) ? 1 : this.bounds.GetWidth())));
-		int diagonal = FixedPoint.Hypot(this.bounds.GetHeight(), (int)this.bounds.GetWidth());
+		int halfAngle = FixedMath.ArcSin(FixedMath.Divide(this.bounds.GetHeight(), (this.bounds.GetWidth() == 0) ? 1 : this.bounds.GetWidth()));
+		int diagonal = FixedPoint.Hypot(this.bounds.GetHeight(), this.bounds.GetWidth());
 		// The length is the diagonal projected on the gradient angle, so the ramp spans the whole
 		// box at any rotation.
 		this.gradientLength = FixedMath.Multiply(diagonal, FixedMath.Max(FixedMath.Abs(FixedMath.Cos(angle - halfAngle)), FixedMath.Abs(FixedMath.Cos(angle + halfAngle))));
 	}
-	[System.Runtime.CompilerServices.SpecialName]
 	public override bool IsOpaque()
 	{
 		return false;
@@ -131,21 +130,19 @@ public sealed class ColorRamp : RasterSource
 				end.Transform(this.deviceToPaint);
 			}
 		}
-		this.bounds.GetWidth();
-		this.bounds.GetHeight();
 		if (this.gradientMode == 1)
 		{
 			int offset = start.X + this.gradientLength / 2;
 			// Shifting by 26 then taking the top 16 bits maps the gradient length onto 1024 table
 			// steps.
-			this.position = (int)(((long)offset << 26) / (long)this.gradientLength);
+			this.position = (int)(((long)offset << 26) / this.gradientLength);
 			if (count > 1)
 			{
-				this.positionStep = (int)(((long)(end.X - start.X) << 26) / (long)this.gradientLength);
+				this.positionStep = (int)(((long)(end.X - start.X) << 26) / this.gradientLength);
 			}
 			index = this.position >> 16;
 			float step = this.positionStep / (float)count / 65536f;
-			float current = (float)index;
+			float current = index;
 			for (int i = 0; i < count; i++)
 			{
 				index = (int)current;

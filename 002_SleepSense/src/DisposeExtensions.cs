@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 public static class DisposeExtensions
 {
@@ -12,7 +11,6 @@ public static class DisposeExtensions
         if (disposable != null)
         {
             disposable.Dispose();
-            disposable = null;
         }
     }
 }

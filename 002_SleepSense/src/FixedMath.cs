@@ -38,14 +38,12 @@ public sealed class FixedMath
     {
         // Widening to long keeps the 32.32 product intact before shifting back to 16.16; 2.0*3.0
         // is 131072*196608>>16 = 393216 (6.0).
-        int result = (int)(((long)x * y) >> 16);
-        return result;
+        return (int)(((long)x * y) >> 16);
     }
     public static int Divide(int x, int y)
     {
         // The dividend is shifted first so the quotient stays 16.16; a zero y throws.
-        int result = (int)(((long)x << 16) / y);
-        return result;
+        return (int)(((long)x << 16) / y);
     }
     public static int Sqrt(int x)
     {
@@ -99,20 +97,17 @@ public sealed class FixedMath
     {
         // Sin, Cos and Tan use floating point, taking x as radians in 16.16.
         float radians = x / 65536.0f;
-        int result = (int)(System.Math.Sin(radians) * 65536.0f);
-        return result;
+        return (int)(System.Math.Sin(radians) * 65536.0f);
     }
     public static int Cos(int x)
     {
         float radians = x / 65536.0f;
-        int result = (int)(System.Math.Cos(radians) * 65536.0f);
-        return result;
+        return (int)(System.Math.Cos(radians) * 65536.0f);
     }
     public static int Tan(int x)
     {
         float radians = x / 65536.0f;
-        int result = (int)(System.Math.Tan(radians) * 65536.0f);
-        return result;
+        return (int)(System.Math.Tan(radians) * 65536.0f);
     }
     public static int ArcSin(int x)
     {

@@ -54,9 +54,9 @@ public sealed class FixedPoint {
     public FixedPoint Transform(AffineMatrix matrix) {
         // Products are widened to long before the shift so that two 16.16 values can multiply
         // without overflow. Shifting right by 16 brings the result back to 16.16 before the
-        // integer offset e is added.
-        int newX = (int)(((long)X * (long)matrix.ScaleX) + ((long)this.Y * (long)matrix.ShearX) >> 16) + matrix.OffsetX;
-        int newY = (int)(((long)this.Y * (long)matrix.ScaleY) + ((long)X * (long)matrix.ShearY) >> 16) + matrix.OffsetY;
+        // offset is added.
+        int newX = (int)(((long)X * matrix.ScaleX) + ((long)this.Y * matrix.ShearX) >> 16) + matrix.OffsetX;
+        int newY = (int)(((long)this.Y * matrix.ScaleY) + ((long)X * matrix.ShearY) >> 16) + matrix.OffsetY;
         // Both results are computed before either field is written, because newY still needs the
         // old X.
         X = newX;
@@ -81,7 +81,7 @@ public sealed class FixedPoint {
         if (dy == 0) {
             return dx;
         }
-        long sumSquares = ((long)dx * (long)dx >> 16) + ((long)dy * (long)dy >> 16);
+        long sumSquares = ((long)dx * dx >> 16) + ((long)dy * dy >> 16);
         // First guess: the larger side plus half the smaller one. For dx=3.0 and dy=4.0 this gives
         // 5.5, and the two Newton steps bring it to about 5.0.
         long estimate = dx + dy - (FixedMath.Min(dx, dy) >> 1);

@@ -2,14 +2,12 @@ using System.Drawing;
 
 public struct FloatPoint
 {
-    // Instance Fields
     private float x;
     private float y;
     /// <summary>
     /// Never assigned, so it holds the default (0, 0).
     /// </summary>
     public static readonly FloatPoint Zero;
-    // Methods
     public FloatPoint(float x, float y)
     {
         this.x = x;

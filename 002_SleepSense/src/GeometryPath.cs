@@ -281,7 +281,7 @@ public sealed class GeometryPath
             y = centerY + FixedMath.Multiply(radiusY, sin);
             // A point is skipped when it lies within one unit (Manhattan distance) of the last one
             // kept, which prevents tiny segments.
-            if (FixedMath.Abs(lastX - x) + FixedMath.Abs(lastY - y) > 65536)
+            if (FixedMath.Abs(lastX - x) + FixedMath.Abs(lastY - y) > GeometryPath.OneUnit)
             {
                 path.AddLineTo(new FixedPoint(x, y));
                 lastX = x;

@@ -117,8 +117,7 @@ public sealed class GeometryUtil
     // Cross product of the line direction and the offset is twice the triangle area; dividing by
     // length gives perpendicular distance, e.g. point (0,1) to line (0,0)-(2,0) gives 2 / 2 = 1.
     double cross = Math.Abs(lineX * offsetY - offsetX * lineY);
-    double result = cross / length;
-    return result;
+    return cross / length;
   }
 
   /// <summary>

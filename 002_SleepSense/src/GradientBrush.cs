@@ -22,8 +22,8 @@ public class GradientBrush : BrushBase {
     /// example, (0,0) to (10,10) gives 45 degrees.
     /// </summary>
     public GradientBrush(FloatPoint startPoint, FloatPoint endPoint, System.Drawing.Color color, System.Drawing.Color endColor) {
-        float w = (float)System.Math.Abs(endPoint.GetX() - startPoint.GetX());
-        float h = (float)System.Math.Abs(endPoint.GetY() - startPoint.GetY());
+        float w = System.Math.Abs(endPoint.GetX() - startPoint.GetX());
+        float h = System.Math.Abs(endPoint.GetY() - startPoint.GetY());
         this.Configure(new System.Drawing.RectangleF(System.Math.Min(startPoint.GetX(), endPoint.GetX()), System.Math.Min(startPoint.GetY(), endPoint.GetY()), w, h), color, endColor, (float)(180.0 * System.Math.Atan2(h, w) / System.Math.PI));
     }
     public GradientBrush(System.Drawing.Rectangle rect, System.Drawing.Color color, System.Drawing.Color endColor) : this(rect, color, endColor, 0.0f) { }
@@ -62,7 +62,7 @@ public class GradientBrush : BrushBase {
     }
     /// <summary>
     /// Replaces the blend with a two-stop ramp: color at 0 and endColor at 1. Clearing ramp forces
-    /// the next Brush call to rebuild it.
+    /// the next AsRasterSource call to rebuild it.
     /// </summary>
     public void Configure(System.Drawing.RectangleF rect, System.Drawing.Color color, System.Drawing.Color endColor, float angle) {
         bounds = rect;

@@ -35,8 +35,8 @@ sealed public class PathBuilder {
     public void AddArc(float x, float y, float width, float height, float startAngle, float sweepAngle) {
         bool positive = sweepAngle >= 0;
         float endAngle = startAngle + sweepAngle;
-        // Both ends are passed through GeometryConverter.a with the width and height, and the
-        // sweep is then rebuilt from them.
+        // Both ends are passed through GeometryConverter.ToParametricAngle with the width and
+        // height, and the sweep is then rebuilt from them.
         startAngle = (float)GeometryConverter.ToParametricAngle(startAngle, width, height);
         sweepAngle = (float)GeometryConverter.ToParametricAngle(endAngle, width, height) - startAngle;
         // Converting the end angles can flip the sign of the difference. Adding or subtracting one
@@ -46,7 +46,7 @@ sealed public class PathBuilder {
         } else if (!positive && sweepAngle >= 0) {
             sweepAngle -= 360;
         }
-        // The last argument is false here, while AddSector passes true for the same arc.
+        // The last argument is false here, while AddPie passes true for the same arc.
         path.AppendPath(GeometryPath.CreateArc(FixedNumber.FromFloat(x), FixedNumber.FromFloat(y), FixedNumber.FromFloat(x + width), FixedNumber.FromFloat(y + height), FixedMath.ToRadians(FixedNumber.FromFloat(startAngle)), FixedMath.ToRadians(FixedNumber.FromFloat(sweepAngle)), false));
     }
     public void AddBezier(System.Drawing.Point p1, System.Drawing.Point p2, System.Drawing.Point p3, System.Drawing.Point p4) {

@@ -134,8 +134,8 @@ internal sealed class PathRenderer : PathSmoother
         // and that gives the inner corner.
         firstHit = LineSegment.Intersect(new LineSegment(outStart.Start, outEnd.Start), new LineSegment(inStart.Start, inEnd.Start), firstCross);
         secondHit = LineSegment.Intersect(new LineSegment(outStart.End, outEnd.End), new LineSegment(inStart.End, inEnd.End), secondCross);
-        // The -2147483647 X value is checked as a marker that rules out the crossing found.
-        if (firstHit && !secondHit && firstCross.X != -2147483647)
+        // FixedPoint.Invalid's X value is checked as a marker that rules out the crossing found.
+        if (firstHit && !secondHit && firstCross.X != FixedPoint.Invalid.X)
         {
             incomingEnd = inEnd.End;
             outgoingStart = outStart.End;
@@ -143,7 +143,7 @@ internal sealed class PathRenderer : PathSmoother
         }
         else if (!firstHit)
         {
-            if (secondHit && secondCross.X != -2147483647)
+            if (secondHit && secondCross.X != FixedPoint.Invalid.X)
             {
                 incomingEnd = inEnd.Start;
                 outgoingStart = outStart.Start;

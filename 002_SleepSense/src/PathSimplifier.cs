@@ -44,7 +44,7 @@ public sealed class PathSimplifier
         }
         public bool IsNear(int pointX, int pointY)
         {
-            return (double)pointX >= x - (double)this.tolerance && (double)pointY >= y - (double)this.tolerance && (double)pointX <= x + (double)this.tolerance && (double)pointY <= y + (double)this.tolerance;
+            return pointX >= x - this.tolerance && pointY >= y - this.tolerance && pointX <= x + this.tolerance && pointY <= y + this.tolerance;
         }
         public override bool Equals(object obj)
         {
@@ -59,7 +59,7 @@ public sealed class PathSimplifier
         {
             // Compares slopes. A vertical line divides by zero, which gives infinity or NaN
             // instead of throwing.
-            return ((double)second.Y() - origin.Y()) / ((double)second.X() - origin.X()) == ((double)first.Y() - origin.Y()) / ((double)first.X() - origin.X());
+            return (second.Y() - origin.Y()) / (second.X() - origin.X()) == (first.Y() - origin.Y()) / (first.X() - origin.X());
         }
         public int Orientation(PathSimplifier.PathPoint origin, PathSimplifier.PathPoint first, PathSimplifier.PathPoint second)
         {
@@ -132,7 +132,6 @@ public sealed class PathSimplifier
         // distance from the chord.
         double area = Math.Abs(0.5 * (lineStart.X() * lineEnd.Y() + lineEnd.X() * point.Y() + point.X() * lineStart.Y() - lineEnd.X() * lineStart.Y() - point.X() * lineEnd.Y() - lineStart.X() * point.Y()));
         double baseLength = Math.Sqrt(Math.Pow(lineStart.X() - lineEnd.X(), 2.0) + Math.Pow(lineStart.Y() - lineEnd.Y(), 2.0));
-        double distance = area / baseLength * 2.0;
-        return distance;
+        return area / baseLength * 2.0;
     }
 }

@@ -28,8 +28,8 @@ public abstract class RasterSource
 	{
 		this.deviceTransform = new AffineMatrix(matrix);
 		this.deviceTransform.Invert();
-		// The delta matrix combines end with start and is recomputed only here, so set start
-		// before end.
+		// The combined matrix is recomputed only here, so set the paint transform before the
+		// device transform.
 		this.deviceToPaint = new AffineMatrix(this.deviceTransform);
 		if (this.paintTransform != null)
 		{
@@ -40,7 +40,7 @@ public abstract class RasterSource
 	{
 		AffineMatrix copy = new AffineMatrix(matrix);
 		copy.Invert();
-		// The first added matrix becomes the start; later ones are combined into it.
+		// The first added matrix becomes the paint transform; later ones are combined into it.
 		if (this.paintTransform == null)
 		{
 			this.paintTransform = copy;
