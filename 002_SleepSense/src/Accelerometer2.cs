@@ -67,9 +67,9 @@ internal sealed class Accelerometer2 : PollingSensorBase
 		// The vector is read into a reused field; its values are copied into the result before the
 		// status is checked.
 		SmiResult smiResult = Accelerometer2.SmiAccelerometerGetVector(ref this.vector);
-		result.SetX((double)this.vector.X);
-		result.SetY((double)this.vector.Y);
-		result.SetZ((double)this.vector.Z);
+		result.SetX(this.vector.X);
+		result.SetY(this.vector.Y);
+		result.SetZ(this.vector.Z);
 		double scale = 10.0;
 		// Any non-zero SDK result is treated as a failure and thrown, discarding the values just
 		// read.

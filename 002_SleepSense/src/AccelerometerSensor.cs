@@ -69,7 +69,7 @@ public sealed class AccelerometerSensor : Accelerometer, IDisposable
         // Converts raw counts to m/s² on the assumption of one count per milli-g: 1000 counts ×
         // 0.0098 = 9.8.
         double scale = 0.0098;
-        return new Acceleration((double)(lastReading.X * scale), (double)(lastReading.Y * scale), (double)(lastReading.Z * scale));
+        return new Acceleration(lastReading.X * scale, lastReading.Y * scale, lastReading.Z * scale);
     }
     public void Dispose()
     {

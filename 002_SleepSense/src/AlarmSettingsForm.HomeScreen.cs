@@ -104,9 +104,8 @@ public sealed partial class AlarmSettingsForm : TForm
 		base.ResumeLayout(false);
 		if (pendingMessage.Length > 0)
 		{
-			// 0x258 is 600, the display time passed to ShowBalloon. Clearing pendingMessage
-			// afterwards makes the message show only once.
-			this.ShowBalloon(pendingMessage, 0x258);
+			// Clearing pendingMessage afterwards makes the message show only once.
+			this.ShowBalloon(pendingMessage, 600);
 			pendingMessage = string.Empty;
 		}
 		if (global::AppState.AlarmTriggered || !global::AppState.RestartRequired)

@@ -116,7 +116,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		DateTime now = DateTime.Now;
 		if (AppState.AlarmTriggered && this.alarmPhase == 2)
 		{
-			if (AppState.GetSettings().AlarmExpireInMinutes > 0 && now >= AppState.RingTime.Value.AddMinutes((double)AppState.GetSettings().AlarmExpireInMinutes))
+			if (AppState.GetSettings().AlarmExpireInMinutes > 0 && now >= AppState.RingTime.Value.AddMinutes(AppState.GetSettings().AlarmExpireInMinutes))
 			{
 				this.EndNight(false);
 				return true;
@@ -161,7 +161,7 @@ public sealed partial class AlarmSettingsForm : TForm
 		AppState.AlarmTriggered = true;
 		this.alarmSuppressed = false;
 		this.pageState = 2;
-		this.levelTarget = level < 0 ? 100.0 : (double)level;
+		this.levelTarget = level < 0 ? 100.0 : level;
 		this.levelCurrent = 0.0;
 		this.mediaPlayer.SetVolume(0);
 		this.mediaPlayer.OpenFileMedia(sound);
@@ -189,7 +189,7 @@ public sealed partial class AlarmSettingsForm : TForm
 			this.lastPeriod = DateTime.MinValue;
 			this.countdownMinute = SensorItems.GetDateTimeMinute(DateTime.Now);
 			this.StopAlarm();
-			AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
+			AppState.RingTime = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime;
 		}
 		this.screenMode = 100;
 		if (!AppState.AlarmTriggered)

@@ -172,11 +172,11 @@ public sealed partial class AlarmSettingsForm : TForm
         // itself later.
         if (other.CompareTo(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime) >= 0)
         {
-            AppState.RingTime = new DateTime?(other.AddMinutes((double)this.snoozeMinutes));
+            AppState.RingTime = other.AddMinutes(this.snoozeMinutes);
         }
         else
         {
-            AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime.AddMinutes((double)this.snoozeMinutes));
+            AppState.RingTime = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime.AddMinutes(this.snoozeMinutes);
         }
         Logger.LogWarning(string.Format(StringTable.Get(746937600), this.snoozeMinutes, AppState.RingTime.Value));
         this.RefreshMenu();
@@ -195,7 +195,7 @@ public sealed partial class AlarmSettingsForm : TForm
         // below can only fail if that assignment produced no value.
         if (!AppState.RingTime.HasValue)
         {
-            AppState.RingTime = new DateTime?(AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime);
+            AppState.RingTime = AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime;
         }
         if (this.alarmPhase > 0)
         {
@@ -212,7 +212,7 @@ public sealed partial class AlarmSettingsForm : TForm
         DateTime dateTime = SensorItems.GetDateTimeMinute(AppState.RingTime.Value);
         // The window opens SnoozePeriodInHours before the target, with the target truncated to
         // whole minutes.
-        dateTime = dateTime.AddHours((double)(-AppState.GetSettings().SnoozePeriodInHours));
+        dateTime = dateTime.AddHours(-AppState.GetSettings().SnoozePeriodInHours);
         if (dateTime.Ticks < DateTime.Now.Ticks)
         {
             return true;
@@ -435,8 +435,7 @@ public sealed partial class AlarmSettingsForm : TForm
             Logger.LogInfo(StringTable.Get(746938275));
             if (this.screenMode != 100)
             {
-                DateTime now = DateTime.Now;
-                AppState.DialogTimestamp = now.Ticks;
+                AppState.DialogTimestamp = DateTime.Now.Ticks;
                 long stamp = AppState.DialogTimestamp;
                 MessageBox.Show(string.Format(AppState.GetStrings().xNoSensorFound, AppState.GetSettings().GSensorID), AppState.GetStrings().Title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 // AppState.DialogTimestamp is stamped before each dialog. If the stamp changed while a
@@ -922,14 +921,14 @@ public sealed partial class AlarmSettingsForm : TForm
                 if (this.phaseStage == 1)
                 {
                     this.phaseStage = 2;
-                    AppState.RingTime = new DateTime?(SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0)));
+                    AppState.RingTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
                     this.sleepData.AlarmTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
                     AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].AlarmTime = SensorItems.GetDateTimeMinute(DateTime.Now.AddMinutes(4.0));
                 }
                 // The wake-up window runs from PhaseMinutes before the alarm up to the alarm time.
                 // For example, an alarm at 07:00 with 30 phase minutes gives a window from 06:30
                 // to 06:59.
-                DateTime phaseStart = this.sleepData.AlarmTime.AddMinutes((double)(-AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes));
+                DateTime phaseStart = this.sleepData.AlarmTime.AddMinutes(-AppState.GetSettings().Alarms[AppState.GlobalAlarmNo].PhaseMinutes);
                 if (this.sleepData.Entries[lastIndex].Period.CompareTo(phaseStart) >= 0)
                 {
                     if (this.sleepData.Entries[lastIndex].Period.CompareTo(this.sleepData.AlarmTime) < 0)
@@ -1035,7 +1034,7 @@ public sealed partial class AlarmSettingsForm : TForm
             {
                 if (this.rampSteps > 0)
                 {
-                    this.levelCurrent += this.levelTarget / (double)this.rampSteps;
+                    this.levelCurrent += this.levelTarget / this.rampSteps;
                 }
                 else
                 {
@@ -1046,7 +1045,7 @@ public sealed partial class AlarmSettingsForm : TForm
                 {
                     this.levelCurrent = this.levelTarget;
                 }
-                this.mediaPlayer.SetVolume((int)(this.levelCurrent * 1.0));
+                this.mediaPlayer.SetVolume((int)this.levelCurrent);
             }
         }
     }

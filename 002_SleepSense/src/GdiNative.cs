@@ -81,7 +81,7 @@ internal sealed class GdiNative
 	public static IntPtr LoadBitmap(string fileName)
 	{
 		IntPtr intPtr = GdiNative.SHLoadDIBitmap(fileName);
-		if (!(intPtr != IntPtr.Zero))
+		if (intPtr == IntPtr.Zero)
 		{
 			return GdiNative.LoadBitmapFromFilename(IntPtr.Zero, fileName);
 		}

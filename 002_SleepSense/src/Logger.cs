@@ -49,10 +49,9 @@ public sealed class Logger
 		Logger.LogSizeChecked = true;
 		Logger.CheckLogSize = false;
 		Logger.StartTime = DateTime.Now;
-		Logger.AppName = Assembly.GetExecutingAssembly().GetName().Name.ToString();
+		Logger.AppName = Assembly.GetExecutingAssembly().GetName().Name;
 		Logger.AppDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		Logger.Caption = Logger.AppName;
-		Logger.DetailedHeader = false;
 	}
 
 	public static void LogExceptionWithContext(Exception exception, string context)
@@ -273,10 +272,9 @@ public sealed class Logger
 					streamWriter.Close();
 					DisposeExtensions.DisposeIfNeeded(streamWriter);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 					// Any I/O failure is swallowed so that logging never throws to the caller.
-					ex.Message.ToString();
 				}
 			}
 			finally

@@ -202,7 +202,7 @@ namespace SleepSense {
             tControl.Type = StringTable.Get(746930935);
             tControl.BackColor = ColorToStringHTML(Color.LightGray);
             tControl.BorderColor = ColorToStringHTML(Color.Black);
-            tControl.Font = FontToString(new Font(StringTable.Get(746931341), (float)5, FontStyle.Bold));
+            tControl.Font = FontToString(new Font(StringTable.Get(746931341), 5, FontStyle.Bold));
             tControl.BackgroundColor1 = ColorToStringHTML(Color.White);
             tControl.BackgroundColor2 = ColorToStringHTML(Color.White);
             tControl.BackgroundColor3 = ColorToStringHTML(Color.Green);
@@ -214,7 +214,7 @@ namespace SleepSense {
             tControl.Type = StringTable.Get(746943018);
             tControl.BackColor = ColorToStringHTML(Color.FromArgb(16, 44, 82));
             tControl.ForeColor = ColorToStringHTML(Color.White);
-            tControl.Font = FontToString(new Font(StringTable.Get(746931341), (float)4, FontStyle.Bold));
+            tControl.Font = FontToString(new Font(StringTable.Get(746931341), 4, FontStyle.Bold));
             tConfig.Controls.Add(tControl);
 
             tControl = new ThemeControl();
@@ -222,19 +222,19 @@ namespace SleepSense {
             tControl.BackColor = ColorToStringHTML(Color.White);
             tControl.ForeColor = ColorToStringHTML(Color.Gray);
             tControl.BorderColor = ColorToStringHTML(Color.Black);
-            tControl.Font = FontToString(new Font(StringTable.Get(746931341), (float)5, FontStyle.Bold));
+            tControl.Font = FontToString(new Font(StringTable.Get(746931341), 5, FontStyle.Bold));
             tConfig.Controls.Add(tControl);
 
             tControl = new ThemeControl();
             tControl.Type = StringTable.Get(746943100);
             tControl.ForeColor = ColorToStringHTML(Color.White);
-            tControl.Font = FontToString(new Font(StringTable.Get(746931341), (float)7, FontStyle.Bold));
+            tControl.Font = FontToString(new Font(StringTable.Get(746931341), 7, FontStyle.Bold));
             tConfig.Controls.Add(tControl);
 
             tControl = new ThemeControl();
             tControl.Type = StringTable.Get(746943081);
             tControl.ForeColor = ColorToStringHTML(Color.White);
-            tControl.Font = FontToString(new Font(StringTable.Get(746931341), (float)7, FontStyle.Bold));
+            tControl.Font = FontToString(new Font(StringTable.Get(746931341), 7, FontStyle.Bold));
             tConfig.Controls.Add(tControl);
 
             /* TVistaButton */

@@ -39,7 +39,7 @@ namespace SleepSense
             {
                 get
                 {
-                    return (float)Phase / 1000.0f;
+                    return Phase / 1000.0f;
                 }
             }
 
@@ -272,7 +272,7 @@ namespace SleepSense
         {
             get
             {
-                return (float)this.MaximumPhaseInMs / 1000.0f;
+                return this.MaximumPhaseInMs / 1000.0f;
             }
         }
 
@@ -528,7 +528,7 @@ namespace SleepSense
 
                 for (int j = 0; j <= i; j++)
                 {
-                    avg.AddValue((float)this.Entries[j].Phase);
+                    avg.AddValue(this.Entries[j].Phase);
                 }
                 SensorItem siAdd = new SensorItem();
                 siAdd.Period = this.Entries[i].Period;
@@ -544,7 +544,7 @@ namespace SleepSense
 
                 for (int j = i - 16; j < i + 16; j++)
                 {
-                    avg.AddValue((float)this.Entries[j].Phase);
+                    avg.AddValue(this.Entries[j].Phase);
                 }
                 SensorItem siAdd = new SensorItem();
                 siAdd.Period = this.Entries[i].Period;
@@ -560,7 +560,7 @@ namespace SleepSense
 
                 for (int j = i; j <= this.Entries.Count - 1; j++)
                 {
-                    avg.AddValue((float)this.Entries[j].Phase);
+                    avg.AddValue(this.Entries[j].Phase);
                 }
                 SensorItem siAdd = new SensorItem();
                 siAdd.Period = this.Entries[i].Period;
