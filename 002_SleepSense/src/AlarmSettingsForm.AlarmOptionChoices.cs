@@ -820,7 +820,7 @@ public sealed partial class AlarmSettingsForm : EvreRex.TransparentControls.TFor
                     PrimaryList.UpdateList(true);
 
                     // Previews the picked picture in a modal BackgroundPickerForm. It then
-                    // releases the native bitmap and refreshes the title, because the dialog may
+                    // brings the form to the front and refreshes the title, because the dialog may
                     // have changed the shared state.
                     AppState.SelectedAlarmFullPathFile = ResolveMediaFile(AppState.AlarmBackgroundPath(), wFileName);
                     AppState.IsWorkoutScreenFormUsed = false;
